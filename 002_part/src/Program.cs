@@ -1,0 +1,12 @@
+using System;
+
+internal static class Program
+{
+	[STAThread]
+	private static void Main(string[] args)
+	{
+		// Hands the raw arguments straight to ao.hb; Main does no parsing or validation of its
+		// own.
+		ao.hb(args);
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Web;
+using LS;
+
+public partial class UserActions : NoViewStatePage
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        // The role check runs first, so users without Change_Users are redirected before
+        // WS.UserActions.Load.
+        User.Current().CheckRoleRedirect(Enums.Permission.Change_Users);
+        WS.UserActions.Load();
+    }
+}

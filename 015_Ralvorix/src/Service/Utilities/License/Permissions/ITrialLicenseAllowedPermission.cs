@@ -1,0 +1,10 @@
+namespace Ralvorix.Service.Utilities.License.Permissions
+{
+    /// <summary>
+    /// True when a trial license is allowed.
+    /// </summary>
+    public interface ITrialLicenseAllowedPermission
+    {
+        bool IsTrialLicenseAllowed();
+    }
+}
