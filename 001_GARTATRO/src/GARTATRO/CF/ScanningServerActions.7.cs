@@ -17,7 +17,7 @@ namespace GARTATRO.CF
     /// UpdateController so the change is picked up. Each handler reads its input from
     /// HttpContext.Current, so it only works inside a request.
     /// </summary>
-    public static class ScanningServerActions
+    public static partial class ScanningServerActions
     {
         /// <summary>
         /// Created once per AppDomain and shared by every request that uses this class. The Aws and

@@ -22,7 +22,7 @@ namespace Ralvorix.Scanning.PowerShell
 	/// Gathers hypervisor and failover-cluster event log entries from a target over PowerShell,
 	/// returning them as lazily yielded records.
 	/// </summary>
-	public class PowerShellManager : IPowerShellManager
+	public partial class PowerShellManager : IPowerShellManager
 	{
         /// <summary>
         /// The caller's error list receives every PowerShell error message; the method yields a
