@@ -1,0 +1,8 @@
+namespace Ralvorix.TestTools.App.Converters
+{
+	public enum Inverted
+	{
+		No,
+		Yes
+	}
+}
