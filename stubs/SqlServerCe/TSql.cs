@@ -1,0 +1,209 @@
+// Stand-in for System.Data.SqlServerCe: rewrites the T-SQL that the code sends into SQLite, and
+// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX).
+// Only what the code's queries use.
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace System.Data.SqlServerCe
+{
+    internal static class TSql
+    {
+        private const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
+        private const RegexOptions I = RegexOptions.IgnoreCase;
+        private static readonly Regex Literal = new Regex(@"N?'(?:[^']|'')*'");
+        private static readonly Regex Top = new Regex(@"\bTOP\s*\(?\s*(\d+)\s*\)?\s", I);
+        private static readonly Regex CharType = new Regex(@"^\s*n?(var)?char\b", I);
+        private static bool _registered;
+
+        public static void RegisterFunctions()
+        {
+            if (_registered)
+                return;
+            foreach (var type in new[] { typeof(GetDate), typeof(DateAdd), typeof(ConvertTo), typeof(Len), typeof(CharIndex) })
+                SqliteFunction.RegisterFunction(type);
+            _registered = true;
+        }
+
+        public static string Translate(string sql)
+        {
+            if (string.IsNullOrEmpty(sql))
+                return sql;
+            // String literals are set aside so that nothing below rewrites their text.
+            var literals = new List<string>();
+            string text = Literal.Replace(sql, m =>
+            {
+                literals.Add(m.Value.StartsWith("N", StringComparison.OrdinalIgnoreCase) ? m.Value.Substring(1) : m.Value);
+                return "\u0001" + (literals.Count - 1) + "\u0002";
+            });
+
+            text = Concatenation(text);
+            text = Regex.Replace(text, @"\bGETDATE\s*\(\s*\)\s*-\s*(\d+)", "DATEADD('day', -$1, GETDATE())", I);
+            text = Regex.Replace(text, @"\b(CONVERT|DATEADD)\s*\(\s*(\w+(\s*\(\s*\w+\s*\))?)\s*,", "$1('$2',", I);
+            text = Regex.Replace(text, @"\bINSERT\s+(?!INTO\b)", "INSERT INTO ", I);
+            text = Regex.Replace(text, @"\bDELETE\s+(?!FROM\b)(?=[\[\w])", "DELETE FROM ", I);
+            text = Regex.Replace(text, @"@@IDENTITY\b", "last_insert_rowid()", I);
+            text = Regex.Replace(text, @"\bOFFSET\s+(\S+)\s+ROWS\s+FETCH\s+(?:NEXT|FIRST)\s+(\S+)\s+ROWS\s+ONLY", "LIMIT $2 OFFSET $1", I);
+            text = Limit(text);
+
+            return Regex.Replace(text, "\u0001(\\d+)\u0002", m => literals[int.Parse(m.Groups[1].Value)]);
+        }
+
+        /// <summary>SELECT TOP n … becomes SELECT … LIMIT n, at the end of that SELECT.</summary>
+        private static string Limit(string text)
+        {
+            Match m;
+            while ((m = Top.Match(text)).Success)
+            {
+                text = text.Remove(m.Index, m.Length).Insert(m.Index, " ");
+                int depth = 0, end = m.Index;
+                for (; end < text.Length; end++)
+                {
+                    char c = text[end];
+                    if (c == '(') depth++;
+                    else if (c == ')' && depth-- == 0) break;
+                    else if (c == ';' && depth == 0) break;
+                }
+                text = text.Insert(end, " LIMIT " + m.Groups[1].Value + " ");
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// T-SQL joins strings with +, SQLite with ||: a + beside a string literal or a CONVERT to a
+        /// character type becomes ||.
+        /// </summary>
+        private static string Concatenation(string text)
+        {
+            var result = new StringBuilder(text);
+            for (int i = text.Length - 1; i >= 0; i--)
+            {
+                if (text[i] == '+' && (IsTextBefore(text, i) || IsTextAfter(text, i + 1)))
+                    result.Remove(i, 1).Insert(i, "||");
+            }
+            return result.ToString();
+        }
+
+        private static bool IsTextBefore(string text, int i)
+        {
+            int j = i - 1;
+            while (j >= 0 && char.IsWhiteSpace(text[j])) j--;
+            if (j < 0) return false;
+            if (text[j] == '\u0002') return true;
+            if (text[j] != ')') return false;
+            int depth = 0;
+            for (; j >= 0; j--)
+            {
+                if (text[j] == ')') depth++;
+                else if (text[j] == '(' && --depth == 0) break;
+            }
+            return j > 0 && Regex.IsMatch(text.Substring(0, j), @"\bCONVERT\s*$", I) && CharType.IsMatch(text.Substring(j + 1));
+        }
+
+        private static bool IsTextAfter(string text, int i)
+        {
+            string rest = text.Substring(i).TrimStart();
+            if (rest.StartsWith("\u0001")) return true;
+            Match m = Regex.Match(rest, @"^CONVERT\s*\(", I);
+            return m.Success && CharType.IsMatch(rest.Substring(m.Length));
+        }
+
+        internal static string Format(DateTime value) => value.ToString(DateFormat, CultureInfo.InvariantCulture);
+
+        internal static DateTime? ToDate(object value)
+        {
+            if (value is DateTime)
+                return (DateTime)value;
+            DateTime result;
+            if (value is string && DateTime.TryParse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
+                return result;
+            return null;
+        }
+
+        [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
+        private sealed class GetDate : SqliteFunction
+        {
+            public override object Invoke(object[] args) => Format(DateTime.Now);
+        }
+
+        [SqliteFunction(Name = "DATEADD", Arguments = 3, FuncType = FunctionType.Scalar)]
+        private sealed class DateAdd : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                DateTime? date = ToDate(args[2]);
+                if (date == null || args[1] is DBNull)
+                    return DBNull.Value;
+                double n = Convert.ToDouble(args[1], CultureInfo.InvariantCulture);
+                switch (args[0].ToString().ToLowerInvariant())
+                {
+                    case "year": case "yy": case "yyyy": return Format(date.Value.AddYears((int)n));
+                    case "month": case "mm": case "m": return Format(date.Value.AddMonths((int)n));
+                    case "week": case "wk": case "ww": return Format(date.Value.AddDays(7 * n));
+                    case "hour": case "hh": return Format(date.Value.AddHours(n));
+                    case "minute": case "mi": case "n": return Format(date.Value.AddMinutes(n));
+                    case "second": case "ss": case "s": return Format(date.Value.AddSeconds(n));
+                    default: return Format(date.Value.AddDays(n));
+                }
+            }
+        }
+
+        /// <summary>CONVERT(type, value[, style]) with the date styles the code uses: 101, 103, 108, 120.</summary>
+        [SqliteFunction(Name = "CONVERT", Arguments = -1, FuncType = FunctionType.Scalar)]
+        private sealed class ConvertTo : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                object value = args[1];
+                if (value == null || value is DBNull)
+                    return DBNull.Value;
+                string type = args[0].ToString().ToLowerInvariant();
+                if (type.StartsWith("int") || type == "bigint" || type == "smallint" || type == "bit")
+                    return Convert.ToInt64(value, CultureInfo.InvariantCulture);
+                if (type.StartsWith("float") || type.StartsWith("decimal") || type.StartsWith("numeric") || type == "real")
+                    return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+                DateTime? date = ToDate(value);
+                if (type.StartsWith("datetime") || type == "date")
+                    return date == null ? (object)DBNull.Value : Format(date.Value);
+                string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+                if (date != null && args.Length > 2 && !(value is long) && !(value is double))
+                {
+                    switch (Convert.ToInt32(args[2], CultureInfo.InvariantCulture))
+                    {
+                        case 101: text = date.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture); break;
+                        case 103: text = date.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture); break;
+                        case 108: text = date.Value.ToString("HH:mm:ss", CultureInfo.InvariantCulture); break;
+                        case 120: text = date.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); break;
+                    }
+                }
+                Match length = Regex.Match(type, @"\((\d+)\)");
+                if (length.Success && text.Length > int.Parse(length.Groups[1].Value))
+                    text = text.Substring(0, int.Parse(length.Groups[1].Value));
+                return text;
+            }
+        }
+
+        [SqliteFunction(Name = "LEN", Arguments = 1, FuncType = FunctionType.Scalar)]
+        private sealed class Len : SqliteFunction
+        {
+            public override object Invoke(object[] args) =>
+                args[0] == null || args[0] is DBNull ? (object)DBNull.Value : (long)Convert.ToString(args[0], CultureInfo.InvariantCulture).TrimEnd(' ').Length;
+        }
+
+        /// <summary>CHARINDEX(find, text[, start]): 1-based, 0 when absent, case-insensitive as SQL Server's default collation.</summary>
+        [SqliteFunction(Name = "CHARINDEX", Arguments = -1, FuncType = FunctionType.Scalar)]
+        private sealed class CharIndex : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (args[0] is DBNull || args[1] is DBNull)
+                    return DBNull.Value;
+                string text = Convert.ToString(args[1], CultureInfo.InvariantCulture);
+                int start = args.Length > 2 ? Math.Max(0, Convert.ToInt32(args[2]) - 1) : 0;
+                return start >= text.Length ? 0L : (long)text.IndexOf(Convert.ToString(args[0], CultureInfo.InvariantCulture), start, StringComparison.OrdinalIgnoreCase) + 1;
+            }
+        }
+    }
+}
