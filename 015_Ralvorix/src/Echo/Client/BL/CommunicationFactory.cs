@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Ralvorix.Echo.Client.BL.Scanning.SectionInfo;
 using Ralvorix.Echo.Client.IBL;
 using Ralvorix.Echo.Client.ISA;
 using Ralvorix.Echo.Client.SA.InternalCommunication;

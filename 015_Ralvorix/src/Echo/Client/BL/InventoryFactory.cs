@@ -2,7 +2,6 @@ using Ralvorix.Echo.Client.BL.OsDetection;
 using Ralvorix.Echo.Client.BL.Scanning;
 using Ralvorix.Echo.Server.Domain;
 using Ralvorix.Echo.Server.Domain.Enum;
-using Ralvorix.Service.Utilities.Installation;
 using Ralvorix.Echo.Client.Tools;
 
 namespace Ralvorix.Echo.Client.BL

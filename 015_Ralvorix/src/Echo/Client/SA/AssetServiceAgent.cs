@@ -5,7 +5,6 @@ using Ralvorix.Echo.Server.Domain;
 using Ralvorix.Echo.Server.Domain.Enum;
 using Ralvorix.Echo.Server.Domain.Model;
 using Ralvorix.Echo.Server.IService;
-using Ralvorix.Echo.Server.Domain.Model.EchoAsync;
 using Ralvorix.Echo.Client.Tools;
 
 namespace Ralvorix.Echo.Client.SA
@@ -25,7 +24,7 @@ namespace Ralvorix.Echo.Client.SA
 
         public bool CreateScan(Guid agentKey, Guid assetId, byte[] content)
         {
-            InvokeService(a => a.CreateScan(agentKey, assetId, content));
+            InvokeService(a => a.AddAssetScan(agentKey, assetId, content));
             
             // Returns true whenever InvokeService returns without throwing; there is no other
             // result.
@@ -34,7 +33,7 @@ namespace Ralvorix.Echo.Client.SA
 
         public Ralvorix.Echo.Server.Domain.Model.Client GetUpdate(Guid agentKey, Guid assetId, OperatingSystemFamily operatingSystem, string clientVersion)
         {
-            return InvokeService(a => a.GetUpdate(agentKey, assetId, operatingSystem, clientVersion));
+            return InvokeService(a => a.GetUpdate(agentKey, assetId, operatingSystem, new Version(clientVersion)));
         }
 
         public AssetStatus GetAssetStatus(Guid agentKey, Guid assetId)
@@ -54,7 +53,7 @@ namespace Ralvorix.Echo.Client.SA
         }
         public AssetGroup GetAssetGroup(Guid agentKey, Guid assetId, OperatingSystemFamily operatingSystem)
         {
-            return InvokeService(a => a.GetAssetGroup(agentKey, assetId, operatingSystem));
+            return InvokeService(a => a.GetAssetGroupConfig(agentKey, assetId, operatingSystem));
         }
 
         /// <summary>

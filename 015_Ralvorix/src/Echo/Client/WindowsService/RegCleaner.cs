@@ -21,10 +21,10 @@ namespace Ralvorix.Echo.Client.WindowsService
                     var fullWow64Key = "Software\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall";
 
                     // The key is opened writable so subkeys can be deleted. If the key is missing,
-                    // OpenSubKey returns null.
+                    // OpenSubKey returns null and there is nothing to clean.
                     using (var subKey = Registry.LocalMachine.OpenSubKey(fullWow64Key, true))
                     {
-                        foreach (var subKeyName in subKey.GetSubKeyNames())
+                        foreach (var subKeyName in subKey?.GetSubKeyNames() ?? new string[0])
                             if (subKeyName.StartsWith("DalteLor"))
                             {
                                 // This is set for any DalteLor entry, including the current one, so
@@ -47,7 +47,7 @@ namespace Ralvorix.Echo.Client.WindowsService
 
                     using (var subKey = Registry.LocalMachine.OpenSubKey(fullNonWow64Key, true))
                     {
-                        foreach (var subKeyName in subKey.GetSubKeyNames())
+                        foreach (var subKeyName in subKey?.GetSubKeyNames() ?? new string[0])
                             if (subKeyName.StartsWith("DalteLor"))
                                 if (subKeyName != regKeyNameVersion)
                                     subKey.DeleteSubKeyTree(subKeyName, false);

@@ -1,45 +1,61 @@
 namespace Ralvorix.Echo.Client.WindowsService
 {
     using System;
-    using System.ComponentModel.Composition;
-    using System.ComponentModel.Composition.Hosting;
-    using System.ComponentModel.Composition.Registration;
+    using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
+    using System.Reflection;
     using Ralvorix.Echo.Client.IBL;
     using Ralvorix.Echo.Server;
     using Ralvorix.Echo.Server.Domain;
 
     public static class ServiceLocator
     {
-        private static CompositionContainer _container;
+        private static Dictionary<Type, Func<object>> _container;
 
         public static void Initialize(string directory)
         {
-            var registration = new RegistrationBuilder();
-
-            // BL types are non-shared, so each GetInstance call returns a new object.
-            registration.ForTypesMatching(x => x.Namespace != null && x.Namespace.StartsWith("Ralvorix.Echo.Client.BL"))
-                .ExportInterfaces()
-                .SetCreationPolicy(CreationPolicy.NonShared);
-
-            // The app settings are shared, so all importers see one instance.
-            registration.ForType<AppSettingsClient>()
-                .ExportInterfaces()
-                .SetCreationPolicy(CreationPolicy.Shared);
-
-            var catalog = new AggregateCatalog();
+            // MEF's RegistrationBuilder is not in Mono, so its conventions are applied here by
+            // reflection over the same files.
             // Both dll and exe files in the folder are scanned, so parts inside the service
             // executable itself are also found.
-            catalog.Catalogs.Add(new DirectoryCatalog(directory, "*.dll", registration));
-            catalog.Catalogs.Add(new DirectoryCatalog(directory, "*.exe", registration));
-            _container = new CompositionContainer(catalog);
-            _container.ComposeParts();
+            var types = Directory.GetFiles(directory, "*.dll").Concat(Directory.GetFiles(directory, "*.exe"))
+                .SelectMany(LoadTypes)
+                .Where(x => x != null && x.IsClass && !x.IsAbstract);
+            _container = new Dictionary<Type, Func<object>>();
+
+            // BL types are non-shared, so each GetInstance call returns a new object.
+            foreach (var type in types.Where(x => x.Namespace != null && x.Namespace.StartsWith("Ralvorix.Echo.Client.BL")))
+                foreach (var contract in type.GetInterfaces())
+                    _container[contract] = () => Activator.CreateInstance(type);
+
+            // The app settings are shared, so all importers see one instance.
+            var appSettings = new Lazy<object>(() => new AppSettingsClient());
+            foreach (var contract in typeof(AppSettingsClient).GetInterfaces())
+                _container[contract] = () => appSettings.Value;
+        }
+
+        private static Type[] LoadTypes(string file)
+        {
+            try
+            {
+                // Loading by name gives the assembly already loaded, such as the service itself.
+                return Assembly.Load(AssemblyName.GetAssemblyName(file)).GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types;
+            }
+            catch (BadImageFormatException)
+            {
+                return new Type[0];
+            }
         }
 
         public static T GetInstance<T>()
         {
-            // GetExportedValue throws if there is no export of T or if there is more than one.
-            var data = _container.GetExportedValue<T>();
+            // Throws if there is no export of T.
+            var data = (T)_container[typeof(T)]();
 
             return data;
         }
@@ -48,7 +64,7 @@ namespace Ralvorix.Echo.Client.WindowsService
         {
             // This returns a Lazy export wrapper, not the value itself, and returns null when
             // there is no match.
-            var result = _container.GetExports(type, null, string.Empty).FirstOrDefault();
+            var result = _container.TryGetValue(type, out var export) ? new Lazy<object>(export) : null;
 
             return result;
         }

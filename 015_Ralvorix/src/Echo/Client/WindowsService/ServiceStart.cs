@@ -57,9 +57,17 @@ namespace Ralvorix.Echo.Client.WindowsService
             Tools.Log.Verbose("Reading ini file...");
 
             // The missing-framework case is only logged as a warning. Scanning still goes ahead.
-            if (!DotNetVersion.IsVersion461Installed())
+            try
             {
-                Tools.Log.Warning("Agent can not scan: .NET Framework 4.6.1 or higher not detected");
+                if (!DotNetVersion.IsVersion461Installed())
+                {
+                    Tools.Log.Warning("Agent can not scan: .NET Framework 4.6.1 or higher not detected");
+                }
+            }
+            catch (Exception ex)
+            {
+                // Where there is no .NET Framework registry (Mono), the check cannot run.
+                Tools.Log.Warning("Agent can not read the .NET Framework version: " + ex.Message);
             }
             
             while (true)

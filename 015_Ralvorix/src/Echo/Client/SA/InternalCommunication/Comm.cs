@@ -23,7 +23,7 @@ namespace Ralvorix.Echo.Client.SA.InternalCommunication
         
         public static bool UrlCheck(string url, Guid agentKey)
         {
-            return PrivateComm.UrlCheck(url, agentKey);
+            return PrivateComm.IsHostAvailable(url, agentKey);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using HttpMultipartParser;
+using static Ralvorix.Echo.Client.SA.InternalCommunication.HttpMultipartParser;
 using Ralvorix.Echo.Client.Tools;
 using Ralvorix.Echo.Server.Domain.Enum;
 using Formatting=System.Xml.Formatting;

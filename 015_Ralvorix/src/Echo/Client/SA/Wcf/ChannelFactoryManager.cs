@@ -1,4 +1,3 @@
-using Ralvorix.Echo.Client.ISA.Assets;
 using Ralvorix.Echo.Client.Tools;
 using Ralvorix.Echo.Server.Domain.Enum;
 using log4net;

@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using Ralvorix.Echo.Client.ISA.Assets;
 
 namespace Ralvorix.Echo.Client.SA.Wcf
 {

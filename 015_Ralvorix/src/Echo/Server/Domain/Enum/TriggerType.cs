@@ -8,6 +8,8 @@ namespace Ralvorix.Echo.Server.Domain.Enum
         /// </summary>
         FullScan,
         PartialScan,
-        Event
+        Event,
+        Timed,
+        TimedEvent
     }
 }
