@@ -7,7 +7,7 @@ namespace Ralvorix.Scanning.Linux
     /// <summary>
     /// Holds the result of scanning a Linux computer.
     /// </summary>
-    public class LinuxScanResult : ComputerScanResult
+    public partial class LinuxScanResult : ComputerScanResult
     {
         /// <summary>
         /// True when dmidecode is missing, in which case SmBiosInfo may stay null; the mapper

@@ -18,10 +18,10 @@ using Ralvorix.Service.Utilities.MacAddresses;
 using Ralvorix.Service.Utilities.Strings;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using DataSource = Ralvorix.Service.Utilities.DataSource.DataSource;
 
 namespace Ralvorix.Scanning.Linux
 {
+    using DataSource = Ralvorix.Service.Utilities.DataSource.DataSource;
     public class LinuxScanning
     {
         private IScanLogging _logging;

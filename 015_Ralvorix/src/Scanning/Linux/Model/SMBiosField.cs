@@ -1,9 +1,14 @@
 using System;
+using Ralvorix.Scanning.Linux.Enums;
 
 namespace Ralvorix.Scanning.Linux.Model
 {
     public class SMBiosField
     {
+        /// <summary> Keys of the processor fields that the scan reads. </summary>
+        public const string ProcessorFamily = "Processor Family", Manufacturer = "Manufacturer", Version = "Version";
+        /// <summary> The DMI type whose records give this field. </summary>
+        public DmiType Type { get; set; }
         string _value;
         /// <summary>
         /// Gets or sets the value.

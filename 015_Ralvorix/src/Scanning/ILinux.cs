@@ -1,0 +1,9 @@
+namespace Ralvorix.Scanning
+{
+    /// <summary>
+    /// A Linux/Unix asset as LinuxScanning scans it.
+    /// </summary>
+    public interface ILinux : IAsset
+    {
+    }
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Stand-in for the hidden-string helper that the first commit calls but does not hold: it decodes
+/// nothing and returns its argument as text ("#" and the number), so the callers run.
+/// </summary>
+internal static class dk
+{
+    internal static string azu(int id)
+    {
+        return "#" + id;
+    }
+}
