@@ -1,0 +1,8 @@
+namespace TesterCore
+{
+	public enum HttpProtocol
+	{
+		Http,
+		Https
+	}
+}
