@@ -2192,7 +2192,7 @@ namespace Ralvorix.Scanning.Linux
                     return;
                 }
 
-                result = ErrorCheck(_source.RunCommand("pacman -Q 2/dev/null", false));
+                result = ErrorCheck(_source.RunCommand("pacman -Q 2>/dev/null", false));
                 _logging.LogDebug(LogSection.LogLinuxSoftware.ToString(), asset, "Pacman result: " + result);
 
                 if (!string.IsNullOrEmpty(result) && !result.Trim().ToLowerInvariant().Contains("command not found"))
@@ -2223,7 +2223,7 @@ namespace Ralvorix.Scanning.Linux
                     return;
                 }
 
-                result = ErrorCheck(_source.RunCommand("sh --version", false));
+                result = ErrorCheck(_source.RunCommand("pacman -Qi 2>/dev/null", false));
                 _logging.LogDebug(LogSection.LogLinuxSoftware.ToString(), asset, "Pacman result: " + result);
 
                 if (!string.IsNullOrEmpty(result) && !result.Trim().ToLowerInvariant().Contains("invalid option"))
@@ -2259,14 +2259,14 @@ namespace Ralvorix.Scanning.Linux
                     return;
                 }
 
-                result = ErrorCheck(_source.RunCommand("which apt-get", false).TrimEnd('\n'));
+                result = ErrorCheck(_source.RunCommand("sh -c 'which dpkg-query > /dev/null && uname -s'", false).TrimEnd('\n'));
                 _logging.LogDebug(LogSection.LogLinuxSoftware.ToString(), asset, ("which apt-get result: " + result));
 
                 if (result.StartsWith("Linux") && !result.Contains("not found"))
                 {
-                    // A simulated removal lists installed packages without changing anything. sed
-                    // keeps the bracketed version text.
-                    result = ErrorCheck(_source.RunCommand(@"apt-get -qq -y --simulate --purge remove foobar 2>/dev/null | grep ^Remv | sed 's/.*\(\[.*\]\).*/\1/g'", false));
+                    // dpkg-query lists the installed packages, one line of seven colon-separated
+                    // fields each.
+                    result = ErrorCheck(_source.RunCommand(@"dpkg-query -W -f='${db:Status-Abbrev}:${Package}:${Version}:${Architecture}:${Installed-Size}:${Maintainer}:${binary:Summary}\n'", false));
                     _logging.LogDebug(LogSection.LogLinuxSoftware.ToString(), asset, "apt-get -qq check: " + result);
 
                     var software = new List<LinuxSoftware>();
