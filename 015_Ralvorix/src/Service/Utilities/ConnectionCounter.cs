@@ -106,16 +106,16 @@ namespace Ralvorix.Service.Utilities
                     double totalDurationInSeconds = dbConn.Values.Sum(p => (long) p.DurationInSeconds);
                     // Output goes at debug level when debug logging is on and at info otherwise,
                     // so the dump is always written.
-                    if (Logging.Logging.ShouldLog(LogLevels.DBG))
+                    if (Logging.Logging.IsInDebugMode)
                     {
-                        Logging.Logging.Debug("+++ Print Connection dictionary +++");
-                        Logging.Logging.Debug(
+                        Logging.Logging.DBG("+++ Print Connection dictionary +++");
+                        Logging.Logging.DBG(
                             string.Format("Print Total connection ({0}) total duration: {1} second",
                                           dbConn.Count,
                                           totalDurationInSeconds));
                         foreach (ConnectionInfo connInfo in dbConn.Values)
                         {
-                            Logging.Logging.Debug(connInfo);
+                            Logging.Logging.DBG(connInfo.ToString());
                         }
                     }
                     else
@@ -127,7 +127,7 @@ namespace Ralvorix.Service.Utilities
                                           totalDurationInSeconds));
                         foreach (ConnectionInfo connInfo in dbConn.Values)
                         {
-                            Logging.Logging.Info(connInfo);
+                            Logging.Logging.Info(connInfo.ToString());
                         }
                     }
                 }

@@ -5,7 +5,7 @@ using Ralvorix.Service.Utilities.ELinq;
 namespace Ralvorix.Service.Utilities.ELinq;
 
 /// <summary>
-/// First stage of a keyed join. It holds both sequences and the CriticalCaboose until On supplies
+/// First stage of a keyed join. It holds both sequences and the JoinType until On supplies
 /// the left key.
 /// </summary>
 internal struct SqlStyleHashMultiJoin<T0, T1> : IPartialJoinWithRightList<T0, T1>
@@ -14,9 +14,9 @@ internal struct SqlStyleHashMultiJoin<T0, T1> : IPartialJoinWithRightList<T0, T1
 
 	private readonly IEnumerable<T1> m_oPatternObject;
 
-	private readonly CriticalCaboose m_oCriticalCaboose;
+	private readonly JoinType m_oCriticalCaboose;
 
-	public SqlStyleHashMultiJoin(IEnumerable<T0> hashableObject, IEnumerable<T1> patternObject, CriticalCaboose criticalCaboose)
+	public SqlStyleHashMultiJoin(IEnumerable<T0> hashableObject, IEnumerable<T1> patternObject, JoinType criticalCaboose)
 	{
 		this.m_oHashableObject = hashableObject;
 		this.m_oPatternObject = patternObject;
@@ -29,6 +29,6 @@ internal struct SqlStyleHashMultiJoin<T0, T1> : IPartialJoinWithRightList<T0, T1
 	/// </summary>
 	public IPartialJoinWithLeftKey<T0, T1, TKey> On<TKey>(Func<T0, TKey> hashableObjectKeySelector)
 	{
-		return new SqlStyleHashMultiJoinWithLeftKey<T0, T1, TKey>(this.m_oHashableObject, this.m_oPatternObject, hashableObjectKeySelector, this.m_oCriticalCaboose);
+		return new PartialJoinWithLeftKey<T0, T1, TKey>(this.m_oHashableObject, this.m_oPatternObject, hashableObjectKeySelector, this.m_oCriticalCaboose);
 	}
 }

@@ -26,7 +26,7 @@ namespace Ralvorix.Service.Utilities.License.LicenseFactories
             _encryptedKey = encryptedKey;
             IPasswordEncoder xTeaEncryption = new XTeaEncryption(false);
             
-            string license = xTeaEncryption.DecodePassword(encryptedKey);
+            string license = xTeaEncryption.DecodePassword(encryptedKey, null);
 
             _encodedDate = license.Substring(0, 8);
 

@@ -1,4 +1,3 @@
-using Ralvorix.Service.Domain.Utility;
 using System;
 using System.Runtime.InteropServices;
 

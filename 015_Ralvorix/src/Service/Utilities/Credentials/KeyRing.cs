@@ -1,0 +1,9 @@
+namespace Ralvorix.Service.Utilities.Credentials
+{
+    /// <summary>
+    /// The credentials kept for a domain.
+    /// </summary>
+    public class KeyRing
+    {
+    }
+}
