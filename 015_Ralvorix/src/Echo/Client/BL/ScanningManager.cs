@@ -2,8 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
+using System.Runtime.Serialization;
+using System.Xml;
 using Ralvorix.Echo.Client.BL.OsDetection;
+using Ralvorix.Echo.Client.BL.Scanning;
 using Ralvorix.Echo.Client.BL.Scanning.Windows;
 using Ralvorix.Echo.Client.IBL;
 using Ralvorix.Echo.Client.ISA;
@@ -85,9 +87,12 @@ namespace Ralvorix.Echo.Client.BL
                 return null;
             }
 
-            var computer = new InventoryFactory().GetInventoryComputer(configSettings, iniSettings.DebugLogging);
+            // InventoryFactory picks the computer for this OS; it stays out of the build until the
+            // Windows scan compiles, so until then the Linux computer is taken here.
+            IInventoryComputer computer = os == OperatingSystemFamily.Linux ? new LinuxInventoryComputer() : null;
             if (computer == null)
             {
+                Log.Error("Unsupported operating system");
                 return null;
             }
             Log.Info("Scanning this computer...");
@@ -123,9 +128,13 @@ namespace Ralvorix.Echo.Client.BL
 
         private static string ToXml(IComputerScanResult result)
         {
+            // The data contract serializer, as the results keep lists (LinkedList) that the
+            // XmlSerializer cannot write.
             using (var writer = new StringWriter())
+            using (var xml = XmlWriter.Create(writer))
             {
-                new XmlSerializer(result.GetType()).Serialize(writer, result);
+                new DataContractSerializer(result.GetType()).WriteObject(xml, result);
+                xml.Flush();
                 return writer.ToString();
             }
         }
