@@ -21,9 +21,9 @@ internal class AssetuniqueComparer : IComparer<string> {
     /// </summary>
     public Int32 Compare(string x, string y) {
 
-        x = LS.General.GetAssetID(x);
+        x = GARTATRO.General.GetAssetID(x);
 
-        y = LS.General.GetAssetID(y);
+        y = GARTATRO.General.GetAssetID(y);
 
         return _s.Compare(x, y);
     }

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using GARTATRO.Controllers;
-using LS.DAL;
-using LS.Models;
-using LS;
+using GARTATRO.DAL;
+using GARTATRO.Models;
+using GARTATRO;
 
 public partial class Scanning_PerformanceScanning : System.Web.UI.Page
 {

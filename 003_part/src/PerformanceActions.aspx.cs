@@ -3,11 +3,11 @@ using System.Web;
 using System.Web.UI;
 using System.Linq;
 using GARTATRO.Controllers;
-using LS.DAL;
-using LS.Enums;
-using LS.Exceptions;
-using LS.Extensions;
-using LS.Models;
+using GARTATRO.DAL;
+using GARTATRO.Enums;
+using GARTATRO.Exceptions;
+using GARTATRO.Extensions;
+using GARTATRO.Models;
 using GARTATRO.WS.Exclude;
 
 public partial class Scanning_PerformanceScanning_PerformanceActions : PageBase
@@ -16,8 +16,8 @@ public partial class Scanning_PerformanceScanning_PerformanceActions : PageBase
     /// Filled only by the add and edit loaders; the markup of this page iterates these lists and
     /// reads PerformanceTarget while rendering the add/edit form.
     /// </summary>
-    public System.Collections.Generic.List<LS.Models.Report> Reports;
-    public System.Collections.Generic.List<LS.Models.AssetGroup> AssetGroups;
+    public System.Collections.Generic.List<GARTATRO.Models.Report> Reports;
+    public System.Collections.Generic.List<GARTATRO.Models.AssetGroup> AssetGroups;
     public PerformanceTarget PerformanceTarget;
 
     private readonly AssetGroupController _assetGroupController;
@@ -29,7 +29,7 @@ public partial class Scanning_PerformanceScanning_PerformanceActions : PageBase
         _assetGroupController = new AssetGroupController(new AssetGroupRepository());
         // The cached flag picks the SQL CE or the default report repository; the cast assumes the
         // cache always holds a bool for this key.
-        _reportController = new ReportController((bool)CacheController.GetFromCache(CacheItem.ReportSqlCe) ? (LS.IDAL.IReportRepository) new ReportRepositorySqlCe() : new ReportRepository());
+        _reportController = new ReportController((bool)CacheController.GetFromCache(CacheItem.ReportSqlCe) ? (GARTATRO.IDAL.IReportRepository) new ReportRepositorySqlCe() : new ReportRepository());
         _performanceTargetController = new PerformanceTargetController(new PerformanceTargetRepository());
     }
 
@@ -69,8 +69,8 @@ public partial class Scanning_PerformanceScanning_PerformanceActions : PageBase
                                      HttpUtility.HtmlEncode(performanceTarget.TargetGroupText),
                                      performanceTarget.IntervalText,
                                      String.Empty,
-                                     "<a title='Edit Performance Target' class='editTarget' style='cursor: pointer'><img alt='edit' src='" + LS.General.PathPrefix() + "images/edit.png' width='16' height='16'/></a>",
-                                     "<a class='table-action-deletelink' rel='DeletePerformanceTarget' href='#'><img src='" + LS.General.PathPrefix() + "images/delete16.png' width='16' height='16'/></a>",
+                                     "<a title='Edit Performance Target' class='editTarget' style='cursor: pointer'><img alt='edit' src='" + GARTATRO.General.PathPrefix() + "images/edit.png' width='16' height='16'/></a>",
+                                     "<a class='table-action-deletelink' rel='DeletePerformanceTarget' href='#'><img src='" + GARTATRO.General.PathPrefix() + "images/delete16.png' width='16' height='16'/></a>",
                                      string.Empty
                                  });
 

@@ -9,13 +9,13 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Globalization;
-using LS;
+using GARTATRO;
 
 /// <summary>
 /// Implements IReadOnlySessionState, so this page can read session values, but changes it makes to
 /// session state are not saved at the end of the request.
 /// </summary>
-public class asset : LS.NoViewStatePage, IReadOnlySessionState, IRequiresSessionState
+public class asset : GARTATRO.NoViewStatePage, IReadOnlySessionState, IRequiresSessionState
 {
 	/// <summary>
 	/// Typed wrappers over the base members, so page code can use the generated profile,
@@ -55,5 +55,5 @@ public class asset : LS.NoViewStatePage, IReadOnlySessionState, IRequiresSession
 	public int Tel = 0;
 	public NumberStyles numberStyle;
 	public string featureGatingQuerystring;
-	public LS.License License;
+	public GARTATRO.License License;
 }

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Web;
 using System.Web.SessionState;
-using LS;
+using GARTATRO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Web.UI.WebControls;
@@ -23,10 +23,10 @@ public partial class EditTab : NoViewStatePage, IReadOnlySessionState
     {
 
         HttpContext context = HttpContext.Current;
-        LS.User.Current().CheckRoleRedirect(LS.Enums.Permission.Tab);
+        GARTATRO.User.Current().CheckRoleRedirect(GARTATRO.Enums.Permission.Tab);
 
         //check if user has admin right
-        if (LS.User.Current().IsInRole(LS.Enums.Permission.AdminTab))
+        if (GARTATRO.User.Current().IsInRole(GARTATRO.Enums.Permission.AdminTab))
         {
             globalConfig.Visible = true;
         }
@@ -35,11 +35,11 @@ public partial class EditTab : NoViewStatePage, IReadOnlySessionState
         {
             tabid = Convert.ToInt32(Request["tabID"]);
 
-            DataTable dt = LS.DB.ExecuteDataset("SELECT GlobalTabs, Helpdesk FROM tsysWebTabs WHERE TabID = @p1", LS.DB.NewDBParameter("@p1", tabid));
+            DataTable dt = GARTATRO.DB.ExecuteDataset("SELECT GlobalTabs, Helpdesk FROM tsysWebTabs WHERE TabID = @p1", GARTATRO.DB.NewDBParameter("@p1", tabid));
 
             // A shared tab stays locked for users without the tab admin right; a missing TabID row
             // throws here.
-            if (LS.User.Current().IsInRole(LS.Enums.Permission.AdminTab) || !(bool)dt.Rows[0]["GlobalTabs"])
+            if (GARTATRO.User.Current().IsInRole(GARTATRO.Enums.Permission.AdminTab) || !(bool)dt.Rows[0]["GlobalTabs"])
             {
                 UpdateTab(Request.Form["txtTabs"]);
                 // Helpdesk tabs are always saved as not shared, whatever the box says.
@@ -51,7 +51,7 @@ public partial class EditTab : NoViewStatePage, IReadOnlySessionState
         {
             if (Request.QueryString["tabID"] != null)
             {
-                pageid = LS.User.Current().PageID.ToString();
+                pageid = GARTATRO.User.Current().PageID.ToString();
                 tabid = Convert.ToInt32(Request.QueryString["tabID"]);
                 // Overwrites the user page id just read, so the page always sees "0".
                 pageid = "0";
@@ -78,7 +78,7 @@ public partial class EditTab : NoViewStatePage, IReadOnlySessionState
     private void UpdateTab(string newName)
     {
 
-        if (LS.User.Current().IsInRole(LS.Enums.Permission.AdminTab) || !(bool)LS.DB.ExecuteScalar("SELECT GlobalTabs FROM tsysWebTabs WHERE TabID = @p1", DB.NewDBParameter("@p1", tabid)))
+        if (GARTATRO.User.Current().IsInRole(GARTATRO.Enums.Permission.AdminTab) || !(bool)GARTATRO.DB.ExecuteScalar("SELECT GlobalTabs FROM tsysWebTabs WHERE TabID = @p1", DB.NewDBParameter("@p1", tabid)))
         {
             DB.ExecuteNonQuery("update tsysWebTabs set TabName=@TabName where TabID=@TabID" , DB.NewDBParameter("@TabName", newName), DB.NewDBParameter("@TabID", tabid));
             Response.Write(HttpUtility.HtmlEncode(newName));
@@ -113,7 +113,7 @@ public partial class EditTab : NoViewStatePage, IReadOnlySessionState
     /// </summary>
     private void makeTabGlobal(bool isGlobal)
     {
-        LS.User.Current().CheckRoleRedirect(LS.Enums.Permission.AdminTab);
+        GARTATRO.User.Current().CheckRoleRedirect(GARTATRO.Enums.Permission.AdminTab);
         
         //make sure the sortorder is correct
         DataTable dt = DB.ExecuteDataset("select GlobalTabs, Sortorder, PageID from tsysWebTabs where TabID = @tabid", DB.NewDBParameter("@tabid", tabid));

@@ -1,5 +1,5 @@
 using System;
-using LS;
+using GARTATRO;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.UI;

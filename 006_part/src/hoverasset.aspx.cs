@@ -1,5 +1,5 @@
 using System;
-using LS;
+using GARTATRO;
 using System.Data;
 using System.Web;
 using System.Web.SessionState;
@@ -16,7 +16,7 @@ public partial class hoverasset : NoViewStatePage, IReadOnlySessionState
     public string lastnote = "";
     public DataTable subscribers = new DataTable();
     public int children;
-    public LS.Enums.HoverType type;
+    public GARTATRO.Enums.HoverType type;
     public int assetid;
     public DataTable dsAssetRelations;
     public int tasks;
@@ -30,13 +30,13 @@ public partial class hoverasset : NoViewStatePage, IReadOnlySessionState
     public int deploym;
     public bool showpriority;
     public bool inlocation;
-    public LS.Models.Event ev;
-    public LS.License License;
+    public GARTATRO.Models.Event ev;
+    public GARTATRO.License License;
     public string FeatureGatingQuerystring;
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        LS.User.Current().CheckUserWebsiteAccess();
+        GARTATRO.User.Current().CheckUserWebsiteAccess();
 
         // The shared handler fills every field and control through ref; keep the argument order
         // matching its signature.

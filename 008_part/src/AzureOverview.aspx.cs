@@ -6,10 +6,10 @@ using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Xml.Linq;
-using LS;
+using GARTATRO;
 using GARTATRO.Controllers.Azure;
-using LS.DAL;
-using LS.Models.Azure;
+using GARTATRO.DAL;
+using GARTATRO.Models.Azure;
 
 public class Widgets_AzureOverview : BaseControl
 {

@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-public partial class helpdesk_HdFirstRun : LS.NoViewStatePage
+public partial class helpdesk_HdFirstRun : GARTATRO.NoViewStatePage
 {
     /// <summary>
     /// Hides the inherited Profile with the typed DefaultProfile; the cast throws if the context

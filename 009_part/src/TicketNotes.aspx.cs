@@ -8,7 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 
-public class helpdesk_TicketNotes : LS.NoViewStatePage, System.Web.SessionState.IRequiresSessionState
+public class helpdesk_TicketNotes : GARTATRO.NoViewStatePage, System.Web.SessionState.IRequiresSessionState
 {
     public DataTable notes;
     public DataTable ticketdata;
@@ -28,7 +28,7 @@ public class helpdesk_TicketNotes : LS.NoViewStatePage, System.Web.SessionState.
     {
         // The access check runs before any ticket data is loaded, so a user without website access
         // never reaches the load.
-        LS.User.Current().CheckUserWebsiteAccess();
+        GARTATRO.User.Current().CheckUserWebsiteAccess();
 
         // Fields are passed by ref so the loader can fill the tables and subtype and may change
         // the page size the page then uses.

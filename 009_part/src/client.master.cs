@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-public partial class helpdesk_client_master : LS.AppMaster
+public partial class helpdesk_client_master : GARTATRO.AppMaster
 {
     /// <summary>
     /// Typed Profile for the master page; the cast throws if Context.Profile is not a

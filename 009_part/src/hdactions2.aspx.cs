@@ -5,6 +5,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-public partial class helpdesk_HelpdeskActions2 : LS.NoViewStatePage
+public partial class helpdesk_HelpdeskActions2 : GARTATRO.NoViewStatePage
 {
 }

@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-public partial class helpdesk_printpreview : LS.NoViewStatePage
+public partial class helpdesk_printpreview : GARTATRO.NoViewStatePage
 {
     /// <summary>
     /// Typed Profile for print preview; the cast throws if Context.Profile is not a DefaultProfile.

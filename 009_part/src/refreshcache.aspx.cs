@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-public partial class helpdesk_refreshcache : LS.NoViewStatePage
+public partial class helpdesk_refreshcache : GARTATRO.NoViewStatePage
 {
     /// <summary>
     /// Hides the inherited Profile with a typed DefaultProfile; the cast throws if Context.Profile

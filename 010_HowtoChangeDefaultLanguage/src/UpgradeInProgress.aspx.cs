@@ -5,7 +5,7 @@ using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using LS;
+using GARTATRO;
 using GARTATRO.Controllers;
 using System.Data.SqlClient;
 using System.Data.SqlServerCe;

@@ -1,6 +1,6 @@
 using System;
 using System.Web;
-using LS;
+using GARTATRO;
 
 public partial class UserActions : NoViewStatePage
 {

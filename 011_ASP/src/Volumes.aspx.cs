@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using LS;
+using GARTATRO;
 using GARTATRO.Controllers;
 using GARTATRO.Controllers.Aws;
-using LS.DAL;
-using LS.Enums;
-using LS.Models.AWS;
+using GARTATRO.DAL;
+using GARTATRO.Enums;
+using GARTATRO.Models.AWS;
 
 public partial class Asset_Aws_Volumes : System.Web.UI.Page
 {

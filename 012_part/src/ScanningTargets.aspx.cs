@@ -67,5 +67,5 @@ public partial class Scanning_ScanningMethods_ScanningTargets : System.Web.UI.Pa
     /// This is a field initializer, so the licence is read from the cache when the page object is
     /// built, before Page_Load runs.
     /// </summary>
-    public LS.License LsLicense = (LS.License)GARTATRO.Controllers.CacheController.GetFromCache(LS.Enums.CacheItem.License);
+    public GARTATRO.License LsLicense = (GARTATRO.License)GARTATRO.Controllers.CacheController.GetFromCache(GARTATRO.Enums.CacheItem.License);
 }

@@ -5,8 +5,8 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Collections.Generic;
-using LS;
-using LS.Models;
+using GARTATRO;
+using GARTATRO.Models;
 using GARTATRO.CF;
 
 public partial class Scanning_Credentials_CredentialsMappings : System.Web.UI.Page

@@ -6,7 +6,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
-using LS;
+using GARTATRO;
 using GARTATRO.CF;
 
 public partial class Scanning_Credentials_CurrentCredentials : System.Web.UI.Page

@@ -6,11 +6,11 @@ using GARTATRO.CF;
 
 
 
-public partial class scanning_Credentials_Default : LS.NoViewStatePage
+public partial class scanning_Credentials_Default : GARTATRO.NoViewStatePage
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-        // Work is delegated to LS.CF.Credentials; this page adds no view state of its own.
+        // Work is delegated to GARTATRO.CF.Credentials; this page adds no view state of its own.
         GARTATRO.CF.Credentials.Load();
     }
 }

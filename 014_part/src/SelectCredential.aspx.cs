@@ -7,15 +7,15 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
-using LS;
-using LS.Enums;
+using GARTATRO;
+using GARTATRO.Enums;
 using GARTATRO.CF;
-using LS.Models.AWS;
-using LS.Models.Azure;
-using LS.Models.Intune;
-using LS.Models.Office365;
+using GARTATRO.Models.AWS;
+using GARTATRO.Models.Azure;
+using GARTATRO.Models.Intune;
+using GARTATRO.Models.Office365;
 
-public partial class Configuration_Credentials_SelectCredential : LS.NoViewStatePage
+public partial class Configuration_Credentials_SelectCredential : GARTATRO.NoViewStatePage
 {
     public DataTable Result;
     public DataTable IPranges;
@@ -30,7 +30,7 @@ public partial class Configuration_Credentials_SelectCredential : LS.NoViewState
     protected void Page_Load(object sender, EventArgs e)
     {
         // Runs before any data is loaded so non-sysadmins are redirected without querying.
-        LS.User.Current().CheckRoleRedirect(Permission.Sysadmin);
+        GARTATRO.User.Current().CheckRoleRedirect(Permission.Sysadmin);
         
         this.Result = Credentialsactions.SelectLoad(sender, e);
 

@@ -55,9 +55,9 @@ namespace ASP
         {
             // Each section page is executed in turn, and each one writes its own table into this
             // response, so this call order is the order the sections appear on the page.
-            this.Server.Execute(LS.General.PathPrefix() + "Asset/Aws/SummarySections/Interfaces.aspx");
-            this.Server.Execute(LS.General.PathPrefix() + "Asset/Aws/SummarySections/Volumes.aspx");
-            this.Server.Execute(LS.General.PathPrefix() + "Asset/Aws/SummarySections/SecurityGroups.aspx");
+            this.Server.Execute(GARTATRO.General.PathPrefix() + "Asset/Aws/SummarySections/Interfaces.aspx");
+            this.Server.Execute(GARTATRO.General.PathPrefix() + "Asset/Aws/SummarySections/Volumes.aspx");
+            this.Server.Execute(GARTATRO.General.PathPrefix() + "Asset/Aws/SummarySections/SecurityGroups.aspx");
 
             #pragma warning restore 1030
         }

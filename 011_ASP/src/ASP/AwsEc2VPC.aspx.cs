@@ -9,7 +9,7 @@ namespace ASP
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
-    using LS.Models.AWS;
+    using GARTATRO.Models.AWS;
     public class asset_aws_summarysections_awsec2vpc_aspx : Assets.AssetSections.Assets_AssetSections_AwsEc2VPC, System.Web.IHttpHandler
     {
         private static bool __initialized;
@@ -48,7 +48,7 @@ namespace ASP
                     __w.Write("    <tr>\n");
                     __w.Write("        <td width=\"50%\" valign=\"middle\" class=\"compmenu\" style=\"border-bottom: 1px solid #CCCCCC; border-top: 1px solid #CCCCCC; white-space: nowrap;\">\n");
                     __w.Write("            <img src=\"");
-                    __w.Write(LS.General.PathPrefix());
+                    __w.Write(GARTATRO.General.PathPrefix());
                     __w.Write("images/awsSubnets.gif\" alt=\"\" width=\"16\" height=\"16\" hspace=\"1\" align=\"absbottom\" />\n");
                     __w.Write("            <strong>Subnets\n");
                     __w.Write("            </strong>\n");
@@ -62,7 +62,7 @@ namespace ASP
                             __w.Write("\n");
                             __w.Write("            <a data-expanded=\"0\" class=\"toggleAllBtn showdetails\" style=\"margin-left: 3px;\">\n");
                             __w.Write("                <img src=\"");
-                            __w.Write(LS.General.PathPrefix());
+                            __w.Write(GARTATRO.General.PathPrefix());
                             __w.Write("images/expand.gif\" alt=\"\" width=\"9\" height=\"9\" />&nbsp;\n");
                             __w.Write("                        <span>Show all</span>\n");
                             __w.Write("            </a>\n");
@@ -103,7 +103,7 @@ namespace ASP
                         __w.Write("                        ");
                         // Server.Execute writes the other page's output straight into the
                         // response, in order with this writer's output.
-                        this.Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=19");
+                        this.Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=19");
                         __w.Write("\n");
                         __w.Write("                    </td>\n");
                         __w.Write("                </tr>\n");
@@ -148,7 +148,7 @@ namespace ASP
                                 {
                                     __w.Write("   \n");
                                     __w.Write("                            <img src=\"");
-                                    __w.Write(LS.General.PathPrefix());
+                                    __w.Write(GARTATRO.General.PathPrefix());
                                     __w.Write("images/expand.gif\" alt=\"\" width=\"9\" height=\"9\" class=\"toggleBtn\" data-expanded=\"0\" />\n");
                                     __w.Write("                        ");
                                 }
@@ -162,7 +162,7 @@ namespace ASP
                             __w.Write("                   \n");
                             __w.Write("                    <td class=\"lef\">\n");
                             __w.Write("                        <img src=\"");
-                            __w.Write(LS.General.PathPrefix());
+                            __w.Write(GARTATRO.General.PathPrefix());
                             __w.Write("images/network.gif\" alt=\"\" width=\"16\" height=\"16\" /></td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">");
                             __w.Write(HttpUtility.HtmlEncode(subnet.SubnetId));
@@ -189,7 +189,7 @@ namespace ASP
                             // Dates are formatted with the current user's date pattern followed by
                             // a 24-hour time, for example "dd-MM-yyyy HH:mm:ss" gives "05-03-2021
                             // 14:07:09".
-                            __w.Write(HttpUtility.HtmlEncode(subnet.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss")));
+                            __w.Write(HttpUtility.HtmlEncode(subnet.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")));
                             __w.Write("</td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">&nbsp;</td>\n");
                             __w.Write("                </tr>\n");
@@ -215,7 +215,7 @@ namespace ASP
                                 // header, with the path prefix placed between them. Their offsets
                                 // and lengths must match the stored resource.
                                 this.WriteUTF8ResourceString(__w, 9832, 398, true);
-                                __w.Write(LS.General.PathPrefix());
+                                __w.Write(GARTATRO.General.PathPrefix());
                                 this.WriteUTF8ResourceString(__w, 10230, 861, true);
 
                                 // The stripe counter restarts for each nested table, so the first
@@ -233,7 +233,7 @@ namespace ASP
                                     __w.Write("\">\n");
                                     __w.Write("                                <td class=\"lef\">\n");
                                     __w.Write("                                    <img src=\"");
-                                    __w.Write(LS.General.PathPrefix());
+                                    __w.Write(GARTATRO.General.PathPrefix());
                                     __w.Write("images/awsipv6.png\" alt=\"\" width=\"16\" height=\"16\" /></td>\n");
                                     __w.Write("                                <td class=\"lef\" style=\"white-space: nowrap\">");
                                     __w.Write(HttpUtility.HtmlEncode(block.Ipv6CidrBlock));
@@ -242,7 +242,7 @@ namespace ASP
                                     __w.Write(HttpUtility.HtmlEncode(block.State));
                                     __w.Write("</td>\n");
                                     __w.Write("                                <td class=\"lef\" style=\"white-space: nowrap\">");
-                                    __w.Write(HttpUtility.HtmlEncode(block.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss")));
+                                    __w.Write(HttpUtility.HtmlEncode(block.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")));
                                     __w.Write("</td>\n");
                                     __w.Write("                                <td valign=\"middle\" class=\"lef\" width=\"100%\">&nbsp;</td>\n");
                                     __w.Write("                            </tr>\n");
@@ -277,7 +277,7 @@ namespace ASP
                 if (this.AwsContainer.AwsSecurityGroups.Count > 0)
                 {
                     this.WriteUTF8ResourceString(__w, 11091, 256, true);
-                    __w.Write(LS.General.PathPrefix());
+                    __w.Write(GARTATRO.General.PathPrefix());
                     this.WriteUTF8ResourceString(__w, 11347, 733, true);
                     // This uses the same close and reopen pattern as the subnet section, so the
                     // shared closing markup below stays balanced.
@@ -289,7 +289,7 @@ namespace ASP
                         __w.Write("                <tr>\n");
                         __w.Write("                    <td>\n");
                         __w.Write("                        ");
-                        this.Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=19");
+                        this.Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=19");
                         __w.Write("\n");
                         __w.Write("                    </td>\n");
                         __w.Write("                </tr>\n");
@@ -305,7 +305,7 @@ namespace ASP
                             __w.Write("                <tr>\n");
                             __w.Write("                    <td width=\"20\" align=\"center\" class=\"stippel\">\n");
                             __w.Write("                        <img src=\"");
-                            __w.Write(LS.General.PathPrefix());
+                            __w.Write(GARTATRO.General.PathPrefix());
                             __w.Write("images/Security.png\" alt=\"\" width=\"16\" height=\"16\" /></td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">");
                             __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsSecurityGroups[loop1].GroupId));
@@ -314,7 +314,7 @@ namespace ASP
                             __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsSecurityGroups[loop1].Name));
                             __w.Write("</td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">");
-                            __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsSecurityGroups[loop1].LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss")));
+                            __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsSecurityGroups[loop1].LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")));
                             __w.Write("</td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">&nbsp;</td>\n");
                             __w.Write("                </tr>\n");
@@ -335,7 +335,7 @@ namespace ASP
                 if (this.AwsContainer.AwsInstances.Count > 0)
                 {
                     this.WriteUTF8ResourceString(__w, 12080, 256, true);
-                    __w.Write(LS.General.PathPrefix());
+                    __w.Write(GARTATRO.General.PathPrefix());
                     this.WriteUTF8ResourceString(__w, 12336, 1553, true);
                     if (!this.License.HasAccessToFeatures())
                     {
@@ -345,7 +345,7 @@ namespace ASP
                         __w.Write("                <tr>\n");
                         __w.Write("                    <td>\n");
                         __w.Write("                        ");
-                        this.Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=19");
+                        this.Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=19");
                         __w.Write("\n");
                         __w.Write("                    </td>\n");
                         __w.Write("                </tr>\n");
@@ -361,7 +361,7 @@ namespace ASP
                             __w.Write("                <tr>\n");
                             __w.Write("                    <td width=\"20\" align=\"center\" class=\"stippel\">\n");
                             __w.Write("                        <img src=\"");
-                            __w.Write(LS.General.PathPrefix());
+                            __w.Write(GARTATRO.General.PathPrefix());
                             __w.Write("images/aws_instance16.png\" alt=\"\" width=\"16\" height=\"16\" /></td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">");
                             __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].Region));
@@ -373,7 +373,7 @@ namespace ASP
                             __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].AwsHost));
                             __w.Write("</td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\"><a href=\"");
-                            __w.Write(LS.General.PathPrefix());
+                            __w.Write(GARTATRO.General.PathPrefix());
                             __w.Write("asset.aspx?AssetID=");
                             // AssetId is HTML-encoded inside the href so that it cannot break out
                             // of the attribute.
@@ -405,13 +405,13 @@ namespace ASP
                             __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].CoreCount));
                             __w.Write("</td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">");
-                            __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].LastSeen.ToString(LS.User.Current().DateFormat + " HH:mm:ss")));
+                            __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].LastSeen.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")));
                             __w.Write("</td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">");
-                            __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].LastTried.ToString(LS.User.Current().DateFormat + " HH:mm:ss")));
+                            __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].LastTried.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")));
                             __w.Write("</td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">");
-                            __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss")));
+                            __w.Write(HttpUtility.HtmlEncode(this.AwsContainer.AwsInstances[loop2].LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")));
                             __w.Write("</td>\n");
                             __w.Write("                    <td class=\"lef\" style=\"white-space: nowrap\">&nbsp;</td>\n");
                             __w.Write("                </tr>\n");

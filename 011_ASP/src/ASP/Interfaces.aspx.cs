@@ -58,7 +58,7 @@ namespace ASP
             // The table heading comes from the stored resource: 258 bytes from offset 1125, then
             // the path prefix, then 1341 bytes of header markup from offset 1383.
             this.WriteUTF8ResourceString(__w, 1125, 258, true);
-            __w.Write(LS.General.PathPrefix());
+            __w.Write(GARTATRO.General.PathPrefix());
             this.WriteUTF8ResourceString(__w, 1383, 1341, true);
             // Unlicensed users get the feature notice instead of the interface rows. The table is
             // closed and reopened around the notice so the closing markup after this branch stays
@@ -71,7 +71,7 @@ namespace ASP
                 __w.Write("                <tr>\n");
                 __w.Write("                    <td>\n");
                 __w.Write("                        ");
-                this.Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=19");
+                this.Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=19");
                 __w.Write("\n");
                 __w.Write("                    </td>\n");
                 __w.Write("                </tr>\n");
@@ -87,7 +87,7 @@ namespace ASP
                     __w.Write("                        <tr>\n");
                     __w.Write("                            <td width=\"20\" align=\"center\" class=\"stippel\">\n");
                     __w.Write("                                <img src=\"");
-                    __w.Write(LS.General.PathPrefix());
+                    __w.Write(GARTATRO.General.PathPrefix());
                     __w.Write("images/Network.gif\" alt=\"\" width=\"16\" height=\"16\" /></td>\n");
                     __w.Write("                            <td class=\"lef\" style=\"white-space: nowrap\">");
                     __w.Write(HttpUtility.HtmlEncode(iface.NetworkInterfaceId));
@@ -124,10 +124,10 @@ namespace ASP
                     __w.Write("                            <td class=\"lef\" style=\"white-space: nowrap\">");
                     // AttachTime and LastChanged use the current user's date pattern followed by a
                     // 24-hour time, for example "yyyy-MM-dd HH:mm:ss" gives "2021-03-05 14:07:09".
-                    __w.Write(HttpUtility.HtmlEncode(iface.AttachTime.ToString(LS.User.Current().DateFormat + " HH:mm:ss")));
+                    __w.Write(HttpUtility.HtmlEncode(iface.AttachTime.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")));
                     __w.Write("</td>\n");
                     __w.Write("                            <td class=\"lef\" style=\"white-space: nowrap\">");
-                    __w.Write(HttpUtility.HtmlEncode(iface.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss")));
+                    __w.Write(HttpUtility.HtmlEncode(iface.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")));
                     __w.Write("</td>\n");
                     __w.Write("                            <td class=\"lef\" style=\"white-space: nowrap\">&nbsp;</td>\n");
                     __w.Write("                        </tr>\n");

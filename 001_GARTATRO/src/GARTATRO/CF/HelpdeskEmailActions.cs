@@ -6,8 +6,8 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using GARTATRO.Controllers;
-using LS.Enums;
-using LS.Extensions;
+using GARTATRO.Enums;
+using GARTATRO.Extensions;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.Web.UI;
@@ -15,7 +15,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.IO;
 using System.Resources;
-using LS.Models;
+using GARTATRO.Models;
 using GARTATRO.WS.Exclude;
 using Newtonsoft.Json;
 using Rebex.Net;
@@ -2914,7 +2914,7 @@ namespace GARTATRO.CF
                 // The resolved path must stay inside the help desk files folder. The trailing
                 // separator stops a sibling folder with a longer name from passing the prefix
                 // check.
-                string baseFolder = Path.GetFullPath(LS.Enums.FolderMethods.GetPath(LSFolder.HelpdeskFiles).TrimEnd('\\') + "\\");
+                string baseFolder = Path.GetFullPath(GARTATRO.Enums.FolderMethods.GetPath(LSFolder.HelpdeskFiles).TrimEnd('\\') + "\\");
                 string filePath = Path.GetFullPath(baseFolder + fileuid);
 
                 if (!filePath.StartsWith(baseFolder, StringComparison.OrdinalIgnoreCase) || !File.Exists(filePath))

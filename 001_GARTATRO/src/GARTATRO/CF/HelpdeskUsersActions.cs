@@ -12,13 +12,13 @@ using System.Net.Mail;
 using System.Threading;
 using System.Security.Cryptography;
 using System.IO;
-using LS.Exceptions;
+using GARTATRO.Exceptions;
 using GARTATRO.Controllers;
 using System.Web.UI;
-using LS.Models;
+using GARTATRO.Models;
 using GARTATRO.WS;
 using GARTATRO.WS.Exclude;
-using LS.Enums;
+using GARTATRO.Enums;
 using System.Web.SessionState;
 using System.Web.Security;
 using Newtonsoft.Json;
@@ -1465,7 +1465,7 @@ namespace GARTATRO.CF
                         error += "Only file extension .csv allowed.";
                         throw new CustomException(error);
                     }
-                    data = LS.General.ParseCSV(uploadedcsv.InputStream, -1);
+                    data = GARTATRO.General.ParseCSV(uploadedcsv.InputStream, -1);
                     uploadedcsv.InputStream.Close();
                     bool firstrowdone = false;
                     int rowCount = 0;
@@ -1562,7 +1562,7 @@ namespace GARTATRO.CF
                             {
                                 error += " Missing email.";
                             }
-                            else if (!LS.General.IsValidEmail(dr[1]))
+                            else if (!GARTATRO.General.IsValidEmail(dr[1]))
                             {
                                 error += " Invalid email: '" + dr[1] + "'.";
                             }

@@ -10,10 +10,10 @@ using System.Text.RegularExpressions;
 using System.Globalization;
 using System.Web.UI.WebControls;
 using System.Web.Script.Serialization;
-using LS;
-using LS.Enums;
-using LS.Exceptions;
-using LS.Extensions;
+using GARTATRO;
+using GARTATRO.Enums;
+using GARTATRO.Exceptions;
+using GARTATRO.Extensions;
 using GARTATRO.WS.Exclude;
 
 namespace GARTATRO.CF
@@ -451,7 +451,7 @@ namespace GARTATRO.CF
 				}
 			catch(Exception  ex)
 			{
-				if(ex.GetType() != typeof(LS.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
+				if(ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
 
 				r.Error = true;
 				r.Emsg = ex.Message;
@@ -528,7 +528,7 @@ namespace GARTATRO.CF
 			}
 			catch(Exception  ex)
 			{
-				if(ex.GetType() != typeof(LS.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
+				if(ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
 
 				r.Error = true; r.Emsg = ex.Message;
 				r.AddedRows.Add(new string[]{context.Request["originalvalue"]});
@@ -653,7 +653,7 @@ namespace GARTATRO.CF
             }
             catch (Exception ex)
             {
-                if (ex.GetType() != typeof(LS.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
+                if (ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
 
                 r.Error = true;
                 r.Emsg = ex.Message;
@@ -684,7 +684,7 @@ namespace GARTATRO.CF
 			}
 			catch(Exception  ex)
 			{
-				if(ex.GetType() != typeof(LS.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
+				if(ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
 
 				r.Error = true;
 				r.Emsg = ex.Message;
@@ -713,7 +713,7 @@ namespace GARTATRO.CF
                     context.Response.AddHeader("Content-Disposition", "attachment; filename=\"" + dtDownload.Rows[0]["Docname"] + "\"");
 
                 context.Response.ContentType = "application/octet-stream";
-                context.Response.TransmitFile(LS.Enums.FolderMethods.GetPath(LS.Enums.LSFolder.LicenseDocs) + oldlink);
+                context.Response.TransmitFile(GARTATRO.Enums.FolderMethods.GetPath(GARTATRO.Enums.LSFolder.LicenseDocs) + oldlink);
 
 			}
 			catch
@@ -743,7 +743,7 @@ namespace GARTATRO.CF
                     context.Response.AddHeader("Content-Disposition", "attachment; filename=\"" + dtDownload.Rows[0]["Docname"] + "\"");
 
                 context.Response.ContentType = "application/octet-stream";
-                context.Response.TransmitFile(LS.Enums.FolderMethods.GetPath(LS.Enums.LSFolder.LicenseDocs) + oldlink);
+                context.Response.TransmitFile(GARTATRO.Enums.FolderMethods.GetPath(GARTATRO.Enums.LSFolder.LicenseDocs) + oldlink);
 
 			}
 			catch
@@ -999,7 +999,7 @@ namespace GARTATRO.CF
             }
             catch(Exception  ex)
 			{
-				if(ex.GetType() != typeof(LS.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
+				if(ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
 
 				r.Error = true;
 				r.Emsg = ex.Message;
@@ -1199,7 +1199,7 @@ namespace GARTATRO.CF
 			}
 			catch(Exception  ex)
 			{
-				if(ex.GetType() != typeof(LS.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
+				if(ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
 
 				r.Error = true; r.Emsg = ex.Message;
 				r.AddedRows.Add(new string[]{context.Request["originalvalue"]});
@@ -1302,7 +1302,7 @@ namespace GARTATRO.CF
             }
             catch (Exception ex)
             {
-                if (ex.GetType() != typeof(LS.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
+                if (ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
 
                 r.Emsg = ex.Message;
                 r.AddedRows.Add(new string[] { context.Request["originalvalue"] });
@@ -1440,7 +1440,7 @@ namespace GARTATRO.CF
 			}
 			catch(Exception  ex)
 			{
-				if(ex.GetType() != typeof(LS.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
+				if(ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)){ErrorLogging.LogToFile(ex);}
 
 				r.Error = true; r.Emsg = ex.Message;
 				r.AddedRows.Add(new string[]{context.Request["originalvalue"]});
@@ -1672,7 +1672,7 @@ namespace GARTATRO.CF
                 }
                 catch (Exception ex)
                 {
-                    if (ex.GetType() != typeof(LS.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
+                    if (ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
 
                     r.Error = true;
                     r.Emsg = ex.Message;
@@ -1850,7 +1850,7 @@ namespace GARTATRO.CF
                     context.Response.AddHeader("Content-Disposition", "attachment; filename=\"" + dtDownload.Rows[0]["Docname"] + "\"");
 
                 context.Response.ContentType = "application/octet-stream";
-                context.Response.TransmitFile(LS.Enums.FolderMethods.GetPath(LS.Enums.LSFolder.LicenseDocs) + oldlink);
+                context.Response.TransmitFile(GARTATRO.Enums.FolderMethods.GetPath(GARTATRO.Enums.LSFolder.LicenseDocs) + oldlink);
 
             }
             catch
@@ -1945,7 +1945,7 @@ namespace GARTATRO.CF
 
             catch (Exception ex)
             {
-                if (ex.GetType() != typeof(LS.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
+                if (ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
 
                 r.Error = true;
                 r.Emsg = ex.Message;
@@ -2110,7 +2110,7 @@ namespace GARTATRO.CF
             }
             catch (Exception ex)
             {
-                if (ex.GetType() != typeof(LS.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
+                if (ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
 
                 r.Error = true;
                 r.Emsg = ex.Message;
@@ -2155,7 +2155,7 @@ namespace GARTATRO.CF
 
             catch (Exception ex)
             {
-                if (ex.GetType() != typeof(LS.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
+                if (ex.GetType() != typeof(GARTATRO.Exceptions.CustomException)) { ErrorLogging.LogToFile(ex); }
 
                 r.Error = true;
                 r.Emsg = ex.Message;

@@ -3,9 +3,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using GARTATRO.Controllers;
-using LS.DAL;
-using LS.Exceptions;
-using LS.Extensions;
+using GARTATRO.DAL;
+using GARTATRO.Exceptions;
+using GARTATRO.Extensions;
 
 namespace GARTATRO.CF
 {

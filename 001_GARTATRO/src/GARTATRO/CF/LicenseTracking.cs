@@ -1,5 +1,5 @@
 using System.Web;
-using  LS.DAL;
+using  GARTATRO.DAL;
 
 namespace GARTATRO.CF
 {

@@ -4,10 +4,10 @@ using System.Web;
 using System.Web.UI.WebControls;
 using GARTATRO.Controllers;
 using System.Web.UI;
-using LS.DAL;
-using LS.Enums;
-using LS.Exceptions;
-using LS.Extensions;
+using GARTATRO.DAL;
+using GARTATRO.Enums;
+using GARTATRO.Exceptions;
+using GARTATRO.Extensions;
 using GARTATRO.WS.Exclude;
 using Vereyon.Web;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Web;
-using LS.Extensions;
-using LS.Models;
+using GARTATRO.Extensions;
+using GARTATRO.Models;
 
 namespace GARTATRO.CF
 {

@@ -9,7 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Linq;
 using DDay.iCal.Serialization.iCalendar;
-using LS.Enums;
+using GARTATRO.Enums;
 
 namespace GARTATRO.CF
 {
@@ -19,8 +19,8 @@ namespace GARTATRO.CF
     using GemBox.Spreadsheet;
 
     using GARTATRO.Controllers;
-    using LS.Exceptions;
-    using LS.Models;
+    using GARTATRO.Exceptions;
+    using GARTATRO.Models;
     using GARTATRO.WS.Exclude;
 
     public static partial class ScanningServerActions

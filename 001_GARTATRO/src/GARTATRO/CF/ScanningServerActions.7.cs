@@ -8,7 +8,7 @@ using GARTATRO.Controllers.Azure;
 using GARTATRO.Controllers.Intune;
 using GARTATRO.Controllers.Office365;
 using GARTATRO.WS.Exclude;
-using LS.Enums;
+using GARTATRO.Enums;
 
 namespace GARTATRO.CF
 {

@@ -9,7 +9,7 @@ using Newtonsoft;
 using Newtonsoft.Json.Linq;
 using GARTATRO.Controllers;
 using ag.O;
-using LS.Models;
+using GARTATRO.Models;
 
 namespace GARTATRO.CF
 {

@@ -1,7 +1,7 @@
-using LS.DAL;
-using LS.Enums;
-using LS.Models;
-using LS.Service;
+using GARTATRO.DAL;
+using GARTATRO.Enums;
+using GARTATRO.Models;
+using GARTATRO.Service;
 using System;
 using System.Collections.Generic;
 using System.Data;

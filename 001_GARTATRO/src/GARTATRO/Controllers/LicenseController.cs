@@ -4,12 +4,12 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using GARTATRO.CF;
-using LS.Enums;
+using GARTATRO.Enums;
 using HtmlAgilityPack;
-using LS.Exceptions;
-using LS.Global.CF;
-using LS.Models;
-using LS.Service;
+using GARTATRO.Exceptions;
+using GARTATRO.Global.CF;
+using GARTATRO.Models;
+using GARTATRO.Service;
 using GARTATRO.WS.Exclude;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -23,7 +23,7 @@ namespace GARTATRO.Controllers
     /// </summary>
     public class LicenseController
     {
-	    private readonly LS.DAL.ConfigRepository _configRepository;
+	    private readonly GARTATRO.DAL.ConfigRepository _configRepository;
 	    private const string AutoGenHashRegPath = @"SOFTWARE\ralvorix";
 	    private const string AutoGenHashRegKey = "versionv60";
 	
@@ -31,7 +31,7 @@ namespace GARTATRO.Controllers
         {
         }
 	
-	    public LicenseController(LS.DAL.ConfigRepository configRepository)
+	    public LicenseController(GARTATRO.DAL.ConfigRepository configRepository)
 	    {
 		    _configRepository = configRepository;
 	    }
@@ -157,7 +157,7 @@ namespace GARTATRO.Controllers
 
                 ActivateLicense(license);
 
-                var agentController = new DalteLorController(new LS.DAL.DalteLorRepository());
+                var agentController = new DalteLorController(new GARTATRO.DAL.DalteLorRepository());
                 // Relay verification is requested again only when the relay is enabled.
                 if (agentController.GetDalteLorRelayConfig().Enabled)
                 {

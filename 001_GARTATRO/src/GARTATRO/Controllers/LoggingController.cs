@@ -1,7 +1,6 @@
 using System;
 using System.Web;
-using LS.Models;
-using LS.Utilities;
+using GARTATRO.Models;
 
 namespace GARTATRO.Controllers
 {

@@ -1,10 +1,10 @@
 using System;
-using LS;
+using GARTATRO;
 using GARTATRO.Controllers;
 using GARTATRO.Controllers.Aws;
-using LS.DAL;
-using LS.Enums;
-using LS.Models.AWS;
+using GARTATRO.DAL;
+using GARTATRO.Enums;
+using GARTATRO.Models.AWS;
 
 namespace Assets.AssetSections
 {

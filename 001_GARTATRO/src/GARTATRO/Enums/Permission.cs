@@ -1,0 +1,26 @@
+namespace GARTATRO.Enums
+{
+    /// <summary>The rights a web user's roles grant; WebUser.IsInRole and CheckRoleRedirect test them.</summary>
+    public enum Permission
+    {
+        AccessAllTickets,
+        AccessAssetManagement,
+        AccessUptimeInformation,
+        AddComments,
+        AddDocs,
+        AdminTab,
+        AlterClient,
+        AlterSubscribers,
+        Change_Users,
+        Deployment,
+        EditConfiguration,
+        EditData,
+        EditReports,
+        PerformTicketActions,
+        Rescan,
+        Sysadmin,
+        Tab,
+        ViewLicenseKeys,
+        WakeOnLan
+    }
+}

@@ -1,0 +1,43 @@
+namespace GARTATRO.Enums
+{
+    /// <summary>The configuration parts whose change UpdateController records for the scanning service.</summary>
+    public enum UpdateItem
+    {
+        ASSites,
+        AgentOptions,
+        AsDomains,
+        AsOU,
+        AsServers,
+        AsWorkgroups,
+        AssetGroupScan,
+        AssetGroups,
+        AssetTypeExclusions,
+        AwsScanningRegions,
+        AzureScanningTargets,
+        CredentialGroups,
+        Credentials,
+        DalteLorConfiguration,
+        Deployment,
+        DoNotScan,
+        DomainControllers,
+        DomainExclusions,
+        DomainUserScanning,
+        EventsIgnore,
+        HelpDeskConfig,
+        HelpDeskMailConfig,
+        HelpDeskMailFilterConfig,
+        IPLocations,
+        IntuneScanningTargets,
+        IpExcluxions,
+        IpScanRanges,
+        License,
+        LogSchedule,
+        Office365ScanningTargets,
+        OidLookup,
+        OutgoingEmailTemplates,
+        Productkeys,
+        Proxy,
+        ScheduledComputerScanning,
+        TsysConfig
+    }
+}

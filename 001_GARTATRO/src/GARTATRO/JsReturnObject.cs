@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace GARTATRO
+{
+    /// <summary>The answer the pages' actions write to the browser as JSON.</summary>
+    public class JsReturnObject
+    {
+        public bool Error { get; set; }
+        public string Emsg { get; set; } = "";
+        public string ErrorType { get; set; }
+        public string Action { get; set; }
+        public List<string[]> AddedRows { get; } = new List<string[]>();
+        public Dictionary<string, object> ReturnValues { get; } = new Dictionary<string, object>();
+        public object ReturnValue { get; set; }
+
+        public string GetJson()
+        {
+            return JsonConvert.SerializeObject(this);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using System.Web;
+using GARTATRO.Controllers;
+using GARTATRO.Enums;
+using GARTATRO.Exceptions;
+using GARTATRO.Models;
+
+namespace GARTATRO
+{
+    /// <summary>The signed-in web user of the current request's session.</summary>
+    public static class User
+    {
+        /// <summary>The session's WebUser, as Global.ContinueSessionStart stores it; none means the session has ended.</summary>
+        public static WebUser Current()
+        {
+            var users = (Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
+            var session = HttpContext.Current?.Session;
+            WebUser user;
+            if (users == null || session == null || !users.TryGetValue(session.SessionID, out user))
+                throw new LoggedOutException();
+            return user;
+        }
+    }
+}
