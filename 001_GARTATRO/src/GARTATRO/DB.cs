@@ -34,8 +34,11 @@ namespace GARTATRO
             return new SqlCeConnection(connectionString);
         }
 
+        /// <summary>Opens the connection when it is closed, so the command can run at once.</summary>
         public static DbCommand NewDbCommand(string commandText, IDbConnection connection, params IDbDataParameter[] parameters)
         {
+            if (connection.State == ConnectionState.Closed)
+                connection.Open();
             DbCommand command;
             if (IsSqlServer)
                 command = new SqlCommand(commandText, (SqlConnection)connection) { CommandTimeout = DEFAULT_SQL_TIME_OUT };
@@ -91,7 +94,6 @@ namespace GARTATRO
             using (DbDataAdapter adapter = NewDbDataAdapter(command))
             {
                 var table = new DataTable();
-                connection.Open();
                 if (maxRecords > 0)
                     adapter.Fill(startRecord, maxRecords, table);
                 else
@@ -107,7 +109,6 @@ namespace GARTATRO
             using (IDbConnection connection = NewDbConnection())
             using (DbCommand command = NewDbCommand(commandText, connection, parameterValues))
             {
-                connection.Open();
                 return command.ExecuteScalar();
             }
         }
@@ -122,7 +123,6 @@ namespace GARTATRO
             using (IDbConnection connection = NewDbConnection())
             using (DbCommand command = NewDbCommand(commandText, connection, parameterValues))
             {
-                connection.Open();
                 return command.ExecuteNonQuery();
             }
         }
@@ -137,7 +137,6 @@ namespace GARTATRO
             using (DbCommand command = NewDbCommand(commandText, connection, parameterValues))
             using (DbCommand identity = NewDbCommand("SELECT @@IDENTITY", connection))
             {
-                connection.Open();
                 command.ExecuteNonQuery();
                 id = Convert.ToInt32(identity.ExecuteScalar());
             }
@@ -186,7 +185,6 @@ namespace GARTATRO
             {
                 command.CommandType = CommandType.StoredProcedure;
                 var table = new DataTable();
-                connection.Open();
                 adapter.Fill(table);
                 return table;
             }
