@@ -68,8 +68,8 @@ namespace Ralvorix.Echo.Client.WindowsService
         protected override void OnStop()
         {
             Tools.Log.Verbose("Stopping service...");
-            // This cancels the token, but the scan loop never checks it, so a pass in progress or
-            // a sleep is not interrupted.
+            // This cancels the token, which ends the scan loop's wait; a pass in progress runs
+            // to its end first.
             this._serviceStart.Stop();
             Tools.Log.Info("=== Service Stopped ===");
         }

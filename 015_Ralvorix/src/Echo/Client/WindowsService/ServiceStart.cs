@@ -19,6 +19,7 @@ namespace Ralvorix.Echo.Client.WindowsService
         public Thread CommunicationThread;
         private readonly Task _scanTask;
         private readonly CancellationTokenSource _tokenSource;        
+        private readonly WaitHandle _stopped;
         public ServiceStart()
         {
             // Sets the invariant culture on the thread that builds the object. The scan task may
@@ -26,8 +27,9 @@ namespace Ralvorix.Echo.Client.WindowsService
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             this._tokenSource = new CancellationTokenSource();
             var token = this._tokenSource.Token;
-            // The token only stops the task if it is cancelled before the task starts. StartCore
-            // itself never reads it.
+            this._stopped = token.WaitHandle;
+            // The token stops the task if it is cancelled before the task starts; StartCore ends
+            // its loop when it is cancelled later.
             this._scanTask = new Task(StartCore, token);
         }
 
@@ -70,7 +72,7 @@ namespace Ralvorix.Echo.Client.WindowsService
                 Tools.Log.Warning("Agent can not read the .NET Framework version: " + ex.Message);
             }
             
-            while (true)
+            while (!this._tokenSource.IsCancellationRequested)
             {
                 // If GetConfig throws, this fresh default object is the one that gets saved in
                 // finally.
@@ -112,8 +114,8 @@ namespace Ralvorix.Echo.Client.WindowsService
                     iniManager.SaveEchoSettings(currentIniInformation);
 
                     // The wait happens after the save, so the first scan runs straight away and
-                    // each later scan starts after the full interval.
-                    Thread.Sleep(TimeSpan.FromMinutes(appSettings.IntervalLimitInMinutes));
+                    // each later scan starts after the full interval; Stop ends the wait.
+                    this._stopped.WaitOne(TimeSpan.FromMinutes(appSettings.IntervalLimitInMinutes));
                 }                    
             }
         }
