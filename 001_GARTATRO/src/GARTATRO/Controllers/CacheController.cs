@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Web;
 using System.Web.Caching;
 using GARTATRO.Enums;
@@ -26,6 +27,41 @@ namespace GARTATRO.Controllers
             if (value == null)
                 return;
             HttpRuntime.Cache.Insert(item.GetDescription(), value, null, Cache.NoAbsoluteExpiration, TimeSpan.Zero, CacheItemPriority.NotRemovable, null);
+        }
+
+        /// <summary>
+        /// Loads the given items from the database into the cache. With lockRequest, each item is
+        /// loaded under its own _lock entry when it has one. Items whose readers are not in the
+        /// build yet are left to them.
+        /// </summary>
+        public static void FillCache(List<CacheItem> items, bool lockRequest = false)
+        {
+            foreach (CacheItem item in items)
+            {
+                CacheItem lockItem;
+                object itemLock = lockRequest && Enum.TryParse(item + "_lock", out lockItem) ? GetFromCache(lockItem) : null;
+                if (itemLock == null)
+                {
+                    Fill(item);
+                    continue;
+                }
+                lock (itemLock)
+                {
+                    Fill(item);
+                }
+            }
+        }
+
+        private static void Fill(CacheItem item)
+        {
+            switch (item)
+            {
+                case CacheItem.License:
+                    var license = new License(Strings.Trim((string)DB.ExecuteScalar("SELECT TOP 1 Licensekey FROM tsysconfig")));
+                    license.FillLicenseWithDbData();
+                    SetCacheItem(CacheItem.License, license);
+                    break;
+            }
         }
     }
 }

@@ -1,10 +1,160 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Web;
+using GARTATRO.Enums;
+using GARTATRO.Exceptions;
+
 namespace GARTATRO.Models
 {
-    /// <summary>A signed-in user of the web console (its sign-in and rights come with the site's start).</summary>
+    /// <summary>Checks a Windows sign-in (domain, user, password); the site's sign-in service fills it in.</summary>
+    public interface IWindowsCredentialCheck
+    {
+        bool IsValid(string domain, string username, string password);
+    }
+
+    /// <summary>
+    /// A web console user: its account, its helpdesk user and agent rows, its dashboard page
+    /// (tsysWebUsers) and the permissions of its role, as SetUserData reads them.
+    /// </summary>
     public class WebUser
     {
+        /// <summary>Set by the sign-in service; with none set, no explicit sign-in succeeds.</summary>
+        public static IWindowsCredentialCheck CredentialCheck { get; set; }
+
+        private readonly HashSet<Permission> _rights = new HashSet<Permission>();
+
         public int UserID { get; set; }
         public string UserName { get; set; }
         public string UserDomain { get; set; }
+        public string Displayname { get; set; }
+        public bool IsAuthenticated { get; private set; }
+        public Language Lang { get; set; } = Language.Eng;
+        public int AgentID { get; set; }
+        public bool Inactive { get; set; }
+        public int RoleID { get; set; }
+        public int PageID { get; set; }
+        public string TicketsSort { get; set; }
+        public string DateFormat { get; set; } = "M/d/yyyy";
+        public string DateTimeFormat => DateFormat + " HH:mm";
+        public Hashtable SessionObjects { get; } = new Hashtable();
+        public WebUserCache Cache { get; }
+
+        /// <summary>The user of the current request: its Windows identity, or '..\Unauthenticated'.</summary>
+        public WebUser()
+        {
+            Cache = new WebUserCache(this);
+            var identity = HttpContext.Current?.User?.Identity;
+            if (identity != null && identity.IsAuthenticated && identity.Name.Contains("\\"))
+            {
+                SetAccount(identity.Name.Split('\\')[0], identity.Name.Split('\\')[1], true);
+            }
+            else
+            {
+                SetAccount("..", "Unauthenticated", false);
+            }
+        }
+
+        /// <summary>An explicit sign-in; the Windows credentials are checked first.</summary>
+        public WebUser(string domain, string username, string password)
+        {
+            Cache = new WebUserCache(this);
+            if (CredentialCheck == null || !CredentialCheck.IsValid(domain, username, password))
+            {
+                throw new CustomException("Unknown user name or bad password.");
+            }
+            SetAccount(domain, username, true);
+        }
+
+        /// <summary>A fixed account (the API's), with no user rows.</summary>
+        public WebUser(string username)
+        {
+            Cache = new WebUserCache(this);
+            UserDomain = ".";
+            UserName = username;
+            Displayname = username;
+        }
+
+        private void SetAccount(string domain, string username, bool authenticated)
+        {
+            UserDomain = domain;
+            UserName = username;
+            Displayname = username;
+            IsAuthenticated = authenticated;
+            SetUserData();
+        }
+
+        /// <summary>(Re)reads the user's rows: helpdesk user, agent, dashboard page and role permissions.</summary>
+        public void SetUserData()
+        {
+            using (DataTable user = DB.ExecuteDataset("SELECT userid, name, roleid, language FROM htblusers WHERE username = @username AND userdomain = @userdomain",
+                DB.NewDBParameter("@username", UserName), DB.NewDBParameter("@userdomain", UserDomain)))
+            {
+                if (user.Rows.Count > 0)
+                {
+                    UserID = Utils.FixDbNull<int>(user.Rows[0]["userid"]);
+                    Displayname = Utils.FixDbNull<string>(user.Rows[0]["name"]) ?? UserName;
+                    RoleID = Utils.FixDbNull<int>(user.Rows[0]["roleid"]);
+                    if (user.Rows[0]["language"] != DBNull.Value)
+                        Lang = (Language)Convert.ToInt32(user.Rows[0]["language"]);
+                }
+            }
+
+            using (DataTable agent = DB.ExecuteDataset("SELECT agentid, active FROM htblagents WHERE userid = @userid", DB.NewDBParameter("@userid", UserID)))
+            {
+                AgentID = agent.Rows.Count > 0 ? Utils.FixDbNull<int>(agent.Rows[0]["agentid"]) : 0;
+                Inactive = agent.Rows.Count > 0 && !Convert.ToBoolean(agent.Rows[0]["active"]);
+            }
+
+            string webUserName = UserDomain + "\\" + UserName;
+            using (DataTable page = DB.ExecuteDataset("SELECT PageID, DateFormat FROM tsysWebUsers WHERE Username = @username", DB.NewDBParameter("@username", webUserName)))
+            {
+                if (page.Rows.Count > 0)
+                {
+                    PageID = Utils.FixDbNull<int>(page.Rows[0]["PageID"]);
+                    DateFormat = Utils.FixDbNull<string>(page.Rows[0]["DateFormat"]) ?? DateFormat;
+                }
+                else
+                {
+                    int pageId;
+                    DB.ExecuteInsert("INSERT INTO tsysWebUsers (Username, DateFormat) VALUES (@username, @dateformat)", out pageId,
+                        DB.NewDBParameter("@username", webUserName), DB.NewDBParameter("@dateformat", DateFormat));
+                    PageID = pageId;
+                }
+            }
+
+            _rights.Clear();
+            using (DataTable rights = DB.ExecuteDataset("SELECT tsysPermissions.Name FROM tsysPermissions INNER JOIN tsysRolePermissions ON tsysRolePermissions.PermissionID = tsysPermissions.PermissionID WHERE tsysRolePermissions.RoleID = @roleid",
+                DB.NewDBParameter("@roleid", RoleID)))
+            {
+                foreach (DataRow right in rights.Rows)
+                {
+                    Permission permission;
+                    if (Enum.TryParse(Utils.FixDbNull<string>(right["Name"]), true, out permission))
+                        _rights.Add(permission);
+                }
+            }
+        }
+
+        /// <summary>An agent is a user with an active agent row.</summary>
+        public bool IsAgent()
+        {
+            return AgentID > 0 && !Inactive;
+        }
+
+        public bool IsInRole(Permission permission)
+        {
+            return _rights.Contains(permission);
+        }
+
+        /// <summary>Sends a user without the permission back to the home page.</summary>
+        public void CheckRoleRedirect(Permission permission)
+        {
+            if (!IsInRole(permission))
+            {
+                HttpContext.Current.Response.Redirect(General.PathPrefix() + "default.aspx", true);
+            }
+        }
     }
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-namespace GARTATRO
+namespace GARTATRO.WS.Exclude
 {
     /// <summary>The answer the pages' actions write to the browser as JSON.</summary>
     public class JsReturnObject

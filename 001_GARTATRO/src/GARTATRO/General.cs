@@ -1,0 +1,36 @@
+using System.IO;
+using System.Reflection;
+using System.Web;
+
+namespace GARTATRO
+{
+    /// <summary>The web console's general helpers, each as its callers use it.</summary>
+    public static class General
+    {
+        /// <summary>The site's root URL path, ending in "/" ("/" at the root, "/sub/" in a sub-application).</summary>
+        public static string PathPrefix()
+        {
+            string root = HttpRuntime.AppDomainAppVirtualPath ?? "/";
+            return root.EndsWith("/") ? root : root + "/";
+        }
+
+        /// <summary>The web console's version, from its assembly: "major.minor" when shortVersion, else all four parts.</summary>
+        public static string GetWebversion(bool shortVersion)
+        {
+            var version = Assembly.GetExecutingAssembly().GetName().Version;
+            return shortVersion ? version.ToString(2) : version.ToString();
+        }
+
+        /// <summary>Reads the helpdesk setup (htblsetup) into Application["hdsetup"], where the pages read it.</summary>
+        public static void UpdateHdSetup()
+        {
+            HttpContext.Current.Application["hdsetup"] = DB.ExecuteDataset("SELECT * FROM htblsetup");
+        }
+
+        /// <summary>Deletes a folder with everything in it.</summary>
+        public static void DeleteDirectory(string path)
+        {
+            Directory.Delete(path, true);
+        }
+    }
+}
