@@ -73,7 +73,9 @@ namespace Tests.Agent
             File.WriteAllText(Path.Combine(_dir, "srv/data/assetstatus.txt"), assetStatus);
             var install = Path.Combine(_dir, "agent");
             Directory.CreateDirectory(install);
-            foreach (var file in Directory.GetFiles(Path.Combine(Root, "build/SolroZo/bin/Debug/net48")))
+            // What an agent started in the build folder left there (its log, its group config) stays.
+            foreach (var file in Directory.GetFiles(Path.Combine(Root, "build/SolroZo/bin/Debug/net48"))
+                         .Where(x => !Path.GetFileName(x).StartsWith("SolroZo.log") && !x.EndsWith("DalteLorConfig.txt")))
                 File.Copy(file, Path.Combine(install, Path.GetFileName(file)), true);
             File.WriteAllText(Path.Combine(install, "DalteLor.ini"), $"[default]\nserver=localhost\nport={port}\nenabled=yes\n");
             var lockFile = Path.Combine(_dir, "agent.lock");
