@@ -9,6 +9,7 @@ using Xunit;
 namespace Tests.Web
 {
     /// <summary>GARTATRO.DB over the SQL Server Compact stand-in, on a fresh SQLite file.</summary>
+    [Collection("Web DB")]
     public class DbTests
     {
         public DbTests()

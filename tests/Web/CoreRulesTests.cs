@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using GARTATRO;
+using GARTATRO.Controllers;
+using GARTATRO.Enums;
+using GARTATRO.Exceptions;
+using GARTATRO.Models;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>The rules the web core carries: a user's rights and agent state, sign-in, and the licence.</summary>
+    [Collection("Web DB")]
+    public class CoreRulesTests : IDisposable
+    {
+        private class Accounts : IWindowsCredentialCheck
+        {
+            public bool IsValid(string domain, string username, string password) => password == "right";
+        }
+
+        public CoreRulesTests()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "coretests-" + Guid.NewGuid().ToString("N") + ".sdf");
+            CacheController.SetCacheItem(CacheItem.IsSqlServer, false);
+            CacheController.SetCacheItem(CacheItem.ConnectionString, "Data Source=" + file);
+            foreach (string sql in new[]
+            {
+                "CREATE TABLE htblusers (userid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT, username TEXT COLLATE NOCASE, userdomain TEXT COLLATE NOCASE, roleid INT, language INT)",
+                "CREATE TABLE htblagents (agentid INTEGER PRIMARY KEY AUTOINCREMENT, userid INT, active BIT)",
+                "CREATE TABLE tsysWebUsers (PageID INTEGER PRIMARY KEY AUTOINCREMENT, Username TEXT COLLATE NOCASE, DateFormat TEXT)",
+                "CREATE TABLE tsysPermissions (PermissionID INTEGER PRIMARY KEY, Name TEXT)",
+                "CREATE TABLE tsysRolePermissions (RoleID INT, PermissionID INT)",
+                "CREATE TABLE tsysconfig (Licensekey TEXT, AgentsTrialMode INT)",
+                "INSERT INTO htblusers (name, username, userdomain, roleid, language) VALUES ('Ann', 'ann', 'LAB', 2, 1)",
+                "INSERT INTO htblagents (userid, active) VALUES (1, 0)",
+                "INSERT INTO tsysPermissions (PermissionID, Name) VALUES (1, 'EditConfiguration'), (2, 'EditReports')",
+                "INSERT INTO tsysRolePermissions (RoleID, PermissionID) VALUES (1, 1), (2, 2)",
+                "INSERT INTO tsysconfig (Licensekey, AgentsTrialMode) VALUES ('ABCD-EFGH', 1)"
+            })
+                DB.ExecuteNonQuery(sql);
+            WebUser.CredentialCheck = new Accounts();
+        }
+
+        public void Dispose() => WebUser.CredentialCheck = null;
+
+        [Fact]
+        public void RightsComeFromTheRoleAndAnInactiveAgentIsNoAgent()
+        {
+            var user = new WebUser("lab", "ANN", "right");
+
+            Assert.True(user.IsInRole(Permission.EditReports));
+            Assert.False(user.IsInRole(Permission.EditConfiguration));
+            Assert.False(user.IsAgent());
+            Assert.Equal(1, DB.ExecuteScalar("SELECT COUNT(*) FROM tsysWebUsers WHERE Username = 'lab\\ANN' AND PageID = @id", DB.NewDBParameter("@id", user.PageID)));
+
+            DB.ExecuteNonQuery("UPDATE htblagents SET active = 1");
+            user.Cache.RefreshCache("session", false);
+            Assert.True(user.IsAgent());
+        }
+
+        [Fact]
+        public void SignInIsRefusedOnAWrongPasswordOrWithoutACheck()
+        {
+            Assert.Throws<CustomException>(() => new WebUser("LAB", "ann", "wrong"));
+            WebUser.CredentialCheck = null;
+            Assert.Throws<CustomException>(() => new WebUser("LAB", "ann", "right"));
+        }
+
+        [Fact]
+        public void NoKeyIsAcceptedAndAgentsComeOnlyFromTheTrial()
+        {
+            CacheController.FillCache(new System.Collections.Generic.List<CacheItem> { CacheItem.License });
+            var license = (License)CacheController.GetFromCache(CacheItem.License);
+
+            Assert.Equal(LicenseEdition.AuditScript, license.Edition);
+            Assert.True(license.AgentTrial);
+            Assert.Equal(0, license.LicensedAgents);
+        }
+    }
+}
