@@ -168,6 +168,17 @@ namespace GARTATRO
             return Convert.ToString(ExecuteScalar("SELECT [query] FROM tsysDBObjects WHERE DBobjName = @name", NewDBParameter("@name", objectName)));
         }
 
+        /// <summary>
+        /// A saved report's query, as the report editor shows it, and its title (tsysreports). On
+        /// SQL Server the report is a view: the CREATE VIEW ... AS that its definition begins with is left off.
+        /// </summary>
+        public static string GetReportSQL(string reportquery, out string title)
+        {
+            title = Convert.ToString(ExecuteScalar("SELECT Reporttitle FROM tsysreports WHERE Reportquery = @reportquery", NewDBParameter("@reportquery", reportquery)));
+            string query = GetObjectQuery(reportquery);
+            return IsSqlServer ? Regex.Replace(query, @"^\s*CREATE\s+VIEW\s+\S+\s+AS\s+", "", RegexOptions.IgnoreCase) : query;
+        }
+
         public static DataTable ExecuteReport(string reportquery, out string error, bool readUncommitted, params IDbDataParameter[] parameterValues)
         {
             error = "";

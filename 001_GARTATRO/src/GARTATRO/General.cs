@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Reflection;
 using System.Web;
@@ -19,6 +20,15 @@ namespace GARTATRO
         {
             var version = Assembly.GetExecutingAssembly().GetName().Version;
             return shortVersion ? version.ToString(2) : version.ToString();
+        }
+
+        /// <summary>
+        /// A report saved in the report editor, named "web50rep" and a GUID (EditReportActions); the
+        /// other web50 objects come with the product and are read-only.
+        /// </summary>
+        public static bool IsReport(string name)
+        {
+            return name != null && name.StartsWith("web50rep", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>Reads the helpdesk setup (htblsetup) into Application["hdsetup"], where the pages read it.</summary>

@@ -61,6 +61,19 @@ namespace GARTATRO.Controllers
                     license.FillLicenseWithDbData();
                     SetCacheItem(CacheItem.License, license);
                     break;
+                case CacheItem.Client:
+                    SetCacheItem(CacheItem.Client, ClientController.LoadClients());
+                    break;
+                case CacheItem.Agent:
+                    SetCacheItem(CacheItem.Agent, AgentController.LoadAgents());
+                    break;
+                // Teams hold the cached agents, so the agents are filled first.
+                case CacheItem.Team:
+                    SetCacheItem(CacheItem.Team, TeamController.LoadTeams());
+                    break;
+                case CacheItem.KBCategory:
+                    SetCacheItem(CacheItem.KBCategory, KBCategoryController.LoadKbCategories());
+                    break;
             }
         }
     }

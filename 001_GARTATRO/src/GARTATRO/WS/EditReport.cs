@@ -5,7 +5,6 @@ using GARTATRO.Enums;
 using System;
 using System.Linq;
 using System.Web;
-using HtmlAgilityPack;
 
 namespace GARTATRO.WS
 {

@@ -13,6 +13,7 @@ using System.Web.Caching;
 using System.Web.Configuration;
 using System.Web.SessionState;
 using log4net.Config;
+using GARTATRO.CF;
 using GARTATRO.Controllers;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;

@@ -14,7 +14,7 @@ using GARTATRO.WS.Exclude;
 
 namespace GARTATRO.WS
 {
-    public class HelpdeskActions
+    public partial class HelpdeskActions
     {
 
         #region function TransferFromUser
@@ -733,21 +733,5 @@ namespace GARTATRO.WS
         }
 
         #endregion
-
-        public static void SetLoginReturn(string url)
-        {
-            lock (CacheController.GetFromCache(CacheItem.LoginReturn_lock))
-            {
-                var context = System.Web.HttpContext.Current;
-                if (((Dictionary<string, string>)CacheController.GetFromCache(CacheItem.LoginReturn)).ContainsKey(context.Session.SessionID))
-                {
-                    ((Dictionary<string, string>)CacheController.GetFromCache(CacheItem.LoginReturn))[context.Session.SessionID] = url;
-                }
-                else
-                {
-                    ((Dictionary<string, string>)CacheController.GetFromCache(CacheItem.LoginReturn)).Add(context.Session.SessionID, url);
-                }
-            }
-        }
     }
 }

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Linq;
+using GARTATRO.Controllers;
+
+namespace GARTATRO.Models
+{
+    /// <summary>A help desk agent (htblagents). Its teams are the cached teams that hold it as a member.</summary>
+    public class Agent
+    {
+        public int AgentID { get; set; }
+
+        public Dictionary<int, Team> Teams
+        {
+            get { return TeamController.GetCachedTeams().Values.Where(team => team.Members.ContainsKey(AgentID)).ToDictionary(team => team.TeamID); }
+        }
+    }
+}
