@@ -5,7 +5,6 @@ using GARTATRO.Enums;
 using System;
 using System.Data;
 using System.Web;
-using HtmlAgilityPack;
 using System.Data.SqlServerCe;
 using GARTATRO.WS.Exclude;
 
