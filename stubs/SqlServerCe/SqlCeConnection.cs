@@ -41,7 +41,9 @@ namespace System.Data.SqlServerCe
                 string dir = AppDomain.CurrentDomain.GetData("DataDirectory") as string ?? AppDomain.CurrentDomain.BaseDirectory;
                 path = IO.Path.Combine(dir, path.Substring("|DataDirectory|".Length).TrimStart('\\', '/'));
             }
-            return path.Replace('\\', IO.Path.DirectorySeparatorChar);
+            path = path.Replace('\\', IO.Path.DirectorySeparatorChar);
+            // A relative file is taken from the application's folder (the site root under ASP.NET).
+            return path.Length == 0 || IO.Path.IsPathRooted(path) ? path : IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
         }
 
         public override void Open()

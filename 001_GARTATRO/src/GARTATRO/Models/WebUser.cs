@@ -23,6 +23,9 @@ namespace GARTATRO.Models
         /// <summary>Set by the sign-in service; with none set, no explicit sign-in succeeds.</summary>
         public static IWindowsCredentialCheck CredentialCheck { get; set; }
 
+        /// <summary>The refusal of a sign-in whose Windows credentials don't check out.</summary>
+        public const string BadCredentials = "Unknown user name or bad password.";
+
         private readonly HashSet<Permission> _rights = new HashSet<Permission>();
 
         public int UserID { get; set; }
@@ -62,7 +65,7 @@ namespace GARTATRO.Models
             Cache = new WebUserCache(this);
             if (CredentialCheck == null || !CredentialCheck.IsValid(domain, username, password))
             {
-                throw new CustomException("Unknown user name or bad password.");
+                throw new CustomException(BadCredentials);
             }
             SetAccount(domain, username, true);
         }
@@ -121,6 +124,9 @@ namespace GARTATRO.Models
                     DB.ExecuteInsert("INSERT INTO tsysWebUsers (Username, DateFormat) VALUES (@username, @dateformat)", out pageId,
                         DB.NewDBParameter("@username", webUserName), DB.NewDBParameter("@dateformat", DateFormat));
                     PageID = pageId;
+                    // A new page starts with its own main tab.
+                    DB.ExecuteNonQuery("INSERT INTO tsysWebTabs (TabName, PageID, TemplateID, Sortorder, GlobalTabs, Helpdesk) VALUES (@name, @pageid, 2, 1, 0, 0)",
+                        DB.NewDBParameter("@name", "Main page"), DB.NewDBParameter("@pageid", pageId));
                 }
             }
 

@@ -1528,7 +1528,7 @@ namespace GARTATRO.WS
             if (User.Current().PageID != 1)
             {
                 using (DataTable unauth = DB.ExecuteDataset(@"SELECT tsysWebTabs.* FROM tsysWebTabs INNER JOIN tsysWebUsers ON
-                                                                tsysWebUsers.PageID = tsysWebTabs.PageID WHERE tsysWebUsers.Username = '..\\Unauthenticated'"))
+                                                                tsysWebUsers.PageID = tsysWebTabs.PageID WHERE tsysWebUsers.Username = '..\Unauthenticated'"))
                 {
                     if (unauth.Rows.Count > 0)
                     {

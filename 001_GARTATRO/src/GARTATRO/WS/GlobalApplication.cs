@@ -1,0 +1,40 @@
+using System;
+using System.Web;
+using GARTATRO.Models;
+
+namespace GARTATRO.WS
+{
+    /// <summary>
+    /// The site's application class, inherited by web/Global.asax: it sets the database info and the
+    /// sign-in check, then hands the application and session events to the static Global.
+    /// </summary>
+    public class GlobalApplication : HttpApplication
+    {
+        protected void Application_Start(object sender, EventArgs e)
+        {
+            WebUser.CredentialCheck = new WindowsLogon.AccountsFileLogon();
+            Global.SetDatabaseInfo();
+            Global.Application_Start(sender, e);
+        }
+
+        protected void Application_BeginRequest(object sender, EventArgs e)
+        {
+            Global.Application_BeginRequest(sender, e);
+        }
+
+        protected void Application_Error(object sender, EventArgs e)
+        {
+            Global.Application_Error(sender, e);
+        }
+
+        protected void Session_Start(object sender, EventArgs e)
+        {
+            Global.Session_Start(sender, e);
+        }
+
+        protected void Session_End(object sender, EventArgs e)
+        {
+            Global.Session_End(sender, e, Session, Application);
+        }
+    }
+}
