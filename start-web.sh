@@ -21,6 +21,7 @@ fi
 fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:"$fcgi_port" \
   > "$state/fastcgi.log" 2>&1 &
 echo $! > "$state/fastcgi.pid"
+for i in $(seq 60); do (echo > /dev/tcp/127.0.0.1/"$fcgi_port") 2>/dev/null && break; sleep 1; done
 sed -e "s|@STATE@|$state|g" -e "s|@PORT@|$port|g" -e "s|@FCGI_PORT@|$fcgi_port|g" -e "s|@SITE@|$site|g" \
   "$root/host/nginx.conf" > "$state/nginx.conf"
 nginx -c "$state/nginx.conf" -p "$state" 2>/dev/null

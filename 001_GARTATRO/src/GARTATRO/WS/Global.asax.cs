@@ -654,6 +654,8 @@ namespace GARTATRO.WS
                             // The user row is always inserted when no row with this username and
                             // domain exists, whether or not it is promoted.
                             usid = AddNewUserToDatabase(user);
+                            // MakeUserAdmin works on the current user's id, so it is set first.
+                            User.Current().UserID = usid;
                             ClientController.UpdateClient(usid);
                             if (isNewUser)
                             {

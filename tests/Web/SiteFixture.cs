@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlServerCe;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace Tests.Web
+{
+    /// <summary>
+    /// The web console started as the README starts it (start-web.sh), on a copy of the site root
+    /// with its own database file, on a free loopback port.
+    /// </summary>
+    public sealed class SiteFixture : IDisposable
+    {
+        static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        readonly string root = Path.Combine(Path.GetTempPath(), "site-" + Guid.NewGuid().ToString("N"));
+        readonly int port = FreePort();
+
+        public string Site => Path.Combine(root, "web");
+        public string BaseUrl => "http://127.0.0.1:" + port + "/";
+
+        public SiteFixture()
+        {
+            Copy(Path.Combine(Repo, "web"), Site);
+            File.Delete(Path.Combine(Site, "App_Data", "ralvorix.sdf"));
+            Start();
+        }
+
+        /// <summary>Adds DOMAIN\user with this password to the sign-in stand-in's accounts file.</summary>
+        public void AddAccount(string account, string password)
+        {
+            using (var sha = SHA256.Create())
+                File.AppendAllText(Path.Combine(Site, "App_Data", "accounts.txt"), account + ":" +
+                    BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(password))).Replace("-", "") + "\n");
+        }
+
+        public object Scalar(string sql)
+        {
+            using (var conn = new SqlCeConnection("Data Source=" + Path.Combine(Site, "App_Data", "ralvorix.sdf")))
+            {
+                conn.Open();
+                using (var cmd = conn.CreateCommand())
+                {
+                    cmd.CommandText = sql;
+                    return cmd.ExecuteScalar();
+                }
+            }
+        }
+
+        public void Start() => Run("start-web.sh");
+        public void Stop() => Run("stop-web.sh");
+
+        /// <summary>Posts the sign-in form as a browser does; returns the answer and the session's client.</summary>
+        public HttpResponseMessage SignIn(HttpClient client, string domain, string user, string password)
+        {
+            string form = client.GetStringAsync(BaseUrl + "login.aspx").Result;
+            var fields = new Dictionary<string, string> { { "Domain", domain }, { "UserName", user }, { "Password", password }, { "SignIn", "Sign in" } };
+            foreach (Match m in Regex.Matches(form, "name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\""))
+                fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            return client.PostAsync(BaseUrl + "login.aspx", new FormUrlEncodedContent(fields)).Result;
+        }
+
+        public HttpClient NewClient() =>
+            new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }) { Timeout = TimeSpan.FromMinutes(2) };
+
+        public void Dispose()
+        {
+            Stop();
+            try { Directory.Delete(root, true); } catch (IOException) { }
+        }
+
+        void Run(string script)
+        {
+            var psi = new ProcessStartInfo("bash", Path.Combine(Repo, script)) { UseShellExecute = false };
+            psi.EnvironmentVariables["SITE_ROOT"] = Site;
+            psi.EnvironmentVariables["PORT"] = port.ToString();
+            psi.EnvironmentVariables["FCGI_PORT"] = FreePort().ToString();
+            psi.EnvironmentVariables["STATE_DIR"] = Path.Combine(root, ".run");
+            using (var p = Process.Start(psi))
+                p.WaitForExit();
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        static void Copy(string from, string to)
+        {
+            foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+                Directory.CreateDirectory(dir.Replace(from, to));
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                if (!file.Contains("App_Data" + Path.DirectorySeparatorChar) || file.EndsWith("schema.sql"))
+                    File.Copy(file, file.Replace(from, to));
+        }
+    }
+}
