@@ -26,11 +26,12 @@ namespace Rebex.Net
         }
 
         /// <summary>
-        /// Runs the command and returns what it printed: standard output, then error output.
+        /// Runs the command with its input at end of file (SSH.NET's command channel offers no input
+        /// to close) and returns what it printed: standard output, then error output.
         /// </summary>
         public string RunCommand(string command)
         {
-            using (var cmd = _client.RunCommand(command))
+            using (var cmd = _client.RunCommand("exec < /dev/null; " + command))
             {
                 return cmd.Result + cmd.Error;
             }

@@ -1,6 +1,5 @@
 using System.Security;
 using Ralvorix.Service.Utilities;
-using Ralvorix.Service.Utilities.Helpers;
 
 namespace Ralvorix.Scanning
 {

@@ -90,11 +90,12 @@ namespace Ralvorix.Service.Domain
             else
             {
                 // This is for the 'Days' option.
-                var dayOfWeek = now.DayOfWeek;
-                object val = GetType().GetProperty("Day" + (int)dayOfWeek)?.GetValue(this, null);
+                // Day1 is Monday and Day7 is Sunday, as the scanning pages store them.
+                var dayOfWeek = now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek;
+                object val = GetType().GetProperty("Day" + dayOfWeek)?.GetValue(this, null);
                 if (val != null && bool.Parse(val.ToString()))
                 {
-                    val = GetType().GetProperty("Day" + (int)dayOfWeek + "Time")?.GetValue(this, null);
+                    val = GetType().GetProperty("Day" + dayOfWeek + "Time")?.GetValue(this, null);
                     if (val != null)
                     {
                         DateTime v = (DateTime)val;
