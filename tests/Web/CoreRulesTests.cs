@@ -28,6 +28,7 @@ namespace Tests.Web
                 "CREATE TABLE htblusers (userid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT, username TEXT COLLATE NOCASE, userdomain TEXT COLLATE NOCASE, roleid INT, language INT)",
                 "CREATE TABLE htblagents (agentid INTEGER PRIMARY KEY AUTOINCREMENT, userid INT, active BIT)",
                 "CREATE TABLE tsysWebUsers (PageID INTEGER PRIMARY KEY AUTOINCREMENT, Username TEXT COLLATE NOCASE, DateFormat TEXT)",
+                "CREATE TABLE tsysWebTabs (TabID INTEGER PRIMARY KEY AUTOINCREMENT, TabName TEXT, PageID INT, TemplateID INT, Sortorder INT, GlobalTabs BIT, Helpdesk BIT)",
                 "CREATE TABLE tsysPermissions (PermissionID INTEGER PRIMARY KEY, Name TEXT)",
                 "CREATE TABLE tsysRolePermissions (RoleID INT, PermissionID INT)",
                 "CREATE TABLE tsysconfig (Licensekey TEXT, AgentsTrialMode INT)",
@@ -52,6 +53,7 @@ namespace Tests.Web
             Assert.False(user.IsInRole(Permission.EditConfiguration));
             Assert.False(user.IsAgent());
             Assert.Equal(1, DB.ExecuteScalar("SELECT COUNT(*) FROM tsysWebUsers WHERE Username = 'lab\\ANN' AND PageID = @id", DB.NewDBParameter("@id", user.PageID)));
+            Assert.Equal("Main page", DB.ExecuteScalar("SELECT TabName FROM tsysWebTabs WHERE PageID = @id", DB.NewDBParameter("@id", user.PageID)));
 
             DB.ExecuteNonQuery("UPDATE htblagents SET active = 1");
             user.Cache.RefreshCache("session", false);
