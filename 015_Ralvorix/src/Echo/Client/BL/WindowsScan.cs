@@ -1,5 +1,4 @@
 using Ralvorix.Echo.Client.IBL;
-using Ralvorix.Echo.Client.Properties;
 using Ralvorix.Echo.Client.Services;
 using Ralvorix.Echo.Client.Tools;
 using Ralvorix.Echo.Server.Domain;
@@ -174,7 +173,7 @@ namespace Ralvorix.Echo.Client.BL
             }
         }
 
-        public string TimeBias
+        public string bias
         {
             set
             {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Ralvorix.Echo.Application.Reader;
 using Ralvorix.Echo.Client.Application;
 using Ralvorix.Echo.Client.BL.OsDetection;
 

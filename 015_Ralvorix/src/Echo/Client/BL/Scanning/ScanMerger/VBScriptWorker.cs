@@ -1,23 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using Ralvorix.Echo.Client.BL.Preparation.Filters;
 using Ralvorix.Echo.Client.BL.Scanning.Model;
 using Ralvorix.Echo.Client.Tools;
 using Ralvorix.Echo.Server.Domain;
-using Ralvorix.Echo.Server.Domain.Model.ScanFile;
-using Ralvorix.Echo.Client.BL.Resources;
-using Ralvorix.Echo.Server.Domain.Interfaces;
-using Ralvorix.Echo.Client.BL.Preparation.Controllers;
-using Ralvorix.Echo.Client.BL.Preparation;
-using Ralvorix.Echo.Client.BL.Preparation.FilterChain;
-using Ralvorix.Echo.Server.Domain.Sqlite;
-using Ralvorix.Echo.Client.BL.File;
-using Ralvorix.Echo.Client.BL.Common;
-using Ralvorix.Echo.Client.BL.Execution;
 using System.Collections.Generic;
 using Ralvorix.Echo.Client.Tools.Resources;
-using Ralvorix.Echo.Common.Tools.Base;
 
 namespace Ralvorix.Echo.Client.BL.Scanning.ScanMerger
 {
