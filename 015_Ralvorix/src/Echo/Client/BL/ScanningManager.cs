@@ -72,7 +72,7 @@ namespace Ralvorix.Echo.Client.BL
                 iniSettings.AgentKey = configSettings.AgentKey;
             }
 
-            if (_updateHelper.ClientNeedsUpdate(version, configSettings.DalteLorVersion))
+            if (_updateHelper.ClientNeedsUpdate(configSettings.DalteLorVersion, version))
             {
                 var installer = comm.UpdateClient(version);
                 if (installer.Length > 0 && _updateHelper.SaveInstaller(installer, FileSys))

@@ -63,7 +63,7 @@ namespace Ralvorix.Echo.Client.SA.InternalCommunication
                     if (UrlCheck(endpointUrl, Guid.Empty))
                     {
                         Log.Verbose("Endpoint " + endpointUrl + " is reachable.");
-                        return new InternalCommunicationSender(endpointUrl, assetId, operatingSystem);
+                        return new InternalCommunicationSender(endpointUrl, agentKey, operatingSystem);
                     }
 
                     Log.Warning("Endpoint " + endpointUrl + " is NOT reachable. We will try as a last resource.");

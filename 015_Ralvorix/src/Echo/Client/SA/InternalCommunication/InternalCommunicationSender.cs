@@ -131,9 +131,7 @@ namespace Ralvorix.Echo.Client.SA.InternalCommunication
                 _parameters,
                 _files,
                 _cookieContainer);
-            // This dereferences _parser before the null check below, so a failed request surfaces
-            // here as a NullReferenceException rather than AssetNotFound.
-            if (!_parser.Parameters.ContainsKey(RequestParam.Status.ToString()))
+            if (_parser != null && !_parser.Parameters.ContainsKey(RequestParam.Status.ToString()))
             {
                 throw EchoClientException.ResponseDoesNotContainAssetStatus();
             }
