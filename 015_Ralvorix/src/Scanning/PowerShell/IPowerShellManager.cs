@@ -9,7 +9,6 @@ using System.DirectoryServices.Protocols;
 using Ralvorix.PowerShell;
 using Ralvorix.Service.Domain.HyperV;
 using Ralvorix.Service.Domain.WindowsCluster;
-using Ralvorix.Service.Utilities.Helpers;
 
 namespace Ralvorix.Scanning.PowerShell
 {

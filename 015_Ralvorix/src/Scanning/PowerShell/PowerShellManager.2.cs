@@ -59,7 +59,7 @@ namespace Ralvorix.Scanning.PowerShell
                 // after the credentials are disposed.
                 psResult = psRunner.ConnectAndExecute(computerName, scanCredentials, code);
                 // Observations -1 in the log means no item collection came back, not an empty one.
-                Logging.LogSection(LogSection.LogWindowsClusterLogScanning, LogLevel.Downloaded, "Returned " + (psResult?.Items != null ? $"Status: {psResult.Status} Returned Observations: {psResult.Items.Select(i => true).Count()}" : "Observations: -1"));
+                Logging.LogSection(LogSection.LogWindowsClusterLogScanning, LogLevel.Debug, "Returned " + (psResult?.Items != null ? $"Status: {psResult.Status} Returned Observations: {psResult.Items.Select(i => true).Count()}" : "Observations: -1"));
             }
             catch (Exception ex)
             {
@@ -134,7 +134,7 @@ namespace Ralvorix.Scanning.PowerShell
             {
                 Logging.LogSection(LogSection.LogHyperVLogScanning, LogLevel.Warning, "Scanning with " + nameof(PsRunner));
                 psResult = psRunner.ConnectAndExecute(computerName, scanCredentials, code);
-                Logging.LogSection(LogSection.LogHyperVLogScanning, LogLevel.Downloaded, "Returned " + (psResult?.Items != null ? $"Status: {psResult.Status} Returned Observations: {psResult.Items.Select(i => true).Count()}" : "Observations: -1"));
+                Logging.LogSection(LogSection.LogHyperVLogScanning, LogLevel.Debug, "Returned " + (psResult?.Items != null ? $"Status: {psResult.Status} Returned Observations: {psResult.Items.Select(i => true).Count()}" : "Observations: -1"));
             }
             catch (Exception ex)
             {
@@ -180,6 +180,14 @@ namespace Ralvorix.Scanning.PowerShell
                 Logging.LogSection(LogSection.LogHyperVLogScanning, LogLevel.Warning, $"PowerShell returned Status {psResult.Status} with error message {psResult.ErrorMessage}");
                 exceptions.Add($"Powershell scanning communication failed with Status {psResult.Status} and error message {psResult.ErrorMessage}");
             }
+        }
+
+        /// <summary>
+        /// The event log entry type's number (Error 1, Warning 2, Information 4); 0 when unknown.
+        /// </summary>
+        private static int NtlogLevel(string entryType)
+        {
+            return Enum.TryParse(entryType, true, out System.Diagnostics.EventLogEntryType level) ? (int)level : 0;
         }
     }
 }

@@ -36,10 +36,10 @@ namespace Ralvorix.Scanning.PowerShell
           SystemCredential credential,
           List<string> scanningTargetErrors)
         {
-            Logging.LogSection(LogSection.LogHyperVLogScanning, LogLevel.Info, "Scanning Hyper-V logs");
+            Logging.LogSection(LogSection.LogHyperVLogScanning, LogLevel.Informational, "Scanning Hyper-V logs");
             Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Verbose, "Started Hyper-V log scanning");
-            Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Normal, "Please wait while logs are scanned...");
-            Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Normal, string.Format("Current Date: {0}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
+            Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Notice, "Please wait while logs are scanned...");
+            Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Notice, string.Format("Current Date: {0}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
             string[] hyperVLogNames = new string[1] { "PowerShell/Operational" };
             List<HyperVLog> hyperVLogList = new List<HyperVLog>();
             DateTime? startDate = lastHyperVLogScanDate;
@@ -83,7 +83,7 @@ namespace Ralvorix.Scanning.PowerShell
             // scanningTargetErrors.
             if (logObjects.Count == 0)
             {
-                Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Normal, "Errors processing logs. Please wait while logs are scanned again...");
+                Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Notice, "Errors processing logs. Please wait while logs are scanned again...");
                 hyperVLogs = PowerShellProcessor.RunLogsCommand(target, logNames, null, endDate, 5, 1, allHyperVsAndUsers, cancellationTokenSource);
                 Logging.DBG("finished hyper-V log command");
 
@@ -140,10 +140,10 @@ namespace Ralvorix.Scanning.PowerShell
           SystemCredential credential,
           List<string> scanningTargetErrors)
         {
-            Logging.LogSection(LogSection.LogWindowsClusterLogScanning, LogLevel.Info, "Scanning Windows Cluster Hyper-V logs");
+            Logging.LogSection(LogSection.LogWindowsClusterLogScanning, LogLevel.Informational, "Scanning Windows Cluster Hyper-V logs");
             Logging.InfoToScreen(LogSection.LogWindowsClusterLogScanning, LogLevel.Verbose, "Started Windows Cluster Hyper-V log scanning");
-            Logging.InfoToScreen(LogSection.LogWindowsClusterLogScanning, LogLevel.Normal, "Please wait while logs are scanned...");
-            Logging.InfoToScreen(LogSection.LogWindowsClusterLogScanning, LogLevel.Normal, string.Format("Current Date: {0}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
+            Logging.InfoToScreen(LogSection.LogWindowsClusterLogScanning, LogLevel.Notice, "Please wait while logs are scanned...");
+            Logging.InfoToScreen(LogSection.LogWindowsClusterLogScanning, LogLevel.Notice, string.Format("Current Date: {0}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
             List<WindowsClusterLog> windowsClusterLogList = new List<WindowsClusterLog>();
             string str = "Microsoft-Windows-Hyper-V-ClusterManager-Admin";
             WmiWindowsClusterNodeManager wmiWindowsClusterNodeManager = new WmiWindowsClusterNodeManager();

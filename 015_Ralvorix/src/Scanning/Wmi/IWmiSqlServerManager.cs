@@ -3,7 +3,6 @@ using Ralvorix.Service.Domain.SQL_Server.Enums;
 using System.Collections.Generic;
 using System.Management;
 using Ralvorix.Service.Domain.Enums;
-using Ralvorix.Service.Utilities.Helpers;
 
 namespace Ralvorix.Scanning.Wmi
 {

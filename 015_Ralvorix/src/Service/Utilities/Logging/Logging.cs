@@ -163,6 +163,15 @@ namespace Ralvorix.Service.Utilities.Logging
         }
 
         /// <summary>
+        /// Writes the message to the console and to the section's log.
+        /// </summary>
+        public static void InfoToScreen(LogSection section, LogLevel level, string message)
+        {
+            Console.WriteLine(message);
+            LogSection(section, level, message);
+        }
+
+        /// <summary>
         /// Unknown sections and negative configured levels return false; otherwise lower level
         /// values are treated as more important.
         /// </summary>

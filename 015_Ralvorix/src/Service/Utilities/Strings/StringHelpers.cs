@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security;
 using System.Text.RegularExpressions;
 
 namespace Ralvorix.Service.Utilities.Strings
@@ -38,6 +39,18 @@ namespace Ralvorix.Service.Utilities.Strings
         public static bool CaseInsensitiveContains(this string text, string value, StringComparison comparison)
         {
             return text != null && text.IndexOf(value, comparison) >= 0;
+        }
+
+        /// <summary>
+        /// The text as a read-only SecureString; null gives an empty one.
+        /// </summary>
+        public static SecureString StringToSecureString(this string text)
+        {
+            var secure = new SecureString();
+            foreach (var c in text ?? string.Empty)
+                secure.AppendChar(c);
+            secure.MakeReadOnly();
+            return secure;
         }
     }
 }
