@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Web;
 
@@ -35,6 +36,32 @@ namespace GARTATRO
         public static void UpdateHdSetup()
         {
             HttpContext.Current.Application["hdsetup"] = DB.ExecuteDataset("SELECT * FROM htblsetup");
+        }
+
+        /// <summary>
+        /// True when the scanning service of this server does not answer on its listening port
+        /// (tsysASServers.Listenport, 9524 when the server is not listed) within two seconds; an
+        /// empty name is down.
+        /// </summary>
+        public static bool ServiceDown(string servername)
+        {
+            if (string.IsNullOrWhiteSpace(servername))
+            {
+                return true;
+            }
+
+            object port = DB.ExecuteScalar("SELECT TOP 1 Listenport FROM tsysASServers WHERE Servername = @servername", DB.NewDBParameter("@servername", servername));
+            try
+            {
+                using (var client = new TcpClient())
+                {
+                    return !client.ConnectAsync(servername, port == null || port == DBNull.Value ? 9524 : Convert.ToInt32(port)).Wait(2000) || !client.Connected;
+                }
+            }
+            catch (Exception)
+            {
+                return true;
+            }
         }
 
         /// <summary>Deletes a folder with everything in it.</summary>

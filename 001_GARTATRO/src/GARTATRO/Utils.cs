@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Net;
 using System.Data;
 using System.Reflection;
 using LibraryUtils = Ralvorix.Service.Utilities.Utils;
@@ -21,6 +24,38 @@ namespace GARTATRO
         public static T DataRowToObject<T>(DataRow row, PropertyInfo[] properties = null) where T : class, new()
         {
             return LibraryUtils.DataRowToObject<T>(row, properties);
+        }
+
+        /// <summary>GETs the url and returns the answer's body; an error status throws.</summary>
+        public static string HttpGet(string url)
+        {
+            using (var client = new WebClient())
+            {
+                return client.DownloadString(ApiUrl(url));
+            }
+        }
+
+        /// <summary>POSTs the JSON content to the url and returns the answer's body; an error status throws.</summary>
+        public static string HttpPost(string url, string content)
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                return client.UploadString(ApiUrl(url), content);
+            }
+        }
+
+        /// <summary>The url with its scheme, host and port taken from the setting ApiBaseUrl when that is set (a local stand-in for the vendor's API).</summary>
+        private static string ApiUrl(string url)
+        {
+            string baseUrl = ConfigurationManager.AppSettings["ApiBaseUrl"];
+            if (string.IsNullOrEmpty(baseUrl))
+            {
+                return url;
+            }
+
+            var uri = new Uri(url);
+            return new Uri(new Uri(baseUrl), uri.PathAndQuery).ToString();
         }
 
         /// <summary>Cuts text to at most length characters; null stays null.</summary>

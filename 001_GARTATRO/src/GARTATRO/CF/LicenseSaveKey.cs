@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using GARTATRO.Controllers;
 using GARTATRO.DAL;
 using GARTATRO.Exceptions;
-using GARTATRO.Extensions;
 
 namespace GARTATRO.CF
 {
@@ -43,7 +42,7 @@ namespace GARTATRO.CF
             var licenseController = new LicenseController(new ConfigRepository());
             // Banned and invalid keys are rejected before anything is written, so the stored key
             // stays unchanged.
-            if (license.Status == LicenseStatus.Banned || license.Status == LicenseStatus.Invalid)
+            if (license.Status == LicenseStatus.Banned || license.Status == LicenseStatus.InvalidKey)
                 throw new CustomException("invalid key");
             if (license.Status == LicenseStatus.ExpiredKey)
                 throw new CustomException("This key expired at <strong>" + license.Validto.ToString(User.Current().DateFormat) + "</strong>. Please insert a new key. <br class='clear' /><br />Key Info:<br /><p><strong>" + license.Edition + "</strong> Edition<br />Ordered by <strong>" + license.Orderedby + "</strong><br /></p>");

@@ -11,6 +11,8 @@ using GARTATRO.Models;
 using GARTATRO.Models.AWS;
 using GARTATRO.Models.Azure;
 using GARTATRO.Controllers.Aws;
+using Ralvorix.Scanning;
+using AssetType = Ralvorix.Service.Utilities.BaseClasses.AssetTypes;
 
 namespace GARTATRO.Controllers
 {

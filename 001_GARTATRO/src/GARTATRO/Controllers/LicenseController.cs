@@ -7,7 +7,6 @@ using GARTATRO.CF;
 using GARTATRO.Enums;
 using HtmlAgilityPack;
 using GARTATRO.Exceptions;
-using GARTATRO.Global.CF;
 using GARTATRO.Models;
 using GARTATRO.Service;
 using GARTATRO.WS.Exclude;

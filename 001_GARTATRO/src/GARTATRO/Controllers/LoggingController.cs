@@ -86,6 +86,12 @@ namespace GARTATRO.Controllers
 			);
         }
 
+        /// <summary>The same, with the action id given as one of the callers' enums (ItemType, LogType, ...).</summary>
+        public static void InsertLogItem(Enum actionId, string description, WebUser user)
+        {
+            InsertLogItem(Convert.ToInt32(actionId), description, user);
+        }
+
         /// <summary>
         /// Logs an action with no old or new value.
         /// </summary>

@@ -1,0 +1,8 @@
+namespace GARTATRO.Models
+{
+    /// <summary>A scanning server (tsysASServers).</summary>
+    public class ScanServer
+    {
+        public string Servername { get; set; }
+    }
+}

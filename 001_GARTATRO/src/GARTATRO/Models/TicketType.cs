@@ -1,0 +1,8 @@
+namespace GARTATRO.Models
+{
+    /// <summary>A help desk ticket type, as cached under CacheItem.TicketType keyed by its id.</summary>
+    public class TicketType
+    {
+        public int TicketTypeID { get; set; }
+    }
+}
