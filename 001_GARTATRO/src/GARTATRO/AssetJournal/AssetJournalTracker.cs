@@ -5,6 +5,8 @@ using System.Data.Common;
 using System.Linq;
 using System.Text;
 using log4net;
+using Ralvorix.Service.IDL.Infrastructure;
+using Ralvorix.Service.Utilities.Data;
 
 namespace GARTATRO.AssetJournal
 {
@@ -14,12 +16,19 @@ namespace GARTATRO.AssetJournal
     /// only for tables listed in tablesInScope. Hook RowUpdated to an adapter's RowUpdated event;
     /// each handled row opens its own connection and writes one journal row.
     /// </summary>
-    public class AssetJournalTracker
+    public class AssetJournalTracker : IAssetJournalTracker
     {
         private readonly ILog _logger;
+        private readonly IDB DB;
+        private readonly Func<int> _changedBy;
 
-        public AssetJournalTracker(ILog logger = null)
+        /// <summary>
+        /// changedBy gives the UserID written as ChangedBy; without it ChangedBy stays NULL.
+        /// </summary>
+        public AssetJournalTracker(IDB db, ILog logger = null, Func<int> changedBy = null)
         {
+            DB = db;
+            _changedBy = changedBy;
             // When no logger is given, the log4net logger is named after this class.
             _logger = logger ?? LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         }
@@ -141,8 +150,8 @@ namespace GARTATRO.AssetJournal
 
         /// <summary>
         /// Inserts one journal row with all values passed as parameters, so table contents are
-        /// never joined into the SQL text. ChangedBy comes from the current user's cached UserID at
-        /// the moment of the write.
+        /// never joined into the SQL text. ChangedBy comes from changedBy at the moment of the
+        /// write.
         /// </summary>
         private void SaveJournal(int action, string primaryKey, string tableName, string content, string query, IDbConnection con)
         {
@@ -152,15 +161,29 @@ namespace GARTATRO.AssetJournal
                 DB.NewDBParameter("@Action", action),
                 DB.NewDBParameter("@EntityId", primaryKey),
                 DB.NewDBParameter("@EntityTable", tableName),
-                DB.NewDBParameter("@ChangedBy", User.Current().Cache.User.UserID),
+                DB.NewDBParameter("@ChangedBy", _changedBy == null ? (object)DBNull.Value : _changedBy()),
                 DB.NewDBParameter("@Object", content),
                 DB.NewDBParameter("@Query", query)))
             {
-                // Whether con must already be open is up to DB.NewDbCommand; this method does not
-                // open it.
+                DB.OpenConn(con);
                 cmdlog.ExecuteNonQuery();
             }
 
+        }
+
+        /// <summary>
+        /// Writes one delete entry (action -1) for a batch of rows deleted by key from a journaled
+        /// table: the keys joined with ", " as EntityId and Object, the delete statement as Query.
+        /// </summary>
+        public void AddBulkDeleteToJournal(string table, IEnumerable<string> ids, IDbCommand command)
+        {
+            if (!tablesInScope.ContainsKey(table))
+                return;
+            var keys = string.Join(", ", ids);
+            using (var con = DB.NewDbConnection())
+            {
+                SaveJournal(-1, keys, table, keys, command.CommandText, con);
+            }
         }
 
         /// <summary>

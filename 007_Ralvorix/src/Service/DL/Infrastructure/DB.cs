@@ -1,6 +1,8 @@
 namespace Ralvorix.Service.DL.Infrastructure
 {
+    using GARTATRO.AssetJournal;
     using Ralvorix.Service.IDL.Infrastructure;
+    using Ralvorix.Service.Utilities;
     using Ralvorix.Service.Utilities.Data;
     using log4net;
     using System;
@@ -11,6 +13,7 @@ namespace Ralvorix.Service.DL.Infrastructure
     using System.Data.SqlServerCe;
     using System.Linq;
     using System.Reflection;
+    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Singleton data-access gateway that hides whether the backend is SQL Server or SQL Server
@@ -84,32 +87,41 @@ namespace Ralvorix.Service.DL.Infrastructure
 
         }
 
-        public IDbConnection NewDbConnection()
+        public IDbConnection NewDbConnection([CallerLineNumber] int sourceLineNumber = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "")
         {
             // This rewrites the shared ConnectionString property, so once called, later users of
             // the property see the version with the application name added.
             if (IsSqlServer)
             {
                 ConnectionString = AddApplicationToConnectionString(ConnectionString);
-                return new SqlConnection(ConnectionString);
+                return Registered(new SqlConnection(ConnectionString), sourceLineNumber, memberName, sourceFilePath);
             }
             else
             {
-                return new SqlCeConnection(ConnectionString);
+                return Registered(new SqlCeConnection(ConnectionString), sourceLineNumber, memberName, sourceFilePath);
             }
         }
 
-        public IDbConnection NewDbConnection(string strConnection)
+        public IDbConnection NewDbConnection(string strConnection, [CallerLineNumber] int sourceLineNumber = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "")
         {
             if (IsSqlServer)
             {
                 strConnection = AddApplicationToConnectionString(strConnection);
-                return new SqlConnection(strConnection);
+                return Registered(new SqlConnection(strConnection), sourceLineNumber, memberName, sourceFilePath);
             }
             else
             {
-                return new SqlCeConnection(strConnection);
+                return Registered(new SqlCeConnection(strConnection), sourceLineNumber, memberName, sourceFilePath);
             }
+        }
+
+        /// <summary>
+        /// Hands the new connection and its caller to the connection counter.
+        /// </summary>
+        private static DbConnection Registered(DbConnection connection, int sourceLineNumber, string memberName, string sourceFilePath)
+        {
+            ConnectionCounter.RegisterConnection(connection, false, sourceLineNumber, memberName, sourceFilePath);
+            return connection;
         }
 
         #endregion
@@ -332,6 +344,32 @@ namespace Ralvorix.Service.DL.Infrastructure
                 return ds;
             }
         }
+
+        /// <summary>
+        /// As the overload without a transaction, with the command enlisted in the caller's
+        /// transaction.
+        /// </summary>
+        public DataTable ExecuteDataset(IDbConnection sqlConn, DbTransaction transaction, string commandText, params IDbDataParameter[] parameterValues)
+        {
+            using (DbDataAdapter da = NewDbDataAdapter())
+            {
+                da.SelectCommand = this.NewDbCommand(commandText, sqlConn);
+                da.SelectCommand.Transaction = transaction;
+                da.SelectCommand.CommandTimeout = IsSqlServer ? DEFAULT_SQL_TIME_OUT : 0;
+                foreach (IDbDataParameter param in parameterValues)
+                    this.AddParameterWithValue(da.SelectCommand, param.ParameterName, param.Value);
+                DataTable ds = new DataTable();
+                try
+                {
+                    da.Fill(ds);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error(commandText, ex);
+                }
+                return ds;
+            }
+        }
         #endregion
 
         #region ExecuteScalar
@@ -390,6 +428,11 @@ namespace Ralvorix.Service.DL.Infrastructure
             // Casts the scalar directly, so a failed query (logged, returning null) causes a
             // NullReferenceException here.
             return (System.DateTime)ExecuteScalar("SELECT GetDate()");
+        }
+
+        public System.DateTime GetDBDate(IDbConnection connection)
+        {
+            return (System.DateTime)ExecuteScalar(connection, "SELECT GetDate()");
         }
 
         public object ExecuteScalar(IDbConnection sqlConn, string commandText, out int errorcode, params IDbDataParameter[] parameterValues)
@@ -469,6 +512,31 @@ namespace Ralvorix.Service.DL.Infrastructure
         }
 
         /// <summary>
+        /// As ExecuteScalar on the caller's connection, but every exception reaches the caller.
+        /// </summary>
+        public object ExecuteScalarNoErrorHandling(IDbConnection sqlConn, string commandText, params IDbDataParameter[] parameterValues)
+        {
+            using (DbCommand dbCommand = NewDbCommand(commandText, sqlConn, null))
+            {
+                dbCommand.CommandTimeout = IsSqlServer ? DEFAULT_SQL_TIME_OUT : 0;
+                bool connectionIsClosed = (sqlConn.State == ConnectionState.Closed);
+                foreach (IDbDataParameter param in parameterValues)
+                    this.AddParameterWithValue(dbCommand, param.ParameterName, param.Value == null ? System.DBNull.Value : param.Value);
+                if (connectionIsClosed)
+                    OpenConn(sqlConn);
+                try
+                {
+                    return dbCommand.ExecuteScalar();
+                }
+                finally
+                {
+                    if (connectionIsClosed)
+                        CloseConn(sqlConn);
+                }
+            }
+        }
+
+        /// <summary>
         /// Each element must be a DbParameter. The method uses a private connection that is opened
         /// and closed per call.
         /// </summary>
@@ -498,9 +566,20 @@ namespace Ralvorix.Service.DL.Infrastructure
         }
         #endregion
 
-        public object GetAutogeneratedKey(IDbConnection sqlConn)
+        public object GetCompactAutogeneratedKey(IDbConnection sqlConn)
         {
             using (IDbCommand dbCommand = this.NewDbCommand("SELECT @@IDENTITY", sqlConn))
+            {
+                return dbCommand.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// The last key generated for the table on SQL Server, whatever the connection.
+        /// </summary>
+        public object GetAutogeneratedKeyForTable(IDbConnection sqlcon, string tableName)
+        {
+            using (IDbCommand dbCommand = this.NewDbCommand("SELECT IDENT_CURRENT(@TableName)", sqlcon, NewDBParameter("@TableName", tableName)))
             {
                 return dbCommand.ExecuteScalar();
             }
@@ -782,6 +861,38 @@ namespace Ralvorix.Service.DL.Infrastructure
                             }
                         }
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// As the overload above, on the caller's connection, which is left as it was found.
+        /// </summary>
+        public void ExecuteInsert(IDbConnection sqlConn, string commandText, out int id, params IDbDataParameter[] parameterValues)
+        {
+            id = 0;
+            using (IDbCommand dbCommand = NewDbCommand(commandText, sqlConn))
+            {
+                using (IDbCommand dbCommand2 = NewDbCommand("SELECT @@IDENTITY", sqlConn))
+                {
+                    dbCommand.CommandTimeout = IsSqlServer ? DEFAULT_SQL_TIME_OUT : 0;
+                    foreach (IDbDataParameter param in parameterValues)
+                        this.AddParameterWithValue((System.Data.Common.DbCommand)dbCommand, param.ParameterName, param.Value);
+                    bool connectionIsClosed = (sqlConn.State == ConnectionState.Closed);
+                    try
+                    {
+                        if (connectionIsClosed)
+                            OpenConn(sqlConn);
+                        dbCommand.ExecuteNonQuery();
+                        id = int.Parse(dbCommand2.ExecuteScalar().ToString());
+                        _journal.AddToJournal(dbCommand);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(commandText, ex);
+                    }
+                    if (connectionIsClosed)
+                        CloseConn(sqlConn);
                 }
             }
         }
