@@ -87,12 +87,9 @@ namespace Ralvorix.Echo.Client.BL
                 return null;
             }
 
-            // InventoryFactory picks the computer for this OS; it stays out of the build until the
-            // Windows scan compiles, so until then the Linux computer is taken here.
-            IInventoryComputer computer = os == OperatingSystemFamily.Linux ? new LinuxInventoryComputer() : null;
+            IInventoryComputer computer = new InventoryFactory().GetInventoryComputer(configSettings, iniSettings.DebugLogging);
             if (computer == null)
             {
-                Log.Error("Unsupported operating system");
                 return null;
             }
             Log.Info("Scanning this computer...");
