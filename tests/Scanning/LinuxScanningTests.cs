@@ -49,17 +49,29 @@ namespace Tests.Scanning
             Assert.NotEmpty(result.Volumes);
             Assert.NotEmpty(result.NetworkDetection);
             Assert.Contains(result.Software, s => s.Name == "mono-runtime");
+            Assert.Contains(result.Software, s => s.Name == "bsdutils" && s.Version.StartsWith("1:"));
+            Assert.True(result.Uptime > 0);
         }
 
-        // The mapper fills blanks only, lets SMBIOS win over system info, and keeps an unavailable SKU off the asset.
+        // A dmidecode processor record is read under the key the scan looks processor families up by.
+        [Fact]
+        public void ReadsTheFamilyOfADmidecodeProcessor()
+        {
+            var processor = new DmiDecodeInfo().newProcessorInfo();
+            new LinuxScanning(null, null).FillValues("Processor Information\n\tFamily: Xeon\n\tManufacturer: Intel", processor.Values.ToList());
+            Assert.Equal("Xeon", processor[SMBiosField.ProcessorFamily].Value);
+        }
+
+        // The mapper fills blanks only, lets SMBIOS (read from dmidecode-style output) win over system info,
+        // and keeps an unavailable SKU off the asset.
         [Fact]
         public void MapsAScanResultOntoAnAsset()
         {
             var result = new LinuxScanResult { AssetName = "host1\n", IpAddress = "10.0.0.5", SmBiosInfo = new DmiDecodeInfo() };
             result.SystemInfo.PCManufacturer = "Generic";
             result.SystemInfo.Serial = "SYS-1";
-            result.SmBiosInfo.SystemInfo["manufacturer"] = new SMBiosField("Manufacturer", 150) { Value = "Dell Inc." };
-            result.SmBiosInfo.SystemInfo["sku number"] = new SMBiosField("SKU", 150) { Value = "Not Available" };
+            new LinuxScanning(null, null).FillValues("System Information\n\tManufacturer: Dell Inc.\n\tVersion: A01", result.SmBiosInfo.SystemInfo.Values.ToList());
+            result.SmBiosInfo.SystemInfo["SKUNumber"].Value = "Not Available";
             result.MacAddresses.AddLast("AA:BB:CC:00:00:01");
             var asset = new LinuxAsset { AssetName = "given", IpAddress = "10.0.0.9", MacAddresses = new Ralvorix.Echo.Client.BL.Scanning.Model.Mac.MacAddressCollection() };
 

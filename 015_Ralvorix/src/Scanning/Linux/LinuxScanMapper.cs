@@ -65,14 +65,14 @@ namespace Ralvorix.Scanning.Linux
             }
             // SMBIOS data is applied after the system info, so it wins when both give a
             // manufacturer.
-            if (result.SmBiosInfo != null && result.SmBiosInfo.SystemInfo != null && result.SmBiosInfo.SystemInfo.ContainsKey("manufacturer") && !string.IsNullOrWhiteSpace(result.SmBiosInfo.SystemInfo["manufacturer"].Value))
+            if (result.SmBiosInfo != null && result.SmBiosInfo.SystemInfo != null && result.SmBiosInfo.SystemInfo.ContainsKey("Manufacturer") && !string.IsNullOrWhiteSpace(result.SmBiosInfo.SystemInfo["Manufacturer"].Value))
             {
-                asset.Manufacturer = result.SmBiosInfo.SystemInfo["manufacturer"].Value;
+                asset.Manufacturer = result.SmBiosInfo.SystemInfo["Manufacturer"].Value;
             }
 
-            if (result.SmBiosInfo != null && result.SmBiosInfo.SystemInfo != null && result.SmBiosInfo.SystemInfo.ContainsKey("serial number") && !string.IsNullOrWhiteSpace(result.SmBiosInfo.SystemInfo["serial number"].Value))
+            if (result.SmBiosInfo != null && result.SmBiosInfo.SystemInfo != null && result.SmBiosInfo.SystemInfo.ContainsKey("System Information.Serial Number") && !string.IsNullOrWhiteSpace(result.SmBiosInfo.SystemInfo["System Information.Serial Number"].Value))
             {
-                asset.SerialNumber = result.SmBiosInfo.SystemInfo["serial number"].Value;
+                asset.SerialNumber = result.SmBiosInfo.SystemInfo["System Information.Serial Number"].Value;
             }
             // Falls back to system info only when SMBIOS gave no serial and the asset had none.
             if (string.IsNullOrWhiteSpace(asset.SerialNumber)  && result.SystemInfo != null)
@@ -80,9 +80,9 @@ namespace Ralvorix.Scanning.Linux
                 asset.SerialNumber = result.SystemInfo.Serial;
             }
 
-            if (result.SmBiosInfo != null && result.SmBiosInfo.SystemInfo != null && result.SmBiosInfo.SystemInfo.ContainsKey("product name") && !string.IsNullOrWhiteSpace(result.SmBiosInfo.SystemInfo["product name"].Value))
+            if (result.SmBiosInfo != null && result.SmBiosInfo.SystemInfo != null && result.SmBiosInfo.SystemInfo.ContainsKey("Product Name") && !string.IsNullOrWhiteSpace(result.SmBiosInfo.SystemInfo["Product Name"].Value))
             {
-                asset.Model = result.SmBiosInfo.SystemInfo["product name"].Value;
+                asset.Model = result.SmBiosInfo.SystemInfo["Product Name"].Value;
             }
             // The system info model is used only when the model is still blank.
             if (string.IsNullOrWhiteSpace(asset.Model) && result.SystemInfo != null && !string.IsNullOrWhiteSpace(result.SystemInfo.Model))
@@ -91,14 +91,14 @@ namespace Ralvorix.Scanning.Linux
             }
 
 
-            if (result.SmBiosInfo != null && result.SmBiosInfo.SystemInfo != null && result.SmBiosInfo.SystemInfo.ContainsKey("sku number") && !string.IsNullOrWhiteSpace(result.SmBiosInfo.SystemInfo["sku number"].Value))
+            if (result.SmBiosInfo != null && result.SmBiosInfo.SystemInfo != null && result.SmBiosInfo.SystemInfo.ContainsKey("SKUNumber") && !string.IsNullOrWhiteSpace(result.SmBiosInfo.SystemInfo["SKUNumber"].Value))
             {
-                result.SystemInfo.SystemSku = result.SmBiosInfo.SystemInfo["sku number"].Value;
+                result.SystemInfo.SystemSku = result.SmBiosInfo.SystemInfo["SKUNumber"].Value;
                 // The raw SKU is kept on the scan result even when it reads "not available", but
                 // that value never reaches the asset.
-                if (result.SmBiosInfo.SystemInfo["sku number"].Value.ToLowerInvariant() != "not available")
+                if (result.SmBiosInfo.SystemInfo["SKUNumber"].Value.ToLowerInvariant() != "not available")
                 {
-                    asset.SystemSKU = result.SmBiosInfo.SystemInfo["sku number"].Value;
+                    asset.SystemSKU = result.SmBiosInfo.SystemInfo["SKUNumber"].Value;
                 }
 
             }

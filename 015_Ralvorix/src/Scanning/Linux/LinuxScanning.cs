@@ -2264,9 +2264,9 @@ namespace Ralvorix.Scanning.Linux
 
                 if (result.StartsWith("Linux") && !result.Contains("not found"))
                 {
-                    // dpkg-query lists the installed packages, one line of seven colon-separated
-                    // fields each.
-                    result = ErrorCheck(_source.RunCommand(@"dpkg-query -W -f='${db:Status-Abbrev}:${Package}:${Version}:${Architecture}:${Installed-Size}:${Maintainer}:${binary:Summary}\n'", false));
+                    // dpkg-query lists the installed packages, one line of seven tab-separated
+                    // fields each (versions may hold colons).
+                    result = ErrorCheck(_source.RunCommand(@"dpkg-query -W -f='${db:Status-Abbrev}\t${Package}\t${Version}\t${Architecture}\t${Installed-Size}\t${Maintainer}\t${binary:Summary}\n'", false));
                     _logging.LogDebug(LogSection.LogLinuxSoftware.ToString(), asset, "apt-get -qq check: " + result);
 
                     var software = new List<LinuxSoftware>();
@@ -2279,11 +2279,11 @@ namespace Ralvorix.Scanning.Linux
 
                         try
                         {
-                            var split = trimmedLine.Split(':');
+                            var split = trimmedLine.Split('\t');
                             if (split.Length < 7)
                                 continue;
 
-                            // These fixed positions assume at least seven colon-separated fields,
+                            // These fixed positions assume at least seven tab-separated fields,
                             // which the check above enforces.
                             const int version = 2;
                             const int name = 1;
@@ -2376,8 +2376,8 @@ namespace Ralvorix.Scanning.Linux
         }
 
         /// <summary>
-        /// Returns uptime from /proc/uptime when it is a positive integer. Otherwise it parses
-        /// "uptime" output, and returns 0 when neither works.
+        /// Returns the whole seconds of /proc/uptime's first figure when positive. Otherwise it
+        /// parses "uptime" output, and returns 0 when neither works.
         /// </summary>
         private long GetUptime(IAsset asset)
         {
@@ -2386,7 +2386,7 @@ namespace Ralvorix.Scanning.Linux
             {
                 result = ErrorCheck(_source.RunCommand("cat /proc/uptime", false)).Trim();
 
-                if (long.TryParse(result, out long value) && value > 0)
+                if (long.TryParse(result.Split('.')[0], out long value) && value > 0)
                 {
                     return value;
                 }

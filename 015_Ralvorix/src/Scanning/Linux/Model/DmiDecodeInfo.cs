@@ -130,6 +130,7 @@ namespace Ralvorix.Scanning.Linux.Model {
             var procInfo = new SMBiosItem() {
                 {"Type", new SMBiosField("Type", 200)},
                 {"Socket Designation", new SMBiosField("SocketDesignation", 200)},
+                {"Family", new SMBiosField("Family", 200)},
                 {"PartNumber", new SMBiosField("PartNumber", 200)},
                 {"Processor Information.Voltage", new SMBiosField("Voltage", 200)},
                 {"Status", new SMBiosField("Status", 200)},

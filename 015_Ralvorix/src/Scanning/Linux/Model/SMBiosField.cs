@@ -6,7 +6,7 @@ namespace Ralvorix.Scanning.Linux.Model
     public class SMBiosField
     {
         /// <summary> Keys of the processor fields that the scan reads. </summary>
-        public const string ProcessorFamily = "Processor Family", Manufacturer = "Manufacturer", Version = "Version";
+        public const string ProcessorFamily = "Family", Manufacturer = "Manufacturer", Version = "Version";
         /// <summary> The DMI type whose records give this field. </summary>
         public DmiType Type { get; set; }
         string _value;
