@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Threading;
 using Ralvorix.Service.Domain;
+using Ralvorix.Service.Utilities.Caching;
 using Ralvorix.Service.Utilities.Counters;
 using Ralvorix.Service.Utilities.DateSources;
 using Ralvorix.Service.Utilities.ELinq;
@@ -127,6 +129,30 @@ namespace Tests.Service
 
             Assert.Equal(System.Net.Sockets.AddressFamily.InterNetwork, address.AddressFamily);
             Assert.Contains(address, Dns.GetHostAddresses(Dns.GetHostName()).Concat(new[] { IPAddress.Loopback }));
+        }
+
+        class Relations : CaseInsensitiveRelationsCache<int>
+        {
+            public DataTable Rows = new DataTable { Columns = { { "First", typeof(string) }, { "Second", typeof(int) } } };
+            protected override DataTable LoadData(IDbConnection conn) => Rows.Copy();
+        }
+
+        // The relations cache groups keys regardless of case, keeping each key's values in row order,
+        // reloads only for a new update stamp, and drops keys the new rows no longer hold.
+        [Fact]
+        public void RelationsCacheReloadsOnANewStampOnly()
+        {
+            var cache = new Relations();
+            cache.Rows.Rows.Add("PC1", 1); cache.Rows.Rows.Add("pc1", 2); cache.Rows.Rows.Add("PC2", 3);
+            Assert.True(cache.Update(null, new DateTime(2026, 1, 1)));
+            Assert.Equal(new[] { 1, 2 }, cache.GetData("Pc1").Relations);
+
+            cache.Rows.Clear(); cache.Rows.Rows.Add("PC2", 4);
+            Assert.False(cache.Update(null, new DateTime(2026, 1, 1)));
+            Assert.Equal(2, cache.GetData().Count());
+            Assert.True(cache.Update(null, new DateTime(2026, 1, 2)));
+            Assert.Null(cache.GetData("PC1"));
+            Assert.Equal(new[] { 4 }, cache.GetData("pc2").Relations);
         }
 
         [Theory]
