@@ -64,6 +64,12 @@ namespace GARTATRO
             }
         }
 
+        /// <summary>The parts joined into one relative path (Path.Combine), for callers that append it to a site folder.</summary>
+        public static string PathCombine(params string[] parts)
+        {
+            return Path.Combine(parts);
+        }
+
         /// <summary>Deletes a folder with everything in it.</summary>
         public static void DeleteDirectory(string path)
         {

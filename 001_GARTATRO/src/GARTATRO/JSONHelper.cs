@@ -4,8 +4,8 @@ namespace GARTATRO
 {
     public static class JSONHelper
     {
-        /// <summary>The value as a JSON literal (a string comes back quoted and escaped).</summary>
-        public static string ToJSON(object value)
+        /// <summary>The value as a JSON literal (a string comes back quoted and escaped); callers also call it on a string.</summary>
+        public static string ToJSON(this object value)
         {
             return JsonConvert.SerializeObject(value);
         }

@@ -151,7 +151,7 @@ namespace GARTATRO.CF
                     TicketTypeController.UpdateTicketType(typeid);
                     TeamController.UpdateTeam(defTeam);
 
-                    LoggingController.InsertLogItem(LoggingController.LogType.Add, "Added new ticket type: " + newtype + ". (Ticket types)", newtype, User.Current());
+                    LoggingController.InsertLogItem(Enums.LogType.Add, "Added new ticket type: " + newtype + ". (Ticket types)", newtype, User.Current());
                 }
             }
             catch (Exception ex)
@@ -322,7 +322,7 @@ namespace GARTATRO.CF
                 }
 
                 // The log uses the name read at the start, because the row is gone by now.
-                LoggingController.InsertLogItem(LoggingController.LogType.Delete, "Deleted ticket type: " + tt.Name + ". (Ticket types)", tt.Name, User.Current());
+                LoggingController.InsertLogItem(Enums.LogType.Delete, "Deleted ticket type: " + tt.Name + ". (Ticket types)", tt.Name, User.Current());
                 // The cache entry is dropped last, after all database changes are done.
                 TicketTypeController.DeleteTicketType(id);
             }

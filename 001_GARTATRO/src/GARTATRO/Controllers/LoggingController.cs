@@ -92,6 +92,37 @@ namespace GARTATRO.Controllers
             InsertLogItem(Convert.ToInt32(actionId), description, user);
         }
 
+        /// <summary>The same overloads with the action id as an enum; those without a user log the current one.</summary>
+        public static void InsertLogItem(Enum actionId, string description, object value, WebUser user)
+        {
+            InsertLogItem(Convert.ToInt32(actionId), description, value, user);
+        }
+
+        public static void InsertLogItem(Enum actionId, string description, object oldValue, object newValue, WebUser user)
+        {
+            InsertLogItem(Convert.ToInt32(actionId), description, oldValue, newValue, user);
+        }
+
+        public static void InsertLogItem(Enum actionId, string description, object oldValue, object newValue, WebUser user, string fieldType)
+        {
+            InsertLogItem(Convert.ToInt32(actionId), description, oldValue, newValue, user, fieldType);
+        }
+
+        public static void InsertLogItem(Enum actionId, string description)
+        {
+            InsertLogItem(actionId, description, User.Current());
+        }
+
+        public static void InsertLogItem(Enum actionId, string description, object value)
+        {
+            InsertLogItem(actionId, description, value, User.Current());
+        }
+
+        public static void InsertLogItem(Enum actionId, string description, object oldValue, object newValue)
+        {
+            InsertLogItem(actionId, description, oldValue, newValue, User.Current());
+        }
+
         /// <summary>
         /// Logs an action with no old or new value.
         /// </summary>
