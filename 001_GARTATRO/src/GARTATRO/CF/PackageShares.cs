@@ -6,11 +6,8 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using GARTATRO.Logging;
-using GARTATRO.Files;
 using GARTATRO.Controllers;
 using System.Data.SqlClient;
-using GARTATRO.Extensions;
 using HtmlAgilityPack;
 
 namespace GARTATRO.CF

@@ -4,7 +4,6 @@ using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Data.SqlClient;
-using GARTATRO.Logging;
 using GARTATRO.Controllers;
 
 namespace GARTATRO.CF

@@ -4,8 +4,6 @@ using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using System.Data.SqlClient;
-using GARTATRO.Logging;
-using GARTATRO.Files;
 using GARTATRO.Controllers;
 
 namespace GARTATRO.CF

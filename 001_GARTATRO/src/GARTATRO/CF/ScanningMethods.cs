@@ -2,10 +2,7 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using System.Web.UI;
-using GARTATRO.Logging;
-using GARTATRO.Files;
 using System.Data.SqlClient;
-using GARTATRO.Extensions;
 
 namespace GARTATRO.CF
 {

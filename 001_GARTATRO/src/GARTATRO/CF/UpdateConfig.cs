@@ -5,7 +5,6 @@ using System.Linq;
 using GARTATRO.Controllers;
 using System.Web;
 using GARTATRO.Exceptions;
-using GARTATRO.Exceptions.ExceptionControllers;
 using GARTATRO.Enums;
 using GARTATRO.Models;
 

@@ -5,7 +5,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using System.Web.Services;
-using GARTATRO.FileHandling;
 using System.Web.Script.Serialization;
 using System.Xml.Serialization;
 using System.Linq.Expressions;
