@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using GARTATRO;
@@ -19,11 +18,7 @@ namespace Tests.Web
     {
         public AssetAndRelayTests()
         {
-            string file = Path.Combine(Path.GetTempPath(), "assettests-" + Guid.NewGuid().ToString("N") + ".sdf");
-            CacheController.SetCacheItem(CacheItem.IsSqlServer, false);
-            CacheController.SetCacheItem(CacheItem.ConnectionString, "Data Source=" + file);
-            foreach (string sql in new[]
-            {
+            WebDb.Fresh(
                 "CREATE TABLE tblAssets (AssetID INTEGER PRIMARY KEY AUTOINCREMENT, Assettype INT, Domain TEXT, AssetName TEXT, IPAddress TEXT, Mac TEXT, AssetUnique TEXT COLLATE NOCASE)",
                 "CREATE TABLE tblAssetMacAddress (MacID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INT, Mac TEXT COLLATE NOCASE)",
                 "CREATE TABLE tsysASServers (Servername TEXT COLLATE NOCASE, Listenport INT)",
@@ -31,11 +26,7 @@ namespace Tests.Web
                 "INSERT INTO tblAssets (Assettype, Domain, AssetName, IPAddress, Mac, AssetUnique) VALUES (16, '', 'printer', '10.0.0.5', '', '00:11:22:33:44:55')",
                 "INSERT INTO tblAssets (Assettype, Domain, AssetName, IPAddress, Mac, AssetUnique) VALUES (16, '', 'switch', '10.0.0.6', '', '10.0.0.6\\1')",
                 "INSERT INTO tblAssetMacAddress (AssetID, Mac) VALUES (2, 'AA:BB:CC:DD:EE:FF')",
-                "INSERT INTO tblDalteLorRelayConfig VALUES (1, '127.0.0.1', NULL, 0, 1, 1)"
-            })
-            {
-                DB.ExecuteNonQuery(sql);
-            }
+                "INSERT INTO tblDalteLorRelayConfig VALUES (1, '127.0.0.1', NULL, 0, 1, 1)");
         }
 
         private static AssetController Assets()

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using GARTATRO;
 using GARTATRO.Controllers;
 using GARTATRO.Enums;
@@ -20,11 +19,7 @@ namespace Tests.Web
 
         public CoreRulesTests()
         {
-            string file = Path.Combine(Path.GetTempPath(), "coretests-" + Guid.NewGuid().ToString("N") + ".sdf");
-            CacheController.SetCacheItem(CacheItem.IsSqlServer, false);
-            CacheController.SetCacheItem(CacheItem.ConnectionString, "Data Source=" + file);
-            foreach (string sql in new[]
-            {
+            WebDb.Fresh(
                 "CREATE TABLE htblusers (userid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT, username TEXT COLLATE NOCASE, userdomain TEXT COLLATE NOCASE, roleid INT, language INT)",
                 "CREATE TABLE htblagents (agentid INTEGER PRIMARY KEY AUTOINCREMENT, userid INT, active BIT)",
                 "CREATE TABLE tsysWebUsers (PageID INTEGER PRIMARY KEY AUTOINCREMENT, Username TEXT COLLATE NOCASE, DateFormat TEXT)",
@@ -36,9 +31,7 @@ namespace Tests.Web
                 "INSERT INTO htblagents (userid, active) VALUES (1, 0)",
                 "INSERT INTO tsysPermissions (PermissionID, Name) VALUES (1, 'EditConfiguration'), (2, 'EditReports')",
                 "INSERT INTO tsysRolePermissions (RoleID, PermissionID) VALUES (1, 1), (2, 2)",
-                "INSERT INTO tsysconfig (Licensekey, AgentsTrialMode) VALUES ('ABCD-EFGH', 1)"
-            })
-                DB.ExecuteNonQuery(sql);
+                "INSERT INTO tsysconfig (Licensekey, AgentsTrialMode) VALUES ('ABCD-EFGH', 1)");
             WebUser.CredentialCheck = new Accounts();
         }
 

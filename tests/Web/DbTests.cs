@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlServerCe;
-using System.IO;
 using GARTATRO;
 using GARTATRO.Controllers;
 using GARTATRO.Enums;
@@ -14,10 +13,7 @@ namespace Tests.Web
     {
         public DbTests()
         {
-            string file = Path.Combine(Path.GetTempPath(), "dbtests-" + Guid.NewGuid().ToString("N") + ".sdf");
-            CacheController.SetCacheItem(CacheItem.IsSqlServer, false);
-            CacheController.SetCacheItem(CacheItem.ConnectionString, "Data Source=" + file);
-            DB.ExecuteNonQuery("CREATE TABLE tblNotes (NoteID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE, Added DATETIME)");
+            WebDb.Fresh("CREATE TABLE tblNotes (NoteID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE, Added DATETIME)");
         }
 
         [Fact]

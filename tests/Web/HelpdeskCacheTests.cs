@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GARTATRO;
 using GARTATRO.Controllers;
@@ -15,19 +13,13 @@ namespace Tests.Web
     {
         public HelpdeskCacheTests()
         {
-            string file = Path.Combine(Path.GetTempPath(), "hdcache-" + Guid.NewGuid().ToString("N") + ".sdf");
-            CacheController.SetCacheItem(CacheItem.IsSqlServer, false);
-            CacheController.SetCacheItem(CacheItem.ConnectionString, "Data Source=" + file);
-            foreach (string sql in new[]
-            {
+            WebDb.Fresh(
                 "CREATE TABLE htblagents (agentid INTEGER PRIMARY KEY AUTOINCREMENT, userid INT, active BIT)",
                 "CREATE TABLE htblteams (teamid INTEGER PRIMARY KEY AUTOINCREMENT, teamname TEXT)",
                 "CREATE TABLE htblagentteam (agentid INT, teamid INT, webroleid INT)",
                 "INSERT INTO htblagents (userid, active) VALUES (1, 1), (2, 1)",
                 "INSERT INTO htblteams (teamname) VALUES ('Desk'), ('Field')",
-                "INSERT INTO htblagentteam (agentid, teamid, webroleid) VALUES (1, 1, 1), (1, 1, 2), (2, 1, 1), (2, 2, 1), (9, 2, 2)"
-            })
-                DB.ExecuteNonQuery(sql);
+                "INSERT INTO htblagentteam (agentid, teamid, webroleid) VALUES (1, 1, 1), (1, 1, 2), (2, 1, 1), (2, 2, 1), (9, 2, 2)");
         }
 
         [Fact]
