@@ -326,28 +326,12 @@ namespace Ralvorix.Service.DL.Infrastructure
         /// </summary>
         public DataTable ExecuteDataset(IDbConnection sqlConn, string commandText, params IDbDataParameter[] parameterValues)
         {
-            using (DbDataAdapter da = NewDbDataAdapter())
-            {
-                da.SelectCommand = this.NewDbCommand(commandText, sqlConn);
-                da.SelectCommand.CommandTimeout = IsSqlServer ? DEFAULT_SQL_TIME_OUT : 0;
-                foreach (IDbDataParameter param in parameterValues)
-                    this.AddParameterWithValue(da.SelectCommand, param.ParameterName, param.Value);
-                DataTable ds = new DataTable();
-                try
-                {
-                    da.Fill(ds);
-                }
-                catch (Exception ex)
-                {
-                    Logger.Error(commandText, ex);
-                }
-                return ds;
-            }
+            return this.ExecuteDataset(sqlConn, (DbTransaction)null, commandText, parameterValues);
         }
 
         /// <summary>
-        /// As the overload without a transaction, with the command enlisted in the caller's
-        /// transaction.
+        /// The work of the overload above, with the command enlisted in the caller's transaction
+        /// (none when it is null).
         /// </summary>
         public DataTable ExecuteDataset(IDbConnection sqlConn, DbTransaction transaction, string commandText, params IDbDataParameter[] parameterValues)
         {
