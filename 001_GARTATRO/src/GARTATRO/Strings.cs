@@ -3,20 +3,9 @@ using Ralvorix.Service.Utilities.Strings;
 
 namespace GARTATRO
 {
-    /// <summary>The web console's string helpers: the library's MyStrings (Left, Mid) and the ones the pages add.</summary>
+    /// <summary>The web console's string helpers: the library's MyStrings (Left, Mid, Right, Trim, …) and the ones the pages add.</summary>
     public class Strings : MyStrings
     {
-        public static string Right(string text, int length)
-        {
-            text = text ?? string.Empty;
-            return text.Length <= length ? text : text.Substring(text.Length - length);
-        }
-
-        public static string Trim(string text)
-        {
-            return text == null ? string.Empty : text.Trim();
-        }
-
         /// <summary>A path stored as "/images/x.png" is made relative to the site ("images/x.png").</summary>
         public static string StripLeftSlash(string path)
         {
