@@ -15,6 +15,8 @@ namespace Tests.Web
         private class Accounts : IWindowsCredentialCheck
         {
             public bool IsValid(string domain, string username, string password) => password == "right";
+            public System.Collections.Generic.List<string> GetGroups(string domain, string username) =>
+                new System.Collections.Generic.List<string> { domain + "\\Helpdesk" };
         }
 
         public CoreRulesTests()
@@ -26,7 +28,7 @@ namespace Tests.Web
                 "CREATE TABLE tsysWebTabs (TabID INTEGER PRIMARY KEY AUTOINCREMENT, TabName TEXT, PageID INT, TemplateID INT, Sortorder INT, GlobalTabs BIT, Helpdesk BIT)",
                 "CREATE TABLE tsysPermissions (PermissionID INTEGER PRIMARY KEY, Name TEXT)",
                 "CREATE TABLE tsysRolePermissions (RoleID INT, PermissionID INT)",
-                "CREATE TABLE tsysconfig (Licensekey TEXT, AgentsTrialMode INT)",
+                "CREATE TABLE tsysconfig (Licensekey TEXT, AgentsTrialMode INT, WebsiteAccess TEXT COLLATE NOCASE)",
                 "INSERT INTO htblusers (name, username, userdomain, roleid, language) VALUES ('Ann', 'ann', 'LAB', 2, 1)",
                 "INSERT INTO htblagents (userid, active) VALUES (1, 0)",
                 "INSERT INTO tsysPermissions (PermissionID, Name) VALUES (1, 'EditConfiguration'), (2, 'EditReports')",
@@ -59,6 +61,29 @@ namespace Tests.Web
             Assert.Throws<CustomException>(() => new WebUser("LAB", "ann", "wrong"));
             WebUser.CredentialCheck = null;
             Assert.Throws<CustomException>(() => new WebUser("LAB", "ann", "right"));
+        }
+
+        [Fact]
+        public void WebsiteAccessLetsInOnlyItsGroups()
+        {
+            var user = new WebUser("LAB", "ann", "right");
+            user.CheckUserWebsiteAccess();
+
+            DB.ExecuteNonQuery("UPDATE tsysconfig SET WebsiteAccess = 'LAB\\Admins, lab\\helpdesk'");
+            user.CheckUserWebsiteAccess();
+
+            DB.ExecuteNonQuery("UPDATE tsysconfig SET WebsiteAccess = 'LAB\\Admins'");
+            Assert.Equal(WebUser.NoWebsiteAccess, Assert.Throws<CustomException>(() => user.CheckUserWebsiteAccess()).Message);
+        }
+
+        [Fact]
+        public void ChecksumIsTheAdler32OfTheValueAndAssetIdThePartAfterTheLastBackslash()
+        {
+            Assert.True(General.ValidChecksum("38600999", "abc"));
+            Assert.False(General.ValidChecksum("38600998", "abc"));
+            Assert.False(General.ValidChecksum(null, "abc"));
+            Assert.Equal("PC1", General.GetAssetID("DOMAIN\\PC1"));
+            Assert.Equal("PC1", General.GetAssetID("PC1"));
         }
 
         [Fact]

@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Web;
+using ComponentAce.Compression.Libs.zlib;
+using GARTATRO.Exceptions;
 
 namespace GARTATRO
 {
@@ -68,6 +71,28 @@ namespace GARTATRO
         public static string PathCombine(params string[] parts)
         {
             return Path.Combine(parts);
+        }
+
+        /// <summary>
+        /// True when checksum is the Adler-32 (start value 1) of the value's UTF-8 bytes, written in
+        /// decimal: the pages send it as chksm with the values a form posts.
+        /// </summary>
+        public static bool ValidChecksum(string checksum, string value)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(value ?? "");
+            return checksum == new Adler32().adler32(1, bytes, 0, bytes.Length).ToString();
+        }
+
+        /// <summary>The part of an asset name, AssetUnique, ticket or e-mail value after its last backslash; the whole value when it has none.</summary>
+        public static string GetAssetID(string value)
+        {
+            return value == null ? null : value.Substring(value.LastIndexOf('\\') + 1);
+        }
+
+        /// <summary>Refuses the page to a signed-in user who is in none of the Windows groups of tsysConfig.WebsiteAccess.</summary>
+        public static void CheckWebsiteAccess()
+        {
+            User.Current().CheckUserWebsiteAccess();
         }
 
         /// <summary>Deletes a folder with everything in it.</summary>

@@ -4,5 +4,6 @@ namespace GARTATRO.Models
     public class State
     {
         public int StateID { get; set; }
+        public string Name { get; set; }
     }
 }

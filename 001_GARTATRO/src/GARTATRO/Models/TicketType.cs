@@ -4,5 +4,6 @@ namespace GARTATRO.Models
     public class TicketType
     {
         public int TicketTypeID { get; set; }
+        public string Name { get; set; }
     }
 }

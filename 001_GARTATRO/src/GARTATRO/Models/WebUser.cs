@@ -12,6 +12,9 @@ namespace GARTATRO.Models
     public interface IWindowsCredentialCheck
     {
         bool IsValid(string domain, string username, string password);
+
+        /// <summary>The Windows groups of an account.</summary>
+        List<string> GetGroups(string domain, string username);
     }
 
     /// <summary>
@@ -43,6 +46,8 @@ namespace GARTATRO.Models
         public string DateTimeFormat => DateFormat + " HH:mm";
         public Hashtable SessionObjects { get; } = new Hashtable();
         public WebUserCache Cache { get; }
+        /// <summary>The account's Windows groups (DOMAIN\Group), as the sign-in check gives them.</summary>
+        public List<string> WindowsGroups { get; private set; } = new List<string>();
 
         /// <summary>The user of the current request: its Windows identity, or '..\Unauthenticated'.</summary>
         public WebUser()
@@ -67,6 +72,7 @@ namespace GARTATRO.Models
             {
                 throw new CustomException(BadCredentials);
             }
+            WindowsGroups = CredentialCheck.GetGroups(domain, username);
             SetAccount(domain, username, true);
         }
 
@@ -153,6 +159,26 @@ namespace GARTATRO.Models
         {
             return _rights.Contains(permission);
         }
+
+        /// <summary>
+        /// tsysConfig.WebsiteAccess holds the comma list of Windows groups allowed to use the site: empty
+        /// lets every signed-in user in, otherwise a user in none of them is refused.
+        /// </summary>
+        public void CheckUserWebsiteAccess()
+        {
+            string access = Utils.FixDbNull<string>(DB.ExecuteScalar("SELECT TOP 1 WebsiteAccess FROM tsysConfig"));
+            if (string.IsNullOrWhiteSpace(access))
+                return;
+            foreach (string group in access.Split(','))
+            {
+                if (WindowsGroups.Exists(g => string.Equals(g, group.Trim(), StringComparison.OrdinalIgnoreCase)))
+                    return;
+            }
+            throw new CustomException(NoWebsiteAccess);
+        }
+
+        /// <summary>The refusal of a user outside the groups of tsysConfig.WebsiteAccess.</summary>
+        public const string NoWebsiteAccess = "You do not have access to this website.";
 
         /// <summary>Sends a user without the permission back to the home page.</summary>
         public void CheckRoleRedirect(Permission permission)
