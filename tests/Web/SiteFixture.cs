@@ -66,6 +66,31 @@ namespace Tests.Web
             return client.PostAsync(BaseUrl + "login.aspx", new FormUrlEncodedContent(fields)).Result;
         }
 
+        /// <summary>
+        /// A new client signed in as the site's first user, made administrator under the agent trial (the licence
+        /// is read at start, so the first call restarts the site with the trial on).
+        /// </summary>
+        public HttpClient Administrator()
+        {
+            lock (this)
+            {
+                if (!adminMade)
+                {
+                    Stop();
+                    Scalar("UPDATE tsysconfig SET AgentsTrialMode = 1");
+                    AddAccount("LAB\\admin", "admin-pw");
+                    Start();
+                    adminMade = true;
+                }
+            }
+            var client = NewClient();
+            if (SignIn(client, "LAB", "admin", "admin-pw").StatusCode != HttpStatusCode.Found)
+                throw new InvalidOperationException("The administrator's sign-in was refused.");
+            return client;
+        }
+
+        bool adminMade;
+
         public HttpClient NewClient() =>
             new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }) { Timeout = TimeSpan.FromMinutes(2) };
 
