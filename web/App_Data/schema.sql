@@ -82,3 +82,45 @@ INSERT INTO htblbusinesshours VALUES ('1900-01-01 08:00:00', '1900-01-01 17:00:0
   '1900-01-01 08:00:00', '1900-01-01 17:00:00', '1900-01-01 08:00:00', '1900-01-01 17:00:00',
   '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00',
   0, 0, 0, 0, 0, 1, 1);
+
+-- Help desk ticket content (issue 15): ticket types, states, priorities, sources, custom fields,
+-- templates and their categories. Start-up caches the first eight.
+ALTER TABLE htblsetup ADD COLUMN defaulttickettype INTEGER DEFAULT 1;
+ALTER TABLE htblsetup ADD COLUMN defaultpriority INTEGER DEFAULT 2;
+ALTER TABLE htblsetup ADD COLUMN defaultsourceid INTEGER DEFAULT 1;
+CREATE TABLE htbltickettypes (tickettypeid INTEGER PRIMARY KEY, typename TEXT COLLATE NOCASE,
+  icon TEXT COLLATE NOCASE, agentid INTEGER, notetype INTEGER, initialdescription INTEGER,
+  ignoredefaultstate BIT DEFAULT 0, extraticketoptions INTEGER DEFAULT 0, timeworked BIT DEFAULT 0,
+  addccusers BIT DEFAULT 0, initialpriority BIT DEFAULT 0, enabled BIT DEFAULT 1, replacementid INTEGER);
+INSERT INTO htbltickettypes (tickettypeid, typename, icon, agentid, notetype, initialdescription)
+  VALUES (1, 'Incident', 'incident.png', 0, 1, 0);
+CREATE TABLE htblticketstates (ticketstateid INTEGER PRIMARY KEY, statename TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE, trackaswork BIT DEFAULT 0,
+  sortorder INTEGER, "default" BIT DEFAULT 0, clientreplies BIT DEFAULT 0, taskstate BIT DEFAULT 0,
+  replacementid INTEGER);
+INSERT INTO htblticketstates (ticketstateid, statename, color, description, sortorder, "default")
+  VALUES (1, 'Closed', '#808080', 'The ticket is closed.', 1, 0),
+  (2, 'Open', '#2a9d2a', 'The ticket is open.', 2, 1);
+CREATE TABLE htblpriorities (priority INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, sortorder INTEGER);
+INSERT INTO htblpriorities (priority, name, color, sortorder)
+  VALUES (1, 'Low', '#7fbf7f', 1), (2, 'Medium', '#e0c040', 2), (3, 'High', '#e05050', 3);
+CREATE TABLE htblsource (sourceid INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE,
+  icon TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE);
+INSERT INTO htblsource (sourceid, name, icon, description) VALUES (1, 'Email', 'email.png', 'Tickets sent by e-mail.');
+CREATE TABLE htblcustomfields (fieldid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  type INTEGER, labeltext TEXT COLLATE NOCASE, editable BIT DEFAULT 1, showinoverview BIT DEFAULT 0,
+  showinsummary BIT DEFAULT 1);
+CREATE TABLE htblcustomfieldvalues (fieldvalueid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
+  value TEXT COLLATE NOCASE, color TEXT COLLATE NOCASE, color2 TEXT COLLATE NOCASE);
+CREATE TABLE tsysCustomFieldTypes (typeid INTEGER PRIMARY KEY, typename TEXT COLLATE NOCASE);
+INSERT INTO tsysCustomFieldTypes (typeid, typename)
+  VALUES (1, 'Textbox'), (4, 'Combobox'), (5, 'Listbox'), (10, 'Combobox with colors'), (12, 'Radio buttons');
+CREATE TABLE htbltickettypecustomfield (tickettypecustomfieldid INTEGER PRIMARY KEY AUTOINCREMENT,
+  tickettypeid INTEGER, fieldid INTEGER, orderindex INTEGER, agentonly BIT DEFAULT 0,
+  requiredoncreation BIT DEFAULT 0, requiredonclosing BIT DEFAULT 0, linked BIT DEFAULT 0,
+  collapsed BIT DEFAULT 0);
+CREATE TABLE htbltemplatecategories (categoryid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+INSERT INTO htbltemplatecategories (name) VALUES ('General');
+CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, categoryid INTEGER);

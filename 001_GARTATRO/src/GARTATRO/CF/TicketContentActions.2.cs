@@ -10,6 +10,7 @@ namespace GARTATRO.CF
     using GARTATRO.WS.Exclude;
     using GARTATRO.Controllers;
     using GARTATRO.Exceptions;
+    using ag.O.Extensions;
 
     public static partial class TicketContentActions
     {

@@ -9,6 +9,7 @@ using Newtonsoft;
 using Newtonsoft.Json.Linq;
 using GARTATRO.Controllers;
 using ag.O;
+using ag.O.Extensions;
 using GARTATRO.Models;
 
 namespace GARTATRO.CF

@@ -1,7 +1,4 @@
-using GemBox.Spreadsheet;
 using HtmlAgilityPack;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
 using GARTATRO.Controllers;
 using GARTATRO.Exceptions;
 using GARTATRO.Models;

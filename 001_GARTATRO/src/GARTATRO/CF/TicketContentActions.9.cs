@@ -9,7 +9,6 @@ using System.Web;
 using GARTATRO.Exceptions;
 using GARTATRO.Enums;
 using Newtonsoft.Json;
-using GARTATRO.Exceptions.ExceptionControllers;
 using GARTATRO.Models;
 
 namespace GARTATRO.CF

@@ -7,13 +7,10 @@ using System.Web;
 using System.Web.UI;
 using ActiveQueryBuilder.Web.Server;
 using HtmlAgilityPack;
-using GARTATRO.BLL;
 using GARTATRO.Controllers;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;
-using GARTATRO.HC.Other;
 using GARTATRO.Models;
-using GARTATRO.UserControls.HC.Pages;
 using GARTATRO.WS.Exclude;
 
 namespace GARTATRO.CF

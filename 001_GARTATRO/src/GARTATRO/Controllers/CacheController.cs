@@ -74,6 +74,27 @@ namespace GARTATRO.Controllers
                 case CacheItem.KBCategory:
                     SetCacheItem(CacheItem.KBCategory, KBCategoryController.LoadKbCategories());
                     break;
+                case CacheItem.TicketType:
+                    SetCacheItem(CacheItem.TicketType, TicketTypeController.LoadTicketTypes());
+                    break;
+                case CacheItem.TicketState:
+                    SetCacheItem(CacheItem.TicketState, StateController.LoadStates());
+                    break;
+                case CacheItem.Priority:
+                    SetCacheItem(CacheItem.Priority, PriorityController.LoadPriorities());
+                    break;
+                case CacheItem.HDSource:
+                    SetCacheItem(CacheItem.HDSource, HDSourceController.LoadSources());
+                    break;
+                case CacheItem.HDCustomField:
+                    SetCacheItem(CacheItem.HDCustomField, HDCustomFieldController.LoadCustomFields());
+                    break;
+                case CacheItem.Template:
+                    SetCacheItem(CacheItem.Template, TemplateController.LoadTemplates());
+                    break;
+                case CacheItem.TemplateCategory:
+                    SetCacheItem(CacheItem.TemplateCategory, TemplateCategoryController.LoadTemplateCategories());
+                    break;
             }
         }
     }

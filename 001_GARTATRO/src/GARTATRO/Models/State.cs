@@ -5,5 +5,13 @@ namespace GARTATRO.Models
     {
         public int StateID { get; set; }
         public string Name { get; set; }
+        public bool IsDefault { get; set; }
+        /// <summary>The state shown to users instead of this one (htblticketstates.replacementid); 0 for none.</summary>
+        public int ReplacementID { get; set; }
+
+        public State Clone()
+        {
+            return (State)MemberwiseClone();
+        }
     }
 }

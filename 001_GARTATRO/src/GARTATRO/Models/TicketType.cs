@@ -5,5 +5,7 @@ namespace GARTATRO.Models
     {
         public int TicketTypeID { get; set; }
         public string Name { get; set; }
+        /// <summary>The type shown to users instead of this one (htbltickettypes.replacementid); 0 for none.</summary>
+        public int ReplacementID { get; set; }
     }
 }
