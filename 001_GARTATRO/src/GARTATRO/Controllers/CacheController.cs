@@ -95,6 +95,9 @@ namespace GARTATRO.Controllers
                 case CacheItem.TemplateCategory:
                     SetCacheItem(CacheItem.TemplateCategory, TemplateCategoryController.LoadTemplateCategories());
                     break;
+                case CacheItem.EmailTemplate:
+                    SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
+                    break;
             }
         }
     }

@@ -11,7 +11,7 @@ namespace GARTATRO.WS.Exclude
         public string ErrorType { get; set; }
         public string Action { get; set; }
         public List<string[]> AddedRows { get; } = new List<string[]>();
-        public Dictionary<string, object> ReturnValues { get; } = new Dictionary<string, object>();
+        public Dictionary<string, object> ReturnValues { get; set; } = new Dictionary<string, object>();
         public object ReturnValue { get; set; }
 
         public string GetJson()
