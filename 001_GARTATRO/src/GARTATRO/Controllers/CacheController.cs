@@ -98,6 +98,9 @@ namespace GARTATRO.Controllers
                 case CacheItem.EmailTemplate:
                     SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
                     break;
+                case CacheItem.AutomaticClosingRule:
+                    SetCacheItem(CacheItem.AutomaticClosingRule, AutomaticClosingRuleController.GetAutomaticClosingRules());
+                    break;
             }
         }
     }
