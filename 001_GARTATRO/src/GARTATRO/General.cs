@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net.Sockets;
 using System.Reflection;
@@ -93,6 +94,39 @@ namespace GARTATRO
         public static void CheckWebsiteAccess()
         {
             User.Current().CheckUserWebsiteAccess();
+        }
+
+        /// <summary>
+        /// The date a form posts, ready to save: read in the signed-in user's date format (optionally with
+        /// a time), else in an invariant form ("yyyy-MM-dd"); DBNull.Value when it is no date. keepTime
+        /// false keeps only the day.
+        /// </summary>
+        public static object GetSaveDate(string value, bool keepTime = true)
+        {
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                return DBNull.Value;
+            }
+
+            string format;
+            try
+            {
+                format = User.Current().DateFormat;
+            }
+            catch (LoggedOutException)
+            {
+                format = "M/d/yyyy";
+            }
+
+            DateTime date;
+            string text = value.Trim();
+            if (!DateTime.TryParseExact(text, new[] { format, format + " HH:mm", format + " HH:mm:ss" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out date)
+                && !DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+            {
+                return DBNull.Value;
+            }
+
+            return keepTime ? date : date.Date;
         }
 
         /// <summary>Deletes a folder with everything in it.</summary>

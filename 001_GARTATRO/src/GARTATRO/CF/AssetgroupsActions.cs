@@ -18,7 +18,6 @@ using GARTATRO.WS.Exclude;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;
 using Newtonsoft.Json;
-using GARTATRO.UserManagement;
 using Lucene.Net.Util;
 
 
@@ -863,7 +862,7 @@ namespace GARTATRO.CF
             DB.ExecuteNonQuery("DELETE FROM tblAssetGroups WHERE AssetGroupID=@AssetGroupID", DB.NewDBParameter("@AssetGroupID", groupID));
 
             GARTATRO.Controllers.UpdateController.Update(UpdateItem.AssetGroups);
-            GARTATRO.Controllers.LoggingController.InsertLogItem(3, LogOutput, GARTATRO.UserManagement.User.Current());
+            GARTATRO.Controllers.LoggingController.InsertLogItem(3, LogOutput, User.Current());
         }
 
         private static void EditGroupName()
@@ -920,7 +919,7 @@ namespace GARTATRO.CF
             bool dynamic = (curContext.Request["action"].ToLower()=="adddynamicgroup");
             string userAgent = HttpContext.Current.Request.UserAgent ?? "";
             
-            if (groupname != "" && ((userAgent.Contains("Trident/6.0") && GARTATRO.UserManagement.User.Current().IsAuthenticated) || General.ValidChecksum(curContext.Request["chksm"], groupname)))
+            if (groupname != "" && ((userAgent.Contains("Trident/6.0") && User.Current().IsAuthenticated) || General.ValidChecksum(curContext.Request["chksm"], groupname)))
             {
                 try
                 {
@@ -964,7 +963,7 @@ namespace GARTATRO.CF
                         }
 
                         retObject.AddedRows.Add(addedRow);
-                        GARTATRO.Controllers.LoggingController.InsertLogItem(2, LogOutput, GARTATRO.UserManagement.User.Current());
+                        GARTATRO.Controllers.LoggingController.InsertLogItem(2, LogOutput, User.Current());
                     }
                 }
                 catch (SqlException ex)

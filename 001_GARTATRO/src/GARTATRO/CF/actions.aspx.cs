@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using GARTATRO;
 using GARTATRO.WS;
+using Exclude = GARTATRO.WS.Exclude;
 using GARTATRO.Enums;
 using GARTATRO.Controllers;
 using System.Web.UI.HtmlControls;
