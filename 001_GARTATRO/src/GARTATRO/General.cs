@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Sockets;
@@ -127,6 +128,57 @@ namespace GARTATRO
             }
 
             return keepTime ? date : date.Date;
+        }
+
+        /// <summary>
+        /// The rows of an uploaded CSV file, its fields split at commas or semicolons ("..." quotes a field,
+        /// "" inside it is a quote); empty lines are skipped, a header row is kept. maxRows -1 reads all.
+        /// </summary>
+        public static List<string[]> ParseCSV(Stream stream, int maxRows)
+        {
+            var rows = new List<string[]>();
+            using (var reader = new StreamReader(stream, Encoding.UTF8, true, 4096, true))
+            {
+                string line;
+                while ((maxRows < 0 || rows.Count < maxRows) && (line = reader.ReadLine()) != null)
+                {
+                    if (line.Trim().Length == 0)
+                    {
+                        continue;
+                    }
+
+                    var fields = new List<string>();
+                    var field = new StringBuilder();
+                    bool quoted = false;
+                    for (int i = 0; i < line.Length; i++)
+                    {
+                        char c = line[i];
+                        if (c == '"' && quoted && i + 1 < line.Length && line[i + 1] == '"')
+                        {
+                            field.Append('"');
+                            i++;
+                        }
+                        else if (c == '"')
+                        {
+                            quoted = !quoted;
+                        }
+                        else if (!quoted && (c == ',' || c == ';'))
+                        {
+                            fields.Add(field.ToString());
+                            field.Clear();
+                        }
+                        else
+                        {
+                            field.Append(c);
+                        }
+                    }
+
+                    fields.Add(field.ToString());
+                    rows.Add(fields.ToArray());
+                }
+            }
+
+            return rows;
         }
 
         /// <summary>Deletes a folder with everything in it.</summary>
