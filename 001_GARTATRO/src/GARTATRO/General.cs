@@ -29,6 +29,16 @@ namespace GARTATRO
         }
 
         /// <summary>
+        /// The extensions, lower case with their dot, of the files users may attach or upload
+        /// (template attachments, licence documents): documents, images, archives and mail.
+        /// </summary>
+        public static readonly string[] AllowedExtensions =
+        {
+            ".txt", ".csv", ".log", ".xml", ".pdf", ".rtf", ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".odt", ".ods", ".odp",
+            ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".tif", ".tiff", ".zip", ".7z", ".rar", ".msg", ".eml", ".ics", ".vcf"
+        };
+
+        /// <summary>
         /// A report saved in the report editor, named "web50rep" and a GUID (EditReportActions); the
         /// other web50 objects come with the product and are read-only.
         /// </summary>

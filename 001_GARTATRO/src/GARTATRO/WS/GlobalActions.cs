@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Web;
 using GARTATRO.Enums;
 
 namespace GARTATRO.WS
@@ -28,15 +29,19 @@ namespace GARTATRO.WS
         {
         }
 
+        private const string DraggedImage = "cid:[draggedimg]@";
+
         private static readonly Regex EmbeddedImage = new Regex("src=\"data:image/([a-z+.-]+);base64,([^\"]*)\"", RegexOptions.IgnoreCase);
 
         private static readonly Regex StoredTemplateImage = new Regex("src=\"[^\"]*HelpdeskEmailActions\\.aspx\\?action=getemailtemplateattachment&(?:amp;)?fileuid=([^&\"]*)[^\"]*\"", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Takes the images dragged into a text (data URIs in an img's src) out of it: each src
-        /// becomes a placeholder, and the placeholder's image bytes come back, for
-        /// SaveTextAttachments to store. An e-mail template's images already stored (shown
-        /// through getemailtemplateattachment) go back to the cid: they are sent under.
+        /// becomes "cid:[draggedimg]@name", and the name's image bytes come back for
+        /// SaveTextAttachments to store. A ticket template keeps its images itself, as the files
+        /// "_id_name" of helpdesk/templatefiles (where the template editor shows them from), so its
+        /// callers need not store them. Images already stored and shown through their page's URL
+        /// go back to the src they are stored under.
         /// </summary>
         public static Dictionary<string, byte[]> ParseNonNoteImages(ref string text, TextType type, int id)
         {
@@ -46,12 +51,20 @@ namespace GARTATRO.WS
 
             text = EmbeddedImage.Replace(text, m =>
             {
-                string key = "dragged:" + Guid.NewGuid().ToString("N") + "." + m.Groups[1].Value.ToLowerInvariant();
-                images.Add(key, Convert.FromBase64String(m.Groups[2].Value));
-                return "src=\"" + key + "\"";
+                string name = Guid.NewGuid().ToString("N") + "." + m.Groups[1].Value.ToLowerInvariant();
+                images.Add(DraggedImage + name, Convert.FromBase64String(m.Groups[2].Value));
+                return "src=\"" + DraggedImage + name + "\"";
             });
 
-            if (type == TextType.EmailTemplate)
+            if (type == TextType.Template)
+            {
+                string folder = FolderMethods.GetPath(LSFolder.HelpdeskTemplateFiles);
+                Directory.CreateDirectory(folder);
+                foreach (KeyValuePair<string, byte[]> image in images)
+                    File.WriteAllBytes(folder + "_" + id + "_" + image.Key.Substring(DraggedImage.Length), image.Value);
+                text = text.Replace("src=\"" + General.PathPrefix() + "helpdesk/templatefiles/_" + id + "_", "src=\"" + DraggedImage);
+            }
+            else if (type == TextType.EmailTemplate)
             {
                 text = StoredTemplateImage.Replace(text, m =>
                 {
@@ -66,38 +79,67 @@ namespace GARTATRO.WS
         }
 
         /// <summary>
-        /// Stores a text's dragged images and gives each placeholder the src that replaces it. An
-        /// e-mail template's images become files of the help desk files folder (htblfiles),
-        /// attached to the template (htblemailtemplatesattachements) and named by cid:, as mails
-        /// carry them; other texts keep their images inline.
+        /// Stores a text's attachments and gives each dragged image's placeholder the src that
+        /// replaces it. An e-mail template's images become files of the help desk files folder
+        /// (htblfiles), attached to the template (htblemailtemplatesattachements) and named by cid:,
+        /// as mails carry them; other texts keep their dragged images inline. A ticket template's
+        /// uploaded files and the form's inline attachments ("inlineattachment1"..., named by
+        /// "inlineattachmentname1"...) are saved as "id_name" in helpdesk/templatefiles.
         /// </summary>
         public static Dictionary<string, string> SaveTextAttachments(TextType type, Dictionary<TextAttachments, object> attachments, int id)
         {
             var replacements = new Dictionary<string, string>();
-            object dragged;
-            if (!attachments.TryGetValue(TextAttachments.Dragged, out dragged) || dragged == null)
-                return replacements;
+            object value;
 
-            foreach (KeyValuePair<string, byte[]> image in (Dictionary<string, byte[]>)dragged)
+            if (attachments.TryGetValue(TextAttachments.Dragged, out value) && value != null)
             {
-                string extension = Path.GetExtension(image.Key);
-                if (type != TextType.EmailTemplate)
+                foreach (KeyValuePair<string, byte[]> image in (Dictionary<string, byte[]>)value)
                 {
-                    replacements.Add(image.Key, "data:image/" + extension.TrimStart('.') + ";base64," + Convert.ToBase64String(image.Value));
-                    continue;
+                    string name = image.Key.Substring(DraggedImage.Length);
+                    if (type != TextType.EmailTemplate)
+                    {
+                        replacements.Add(image.Key, "data:image/" + Path.GetExtension(name).TrimStart('.') + ";base64," + Convert.ToBase64String(image.Value));
+                        continue;
+                    }
+
+                    string folder = FolderMethods.GetPath(LSFolder.HelpdeskFiles);
+                    Directory.CreateDirectory(folder);
+                    File.WriteAllBytes(folder + name, image.Value);
+
+                    int fileid;
+                    DB.ExecuteInsert("INSERT INTO htblfiles (uid) VALUES (@uid)", out fileid, DB.NewDBParameter("@uid", name));
+                    string contentid = Guid.NewGuid().ToString("N");
+                    DB.ExecuteNonQuery("INSERT INTO htblemailtemplatesattachements (templateid, fileid, filename, contentid) VALUES (@templateid, @fileid, @filename, @contentid)",
+                        DB.NewDBParameter("@templateid", id), DB.NewDBParameter("@fileid", fileid), DB.NewDBParameter("@filename", "image" + Path.GetExtension(name)), DB.NewDBParameter("@contentid", contentid));
+                    replacements.Add(image.Key, "cid:" + contentid);
                 }
+            }
 
-                string uid = Guid.NewGuid().ToString("N") + extension;
-                string folder = FolderMethods.GetPath(LSFolder.HelpdeskFiles);
-                Directory.CreateDirectory(folder);
-                File.WriteAllBytes(folder + uid, image.Value);
+            string templateFolder = FolderMethods.GetPath(LSFolder.HelpdeskTemplateFiles);
+            if (attachments.TryGetValue(TextAttachments.FileCollection, out value) && value != null)
+            {
+                var files = (HttpFileCollection)value;
+                for (int i = 0; i < files.Count; i++)
+                {
+                    if (files[i].FileName == "")
+                        continue;
+                    Directory.CreateDirectory(templateFolder);
+                    files[i].SaveAs(templateFolder + id + "_" + Path.GetFileName(files[i].FileName.Replace('\\', '/')));
+                }
+            }
 
-                int fileid;
-                DB.ExecuteInsert("INSERT INTO htblfiles (uid) VALUES (@uid)", out fileid, DB.NewDBParameter("@uid", uid));
-                string contentid = Guid.NewGuid().ToString("N");
-                DB.ExecuteNonQuery("INSERT INTO htblemailtemplatesattachements (templateid, fileid, filename, contentid) VALUES (@templateid, @fileid, @filename, @contentid)",
-                    DB.NewDBParameter("@templateid", id), DB.NewDBParameter("@fileid", fileid), DB.NewDBParameter("@filename", "image" + extension), DB.NewDBParameter("@contentid", contentid));
-                replacements.Add(image.Key, "cid:" + contentid);
+            if (attachments.TryGetValue(TextAttachments.Inline, out value) && value != null)
+            {
+                HttpRequest request = HttpContext.Current.Request;
+                for (int i = 1; i <= (int)value; i++)
+                {
+                    string data = request["inlineattachment" + i] ?? "";
+                    int base64 = data.IndexOf("base64,");
+                    if (base64 < 0)
+                        continue;
+                    Directory.CreateDirectory(templateFolder);
+                    File.WriteAllBytes(templateFolder + id + "_" + Path.GetFileName(request["inlineattachmentname" + i]), Convert.FromBase64String(data.Substring(base64 + 7)));
+                }
             }
 
             return replacements;
