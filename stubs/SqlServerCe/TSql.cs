@@ -47,6 +47,7 @@ namespace System.Data.SqlServerCe
             text = Regex.Replace(text, @"@@IDENTITY\b", "last_insert_rowid()", I);
             text = Regex.Replace(text, @"\bOFFSET\s+(\S+)\s+ROWS\s+FETCH\s+(?:NEXT|FIRST)\s+(\S+)\s+ROWS\s+ONLY", "LIMIT $2 OFFSET $1", I);
             text = Limit(text);
+            text = NestedJoins(text);
 
             return Regex.Replace(text, "\u0001(\\d+)\u0002", m => literals[int.Parse(m.Groups[1].Value)]);
         }
@@ -69,6 +70,56 @@ namespace System.Data.SqlServerCe
                 text = text.Insert(end, " LIMIT " + m.Groups[1].Value + " ");
             }
             return text;
+        }
+
+        private static readonly Regex JoinToken = new Regex(@"\(|\)|\bJOIN\b|\bON\b|\b(?:WHERE|GROUP|ORDER|HAVING|UNION)\b", I);
+
+        /// <summary>
+        /// T-SQL nests a join by naming its ON after the inner join's ON (A JOIN B JOIN C ON c1 ON c2);
+        /// SQLite needs the inner join in parentheses: A JOIN (B JOIN C ON c1) ON c2.
+        /// </summary>
+        private static string NestedJoins(string text)
+        {
+            var inserts = new List<KeyValuePair<int, string>>();
+            var levels = new Stack<Stack<int[]>>();
+            levels.Push(new Stack<int[]>());
+            foreach (Match m in JoinToken.Matches(text))
+            {
+                string token = m.Value.ToUpperInvariant();
+                Stack<int[]> joins = levels.Peek();
+                if (token == "(")
+                    levels.Push(new Stack<int[]>());
+                else if (token == ")")
+                {
+                    if (levels.Count > 1) levels.Pop();
+                }
+                else if (token == "JOIN" && !Regex.IsMatch(text.Substring(0, m.Index), @"\bCROSS\s+$", I))
+                {
+                    // A join whose ON has not come yet when the next JOIN comes holds that join.
+                    if (joins.Count > 0 && joins.Peek()[1] == 0)
+                    {
+                        joins.Peek()[1] = 1;
+                        inserts.Add(new KeyValuePair<int, string>(joins.Peek()[0], "("));
+                    }
+                    joins.Push(new[] { m.Index + m.Length, 0 });
+                }
+                else if (token == "ON")
+                {
+                    if (joins.Count > 0)
+                    {
+                        if (joins.Peek()[1] == 1)
+                            inserts.Add(new KeyValuePair<int, string>(m.Index, ") "));
+                        joins.Pop();
+                    }
+                }
+                else
+                    joins.Clear();
+            }
+            inserts.Sort((a, b) => b.Key.CompareTo(a.Key));
+            var result = new StringBuilder(text);
+            foreach (var insert in inserts)
+                result.Insert(insert.Key, insert.Value);
+            return result.ToString();
         }
 
         /// <summary>

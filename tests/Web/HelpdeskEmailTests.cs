@@ -99,6 +99,8 @@ namespace Tests.Web
             string file = (string)site.Scalar("SELECT uid FROM htblfiles f JOIN htblemailtemplatesattachements a ON a.fileid = f.fileid WHERE a.templateid = " + id);
             Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, File.ReadAllBytes(Path.Combine(site.Site, "helpdesk", "files", file)));
             Assert.Contains("Welcome", Page().Split(new[] { "tbltemplates_wrapper" }, StringSplitOptions.None)[1]);
+            Assert.Equal("3", Row(Act("action", "prioritynotused", "stateid", "2", "typeid", "1", "art", "1"), 0));
+            Assert.Equal("Incident", Row(Act("action", "typesnotinstate", "stateid", "2", "art", "1"), 1));
 
             var changed = Act("action", "changetemplatetext", "id", id.ToString(), "name", "Welcome back", "autoreplyoptions", "2", "showntypes", "1",
                 "shownstates", "1,2", "shownpriorities", "3", "templatetext", "Hi", "chksm", Checksum("Welcome back"));
