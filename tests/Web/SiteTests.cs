@@ -39,6 +39,24 @@ namespace Tests.Web
             Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers WHERE username = 'alice'")));
             Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblagents")));
         }
+
+        [Fact]
+        public void PagesCastTheApplicationToASPGlobalAsax()
+        {
+            site.AddAccount("WORKGROUP\\carol", "c4rol");
+            using (var client = site.NewClient())
+            {
+                var unsigned = client.GetAsync(site.BaseUrl + "helpdesk/refreshcache.aspx").Result;
+                Assert.Equal(HttpStatusCode.Found, unsigned.StatusCode);
+                Assert.EndsWith("login.aspx", unsigned.Headers.Location.ToString());
+
+                Assert.Equal(HttpStatusCode.Found, site.SignIn(client, "WORKGROUP", "carol", "c4rol").StatusCode);
+                var page = client.GetAsync(site.BaseUrl + "helpdesk/refreshcache.aspx").Result;
+                Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+                Assert.Contains("<p id=\"application\">ASP.global_asax</p>", page.Content.ReadAsStringAsync().Result);
+            }
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers WHERE username = 'carol'")));
+        }
     }
 
     /// <summary>The first user under the agent trial, and a restart keeping the data.</summary>

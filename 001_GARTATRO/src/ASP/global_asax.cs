@@ -1,14 +1,15 @@
 using System;
 using System.Web;
 using GARTATRO.Models;
+using GARTATRO.WS;
 
-namespace GARTATRO.WS
+namespace ASP
 {
     /// <summary>
-    /// The site's application class, inherited by web/Global.asax: it sets the database info and the
-    /// sign-in check, then hands the application and session events to the static Global.
+    /// The site's application class, named to the host by web/bin/App_global.asax.compiled: it sets the
+    /// database info and the sign-in check, then hands the application and session events to the static Global.
     /// </summary>
-    public class GlobalApplication : HttpApplication
+    public class global_asax : HttpApplication
     {
         protected void Application_Start(object sender, EventArgs e)
         {

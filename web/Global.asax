@@ -1,1 +1,0 @@
-<%@ Application Language="C#" Inherits="GARTATRO.WS.GlobalApplication" %>
