@@ -15,7 +15,7 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void SignInShowsTheDashboardAndAWrongPasswordIsRefused()
+        public void SignInShowsTheDashboardAndAnEmptyOrWrongSignInIsRefused()
         {
             site.AddAccount("WORKGROUP\\alice", "s3cret");
             using (var client = site.NewClient())
@@ -23,6 +23,11 @@ namespace Tests.Web
                 var first = client.GetAsync(site.BaseUrl).Result;
                 Assert.Equal(HttpStatusCode.Found, first.StatusCode);
                 Assert.EndsWith("login.aspx", first.Headers.Location.ToString());
+
+                var empty = site.SignIn(client, "", "", "");
+                Assert.Equal(HttpStatusCode.OK, empty.StatusCode);
+                Assert.Contains("Unknown user name or bad password.", empty.Content.ReadAsStringAsync().Result);
+                Assert.Equal(HttpStatusCode.Found, client.GetAsync(site.BaseUrl + "Default.aspx").Result.StatusCode);
 
                 var refused = site.SignIn(client, "WORKGROUP", "alice", "wrong");
                 Assert.Equal(HttpStatusCode.OK, refused.StatusCode);
@@ -37,6 +42,7 @@ namespace Tests.Web
 
             // No licence key and no agent trial: the first user is not made an administrator.
             Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers WHERE username = 'alice'")));
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers WHERE username = 'Unauthenticated'")));
             Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblagents")));
         }
     }

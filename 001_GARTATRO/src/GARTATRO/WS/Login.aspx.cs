@@ -21,8 +21,9 @@ namespace GARTATRO.WS
 
         protected void SignIn_Click(object sender, EventArgs e)
         {
-            Global.ContinueSessionStart(Domain.Text.Trim(), UserName.Text.Trim(), Password.Text);
-            if (!(Session["Webuser"] is WebUser))
+            if (Domain.Text.Trim() != "" && UserName.Text.Trim() != "" && Password.Text != "")
+                Global.ContinueSessionStart(Domain.Text.Trim(), UserName.Text.Trim(), Password.Text);
+            if (!(Session["Webuser"] is WebUser user) || !user.IsAuthenticated)
             {
                 Message.Text = WebUser.BadCredentials;
                 return;
