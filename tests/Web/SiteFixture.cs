@@ -21,6 +21,7 @@ namespace Tests.Web
         static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
         readonly string root = Path.Combine(Path.GetTempPath(), "site-" + Guid.NewGuid().ToString("N"));
         readonly int port = FreePort();
+        readonly int fcgiPort = FreePort();
 
         public string Site => Path.Combine(root, "web");
         public string BaseUrl => "http://127.0.0.1:" + port + "/";
@@ -80,7 +81,7 @@ namespace Tests.Web
             var psi = new ProcessStartInfo("bash", Path.Combine(Repo, script)) { UseShellExecute = false };
             psi.EnvironmentVariables["SITE_ROOT"] = Site;
             psi.EnvironmentVariables["PORT"] = port.ToString();
-            psi.EnvironmentVariables["FCGI_PORT"] = FreePort().ToString();
+            psi.EnvironmentVariables["FCGI_PORT"] = fcgiPort.ToString();
             psi.EnvironmentVariables["STATE_DIR"] = Path.Combine(root, ".run");
             using (var p = Process.Start(psi))
                 p.WaitForExit();
