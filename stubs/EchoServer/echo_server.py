@@ -6,7 +6,7 @@ whose "Action" part is Hello, AssetStatus, Config, ScanData or Update; each answ
 the agent's InternalCommunicationSender reads it. It answers from what its folder holds:
   data/assetstatus.txt  the asset status it gives (Enabled, Disabled or Deleted)
   data/config.xml       the group config it gives (ArrayOfDalteLorConfigItem XML, no utf-8 declaration)
-and keeps every received scan in scans/ (<asset id>-<time>.scan as sent, and .xml unpacked).
+and keeps every received scan in scans/ (<asset id>-<time>.scan as sent, and .xml unpacked, in UTF-8).
 Its certificate (cert.pem, key.pem) is made with openssl on first start, for the name localhost.
 
 usage: python3 echo_server.py [--dir DIR] [--port 8443]
@@ -83,6 +83,8 @@ class Handler(http.server.BaseHTTPRequestHandler):
         # The agent packs the scan as gzip followed by the 4-byte unpacked length, over UTF-16 text.
         try:
             xml = gzip.decompress(scan[:-4]).decode("utf-16")
+            # Kept as UTF-8, so its declaration says so.
+            xml = re.sub(r'^(\ufeff?<\?xml[^>]*encoding=["\'])utf-16', r"\1utf-8", xml, count=1, flags=re.I)
             with open(name + ".xml", "w", encoding="utf-8") as f:
                 f.write(xml)
         except Exception as e:

@@ -58,7 +58,7 @@ namespace Tests.Scanning
         public void ReadsTheFamilyOfADmidecodeProcessor()
         {
             var processor = new DmiDecodeInfo().newProcessorInfo();
-            new LinuxScanning(null, null).FillValues("Processor Information\n\tFamily: Xeon\n\tManufacturer: Intel", processor.Values.ToList());
+            new LinuxScanning(null, null).FillValues("Processor Information\n\tFamily: Xeon\n\tManufacturer: Intel", processor);
             Assert.Equal("Xeon", processor[SMBiosField.ProcessorFamily].Value);
         }
 
@@ -70,7 +70,7 @@ namespace Tests.Scanning
             var result = new LinuxScanResult { AssetName = "host1\n", IpAddress = "10.0.0.5", SmBiosInfo = new DmiDecodeInfo() };
             result.SystemInfo.PCManufacturer = "Generic";
             result.SystemInfo.Serial = "SYS-1";
-            new LinuxScanning(null, null).FillValues("System Information\n\tManufacturer: Dell Inc.\n\tVersion: A01", result.SmBiosInfo.SystemInfo.Values.ToList());
+            new LinuxScanning(null, null).FillValues("System Information\n\tManufacturer: Dell Inc.\n\tVersion: A01", result.SmBiosInfo.SystemInfo);
             result.SmBiosInfo.SystemInfo["SKUNumber"].Value = "Not Available";
             result.MacAddresses.AddLast("AA:BB:CC:00:00:01");
             var asset = new LinuxAsset { AssetName = "given", IpAddress = "10.0.0.9", MacAddresses = new Ralvorix.Echo.Client.BL.Scanning.Model.Mac.MacAddressCollection() };

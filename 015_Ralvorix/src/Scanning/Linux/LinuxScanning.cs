@@ -425,27 +425,28 @@ namespace Ralvorix.Scanning.Linux
                         else
                             drive.Filesystem = columns[0] ?? string.Empty;
 
-                        // Column values are multiplied by 1048576. For example "20" becomes
-                        // 20971520. A value that does not parse becomes 0.
-                        var arrayValue = (1024 * 1024);
+                        // Plain df counts 1K blocks, so column values are multiplied by 1024.
+                        // For example "20" becomes 20480. A value that does not parse becomes 0.
+                        var arrayValue = 1024;
 
                         var size = columns[1 + extraColumn];
 
-                        float.TryParse(size, out float sizeResult);
+                        long.TryParse(size, out long sizeResult);
                         sizeResult *= arrayValue;
 
-                        float.TryParse(columns[2 + extraColumn], out float usedResult);
+                        long.TryParse(columns[2 + extraColumn], out long usedResult);
                         usedResult *= arrayValue;
 
-                        float.TryParse(columns[3 + extraColumn], out float availableResult);
+                        long.TryParse(columns[3 + extraColumn], out long availableResult);
                         availableResult *= arrayValue;
 
 
                         drive.Size = sizeResult.ToString(CultureInfo.InvariantCulture);
                         drive.Used = usedResult.ToString(CultureInfo.InvariantCulture);
                         drive.Available = availableResult.ToString(CultureInfo.InvariantCulture);
-                        // The percentage is copied as text, sign included.
+                        // The percentage is copied as text, sign included; the rest is the mount point.
                         drive.Percentage = columns[4 + extraColumn] ?? string.Empty;
+                        drive.MountedOn = string.Join(" ", columns.Skip(5 + extraColumn));
                     }
 
                     else
@@ -684,16 +685,16 @@ namespace Ralvorix.Scanning.Linux
         }
 
         /// <summary>
-        /// Splits df output into data lines. With a header, only blank lines are dropped. Without
-        /// one, lines starting with "/" are dropped as well, then the first line and the first
-        /// empty line.
+        /// Splits df output into data lines. With a header, the header line and blank lines are
+        /// dropped. Without one, lines starting with "/" are dropped as well, then the first line
+        /// and the first empty line.
         /// </summary>
         private static List<string> ConvertResult(string output, bool containsTitle)
         {
             var result = output.Split('\n').ToList();
 
             if (containsTitle)
-                result = result.Where(l => !string.IsNullOrWhiteSpace(l)).ToList();
+                result = result.Skip(1).Where(l => !string.IsNullOrWhiteSpace(l)).ToList();
             else
             {
                 result = result.Where(l => !l.StartsWith("/")).ToList();
@@ -716,8 +717,8 @@ namespace Ralvorix.Scanning.Linux
         }
 
         /// <summary>
-        /// Tries four shell probes in turn. The first non-blank token wins, and an empty string is
-        /// returned when all fail.
+        /// Tries four shell probes in turn. The first non-blank token wins (in the last probe, the
+        /// first that reads as a MAC), and an empty string is returned when all fail.
         /// </summary>
         private string GetCurrentMacAddress(IAsset asset)
         {
@@ -767,15 +768,15 @@ namespace Ralvorix.Scanning.Linux
                     }
                 }
 
-                // The last probe returns the first token of the route reply unchanged.
+                // The last probe returns the first token of the route reply that reads as a MAC.
                 result = ErrorCheck(_source.RunCommand("ip -4 route get " + QuoteArgument(asset.IpAddress), false));
                 _logging.LogSection(LogSection.LogLinuxNetwork.ToString(), $"Mac result via fourth attempt:\n{result}");
                 macColomns = result.Split(' ');
                 foreach (string macAddress in macColomns)
                 {
-                    if (!string.IsNullOrWhiteSpace(macAddress))
+                    if (!string.IsNullOrWhiteSpace(_converter.Convert(macAddress)))
                     {
-                        mac = macAddress;
+                        mac = _converter.Convert(macAddress);
                         return mac;
                     }
                 }
@@ -870,9 +871,8 @@ namespace Ralvorix.Scanning.Linux
                     string sysBlockName = ErrorCheck(_source.RunCommand("ls -d /sys/block/*/", false));
                     if (!string.IsNullOrEmpty(sysBlockName))
                     {
-                        // The last character, the trailing newline, is dropped. With several block
-                        // devices the text still holds all of their paths.
-                        sysBlockName = sysBlockName.Remove(sysBlockName.Length - 1);
+                        // With several block devices, the first one's path is used.
+                        sysBlockName = sysBlockName.Split('\n')[0];
                         if (string.IsNullOrWhiteSpace(systemInfo.PCManufacturer))
                         {
                             systemInfo.PCManufacturer = ErrorCheck(_source.RunCommand("cat " + QuoteArgument(sysBlockName) + "/device/vendor", false).TrimEnd('\n'));
@@ -1670,6 +1670,28 @@ namespace Ralvorix.Scanning.Linux
                     }
                 }
 
+                else if (Regex.IsMatch(result, @"^\d+: \S+: <", RegexOptions.Multiline))
+                {
+                    _logging.LogDebug(LogSection.LogLinuxNetwork.ToString(), asset, "ip address output detected");
+
+                    // "ip a" starts each interface with "<index>: <name>[@<link>]: <FLAGS>"; its MAC
+                    // follows "link/ether", its first IPv4 address "inet" as address/prefix length.
+                    foreach (string iface in Regex.Split(result, @"\n(?=\d+: )"))
+                    {
+                        Match inet = Regex.Match(iface, @"\sinet ([\d.]+)/(\d+)(?: brd ([\d.]+))?");
+                        ulong mask = inet.Success ? 0xFFFFFFFFUL << (32 - int.Parse(inet.Groups[2].Value)) : 0;
+                        networkDectection.Add(new LinuxNetworkDetection
+                        {
+                            Name = Regex.Match(iface, @"^\d+: ([^:@\s]+)").Groups[1].Value,
+                            Mac = _converter.Convert(Regex.Match(iface, @"link/ether (\S+)").Groups[1].Value),
+                            Ip4 = inet.Groups[1].Value,
+                            Broadcast = inet.Groups[3].Value,
+                            Mask = inet.Success ? string.Join(".", new[] { 24, 16, 8, 0 }.Select(shift => (byte)(mask >> shift))) : string.Empty,
+                            Ip6 = Regex.Match(iface, @"\sinet6 ([^/\s]+)").Groups[1].Value
+                        });
+                    }
+                }
+
                 else if (result.Contains("broadcast"))
                 {
                     _logging.LogDebug(LogSection.LogLinuxNetwork.ToString(), asset, "Linux 5.0 detected");
@@ -1964,32 +1986,20 @@ namespace Ralvorix.Scanning.Linux
             if (linuxScanResult.NetworkDetection == null || !(linuxScanResult.NetworkDetection.Count > 0))
                 return;
 
-            string result = ErrorCheck(_source.RunCommand("ip route show // > 0 && echo 1 || echo 0", false));
+            string result = ErrorCheck(_source.RunCommand("ip route show default", false));
 
             if (string.IsNullOrWhiteSpace(result))
                 return;
             result = result.Trim();
             string[] result_columns = result.Split(' ');
 
-            // The second token is compared with the interface names first, then the third. The
-            // matched token is stored as the gateway, and only the first match is set.
-            if (result_columns.Length >= 2)
+            // The first route reads "default via <gateway> dev <interface> ...": the interface named
+            // by the fifth token gets the third as its gateway.
+            if (result_columns.Length >= 5)
             {
                 foreach (LinuxNetworkDetection client in linuxScanResult.NetworkDetection)
                 {
-                    if (client.Name == result_columns[1])
-                    {
-                        client.Gateway = result_columns[1];
-                        return;
-                    }
-                }
-            }
-
-            if (result_columns.Length >= 3)
-            {
-                foreach (LinuxNetworkDetection client in linuxScanResult.NetworkDetection)
-                {
-                    if (client.Name == result_columns[2])
+                    if (client.Name == result_columns[4])
                     {
                         client.Gateway = result_columns[2];
                         return;
@@ -2017,8 +2027,7 @@ namespace Ralvorix.Scanning.Linux
                     s = s.Substring(index + 1);
             }
 
-            // The prefix checks run on a lower-cased copy, so their literals must be lower case to
-            // match.
+            // The checks run on a lower-cased copy, so their literals are lower case.
             string stringValue = s.ToLowerInvariant().TrimStart();
 
             if (stringValue.StartsWith("Syntax Warning".ToLowerInvariant()) || stringValue.StartsWith("not found") ||
@@ -2028,10 +2037,11 @@ namespace Ralvorix.Scanning.Linux
 
             // The "contains" checks only apply to outputs shorter than 2000 characters, so long
             // real output that happens to contain such words is kept.
-            if (stringValue.Length < 2000 && (stringValue.Contains("Permission denied") ||
-                                              stringValue.Contains("Sorry, user") || stringValue.Contains("usage: ") ||
+            if (stringValue.Length < 2000 && (stringValue.Contains("permission denied") || stringValue.Contains("not found") ||
+                                              stringValue.Contains("no such file or directory") || stringValue.Contains("cannot access") ||
+                                              stringValue.Contains("sorry, user") || stringValue.Contains("usage: ") ||
                                               stringValue.Contains("command failed") || stringValue.Contains("is not recognized as an internal or external command, operable program or batch file")
-                                              || stringValue.Contains("The term '.*' is not recognized as a name of a cmdlet, function, script file, or executable program")
+                                              || stringValue.Contains("the term '.*' is not recognized as a name of a cmdlet, function, script file, or executable program")
                                               || stringValue.Contains("'.*' is not recognized as an internal or external command, operable program or batch file")))
                 return string.Empty;
 
@@ -2287,12 +2297,14 @@ namespace Ralvorix.Scanning.Linux
                             // which the check above enforces.
                             const int version = 2;
                             const int name = 1;
+                            const int architecture = 3;
                             const int description = 6;
 
                             var addSoftware = new LinuxSoftware()
                             {
                                 Name = split[name],
                                 Version = split[version],
+                                Architecture = split[architecture],
                                 Description = split[description]
                             };
 
@@ -2457,7 +2469,7 @@ namespace Ralvorix.Scanning.Linux
                 {
                     var item = itemCreator();
 
-                    FillValues(line, item.Values.ToList());
+                    FillValues(line, item);
                     items.Add(item);
                 }
 
@@ -2477,7 +2489,7 @@ namespace Ralvorix.Scanning.Linux
                     string output = _source.RunCommand(command + " -t " + (int)type, useSudo);
 
                     if (!string.IsNullOrWhiteSpace(output)) {
-                        FillValues(output, item.Values.ToList());
+                        FillValues(output, item);
 
                         // For the memory controller, the fields tagged as module and device types
                         // are filled from extra queries when still empty. Comment lines are
@@ -2520,8 +2532,7 @@ namespace Ralvorix.Scanning.Linux
         {
             try
             {
-                // Raw output is returned, so any trailing newline stays in the asset name.
-                return _source.RunCommand("hostname", false);
+                return _source.RunCommand("hostname", false).Trim();
             }
             catch (Exception ex)
             {
@@ -2533,9 +2544,10 @@ namespace Ralvorix.Scanning.Linux
 
         /// <summary>
         /// Gathers "key: value" lines. A key line ending in ":" absorbs the following lines that
-        /// have no colon. Each field then takes the first value whose key matches its BiosName.
+        /// have no colon. Each field then takes the first value under its item key, as dmidecode
+        /// labels it; a "Record.Label" key reads the label only from output holding that record.
         /// </summary>
-        public void FillValues(string text, List<SMBiosField> items)
+        public void FillValues(string text, IEnumerable<KeyValuePair<string, SMBiosField>> items)
         {
             string[] lines = text.Split('\n');
             var values = new List<string>();
@@ -2562,9 +2574,11 @@ namespace Ralvorix.Scanning.Linux
                 }
             }
 
-            foreach (SMBiosField item in items)
+            foreach (KeyValuePair<string, SMBiosField> item in items)
             {
-                item.Value = StringHelpers.FindValue(values, item.BiosName, ':', 0);
+                int dot = item.Key.IndexOf('.');
+                bool inRecord = dot < 0 || lines.Any(l => l.Trim() == item.Key.Remove(dot));
+                item.Value.Value = inRecord ? StringHelpers.FindValue(values, item.Key.Substring(dot + 1), ':', 0) : string.Empty;
             }
         }
 

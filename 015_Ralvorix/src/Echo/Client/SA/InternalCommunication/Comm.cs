@@ -52,10 +52,10 @@ namespace Ralvorix.Echo.Client.SA.InternalCommunication
 
             if (!relayOnly)
             {
-                List<string> externalEndpoints = endpoints.Select(a => a + ":8421").ToList();
-                endpoints.AddRange(externalEndpoints);
+                // Each endpoint is tried as given, then its host on port 8421.
+                List<string> externalEndpoints = endpoints.Select(a => new UriBuilder(a) { Port = 8421 }.Uri.GetLeftPart(UriPartial.Authority)).ToList();
 
-                foreach (string endpoint in endpoints)
+                foreach (string endpoint in endpoints.Concat(externalEndpoints).ToList())
                 {
                     string endpointUrl = endpoint + "/EchoInternalService.svc";
 
