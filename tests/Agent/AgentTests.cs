@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Xml.Linq;
 using Xunit;
 
 namespace Tests.Agent
@@ -36,8 +37,9 @@ namespace Tests.Agent
         {
             var log = RunAgent("Enabled", _port, "Scan sent.");
 
-            var xml = File.ReadAllText(Directory.GetFiles(Path.Combine(_dir, "srv/scans"), "*.xml").Single());
-            Assert.Contains(">" + Environment.MachineName, xml);
+            // The stand-in's .xml reads as XML, as its declaration says.
+            var xml = XDocument.Load(Directory.GetFiles(Path.Combine(_dir, "srv/scans"), "*.xml").Single()).ToString();
+            Assert.Contains(">" + Environment.MachineName + "<", xml);
             var os = File.ReadAllLines("/etc/os-release").First(x => x.StartsWith("PRETTY_NAME=")).Substring(12).Trim('"');
             Assert.Contains(os, xml);
             Assert.Matches(new Regex("LinuxSoftware>.*?Name>(bash|dpkg)</", RegexOptions.Singleline), xml);
@@ -55,12 +57,15 @@ namespace Tests.Agent
         [Fact]
         public void WithoutServerTheAgentLogsTheCommunicationErrorAndGoesOn()
         {
-            RunAgent("Enabled", FreePort(), "Could not create communication channel", pid =>
+            // Each try falls back to the server's host on port 8421.
+            var log = RunAgent("Enabled", FreePort(), "Could not create communication channel", pid =>
             {
                 var alive = Start("kill", "-0 " + pid, _dir);
                 alive.WaitForExit(10000);
                 Assert.Equal(0, alive.ExitCode);
             });
+            Assert.Contains("https://localhost:8421/EchoInternalService.svc", log);
+            Assert.DoesNotContain(":8421:", log);
         }
 
         /// <summary>
