@@ -27,6 +27,18 @@ namespace GARTATRO
         }
 
         /// <summary>
+        /// A deployment step's path, command or parameters with typographic quotes (pasted from a
+        /// document) made plain, as the command line needs them: “ ” „ become " and ‘ ’ become '.
+        /// </summary>
+        public static string TransformQuotes(string value)
+        {
+            if (value == null)
+                return null;
+            return value.Replace('\u201C', '"').Replace('\u201D', '"').Replace('\u201E', '"')
+                        .Replace('\u2018', '\'').Replace('\u2019', '\'');
+        }
+
+        /// <summary>
         /// A report saved in the report editor, named "web50rep" and a GUID (EditReportActions); the
         /// other web50 objects come with the product and are read-only.
         /// </summary>
