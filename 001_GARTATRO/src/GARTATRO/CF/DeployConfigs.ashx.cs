@@ -26,9 +26,9 @@ namespace GARTATRO.CF
 
             if (!page.IsPostBack)
             {
-                // A GET without "action" would throw at ToLower. A null action only reaches the
-                // count query below if the switch does not touch it.
-                switch (context.Request["action"].ToLower())
+                // A GET without "action" (the plain page) runs no action and reaches the count
+                // query below.
+                switch ((context.Request["action"] ?? "").ToLower())
                 {
                     case "loadschedules": LoadSchedules(ref schedules); break;
                     case "editschedule": LoadEditSchedule(ref currentSchedule); break;
@@ -44,7 +44,7 @@ namespace GARTATRO.CF
                 }
                 // This is matched with Contains rather than in the switch, so any action name that
                 // includes "chkconfigtbl" toggles the Enabled flag.
-                if (context.Request["action"].ToLower().Contains("chkconfigtbl"))
+                if ((context.Request["action"] ?? "").ToLower().Contains("chkconfigtbl"))
                 {
                     SetConfigEnabled();
                 }             

@@ -1657,8 +1657,7 @@ namespace GARTATRO.CF
 
         /// <summary>
         /// Copies a package with all its steps and their conditions. The copy's name gets the
-        /// prefix "Copy - ". RunMode is not among the copied package columns. The variable
-        /// oldPackageID receives the new package's id.
+        /// prefix "Copy - ". The variable oldPackageID receives the new package's id.
         /// </summary>
         private static void DuplicatePackage()
         {
@@ -1673,8 +1672,8 @@ namespace GARTATRO.CF
             int oldPackageID;
 
             // Duplicate package and get the new packageID
-            DB.ExecuteInsert(@" INSERT INTO tsysPackages (PackageName, Description, CreatedBy, Enabled, ShutdownOption, ShutdownTime, Timeout, Rescan) 
-                                VALUES (@PackageName,@Description,@CreatedBy,@Enabled,@ShutdownOption,@ShutdownTime,@Timeout,@Rescan)",
+            DB.ExecuteInsert(@" INSERT INTO tsysPackages (PackageName, Description, CreatedBy, Enabled, ShutdownOption, ShutdownTime, Timeout, Rescan, RunMode) 
+                                VALUES (@PackageName,@Description,@CreatedBy,@Enabled,@ShutdownOption,@ShutdownTime,@Timeout,@Rescan,@RunMode)",
                                 out oldPackageID,
                                 DB.NewDBParameter("@CreatedBy", User.Current().Displayname),
                                 DB.NewDBParameter("@PackageName", "Copy - " + package["PackageName"]),
@@ -1683,7 +1682,8 @@ namespace GARTATRO.CF
                                 DB.NewDBParameter("@ShutdownOption", package["ShutdownOption"]),
                                 DB.NewDBParameter("@ShutdownTime", package["ShutdownTime"]),
                                 DB.NewDBParameter("@Timeout", package["Timeout"]),
-                                DB.NewDBParameter("@Rescan", package["Rescan"]));
+                                DB.NewDBParameter("@Rescan", package["Rescan"]),
+                                DB.NewDBParameter("@RunMode", package["RunMode"]));
 
             // Get the package steps
             DataRowCollection steps = DB.ExecuteDataset("SELECT * FROM tsysPackageSteps WHERE PackageID = @id", DB.NewDBParameter("@id", packageID)).Rows;

@@ -191,7 +191,7 @@ namespace GARTATRO.CF
                 {
                     PasswordEncryption PE = ((CredentialEncryption)currentContext.Application["CredentialEncryption"]).CredentialEncryptionAlgorithm;
                     int? hash = ((CredentialEncryption)currentContext.Application["CredentialEncryption"]).credentialEncryptionHash;
-                    if (currentContext.Request["PackageShare"] != string.Empty)
+                    if (currentContext.Request["SharePackage"] != string.Empty)
                     {
                         if (currentContext.Request["SharePassword"] == string.Empty) throw new ArgumentException("Password can not be empty.");
                         if (currentContext.Request["ShareUsername"] == string.Empty) throw new ArgumentException("Username can not be empty.");
