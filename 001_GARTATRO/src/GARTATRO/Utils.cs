@@ -63,5 +63,24 @@ namespace GARTATRO
         {
             return text != null && text.Length > length ? text.Substring(0, length) : text;
         }
+
+        /// <summary>The current request's query string again, each name and value URL-encoded.</summary>
+        public static string GetEncodedQueryString()
+        {
+            var query = System.Web.HttpContext.Current.Request.QueryString;
+            var parts = new List<string>();
+            foreach (string key in query.AllKeys)
+            {
+                if (key == null)
+                {
+                    continue;
+                }
+                foreach (string value in query.GetValues(key) ?? new string[0])
+                {
+                    parts.Add(System.Web.HttpUtility.UrlEncode(key) + "=" + System.Web.HttpUtility.UrlEncode(value));
+                }
+            }
+            return string.Join("&", parts);
+        }
     }
 }

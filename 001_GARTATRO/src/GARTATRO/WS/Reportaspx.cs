@@ -7,17 +7,10 @@ using System.Web;
 using System.Web.Caching;
 using System.Web.UI;
 using HtmlAgilityPack;
-using GARTATRO.BO;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;
-using GARTATRO.Helpdesk;
-using GARTATRO.Log4Net;
-using GARTATRO.PBL;
 using GARTATRO.Utility;
-using GARTATRO.Web;
-using GARTATRO.WebAppDev;
 using GARTATRO.WS.Exclude;
-using GARTATRO.WS.List;
 
 namespace GARTATRO.WS
 {

@@ -11,6 +11,8 @@ namespace GARTATRO.WS.Exclude
         public string ErrorType { get; set; }
         public string Action { get; set; }
         public List<string[]> AddedRows { get; } = new List<string[]>();
+        /// <summary>The column headers of the rows a report's grid gets.</summary>
+        public List<string> Columns { get; } = new List<string>();
         public Dictionary<string, object> ReturnValues { get; } = new Dictionary<string, object>();
         public object ReturnValue { get; set; }
 
