@@ -1,6 +1,8 @@
 // Stand-in for ActiveQueryBuilder.Web.Server (a paid library that is not served): the report
 // editor's server-side query builder, kept per id (one per user) for later requests.
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using ActiveQueryBuilder.Core;
 
 namespace ActiveQueryBuilder.Web.Server
@@ -10,6 +12,7 @@ namespace ActiveQueryBuilder.Web.Server
         public QueryBuilder(string id)
         {
             Id = id;
+            MetadataStructure.Reader = ReadMetadata;
         }
 
         public string Id { get; }
@@ -20,6 +23,16 @@ namespace ActiveQueryBuilder.Web.Server
         public MetadataLoadingOptions MetadataLoadingOptions { get; } = new MetadataLoadingOptions();
         public BehaviorOptions BehaviorOptions { get; } = new BehaviorOptions();
         public MetadataStructure MetadataStructure { get; } = new MetadataStructure();
+
+        /// <summary>The database's tables and views that the loading filter lets through; none offline or without a provider.</summary>
+        private List<MetadataItem> ReadMetadata()
+        {
+            if (MetadataLoadingOptions.OfflineMode || MetadataProvider?.Connection == null)
+            {
+                return new List<MetadataItem>();
+            }
+            return MetadataProvider.ReadObjects().Where(MetadataLoadingOptions.MetadataFilter.Allows).ToList();
+        }
     }
 
     public static class QueryBuilderStore

@@ -1,5 +1,6 @@
 // Stand-in for System.Data.SqlServerCe: rewrites the T-SQL that the code sends into SQLite, and
-// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX).
+// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX);
+// Compact's INFORMATION_SCHEMA.TABLES and COLUMNS are read from SQLite's sqlite_master.
 // Only what the code's queries use.
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,6 +48,8 @@ namespace System.Data.SqlServerCe
             text = Regex.Replace(text, @"@@IDENTITY\b", "last_insert_rowid()", I);
             text = Regex.Replace(text, @"\bOFFSET\s+(\S+)\s+ROWS\s+FETCH\s+(?:NEXT|FIRST)\s+(\S+)\s+ROWS\s+ONLY", "LIMIT $2 OFFSET $1", I);
             text = Limit(text);
+            text = Regex.Replace(text, @"\bINFORMATION_SCHEMA\.TABLES\b", "(SELECT name AS TABLE_NAME, CASE type WHEN 'table' THEN 'TABLE' ELSE 'VIEW' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%')", I);
+            text = Regex.Replace(text, @"\bINFORMATION_SCHEMA\.COLUMNS\b", "(SELECT m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%')", I);
 
             return Regex.Replace(text, "\u0001(\\d+)\u0002", m => literals[int.Parse(m.Groups[1].Value)]);
         }
