@@ -82,3 +82,17 @@ INSERT INTO htblbusinesshours VALUES ('1900-01-01 08:00:00', '1900-01-01 17:00:0
   '1900-01-01 08:00:00', '1900-01-01 17:00:00', '1900-01-01 08:00:00', '1900-01-01 17:00:00',
   '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00',
   0, 0, 0, 0, 0, 1, 1);
+
+-- Reports: the viewer, its grid and the report editor. A report is a tsysreports row; its query (and
+-- that of each web50 object the code runs by name) is the tsysDBObjects row of that name.
+ALTER TABLE tblAssets ADD COLUMN IPAddress TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Lastseen DATETIME;
+ALTER TABLE tblAssets ADD COLUMN Lasttried DATETIME;
+CREATE TABLE tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypename TEXT COLLATE NOCASE,
+  AssetTypeIcon10 TEXT COLLATE NOCASE);
+CREATE TABLE tsysreports (Reportquery TEXT COLLATE NOCASE PRIMARY KEY, Reporttitle TEXT COLLATE NOCASE,
+  Total INTEGER, Created DATETIME, CreatedBy TEXT COLLATE NOCASE, LastChanged DATETIME,
+  ChangedBy TEXT COLLATE NOCASE);
+INSERT INTO tsysDBObjects (DBobjName, query) VALUES
+  ('web50GetReportTitle', 'SELECT Reporttitle AS reporttitle FROM tsysreports WHERE Reportquery = @p1'),
+  ('Web50getdevicebytype', 'Select Top 1000000 tblassets.AssetID,tblassets.AssetName,tsysassettypes.AssetTypename,tsysassettypes.AssetTypeIcon10 As icon, tblassets.IPAddress,tblassets.Lastseen, tblassets.Lasttried From tblassets Inner Join tblassetcustom On tblassets.AssetID = tblassetcustom.AssetID Inner Join tsysassettypes On tsysassettypes.AssetType = tblassets.Assettype Where tblassetcustom.State = 1 And tblassets.Assettype = @devicetype');
