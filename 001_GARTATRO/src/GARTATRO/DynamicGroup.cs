@@ -10,8 +10,8 @@ namespace GARTATRO
         private static readonly Dictionary<int, string> Columns = new Dictionary<int, string>
         {
             {1, "tblAssets.AssetName"}, {2, "tblAssets.Domain"}, {5, "tblAssets.IPLocation"}, {6, "tblADComputers.OU"},
-            {7, "tblAssets.Assettype"}, {8, "tsysOS.OSname"}, {9, "tblAssets.Version"}, {10, "tblAssets.Scanserver"},
-            {11, "tblAssets.Processor"}, {12, "tblAssetCustom.State"}, {13, "tblAssets.Memory"}, {14, "tblComputersystem.Domainrole"},
+            {7, "tblAssets.Assettype"}, {8, "tblAssets.OScode"}, {9, "tblAssets.SP"}, {10, "tblAssets.Scanserver"},
+            {11, "tblComputersystem.SystemType"}, {12, "tblAssetCustom.State"}, {13, "tblAssets.Memory"}, {14, "tblComputersystem.Domainrole"},
             {15, "tblAssetCustom.Location"}, {16, "tblAssetCustom.Model"}, {17, "tblAssetCustom.Manufacturer"},
             {18, "tblSystemEnclosure.ChassisTypes"}
         };
@@ -37,14 +37,16 @@ namespace GARTATRO
 
                 if (compare == 3)
                 {
-                    string condition = "tblSoftwareUni.softwareName " + sqlOperator + " " + value;
+                    // Not Equal To and Not Like: assets without such software.
+                    bool without = op == 2 || op == 4;
+                    string condition = "tblSoftwareUni.softwareName " + (without ? Operators[op - 1] : sqlOperator) + " " + value;
                     string version = Utils.FixDbNull<string>(filter["VersionCompareValue"]);
                     if (!string.IsNullOrEmpty(version))
                     {
                         condition += " AND tblSoftware.softwareVersion = @f" + parameters.Count;
                         parameters.Add(DB.NewDBParameter("@f" + parameters.Count, version));
                     }
-                    conditions.Add("tblAssets.AssetID IN (SELECT tblSoftware.AssetID FROM tblSoftware INNER JOIN tblSoftwareUni ON tblSoftware.softID = tblSoftwareUni.SoftID WHERE " + condition + ")");
+                    conditions.Add("tblAssets.AssetID " + (without ? "NOT IN" : "IN") + " (SELECT tblSoftware.AssetID FROM tblSoftware INNER JOIN tblSoftwareUni ON tblSoftware.softID = tblSoftwareUni.SoftID WHERE " + condition + ")");
                     continue;
                 }
 
@@ -56,9 +58,7 @@ namespace GARTATRO
                 string table = column.Substring(0, column.IndexOf('.'));
                 if (table != "tblAssets" && table != "tblAssetCustom")
                 {
-                    joins.Add(table == "tsysOS"
-                        ? " LEFT OUTER JOIN tsysOS ON tblAssets.OScode = tsysOS.OScode"
-                        : " LEFT OUTER JOIN " + table + " ON tblAssets.AssetID = " + table + ".AssetID");
+                    joins.Add(" LEFT OUTER JOIN " + table + " ON tblAssets.AssetID = " + table + ".AssetID");
                 }
                 conditions.Add(column + " " + sqlOperator + " " + value);
             }
@@ -66,7 +66,7 @@ namespace GARTATRO
             string query = "SELECT tsysAssetTypes.AssetTypeIcon10 AS icon, tblAssets.AssetID, tblAssets.AssetName, tsysAssetTypes.AssetTypename, tblAssets.IPAddress, tblAssets.Lastseen" +
                            " FROM tblAssets INNER JOIN tblAssetCustom ON tblAssets.AssetID = tblAssetCustom.AssetID INNER JOIN tsysAssetTypes ON tsysAssetTypes.AssetType = tblAssets.Assettype" +
                            string.Concat(joins) +
-                           (conditions.Count > 0 ? " WHERE " + string.Join(" AND ", conditions) : " WHERE 1 = 0") +
+                           (conditions.Count > 0 ? " WHERE " + string.Join(" AND ", conditions) : "") +
                            " ORDER BY tblAssets.AssetName";
             return DB.ExecuteDataset(query, true, parameters.ToArray());
         }
