@@ -14,7 +14,6 @@ using GARTATRO.Models;
 using GARTATRO.Controllers;
 using System.Web.Script.Serialization;
 using GARTATRO.Enums;
-using GARTATRO.FileHandling;
 namespace GARTATRO.WS
 {
     public class ClientMaster

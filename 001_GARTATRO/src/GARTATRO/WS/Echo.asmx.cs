@@ -13,7 +13,6 @@ using System.Web.UI.DataVisualization.Charting;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using GARTATRO.Enums;
-using GARTATRO.FileHandling;
 using GARTATRO.Models;
 using GARTATRO.Models.AssetEcho;
 using GARTATRO.Utility;
