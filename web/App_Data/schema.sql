@@ -124,3 +124,8 @@ CREATE TABLE htbltemplatecategories (categoryid INTEGER PRIMARY KEY AUTOINCREMEN
 INSERT INTO htbltemplatecategories (name) VALUES ('General');
 CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
   text TEXT COLLATE NOCASE, categoryid INTEGER);
+
+-- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
+CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
+  oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
+  displayname TEXT COLLATE NOCASE);
