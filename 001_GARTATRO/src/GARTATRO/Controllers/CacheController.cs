@@ -98,6 +98,9 @@ namespace GARTATRO.Controllers
                 case CacheItem.EmailTemplate:
                     SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
                     break;
+                case CacheItem.HDShortcut:
+                    SetCacheItem(CacheItem.HDShortcut, HDShortcutController.LoadShortcuts());
+                    break;
             }
         }
     }

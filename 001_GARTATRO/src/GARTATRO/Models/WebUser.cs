@@ -44,15 +44,15 @@ namespace GARTATRO.Models
         public string TicketsSort { get; set; }
         public string DateFormat { get; set; } = "M/d/yyyy";
         public string DateTimeFormat => DateFormat + " HH:mm";
-        public Hashtable SessionObjects { get; } = new Hashtable();
-        public WebUserCache Cache { get; }
+        public Hashtable SessionObjects { get; } = new Hashtable { { "firstrun", "" } };
+        public JsHelpdeskCache Cache { get; }
         /// <summary>The account's Windows groups (DOMAIN\Group), as the sign-in check gives them.</summary>
         public List<string> WindowsGroups { get; private set; } = new List<string>();
 
         /// <summary>The user of the current request: its Windows identity, or '..\Unauthenticated'.</summary>
         public WebUser()
         {
-            Cache = new WebUserCache(this);
+            Cache = new JsHelpdeskCache(this);
             var identity = HttpContext.Current?.User?.Identity;
             if (identity != null && identity.IsAuthenticated && identity.Name.Contains("\\"))
             {
@@ -67,7 +67,7 @@ namespace GARTATRO.Models
         /// <summary>An explicit sign-in; the Windows credentials are checked first.</summary>
         public WebUser(string domain, string username, string password)
         {
-            Cache = new WebUserCache(this);
+            Cache = new JsHelpdeskCache(this);
             if (CredentialCheck == null || !CredentialCheck.IsValid(domain, username, password))
             {
                 throw new CustomException(BadCredentials);
@@ -79,7 +79,7 @@ namespace GARTATRO.Models
         /// <summary>A fixed account (the API's), with no user rows.</summary>
         public WebUser(string username)
         {
-            Cache = new WebUserCache(this);
+            Cache = new JsHelpdeskCache(this);
             UserDomain = ".";
             UserName = username;
             Displayname = username;
