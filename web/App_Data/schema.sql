@@ -129,3 +129,30 @@ CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name T
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
   displayname TEXT COLLATE NOCASE);
+
+-- Help desk tickets (issue 17): tickets with their notes, history, subscribers, teams and users,
+-- attached files, the help desk shortcuts and the first-run flag. A deleted ticket takes its rows along.
+ALTER TABLE tsysconfig ADD COLUMN Firstrun BIT DEFAULT 0;
+CREATE TABLE htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMENT, subject TEXT COLLATE NOCASE,
+  fromuserid INTEGER, agentid INTEGER, tickettypeid INTEGER DEFAULT 1, ticketstateid INTEGER DEFAULT 2,
+  priority INTEGER DEFAULT 2, date DATETIME, userid_lastnote INTEGER);
+CREATE TABLE htblnotes (noteid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, userid INTEGER,
+  note TEXT COLLATE NOCASE, timeworked INTEGER, timeworkeduserid INTEGER, timeworkeddate DATETIME);
+CREATE TABLE htblhistory (histid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, typeid INTEGER,
+  date DATETIME, agentid INTEGER, agentid2 INTEGER, userid INTEGER, userid2 INTEGER, userid3 INTEGER,
+  noteid INTEGER, status INTEGER, type INTEGER, action TEXT COLLATE NOCASE, tickettypeid INTEGER,
+  priority INTEGER, luceneadded BIT DEFAULT 0);
+CREATE TABLE htblticketsubscribers (subscriberid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER,
+  agentid INTEGER, type INTEGER);
+CREATE TABLE htblticketuserrelation (ticketid INTEGER, userid INTEGER);
+CREATE TABLE htblticketteam (ticketid INTEGER, teamid INTEGER);
+CREATE TABLE IF NOT EXISTS htblfiles (fileid INTEGER PRIMARY KEY AUTOINCREMENT, uid TEXT COLLATE NOCASE);
+CREATE TABLE htblshortcuts (keyid INTEGER PRIMARY KEY AUTOINCREMENT, code INTEGER, key TEXT COLLATE NOCASE,
+  effect TEXT COLLATE NOCASE);
+CREATE TRIGGER htblticket_delete AFTER DELETE ON htblticket BEGIN
+  DELETE FROM htblnotes WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblhistory WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketsubscribers WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketuserrelation WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketteam WHERE ticketid = OLD.ticketid;
+END;

@@ -31,8 +31,7 @@ namespace GARTATRO.WS
                 Thread.Sleep(RefreshInterval);
                 try
                 {
-                    application["hdlook"] = DB.ExecuteDataset("SELECT * FROM htbllook");
-                    application["hdsetup"] = DB.ExecuteDataset("SELECT * FROM htblsetup");
+                    ReloadSettings(application);
                 }
                 catch (Exception ex)
                 {
@@ -52,13 +51,31 @@ namespace GARTATRO.WS
                 Thread.Sleep(RefreshInterval);
                 try
                 {
-                    CacheController.FillCache(new List<CacheItem> { CacheItem.Client, CacheItem.Agent, CacheItem.Team, CacheItem.KBCategory }, lockRequest: true);
+                    CacheController.FillCache(RefreshedCaches, lockRequest: true);
                 }
                 catch (Exception ex)
                 {
                     ErrorLogging.LogToFile(ex, "RefreshCacheData");
                 }
             }
+        }
+
+        private static readonly List<CacheItem> RefreshedCaches = new List<CacheItem> { CacheItem.Client, CacheItem.Agent, CacheItem.Team, CacheItem.KBCategory };
+
+        private static void ReloadSettings(HttpApplicationState application)
+        {
+            application["hdlook"] = DB.ExecuteDataset("SELECT * FROM htbllook");
+            application["hdsetup"] = DB.ExecuteDataset("SELECT * FROM htblsetup");
+        }
+
+        /// <summary>
+        /// helpdesk/refreshcache.aspx: what both refresh threads read, read again at once, with the help desk
+        /// shortcuts that the masters hand to the page.
+        /// </summary>
+        public static void RefreshCache()
+        {
+            ReloadSettings(HttpContext.Current.Application);
+            CacheController.FillCache(new List<CacheItem>(RefreshedCaches) { CacheItem.HDShortcut }, lockRequest: true);
         }
 
         public static void SetLoginReturn(string url)

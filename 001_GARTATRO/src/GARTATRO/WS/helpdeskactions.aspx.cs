@@ -10,12 +10,43 @@ using GARTATRO;
 using GARTATRO.Controllers;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;
+using GARTATRO.Models;
 using GARTATRO.WS.Exclude;
 
 namespace GARTATRO.WS
 {
     public partial class HelpdeskActions
     {
+        /// <summary>
+        /// Entry point of helpdesk/HelpdeskActions.aspx (helpdesk_HelpdeskActions): runs the ticket action that Request "action" names and
+        /// writes its JSON answer. Only help desk agents act; the actions that change tickets, users or templates
+        /// also need the right to do so.
+        /// </summary>
+        public static void Load(object sender, EventArgs e)
+        {
+            var page = (System.Web.UI.Page)HttpContext.Current.Handler;
+            General.CheckWebsiteAccess();
+            if (!User.Current().IsAgent())
+            {
+                page.Response.Write(new JsReturnObject { Error = true, Emsg = "Only help desk agents can perform ticket actions." }.GetJson());
+                return;
+            }
+
+            switch (page.Request["action"])
+            {
+                case "transferfromuser": User.Current().CheckRoleRedirect(Permission.AlterClient); TransferFromUser(); break;
+                case "subscribeself": SubscribeSelf(); break;
+                case "deletetickets": User.Current().CheckRoleRedirect(Permission.PerformTicketActions); DeleteTickets(); break;
+                case "settimeworked": User.Current().CheckRoleRedirect(Permission.PerformTicketActions); SetTimeWorked(); break;
+                case "selectcustomfields": SelectCustomFields(); break;
+                case "edittemplate": User.Current().CheckRoleRedirect(Permission.EditConfiguration); if (page.IsPostBack) EditTemplate(); break;
+                case "deletetemplate": User.Current().CheckRoleRedirect(Permission.EditConfiguration); DeleteTemplate(); break;
+                case "geticalendar": GetICalendar(); break;
+                case "removesubscriptions": RemoveSubscriptions(); break;
+                case "assignnewticket": AssignNewTicket(); break;
+            }
+        }
+
 
         #region function TransferFromUser
 
