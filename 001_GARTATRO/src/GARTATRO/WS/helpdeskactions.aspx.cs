@@ -18,9 +18,9 @@ namespace GARTATRO.WS
     public partial class HelpdeskActions
     {
         /// <summary>
-        /// Entry point of helpdesk/HelpdeskActions.aspx (helpdesk_HelpdeskActions): runs the ticket action that Request "action" names and
-        /// writes its JSON answer. Only help desk agents act; the actions that change tickets, users or templates
-        /// also need the right to do so.
+        /// Entry point of helpdesk/HelpdeskActions.aspx (helpdesk_HelpdeskActions): runs the ticket action that
+        /// Request "action" names and writes its JSON answer. Only help desk agents act; the actions that change
+        /// tickets, users or templates also need the right to do so.
         /// </summary>
         public static void Load(object sender, EventArgs e)
         {
