@@ -101,6 +101,9 @@ namespace GARTATRO.Controllers
                 case CacheItem.HDShortcut:
                     SetCacheItem(CacheItem.HDShortcut, HDShortcutController.LoadShortcuts());
                     break;
+                case CacheItem.AutomaticClosingRule:
+                    SetCacheItem(CacheItem.AutomaticClosingRule, AutomaticClosingRuleController.GetAutomaticClosingRules());
+                    break;
             }
         }
     }
