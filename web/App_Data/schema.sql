@@ -165,3 +165,136 @@ CREATE TRIGGER tsysScheduleInUse BEFORE DELETE ON tsysSchedule
 CREATE TRIGGER tsysPackageScheduleAssets AFTER DELETE ON tsysPackageSchedule
   BEGIN DELETE FROM tsysPackageScheduleAsset WHERE ScheduleID = OLD.PackageScheduleID;
   DELETE FROM tsysPackageExecution WHERE PackageScheduleID = OLD.PackageScheduleID; END;
+
+-- Help desk ticket content (issue 15): ticket types, states, priorities, sources, custom fields,
+-- templates and their categories. Start-up caches the first eight.
+ALTER TABLE htblsetup ADD COLUMN defaulttickettype INTEGER DEFAULT 1;
+ALTER TABLE htblsetup ADD COLUMN defaultpriority INTEGER DEFAULT 2;
+ALTER TABLE htblsetup ADD COLUMN defaultsourceid INTEGER DEFAULT 1;
+CREATE TABLE htbltickettypes (tickettypeid INTEGER PRIMARY KEY, typename TEXT COLLATE NOCASE,
+  icon TEXT COLLATE NOCASE, agentid INTEGER, notetype INTEGER, initialdescription INTEGER,
+  ignoredefaultstate BIT DEFAULT 0, extraticketoptions INTEGER DEFAULT 0, timeworked BIT DEFAULT 0,
+  addccusers BIT DEFAULT 0, initialpriority BIT DEFAULT 0, enabled BIT DEFAULT 1, replacementid INTEGER);
+INSERT INTO htbltickettypes (tickettypeid, typename, icon, agentid, notetype, initialdescription)
+  VALUES (1, 'Incident', 'incident.png', 0, 1, 0);
+CREATE TABLE htblticketstates (ticketstateid INTEGER PRIMARY KEY, statename TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE, trackaswork BIT DEFAULT 0,
+  sortorder INTEGER, "default" BIT DEFAULT 0, clientreplies BIT DEFAULT 0, taskstate BIT DEFAULT 0,
+  replacementid INTEGER);
+INSERT INTO htblticketstates (ticketstateid, statename, color, description, sortorder, "default")
+  VALUES (1, 'Closed', '#808080', 'The ticket is closed.', 1, 0),
+  (2, 'Open', '#2a9d2a', 'The ticket is open.', 2, 1);
+CREATE TABLE htblpriorities (priority INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, sortorder INTEGER);
+INSERT INTO htblpriorities (priority, name, color, sortorder)
+  VALUES (1, 'Low', '#7fbf7f', 1), (2, 'Medium', '#e0c040', 2), (3, 'High', '#e05050', 3);
+CREATE TABLE htblsource (sourceid INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE,
+  icon TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE);
+INSERT INTO htblsource (sourceid, name, icon, description) VALUES (1, 'Email', 'email.png', 'Tickets sent by e-mail.');
+CREATE TABLE htblcustomfields (fieldid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  type INTEGER, labeltext TEXT COLLATE NOCASE, editable BIT DEFAULT 1, showinoverview BIT DEFAULT 0,
+  showinsummary BIT DEFAULT 1);
+CREATE TABLE htblcustomfieldvalues (fieldvalueid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
+  value TEXT COLLATE NOCASE, color TEXT COLLATE NOCASE, color2 TEXT COLLATE NOCASE);
+CREATE TABLE tsysCustomFieldTypes (typeid INTEGER PRIMARY KEY, typename TEXT COLLATE NOCASE);
+INSERT INTO tsysCustomFieldTypes (typeid, typename)
+  VALUES (1, 'Textbox'), (4, 'Combobox'), (5, 'Listbox'), (10, 'Combobox with colors'), (12, 'Radio buttons');
+CREATE TABLE htbltickettypecustomfield (tickettypecustomfieldid INTEGER PRIMARY KEY AUTOINCREMENT,
+  tickettypeid INTEGER, fieldid INTEGER, orderindex INTEGER, agentonly BIT DEFAULT 0,
+  requiredoncreation BIT DEFAULT 0, requiredonclosing BIT DEFAULT 0, linked BIT DEFAULT 0,
+  collapsed BIT DEFAULT 0);
+CREATE TABLE htbltemplatecategories (categoryid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+INSERT INTO htbltemplatecategories (name) VALUES ('General');
+CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, categoryid INTEGER);
+
+-- Help desk e-mail (issue 13): mailboxes and their aliases, e-mail settings and filters, e-mail
+-- templates with their attachments, dispatching rules, automatic closing rules.
+ALTER TABLE htblsetup ADD COLUMN firstrun BIT DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN emailtickets BIT DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN disablenoteemails BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN rejectunknownid INTEGER DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN addnewclient INTEGER DEFAULT 1;
+ALTER TABLE htblemailsetup ADD COLUMN timeout INTEGER DEFAULT 30;
+ALTER TABLE htblemailsetup ADD COLUMN emailprefix TEXT COLLATE NOCASE DEFAULT 'HD';
+ALTER TABLE htblemailsetup ADD COLUMN accepteddomains TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN cannotaddclient BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN cannotaddclienttext TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN footer TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN mailserver BIT DEFAULT 0;
+CREATE TABLE htblemailaccounts (accountid INTEGER PRIMARY KEY AUTOINCREMENT, address TEXT COLLATE NOCASE,
+  displayname TEXT COLLATE NOCASE, "default" BIT DEFAULT 0, noincoming BIT DEFAULT 0, nooutgoing BIT DEFAULT 0,
+  incomingmailserver TEXT COLLATE NOCASE, serverport INTEGER, protocol INTEGER, sslincoming INTEGER,
+  authenticationincoming BIT, usernameincoming TEXT COLLATE NOCASE, passwordincoming TEXT COLLATE NOCASE,
+  PasswordKeyHash INTEGER, inboxfolders TEXT COLLATE NOCASE, archivefolder TEXT COLLATE NOCASE,
+  trashfolder TEXT COLLATE NOCASE, SMTPserver TEXT COLLATE NOCASE, SMTPport INTEGER, protocoloutgoing INTEGER,
+  ssloutgoing INTEGER, authenticationoutgoing BIT, usernameoutgoing TEXT COLLATE NOCASE,
+  passwordoutgoing TEXT COLLATE NOCASE, lasttried DATETIME, lastchanged DATETIME, errorincoming INTEGER DEFAULT 0,
+  erroroutgoing INTEGER DEFAULT 0);
+CREATE TABLE htblemailaccountaliases (accountid INTEGER, displayname TEXT COLLATE NOCASE, email TEXT COLLATE NOCASE);
+CREATE TABLE htblemailfilters (filterid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, filter TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplates (templateid INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE, subject TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, outgoing BIT DEFAULT 1, replytype INTEGER, addnotehistory BIT DEFAULT 0, enabled BIT DEFAULT 1);
+CREATE TABLE IF NOT EXISTS htblemailtemplatestickettypes (templateid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatesticketstates (templateid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatespriorities (templateid INTEGER, priority INTEGER);
+CREATE TABLE htblfiles (fileid INTEGER PRIMARY KEY AUTOINCREMENT, uid TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplatesattachements (templateid INTEGER, fileid INTEGER, filename TEXT COLLATE NOCASE,
+  contentid TEXT COLLATE NOCASE);
+-- Issue 15's block may already hold htblspecialrules with its name only.
+DROP TABLE IF EXISTS htblspecialrules;
+CREATE TABLE htblspecialrules (ruleid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  description TEXT COLLATE NOCASE, sortorder INTEGER, stopdispatching BIT DEFAULT 0, enabled BIT DEFAULT 1);
+CREATE TABLE htblspecialrulesconditions (ruleid INTEGER, type INTEGER, condition INTEGER, text TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblspecialrulesactions (actionid INTEGER PRIMARY KEY AUTOINCREMENT, ruleid INTEGER,
+  type INTEGER, typeid INTEGER);
+CREATE TABLE htblspecialrulestasks (ruletaskid INTEGER PRIMARY KEY AUTOINCREMENT, ruleid INTEGER, typeid INTEGER,
+  minutesdelay INTEGER, minutesrequired INTEGER, title TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE,
+  allday BIT, showtoteam BIT);
+CREATE TABLE htblspecialrulestaskagents (ruletaskid INTEGER, agentid INTEGER, editallowed BIT);
+CREATE TABLE htblspecialrulestaskteams (ruletaskid INTEGER, teamid INTEGER, editallowed BIT);
+CREATE TABLE htblautomaticclose (autocloseid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  time1 INTEGER, time2 INTEGER, time3 INTEGER, day1 BIT, day2 BIT, day3 BIT, mail1 BIT, mail2 BIT,
+  message1 TEXT COLLATE NOCASE, message2 TEXT COLLATE NOCASE, lastedited DATETIME);
+CREATE TABLE IF NOT EXISTS htblautomaticclosetickettypes (autocloseid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblautomaticcloseticketstates (autocloseid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMENT, tickettypeid INTEGER,
+  ticketstateid INTEGER, priority INTEGER, sourceid INTEGER, autoclose INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS htblnotes (noteid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, date DATETIME);
+
+-- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
+CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
+  oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
+  displayname TEXT COLLATE NOCASE);
+
+-- Help desk tickets (issue 17): tickets with their notes, history, subscribers, teams and users,
+-- the help desk shortcuts and the first-run flag. A deleted ticket takes its rows along.
+ALTER TABLE tsysconfig ADD COLUMN Firstrun BIT DEFAULT 0;
+-- htblticket and htblnotes come from issue 13's block (created if not there yet).
+ALTER TABLE htblticket ADD COLUMN subject TEXT COLLATE NOCASE;
+ALTER TABLE htblticket ADD COLUMN fromuserid INTEGER;
+ALTER TABLE htblticket ADD COLUMN agentid INTEGER;
+ALTER TABLE htblticket ADD COLUMN date DATETIME;
+ALTER TABLE htblticket ADD COLUMN userid_lastnote INTEGER;
+ALTER TABLE htblnotes ADD COLUMN userid INTEGER;
+ALTER TABLE htblnotes ADD COLUMN note TEXT COLLATE NOCASE;
+ALTER TABLE htblnotes ADD COLUMN timeworked INTEGER;
+ALTER TABLE htblnotes ADD COLUMN timeworkeduserid INTEGER;
+ALTER TABLE htblnotes ADD COLUMN timeworkeddate DATETIME;
+CREATE TABLE htblhistory (histid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, typeid INTEGER,
+  date DATETIME, agentid INTEGER, agentid2 INTEGER, userid INTEGER, userid2 INTEGER, userid3 INTEGER,
+  noteid INTEGER, status INTEGER, type INTEGER, action TEXT COLLATE NOCASE, tickettypeid INTEGER,
+  priority INTEGER, luceneadded BIT DEFAULT 0);
+CREATE TABLE htblticketsubscribers (subscriberid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER,
+  agentid INTEGER, type INTEGER);
+CREATE TABLE htblticketuserrelation (ticketid INTEGER, userid INTEGER);
+CREATE TABLE htblticketteam (ticketid INTEGER, teamid INTEGER);
+CREATE TABLE htblshortcuts (keyid INTEGER PRIMARY KEY AUTOINCREMENT, code INTEGER, key TEXT COLLATE NOCASE,
+  effect TEXT COLLATE NOCASE);
+CREATE TRIGGER htblticket_delete AFTER DELETE ON htblticket BEGIN
+  DELETE FROM htblnotes WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblhistory WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketsubscribers WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketuserrelation WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketteam WHERE ticketid = OLD.ticketid;
+END;

@@ -13,7 +13,7 @@ namespace GARTATRO.WS.Exclude
         public List<string[]> AddedRows { get; } = new List<string[]>();
         /// <summary>The column headers of the rows a report's grid gets.</summary>
         public List<string> Columns { get; } = new List<string>();
-        public Dictionary<string, object> ReturnValues { get; } = new Dictionary<string, object>();
+        public Dictionary<string, object> ReturnValues { get; set; } = new Dictionary<string, object>();
         public object ReturnValue { get; set; }
 
         public string GetJson()
