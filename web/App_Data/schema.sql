@@ -124,3 +124,29 @@ CREATE TABLE htbltemplatecategories (categoryid INTEGER PRIMARY KEY AUTOINCREMEN
 INSERT INTO htbltemplatecategories (name) VALUES ('General');
 CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
   text TEXT COLLATE NOCASE, categoryid INTEGER);
+-- What their additions and deletions look up, link or move. Tables of other areas only when
+-- missing, with the columns these jobs use.
+CREATE TABLE htbltickettypeteams (tickettypeid INTEGER, teamid INTEGER);
+INSERT INTO htbltickettypeteams (tickettypeid, teamid) VALUES (1, 1);
+CREATE TABLE htblcustomfieldvaluelinks (linkid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
+  fieldvalueid INTEGER, sortorder INTEGER, parentfieldid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMENT, tickettypeid INTEGER,
+  ticketstateid INTEGER, priority INTEGER, sourceid INTEGER);
+CREATE TABLE IF NOT EXISTS htblhistory (historyid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER,
+  typeid INTEGER, tickettypeid INTEGER, priority INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketcustomfield (ticketid INTEGER, fieldid INTEGER, value TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblticketteam (ticketid INTEGER, teamid INTEGER);
+CREATE TABLE IF NOT EXISTS htblsla (slaid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblslatickettypes (slaid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblslapriorities (slaid INTEGER, priority INTEGER);
+CREATE TABLE IF NOT EXISTS htblslasource (slaid INTEGER, sourceid INTEGER);
+CREATE TABLE IF NOT EXISTS htblspecialrules (ruleid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblspecialrulesactions (actionid INTEGER PRIMARY KEY AUTOINCREMENT, ruleid INTEGER,
+  type INTEGER, typeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblautomaticclosetickettypes (autocloseid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblautomaticcloseticketstates (autocloseid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatestickettypes (templateid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatesticketstates (templateid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatespriorities (templateid INTEGER, priority INTEGER);
+CREATE TABLE IF NOT EXISTS htblcustomticketfilteritems (filterid INTEGER, type INTEGER, itemid INTEGER);
+CREATE TABLE IF NOT EXISTS htblassignexclusions (agentid INTEGER, typeid INTEGER, type INTEGER);

@@ -1,0 +1,79 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.TicketContentPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Ticket content</title></head>
+<body>
+  <form id="lists" runat="server">
+    <h2>Ticket types</h2><asp:GridView ID="tbltickettypes" runat="server" />
+    <h2>Ticket states</h2><asp:GridView ID="tblticketstates" runat="server" />
+    <h2>Priorities</h2><asp:GridView ID="tblpriorities" runat="server" />
+    <h2>Sources</h2><asp:GridView ID="tblticketsources" runat="server" />
+    <h2>Custom fields</h2><asp:GridView ID="tblcustomfields" runat="server" />
+    <h3>Values</h3><asp:GridView ID="tblcustomfieldvalues" runat="server" />
+    <h3>Field types</h3><asp:GridView ID="tblcustomfieldtypes" runat="server" />
+    <h2>Template categories</h2><asp:GridView ID="tbltemplatecategories" runat="server" />
+    <h2>Templates</h2><asp:GridView ID="tbltemplates" runat="server" />
+    <h2>Icons</h2>
+    <ul><asp:Repeater ID="Icons" runat="server"><ItemTemplate><li><%# HttpUtility.HtmlEncode(Container.DataItem) %></li></ItemTemplate></asp:Repeater></ul>
+  </form>
+
+  <h2>Add</h2>
+  <form method="post" action="TicketContentActions.aspx" data-chksm="typename">
+    <input type="hidden" name="action" value="addtickettype" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Ticket type <input name="typename" /> icon <input name="icon" value="incident.png" />
+    agent <input name="defagent" value="0" /> note type <input name="defnotetype" value="1" />
+    team <input name="defteam" value="1" /> initial description <input name="initialdescription" value="0" />
+    extra options <input name="extraticketoptions" value="0" />
+    <input type="checkbox" name="ignoredefaultstate" /> <input type="checkbox" name="timeworked" />
+    <input type="checkbox" name="addccusers" /> <input type="checkbox" name="initialpriority" />
+    <input type="hidden" name="chksm" /><button>Add</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx" data-chksm="statename description">
+    <input type="hidden" name="action" value="addticketstate" /><input type="hidden" name="__EVENTTARGET" value="" />
+    State <input name="statename" /> description <input name="description" /> colour <input name="color" value="#ffffff" />
+    <input type="checkbox" name="trackaswork" /><input type="hidden" name="chksm" /><button>Add</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx" data-chksm="priority">
+    <input type="hidden" name="action" value="addpriority" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Priority <input name="priority" /> colour <input name="color" value="#ffffff" />
+    <input type="hidden" name="chksm" /><button>Add</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="addticketsource" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Source <input name="name" /> description <input name="description" /> icon <input name="icon" value="email.png" />
+    <button>Add</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx" data-chksm="name val1 val2 val3">
+    <input type="hidden" name="action" value="addcustomfield" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Custom field <input name="name" /> label <input name="labeltext" /> type <input name="type" value="4" />
+    <input type="checkbox" name="show" /> <input type="hidden" name="nroffields" value="3" />
+    values <input name="val1" /> <input name="val2" /> <input name="val3" />
+    <input type="hidden" name="chksm" /><button>Add</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="addtemplatecategory" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Template category <input name="name" /><button>Add</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx" data-chksm="name">
+    <input type="hidden" name="action" value="addtemplate" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Template <input name="name" /> category <input name="cid" /> text <textarea name="templatetext"></textarea>
+    <input type="hidden" name="chksm" /><button>Add</button>
+  </form>
+  <script type="text/javascript">
+    // chksm: the Adler-32 of the named fields' values joined, as General.ValidChecksum reads it.
+    function adler32(text) {
+      var bytes = unescape(encodeURIComponent(text)), a = 1, b = 0;
+      for (var i = 0; i < bytes.length; i++) { a = (a + bytes.charCodeAt(i)) % 65521; b = (b + a) % 65521; }
+      return (b * 65536 + a).toString();
+    }
+    var forms = document.querySelectorAll('form[data-chksm]');
+    for (var i = 0; i < forms.length; i++) {
+      forms[i].addEventListener('submit', function () {
+        var names = this.getAttribute('data-chksm').split(' '), text = '';
+        for (var j = 0; j < names.length; j++) { text += this.elements[names[j]].value; }
+        this.elements['chksm'].value = adler32(text);
+      });
+    }
+  </script>
+</body>
+</html>
