@@ -126,6 +126,10 @@ CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name T
   text TEXT COLLATE NOCASE, categoryid INTEGER);
 -- What their additions and deletions look up, link or move. Tables of other areas only when
 -- missing, with the columns these jobs use.
+-- The code names a team's name teamname (the table above has it as team) and reads its colour.
+ALTER TABLE htblteams ADD COLUMN teamname TEXT COLLATE NOCASE;
+UPDATE htblteams SET teamname = team;
+ALTER TABLE htblteams ADD COLUMN color TEXT COLLATE NOCASE;
 CREATE TABLE htbltickettypeteams (tickettypeid INTEGER, teamid INTEGER);
 INSERT INTO htbltickettypeteams (tickettypeid, teamid) VALUES (1, 1);
 CREATE TABLE htblcustomfieldvaluelinks (linkid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
@@ -150,3 +154,6 @@ CREATE TABLE IF NOT EXISTS htblemailtemplatesticketstates (templateid INTEGER, t
 CREATE TABLE IF NOT EXISTS htblemailtemplatespriorities (templateid INTEGER, priority INTEGER);
 CREATE TABLE IF NOT EXISTS htblcustomticketfilteritems (filterid INTEGER, type INTEGER, itemid INTEGER);
 CREATE TABLE IF NOT EXISTS htblassignexclusions (agentid INTEGER, typeid INTEGER, type INTEGER);
+CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
+  oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
+  displayname TEXT COLLATE NOCASE);

@@ -48,6 +48,7 @@
     Custom field <input name="name" /> label <input name="labeltext" /> type <input name="type" value="4" />
     <input type="checkbox" name="show" /> <input type="hidden" name="nroffields" value="3" />
     values <input name="val1" /> <input name="val2" /> <input name="val3" />
+    <input type="hidden" name="color21" value="#ffffff" /><input type="hidden" name="color22" value="#ffffff" /><input type="hidden" name="color23" value="#ffffff" />
     <input type="hidden" name="chksm" /><button>Add</button>
   </form>
   <form method="post" action="TicketContentActions.aspx">
