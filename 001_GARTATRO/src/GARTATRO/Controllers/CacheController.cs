@@ -95,6 +95,12 @@ namespace GARTATRO.Controllers
                 case CacheItem.TemplateCategory:
                     SetCacheItem(CacheItem.TemplateCategory, TemplateCategoryController.LoadTemplateCategories());
                     break;
+                case CacheItem.EmailTemplate:
+                    SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
+                    break;
+                case CacheItem.AutomaticClosingRule:
+                    SetCacheItem(CacheItem.AutomaticClosingRule, AutomaticClosingRuleController.GetAutomaticClosingRules());
+                    break;
             }
         }
     }
