@@ -9,7 +9,7 @@ using GARTATRO.Enums;
 using GARTATRO.Models;
 using System.IO;
 using System.Text;
-using Tr;
+using static GARTATRO.Tr;
 using System.Web.UI;
 using Newtonsoft.Json;
 using GARTATRO.WS.Exclude;

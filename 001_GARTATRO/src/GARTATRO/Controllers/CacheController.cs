@@ -74,6 +74,15 @@ namespace GARTATRO.Controllers
                 case CacheItem.KBCategory:
                     SetCacheItem(CacheItem.KBCategory, KBCategoryController.LoadKbCategories());
                     break;
+                case CacheItem.Languages:
+                    SetCacheItem(CacheItem.Languages, TranslationController.LoadLanguages());
+                    break;
+                case CacheItem.News:
+                    SetCacheItem(CacheItem.News, NewsController.LoadNews());
+                    break;
+                case CacheItem.HDReport:
+                    SetCacheItem(CacheItem.HDReport, HDReportController.LoadHDReports());
+                    break;
             }
         }
     }
