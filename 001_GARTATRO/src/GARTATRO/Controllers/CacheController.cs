@@ -95,6 +95,15 @@ namespace GARTATRO.Controllers
                 case CacheItem.TemplateCategory:
                     SetCacheItem(CacheItem.TemplateCategory, TemplateCategoryController.LoadTemplateCategories());
                     break;
+                case CacheItem.Languages:
+                    SetCacheItem(CacheItem.Languages, TranslationController.LoadLanguages());
+                    break;
+                case CacheItem.News:
+                    SetCacheItem(CacheItem.News, NewsController.LoadNews());
+                    break;
+                case CacheItem.HDReport:
+                    SetCacheItem(CacheItem.HDReport, HDReportController.LoadHDReports());
+                    break;
             }
         }
     }
