@@ -159,3 +159,7 @@ CREATE TABLE htblnews (newsid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, d
   text TEXT COLLATE NOCASE, enabled BIT DEFAULT 1, sort INTEGER);
 CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
   query TEXT COLLATE NOCASE);
+-- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
+CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
+  oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
+  displayname TEXT COLLATE NOCASE);
