@@ -35,24 +35,28 @@ namespace WindowsLogon
                 : account[2].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(g => g.Trim()).ToList();
         }
 
+        public List<string> GetAccounts()
+        {
+            return Lines().Select(fields => fields[0]).Where(name => name.Contains("\\")).ToList();
+        }
+
         /// <summary>The account's line split at ':' (name, hash, groups), or null.</summary>
         private static string[] Find(string domain, string username)
         {
+            string account = domain + "\\" + username;
+            return Lines().FirstOrDefault(fields => string.Equals(fields[0], account, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The accounts file's lines with at least a name and a hash, split at ':'.</summary>
+        private static IEnumerable<string[]> Lines()
+        {
             string file = ConfigurationManager.AppSettings["AccountsFile"];
             if (string.IsNullOrEmpty(file))
-                return null;
+                return new string[0][];
             string path = Path.Combine(HostingEnvironment.ApplicationPhysicalPath ?? AppDomain.CurrentDomain.BaseDirectory, file);
             if (!File.Exists(path))
-                return null;
-
-            string account = domain + "\\" + username;
-            foreach (string line in File.ReadAllLines(path))
-            {
-                string[] fields = line.Trim().Split(':');
-                if (fields.Length >= 2 && string.Equals(fields[0], account, StringComparison.OrdinalIgnoreCase))
-                    return fields;
-            }
-            return null;
+                return new string[0][];
+            return File.ReadAllLines(path).Select(line => line.Trim().Split(':')).Where(fields => fields.Length >= 2).ToList();
         }
     }
 }

@@ -17,6 +17,7 @@ namespace Tests.Web
             public bool IsValid(string domain, string username, string password) => password == "right";
             public System.Collections.Generic.List<string> GetGroups(string domain, string username) =>
                 new System.Collections.Generic.List<string> { domain + "\\Helpdesk" };
+            public System.Collections.Generic.List<string> GetAccounts() => new System.Collections.Generic.List<string>();
         }
 
         public CoreRulesTests()

@@ -15,7 +15,8 @@ namespace Tests.Web
         {
             WebDb.Fresh(
                 "CREATE TABLE htblagents (agentid INTEGER PRIMARY KEY AUTOINCREMENT, userid INT, active BIT)",
-                "CREATE TABLE htblteams (teamid INTEGER PRIMARY KEY AUTOINCREMENT, teamname TEXT)",
+                "CREATE TABLE htblteams (teamid INTEGER PRIMARY KEY AUTOINCREMENT, teamname TEXT, color TEXT)",
+                "CREATE TABLE htbltickettypeteams (tickettypeid INT, teamid INT)",
                 "CREATE TABLE htblagentteam (agentid INT, teamid INT, webroleid INT)",
                 "INSERT INTO htblagents (userid, active) VALUES (1, 1), (2, 1)",
                 "INSERT INTO htblteams (teamname) VALUES ('Desk'), ('Field')",

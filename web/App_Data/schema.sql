@@ -163,3 +163,11 @@ CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
   displayname TEXT COLLATE NOCASE);
+-- Help desk users, teams and web users (issue 14): team names and colours, user roles and their
+-- members, and the columns the users' and agents' jobs read and write.
+ALTER TABLE htblteams ADD COLUMN teamname TEXT COLLATE NOCASE;
+ALTER TABLE htblteams ADD COLUMN color TEXT COLLATE NOCASE;
+UPDATE htblteams SET teamname = team;
+ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
+UPDATE tsysRoles SET name = Rolename;
+CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);

@@ -1800,7 +1800,7 @@ namespace GARTATRO.CF
                         AgentController.DeleteAgent(a.AgentID);
 
                     foreach (Client c in ClientController.GetCachedClients().Values.Where(user => user.Name.Contains("(DEMO)")).ToList())
-                        ClientController.DeleteClient(c.ClientID);
+                        ClientController.DeleteClient(c.UserID);
 
                     // The cached ticket mosaic is reset under its own application lock.
                     lock (context.Application["lock_ticketmozaiek"])

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using GARTATRO.Enums;
 using GARTATRO.Models;
@@ -22,12 +24,12 @@ namespace GARTATRO.Controllers
         internal static Dictionary<int, Agent> LoadAgents()
         {
             var agents = new Dictionary<int, Agent>();
-            using (DataTable rows = DB.ExecuteDataset("SELECT agentid FROM htblagents"))
+            using (DataTable rows = DB.ExecuteDataset("SELECT agentid, userid, active FROM htblagents"))
             {
                 foreach (DataRow row in rows.Rows)
                 {
-                    int agentid = Utils.FixDbNull<int>(row["agentid"]);
-                    agents[agentid] = new Agent { AgentID = agentid };
+                    Agent agent = ToAgent(row);
+                    agents[agent.AgentID] = agent;
                 }
             }
             return agents;
@@ -40,9 +42,10 @@ namespace GARTATRO.Controllers
         public static Agent UpdateAgent(int agentid)
         {
             Agent agent = null;
-            if (DB.ExecuteDataset("SELECT agentid FROM htblagents WHERE agentid = @agentid", DB.NewDBParameter("@agentid", agentid)).Rows.Count > 0)
+            DataTable agentRows = DB.ExecuteDataset("SELECT agentid, userid, active FROM htblagents WHERE agentid = @agentid", DB.NewDBParameter("@agentid", agentid));
+            if (agentRows.Rows.Count > 0)
             {
-                agent = new Agent { AgentID = agentid };
+                agent = ToAgent(agentRows.Rows[0]);
                 GetCachedAgents()[agentid] = agent;
             }
             else
@@ -67,6 +70,54 @@ namespace GARTATRO.Controllers
                 }
             }
             return agent;
+        }
+
+        /// <summary>Takes the agent out of the cache and its teams; its rows are the caller's.</summary>
+        public static void DeleteAgent(int agentid)
+        {
+            GetCachedAgents().Remove(agentid);
+            foreach (Team team in TeamController.GetCachedTeams().Values)
+            {
+                team.Members.Remove(agentid);
+                team.Teamleads.Remove(agentid);
+            }
+        }
+
+        /// <summary>
+        /// Replaces the agent's team rows: one per team, webroleid 2 for the teams it leads and 1
+        /// for the others; the cache follows.
+        /// </summary>
+        public static void AlterAgentTeams(int agentid, List<int> teams, List<int> leaders)
+        {
+            DB.ExecuteNonQuery("DELETE FROM htblagentteam WHERE agentid = @agentid", DB.NewDBParameter("@agentid", agentid));
+            foreach (int teamid in teams.Distinct())
+            {
+                DB.ExecuteNonQuery("INSERT INTO htblagentteam (agentid, teamid, webroleid) VALUES (@agentid, @teamid, @webroleid)",
+                    DB.NewDBParameter("@agentid", agentid), DB.NewDBParameter("@teamid", teamid), DB.NewDBParameter("@webroleid", leaders.Contains(teamid) ? 2 : 1));
+            }
+            UpdateAgent(agentid);
+        }
+
+        public static void EnableAgent(int agentid)
+        {
+            DB.ExecuteNonQuery("UPDATE htblagents SET active = 1 WHERE agentid = @agentid", DB.NewDBParameter("@agentid", agentid));
+            UpdateAgent(agentid);
+        }
+
+        /// <summary>Makes the agent inactive; with removeTeams its team rows go as well.</summary>
+        public static void DisableAgent(int agentid, bool removeTeams)
+        {
+            DB.ExecuteNonQuery("UPDATE htblagents SET active = 0 WHERE agentid = @agentid", DB.NewDBParameter("@agentid", agentid));
+            if (removeTeams)
+            {
+                DB.ExecuteNonQuery("DELETE FROM htblagentteam WHERE agentid = @agentid", DB.NewDBParameter("@agentid", agentid));
+            }
+            UpdateAgent(agentid);
+        }
+
+        private static Agent ToAgent(DataRow row)
+        {
+            return new Agent(Utils.FixDbNull<int>(row["agentid"]), Convert.ToBoolean(Utils.FixDbNull<object>(row["active"]) ?? false), ClientController.GetCachedClient(Utils.FixDbNull<int>(row["userid"])));
         }
     }
 }

@@ -71,6 +71,9 @@ namespace GARTATRO.Controllers
                 case CacheItem.Team:
                     SetCacheItem(CacheItem.Team, TeamController.LoadTeams());
                     break;
+                case CacheItem.WebRoles:
+                    SetCacheItem(CacheItem.WebRoles, WebroleController.LoadWebRoles());
+                    break;
                 case CacheItem.KBCategory:
                     SetCacheItem(CacheItem.KBCategory, KBCategoryController.LoadKbCategories());
                     break;

@@ -10,6 +10,24 @@ namespace GARTATRO.Controllers
     {
         private const string ClientSql = "SELECT userid, name FROM htblusers";
 
+        public static Dictionary<int, Client> GetCachedClients()
+        {
+            return (Dictionary<int, Client>)CacheController.GetFromCache(CacheItem.Client) ?? new Dictionary<int, Client>();
+        }
+
+        /// <summary>Null when no cached user has this id.</summary>
+        public static Client GetCachedClient(int userid)
+        {
+            Client client;
+            return GetCachedClients().TryGetValue(userid, out client) ? client : null;
+        }
+
+        /// <summary>Takes the user out of the cache; its row is the caller's.</summary>
+        public static void DeleteClient(int userid)
+        {
+            GetCachedClients().Remove(userid);
+        }
+
         internal static Dictionary<int, Client> LoadClients()
         {
             var clients = new Dictionary<int, Client>();
