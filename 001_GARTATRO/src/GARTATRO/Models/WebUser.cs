@@ -15,9 +15,6 @@ namespace GARTATRO.Models
 
         /// <summary>The Windows groups of an account.</summary>
         List<string> GetGroups(string domain, string username);
-
-        /// <summary>Every account of the directory (DOMAIN\user), as the sign-in check knows them.</summary>
-        List<string> GetAccounts();
     }
 
     /// <summary>
@@ -139,6 +136,7 @@ namespace GARTATRO.Models
                 }
             }
 
+            // The rights are swapped in whole: the session's refresh thread rereads them while requests check them.
             var granted = new HashSet<Permission>();
             using (DataTable rights = DB.ExecuteDataset("SELECT tsysPermissions.Name FROM tsysPermissions INNER JOIN tsysRolePermissions ON tsysRolePermissions.PermissionID = tsysPermissions.PermissionID WHERE tsysRolePermissions.RoleID = @roleid",
                 DB.NewDBParameter("@roleid", RoleID)))
@@ -150,7 +148,6 @@ namespace GARTATRO.Models
                         granted.Add(permission);
                 }
             }
-            // Replaced whole, so a request checking rights during a reload sees a full set.
             _rights = granted;
         }
 
