@@ -15,6 +15,9 @@ namespace GARTATRO.Models
 
         /// <summary>The Windows groups of an account.</summary>
         List<string> GetGroups(string domain, string username);
+
+        /// <summary>Every account of the directory (DOMAIN\user), as the sign-in check knows them.</summary>
+        List<string> GetAccounts();
     }
 
     /// <summary>
