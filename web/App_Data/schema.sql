@@ -207,6 +207,19 @@ CREATE TABLE htbltemplatecategories (categoryid INTEGER PRIMARY KEY AUTOINCREMEN
 INSERT INTO htbltemplatecategories (name) VALUES ('General');
 CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
   text TEXT COLLATE NOCASE, categoryid INTEGER);
+-- What their additions and deletions look up, link or move. Tables of other areas only when
+-- missing, with the columns these jobs use.
+CREATE TABLE htbltickettypeteams (tickettypeid INTEGER, teamid INTEGER);
+INSERT INTO htbltickettypeteams (tickettypeid, teamid) VALUES (1, 1);
+CREATE TABLE htblcustomfieldvaluelinks (linkid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
+  fieldvalueid INTEGER, sortorder INTEGER, parentfieldid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketcustomfield (ticketid INTEGER, fieldid INTEGER, value TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblsla (slaid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblslatickettypes (slaid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblslapriorities (slaid INTEGER, priority INTEGER);
+CREATE TABLE IF NOT EXISTS htblslasource (slaid INTEGER, sourceid INTEGER);
+CREATE TABLE IF NOT EXISTS htblcustomticketfilteritems (filterid INTEGER, type INTEGER, itemid INTEGER);
+CREATE TABLE IF NOT EXISTS htblassignexclusions (agentid INTEGER, typeid INTEGER, type INTEGER);
 
 -- Help desk e-mail (issue 13): mailboxes and their aliases, e-mail settings and filters, e-mail
 -- templates with their attachments, dispatching rules, automatic closing rules.
@@ -262,6 +275,15 @@ CREATE TABLE IF NOT EXISTS htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMEN
   ticketstateid INTEGER, priority INTEGER, sourceid INTEGER, autoclose INTEGER DEFAULT 0);
 CREATE TABLE IF NOT EXISTS htblnotes (noteid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, date DATETIME);
 
+-- Help desk configuration (issue 16): languages, main page news and reports.
+CREATE TABLE htbllanguages (languageid INTEGER PRIMARY KEY, code TEXT COLLATE NOCASE, name TEXT COLLATE NOCASE,
+  enabled BIT DEFAULT 0, isdefault BIT DEFAULT 0);
+INSERT INTO htbllanguages VALUES (1, 'en', 'English', 1, 1), (2, 'nl', 'Nederlands', 0, 0),
+  (3, 'de', 'Deutsch', 0, 0), (4, 'fr', 'Français', 0, 0), (5, 'es', 'Español', 0, 0);
+CREATE TABLE htblnews (newsid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, description TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, enabled BIT DEFAULT 1, sort INTEGER);
+CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
+  query TEXT COLLATE NOCASE);
 -- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
@@ -281,14 +303,14 @@ ALTER TABLE htblnotes ADD COLUMN note TEXT COLLATE NOCASE;
 ALTER TABLE htblnotes ADD COLUMN timeworked INTEGER;
 ALTER TABLE htblnotes ADD COLUMN timeworkeduserid INTEGER;
 ALTER TABLE htblnotes ADD COLUMN timeworkeddate DATETIME;
-CREATE TABLE htblhistory (histid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, typeid INTEGER,
+CREATE TABLE IF NOT EXISTS htblhistory (histid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, typeid INTEGER,
   date DATETIME, agentid INTEGER, agentid2 INTEGER, userid INTEGER, userid2 INTEGER, userid3 INTEGER,
   noteid INTEGER, status INTEGER, type INTEGER, action TEXT COLLATE NOCASE, tickettypeid INTEGER,
   priority INTEGER, luceneadded BIT DEFAULT 0);
 CREATE TABLE htblticketsubscribers (subscriberid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER,
   agentid INTEGER, type INTEGER);
 CREATE TABLE htblticketuserrelation (ticketid INTEGER, userid INTEGER);
-CREATE TABLE htblticketteam (ticketid INTEGER, teamid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketteam (ticketid INTEGER, teamid INTEGER);
 CREATE TABLE htblshortcuts (keyid INTEGER PRIMARY KEY AUTOINCREMENT, code INTEGER, key TEXT COLLATE NOCASE,
   effect TEXT COLLATE NOCASE);
 CREATE TRIGGER htblticket_delete AFTER DELETE ON htblticket BEGIN
@@ -298,3 +320,12 @@ CREATE TRIGGER htblticket_delete AFTER DELETE ON htblticket BEGIN
   DELETE FROM htblticketuserrelation WHERE ticketid = OLD.ticketid;
   DELETE FROM htblticketteam WHERE ticketid = OLD.ticketid;
 END;
+
+-- Help desk users, teams and web users (issue 14): team names and colours, user roles and their
+-- members, and the columns the users' and agents' jobs read and write.
+ALTER TABLE htblteams ADD COLUMN teamname TEXT COLLATE NOCASE;
+ALTER TABLE htblteams ADD COLUMN color TEXT COLLATE NOCASE;
+UPDATE htblteams SET teamname = team;
+ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
+UPDATE tsysRoles SET name = Rolename;
+CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
