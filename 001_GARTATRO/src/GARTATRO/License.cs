@@ -15,11 +15,14 @@ namespace GARTATRO
     /// </summary>
     public class License
     {
+        private readonly Ralvorix.Service.Utilities.License.ILicense _license;
+
         public License(string key)
         {
             Key = key;
             var license = new RalvorixLicenseFactory(new KeySource(key), new NoBlacklist(), new QueryCounter("SELECT COUNT(1) FROM tblAssets"),
                 new QueryCounter("SELECT COUNT(1) FROM tsysASServers"), new Today()).Build();
+            _license = license;
             Status = (LicenseStatus)(int)license.Status;
             Edition = (LicenseEdition)(int)license.type;
             OrderReference = license.OrderReference;
@@ -28,6 +31,13 @@ namespace GARTATRO
         }
 
         public string Key { get; }
+
+        /// <summary>The library licence's rule: unlicensed has no access; trial and ultimate have it.</summary>
+        public bool HasAccessToFeatures()
+        {
+            return _license.HasAccessToFeatures();
+        }
+
         public LicenseStatus Status { get; }
         public LicenseEdition Edition { get; }
         public string OrderReference { get; }

@@ -82,5 +82,17 @@ namespace GARTATRO
             }
             return string.Join("&", parts);
         }
+
+        /// <summary>
+        /// Splits the text at each separator (ignoring case), trims the pieces and joins them again with
+        /// their separators: "OU=Sales , DC=corp" becomes "OU=Sales,DC=corp".
+        /// </summary>
+        public static string SplitTrimAndJoin(string text, List<string> separators)
+        {
+            if (text == null) return null;
+            var pattern = "(" + string.Join("|", separators.ConvertAll(System.Text.RegularExpressions.Regex.Escape)) + ")";
+            var pieces = System.Text.RegularExpressions.Regex.Split(text, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            return string.Concat(Array.ConvertAll(pieces, p => p.Trim()));
+        }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Web;
 using GARTATRO.Extensions;
 using GARTATRO.Models;
+using OIDTargetType = Ralvorix.Service.Domain.Oid.OidTargetType;
 
 namespace GARTATRO.CF
 {

@@ -7,7 +7,6 @@ using GARTATRO.Controllers;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;
 using GARTATRO.Models;
-using GARTATRO.WS.Controller.Shared;
 using GARTATRO.WS.Exclude;
 
 #endregion

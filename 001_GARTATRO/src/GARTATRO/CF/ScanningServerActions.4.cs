@@ -8,15 +8,12 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Linq;
-using DDay.iCal.Serialization.iCalendar;
 using GARTATRO.Enums;
 
 namespace GARTATRO.CF
 {
     using System.IO;
     using System.Web.UI.WebControls.WebParts;
-
-    using GemBox.Spreadsheet;
 
     using GARTATRO.Controllers;
     using GARTATRO.Exceptions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using GemBox.Spreadsheet;
 using System.Data;
 using System.Data.SqlClient;
 using System.Security.Principal;
@@ -17,7 +16,6 @@ using GARTATRO.Exceptions;
 using System.Web.UI.WebControls;
 
 using System.Web.Script.Serialization;
-using GARTATRO.Widgets.ServiceUsers;
 
 using GARTATRO;
 using System.Data.SqlServerCe;

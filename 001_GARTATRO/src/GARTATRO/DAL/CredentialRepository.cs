@@ -1,0 +1,7 @@
+namespace GARTATRO.DAL
+{
+    /// <summary>The scanning credentials (tsysCredentials).</summary>
+    public class CredentialRepository
+    {
+    }
+}

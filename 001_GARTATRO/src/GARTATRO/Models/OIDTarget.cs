@@ -1,0 +1,7 @@
+namespace GARTATRO.Models
+{
+    /// <summary>An SNMP OID target, one row of the OID targets view.</summary>
+    public class OIDTarget
+    {
+    }
+}
