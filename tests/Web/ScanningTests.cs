@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>The scanning configuration pages through the running site, as administrator.</summary>
+    public class ScanningTests : IClassFixture<SiteFixture>
+    {
+        const string DatabaseServer = "configuration/DatabaseServer/DatabaseServer.aspx";
+        const string Field = "ctl00$ctl00$MainContent$MainContent$";
+
+        readonly SiteFixture site;
+        readonly HttpClient admin;
+
+        public ScanningTests(SiteFixture site)
+        {
+            this.site = site;
+            admin = site.Administrator();
+            site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'SCAN1' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'SCAN1')");
+            site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'SCAN2' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'SCAN2')");
+        }
+
+        string Get(string url) => admin.GetStringAsync(site.BaseUrl + url).Result;
+
+        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+
+        /// <summary>Posts the page's form back as a browser does: its fields as shown, with these changed.</summary>
+        string PostBack(string url, Dictionary<string, string> changes)
+        {
+            string page = Get(url);
+            var form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(page, "<input [^>]*>"))
+            {
+                string name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
+                if (name == "")
+                    continue;
+                if (m.Value.Contains("type=\"checkbox\""))
+                {
+                    if (m.Value.Contains("checked"))
+                        form[name] = "on";
+                }
+                else
+                    form[name] = WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+            }
+            foreach (var change in changes)
+            {
+                if (change.Value == null)
+                    form.Remove(change.Key);
+                else
+                    form[change.Key] = change.Value;
+            }
+            var answer = admin.PostAsync(site.BaseUrl + url, new FormUrlEncodedContent(form)).Result;
+            Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+            return answer.Content.ReadAsStringAsync().Result;
+        }
+
+        static string Adler32(string value)
+        {
+            uint a = 1, b = 0;
+            foreach (byte c in Encoding.UTF8.GetBytes(value))
+            {
+                a = (a + c) % 65521;
+                b = (b + a) % 65521;
+            }
+            return ((b << 16) | a).ToString();
+        }
+
+        [Fact]
+        public void TheDatabaseServerPageListsTheServersAndSavesTheChosenServersSettings()
+        {
+            string page = Get(DatabaseServer + "?Server=SCAN2");
+            Assert.Contains("<span id=\"scanserver\">SCAN2</span>", page);
+            Assert.Contains(">SCAN1</a>", page);
+            Assert.Contains(">SCAN2</a>", page);
+            Assert.Contains("name=\"" + Field + "DELHISTDAYS\" ", page);
+
+            string saved = PostBack(DatabaseServer + "?Server=SCAN2", new Dictionary<string, string>
+            {
+                { Field + "DELHISTDAYS", "45" }, { Field + "Listenport", "9600" }, { Field + "DELHIST", "on" },
+                { Field + "chkscanevfailure", null }, { "chksm", Adler32("SCAN2") }
+            });
+            Assert.Contains("value=\"45\"", saved);
+            Assert.Equal(45, Count("SELECT DELHISTDAYS FROM tsysASServers WHERE Servername = 'SCAN2'"));
+            Assert.Equal(9600, Count("SELECT Listenport FROM tsysASServers WHERE Servername = 'SCAN2'"));
+            Assert.Equal(1, Count("SELECT DELHIST FROM tsysASServers WHERE Servername = 'SCAN2'"));
+            Assert.Equal(0, Count("SELECT EVfailure FROM tsysASServers WHERE Servername = 'SCAN2'"));
+            Assert.Equal(60, Count("SELECT DELHISTDAYS FROM tsysASServers WHERE Servername = 'SCAN1'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description LIKE 'Altered ''Listen port''%'"));
+        }
+
+        [Fact]
+        public void TheDatabaseServerPageSavesNothingWithABadChecksum()
+        {
+            PostBack(DatabaseServer + "?Server=SCAN1", new Dictionary<string, string>
+            {
+                { Field + "DELEVENTDAYS", "5" }, { "chksm", Adler32("SCAN1") + "1" }
+            });
+            Assert.Equal(60, Count("SELECT DELEVENTDAYS FROM tsysASServers WHERE Servername = 'SCAN1'"));
+        }
+
+        [Fact]
+        public void TheUpdateCheckIsSavedAndLogged()
+        {
+            Get("configuration/UpdateConfig/UpdateConfig.aspx?action=update&value=false&description=Check%20for%20updates");
+            Assert.Equal(0, Count("SELECT UpdateCheck FROM tsysconfig"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = 'Altered ''Check for updates'' checkbox. (Your Ralvorix license)'"));
+            string page = Get("configuration/UpdateConfig/UpdateConfig.aspx?action=update&value=true");
+            Assert.Equal(1, Count("SELECT UpdateCheck FROM tsysconfig"));
+            Assert.Contains("id=\"updatecheck\" checked='checked'", page);
+            Assert.Contains("<li>SCAN2</li>", page);
+        }
+
+        [Fact]
+        public void TheScanningMethodsPageShowsTheServersFiltersAndPreferredDomainControllers()
+        {
+            site.Scalar("INSERT INTO tsysASOU (OU, Servername) VALUES ('ou=Sales,dc=corp', 'SCAN1')");
+            site.Scalar("INSERT INTO tsysASSites (Servername, Sitename, NetbiosName) VALUES ('SCAN1', 'Brussels', 'CORP')");
+            site.Scalar("INSERT INTO tsysDomainControllers (DomainControllerDns, DomainNetbios, ServerName) VALUES ('dc1.corp.example', 'CORP', 'SCAN1')");
+            string page = Get("Scanning/ScanningMethods/ScanningMethods.aspx?Server=SCAN1");
+            Assert.Contains("<ul id=\"oufilters\"><li>ou=Sales,dc=corp</li></ul>", page);
+            Assert.Contains("<li>Brussels (CORP)</li>", page);
+            Assert.Contains("<li>CORP: dc1.corp.example</li>", page);
+            Assert.DoesNotContain("dc1.corp.example", Get("Scanning/ScanningMethods/ScanningMethods.aspx?Server=SCAN2"));
+        }
+
+        [Fact]
+        public void TheScanningTargetsPageListsEveryKindOfTargetOfTheServerFilteredAndPaged()
+        {
+            site.Scalar("INSERT INTO tsysIPScanRanges (Servername, Ipstart, Ipend, Description, Enabled) VALUES ('SCAN2', '10.0.0.1', '10.0.0.9', 'office', 1)");
+            site.Scalar("INSERT INTO tsysASWorkgroups (Servername, Workgroup, Description, Enabled) VALUES ('SCAN2', 'WG1', 'lab', 0)");
+            site.Scalar("INSERT INTO tsysAdsischedule (Servername, Scantarget, Scantype, Description, Enabled) VALUES ('SCAN2', 'ou=PCs,dc=corp', 2, 'pcs', 1)");
+            site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename) SELECT 99, 'Printer' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 99)");
+            site.Scalar("INSERT INTO tsysAssetGroupScan (Servername, AssetType, Type, Description, Enabled) VALUES ('SCAN2', 99, 2, 'printers', 1)");
+            site.Scalar("INSERT INTO tsysASWorkgroups (Servername, Workgroup, Description, Enabled) VALUES ('SCAN1', 'OTHER', 'other server', 1)");
+            const string Targets = "Scanning/ScanningMethods/ScanningTargets.aspx?Servername=SCAN2";
+
+            string all = Get(Targets);
+            Assert.Contains("<td>2</td><td>WG1</td><td>lab</td>", all);
+            Assert.Contains("<td>3</td><td>10.0.0.1-10.0.0.9</td><td>office</td>", all);
+            Assert.Contains("<td>5</td><td>Printer</td><td>printers</td>", all);
+            Assert.Contains("<td>8</td><td>ou=PCs,dc=corp</td><td>pcs</td>", all);
+            Assert.DoesNotContain("OTHER", all);
+
+            string disabled = Get(Targets + "&enabled=0");
+            Assert.Contains("WG1", disabled);
+            Assert.DoesNotContain("10.0.0.1", disabled);
+            string printers = Get(Targets + "&type=5&description=print");
+            Assert.Contains("Printer", printers);
+            Assert.Equal(1, Regex.Matches(printers, "<tr><td>").Count);
+
+            string second = Get(Targets + "&amount=2&page=2");
+            Assert.Equal(2, Regex.Matches(second, "<tr><td>").Count);
+            Assert.Contains("<td>5</td>", second);
+            Assert.Contains("<td>8</td>", second);
+        }
+    }
+}
