@@ -158,5 +158,21 @@ namespace Tests.Web
             Assert.Contains("<td>5</td>", second);
             Assert.Contains("<td>8</td>", second);
         }
+
+        [Fact]
+        public void TheExclusionsPageShowsTheServersExclusionsOfEveryKind()
+        {
+            site.Scalar("INSERT INTO tsysIPExclude (Servername, IPaddress, Comment) VALUES ('SCAN1', '10.0.0.5', 'printer')");
+            site.Scalar("INSERT INTO TsysDonotscan (AssetName, Comment, ServerName) VALUES ('PC9', 'lab', 'SCAN1')");
+            site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename) SELECT 98, 'Camera' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 98)");
+            site.Scalar("INSERT INTO tsysAssetTypeExclude (AssetType, ServerName, Comment) VALUES (98, 'SCAN1', 'no cameras')");
+            site.Scalar("INSERT INTO tsysDomainExclude (ServerName, DomainName, Comment) VALUES ('SCAN1', 'GUEST', 'guests')");
+            site.Scalar("INSERT INTO tsysIPExclude (Servername, IPaddress, Comment) VALUES ('SCAN2', '10.0.0.6', 'other server')");
+            string page = Get("Scanning/ScanningMethods/Exclusions.aspx?Server=SCAN1");
+            Assert.Contains("<ul id=\"ipexclude\"><li>10.0.0.5 (printer)</li></ul>", page);
+            Assert.Contains("<li>PC9 (lab)</li>", page);
+            Assert.Contains("<li>Camera (no cameras)</li>", page);
+            Assert.Contains("<li>GUEST (guests)</li>", page);
+        }
     }
 }
