@@ -174,5 +174,21 @@ namespace Tests.Web
             Assert.Contains("<li>Camera (no cameras)</li>", page);
             Assert.Contains("<li>GUEST (guests)</li>", page);
         }
+
+        [Fact]
+        public void AUserWithoutTheEditConfigurationRightCannotChangeTheUpdateCheck()
+        {
+            object before = site.Scalar("SELECT UpdateCheck FROM tsysconfig");
+            site.AddAccount("LAB\\scanreader", "reader-pw");
+            using (var client = site.NewClient())
+            {
+                Assert.Equal(HttpStatusCode.Found, site.SignIn(client, "LAB", "scanreader", "reader-pw").StatusCode);
+                string value = Convert.ToInt32(before) == 1 ? "false" : "true";
+                var refused = client.GetAsync(site.BaseUrl + "configuration/UpdateConfig/UpdateConfig.aspx?action=update&value=" + value).Result;
+                Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
+                Assert.EndsWith("/default.aspx", refused.Headers.Location.ToString());
+            }
+            Assert.Equal(before, site.Scalar("SELECT UpdateCheck FROM tsysconfig"));
+        }
     }
 }
