@@ -83,6 +83,90 @@ INSERT INTO htblbusinesshours VALUES ('1900-01-01 08:00:00', '1900-01-01 17:00:0
   '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00',
   0, 0, 0, 0, 0, 1, 1);
 
+-- Reports: the viewer, its grid and the report editor. A report is a tsysreports row; its query (and
+-- that of each web50 object the code runs by name) is the tsysDBObjects row of that name.
+ALTER TABLE tblAssets ADD COLUMN IPAddress TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Lastseen DATETIME;
+ALTER TABLE tblAssets ADD COLUMN Lasttried DATETIME;
+CREATE TABLE tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypename TEXT COLLATE NOCASE,
+  AssetTypeIcon10 TEXT COLLATE NOCASE);
+CREATE TABLE tsysreports (Reportquery TEXT COLLATE NOCASE PRIMARY KEY, Reporttitle TEXT COLLATE NOCASE,
+  Total INTEGER, Created DATETIME, CreatedBy TEXT COLLATE NOCASE, LastChanged DATETIME,
+  ChangedBy TEXT COLLATE NOCASE);
+INSERT INTO tsysDBObjects (DBobjName, query) VALUES
+  ('web50GetReportTitle', 'SELECT Reporttitle AS reporttitle FROM tsysreports WHERE Reportquery = @p1'),
+  ('Web50getdevicebytype', 'Select Top 1000000 tblassets.AssetID,tblassets.AssetName,tsysassettypes.AssetTypename,tsysassettypes.AssetTypeIcon10 As icon, tblassets.IPAddress,tblassets.Lastseen, tblassets.Lasttried From tblassets Inner Join tblassetcustom On tblassets.AssetID = tblassetcustom.AssetID Inner Join tsysassettypes On tsysassettypes.AssetType = tblassets.Assettype Where tblassetcustom.State = 1 And tblassets.Assettype = @devicetype');
+
+-- Deployment: packages, their steps and conditions, schedules, configurations, package shares.
+-- Tables other areas may also use are made only when missing. SQL Server's foreign keys, which
+-- the code relies on (a package or schedule in use is refused; steps, conditions and asset links
+-- go with their owner), are triggers here.
+ALTER TABLE tsysconfig ADD COLUMN DeploymentRunMode INTEGER DEFAULT -1;
+ALTER TABLE tsysconfig ADD COLUMN DefaultPackageShare TEXT COLLATE NOCASE;
+ALTER TABLE tsysconfig ADD COLUMN DefaultShareUsername TEXT COLLATE NOCASE;
+ALTER TABLE tsysconfig ADD COLUMN DefaultSharePassword TEXT COLLATE NOCASE;
+ALTER TABLE tsysconfig ADD COLUMN DefaultShareKeyHash INTEGER;
+CREATE TABLE IF NOT EXISTS tblConfigLog (LogID INTEGER PRIMARY KEY AUTOINCREMENT, actionid INTEGER,
+  description TEXT COLLATE NOCASE, oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE,
+  userid INTEGER, date DATETIME, displayname TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypeIcon10 TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblAssetGroups (AssetGroupID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroup TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysReports (Reportquery TEXT COLLATE NOCASE PRIMARY KEY, Reporttitle TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLATE NOCASE, SortOrder INTEGER);
+CREATE TABLE IF NOT EXISTS tblSoftwareUni (SoftID INTEGER PRIMARY KEY AUTOINCREMENT, SoftwareName TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblSoftware (SoftID INTEGER, SoftwareVersion TEXT COLLATE NOCASE, MSI BIT DEFAULT 0);
+CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP TEXT COLLATE NOCASE,
+  EndIP TEXT COLLATE NOCASE, IPLocation TEXT COLLATE NOCASE, Realstart BIGINT, Realend BIGINT,
+  PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
+  ShareKeyHash INTEGER);
+CREATE TABLE IF NOT EXISTS tsysAlertSchedule (ScheduleID INTEGER);
+CREATE TABLE tsysPackages (PackageID INTEGER PRIMARY KEY AUTOINCREMENT, PackageName TEXT COLLATE NOCASE,
+  Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, Timeout INTEGER DEFAULT 0, Rescan BIT DEFAULT 0,
+  ShutdownOption INTEGER DEFAULT 0, ShutdownTime INTEGER DEFAULT 0, RunMode INTEGER DEFAULT -1,
+  Createdby TEXT COLLATE NOCASE, Changedby TEXT COLLATE NOCASE, Lastchanged DATETIME);
+CREATE TABLE tsysPackageStepTypes (StepType INTEGER PRIMARY KEY, StepTypeName TEXT COLLATE NOCASE);
+INSERT INTO tsysPackageStepTypes VALUES (1, 'Install'), (2, 'Command'), (3, 'Kill process'), (4, 'Script'),
+  (5, 'Condition'), (6, 'MSI uninstall');
+CREATE TABLE tsysPackageSteps (PackageStepID INTEGER PRIMARY KEY AUTOINCREMENT, PackageID INTEGER,
+  StepNr INTEGER, StepName TEXT COLLATE NOCASE, StepType INTEGER, Path TEXT COLLATE NOCASE,
+  Commandline TEXT COLLATE NOCASE, Parameters TEXT COLLATE NOCASE, MSIParameters TEXT COLLATE NOCASE,
+  Exitcodes TEXT COLLATE NOCASE, OnFailure INTEGER, OnSuccess INTEGER, MSIName TEXT COLLATE NOCASE,
+  MSIVersion TEXT COLLATE NOCASE, EditMode BIT DEFAULT 0);
+CREATE TABLE tsysPackageStepConditionTypes (ConditionTypeID INTEGER PRIMARY KEY, TypeName TEXT COLLATE NOCASE);
+INSERT INTO tsysPackageStepConditionTypes VALUES (1, 'Registry');
+CREATE TABLE tsysPackageStepConditionNames (ConditionNameID INTEGER PRIMARY KEY AUTOINCREMENT,
+  ConditionName TEXT COLLATE NOCASE);
+CREATE TABLE tsysPackageStepConditionLinks (ConditionNameID INTEGER, ConditionTypeID INTEGER);
+CREATE TABLE tsysPackageStepConditions (ConditionID INTEGER PRIMARY KEY AUTOINCREMENT, PackageStepID INTEGER,
+  ConditionTypeID INTEGER, ConditionNameID INTEGER, SpecificationOne TEXT COLLATE NOCASE,
+  SpecificationTwo TEXT COLLATE NOCASE, Value TEXT COLLATE NOCASE);
+CREATE TABLE tsysPackageLogs (Servername TEXT COLLATE NOCASE);
+CREATE TABLE tsysSchedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, ScheduleName TEXT COLLATE NOCASE,
+  StartTime DATETIME, MonthDays INTEGER DEFAULT 0, WeekDays TINYINT DEFAULT 0, Interval BIGINT DEFAULT 0,
+  ExecutionMode TEXT COLLATE NOCASE);
+CREATE TABLE tsysPackageSchedule (PackageScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, PackageID INTEGER,
+  ScheduleID INTEGER, AssetGroupID INTEGER, Reportquery TEXT COLLATE NOCASE, ReportParams TEXT COLLATE NOCASE,
+  Filters TEXT COLLATE NOCASE, LinkType INTEGER, Enabled BIT DEFAULT 1, Visible BIT DEFAULT 1,
+  CreationDate DATETIME, Creator TEXT COLLATE NOCASE, Executor TEXT COLLATE NOCASE, Modifier TEXT COLLATE NOCASE,
+  ModificationDate DATETIME, WOL BIT DEFAULT 0, WOLTime INTEGER, DeployAfterScan BIT DEFAULT 0,
+  RetryDate DATETIME, RetryTime INTEGER DEFAULT 0, RunMode INTEGER, RunNow BIT DEFAULT 0, HasChanged BIT DEFAULT 0);
+CREATE TABLE tsysPackageScheduleAsset (ScheduleID INTEGER, AssetID INTEGER);
+CREATE TABLE tsysPackageExecution (PackageScheduleID INTEGER, ScanServer TEXT COLLATE NOCASE, LastRun DATETIME);
+CREATE TRIGGER tsysPackagesInUse BEFORE DELETE ON tsysPackages
+  WHEN EXISTS (SELECT 1 FROM tsysPackageSchedule WHERE PackageID = OLD.PackageID)
+  BEGIN SELECT RAISE(ABORT, 'FOREIGN KEY constraint failed: tsysPackageSchedule.PackageID'); END;
+CREATE TRIGGER tsysPackagesSteps AFTER DELETE ON tsysPackages
+  BEGIN DELETE FROM tsysPackageSteps WHERE PackageID = OLD.PackageID; END;
+CREATE TRIGGER tsysPackageStepsConditions AFTER DELETE ON tsysPackageSteps
+  BEGIN DELETE FROM tsysPackageStepConditions WHERE PackageStepID = OLD.PackageStepID; END;
+CREATE TRIGGER tsysScheduleInUse BEFORE DELETE ON tsysSchedule
+  WHEN EXISTS (SELECT 1 FROM tsysPackageSchedule WHERE ScheduleID = OLD.ScheduleID)
+  BEGIN SELECT RAISE(ABORT, 'FOREIGN KEY constraint failed: tsysPackageSchedule.ScheduleID'); END;
+CREATE TRIGGER tsysPackageScheduleAssets AFTER DELETE ON tsysPackageSchedule
+  BEGIN DELETE FROM tsysPackageScheduleAsset WHERE ScheduleID = OLD.PackageScheduleID;
+  DELETE FROM tsysPackageExecution WHERE PackageScheduleID = OLD.PackageScheduleID; END;
+
+
 -- Help desk ticket content (issue 15): ticket types, states, priorities, sources, custom fields,
 -- templates and their categories. Start-up caches the first eight.
 ALTER TABLE htblsetup ADD COLUMN defaulttickettype INTEGER DEFAULT 1;
@@ -124,6 +208,19 @@ CREATE TABLE htbltemplatecategories (categoryid INTEGER PRIMARY KEY AUTOINCREMEN
 INSERT INTO htbltemplatecategories (name) VALUES ('General');
 CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
   text TEXT COLLATE NOCASE, categoryid INTEGER);
+-- What their additions and deletions look up, link or move. Tables of other areas only when
+-- missing, with the columns these jobs use.
+CREATE TABLE htbltickettypeteams (tickettypeid INTEGER, teamid INTEGER);
+INSERT INTO htbltickettypeteams (tickettypeid, teamid) VALUES (1, 1);
+CREATE TABLE htblcustomfieldvaluelinks (linkid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
+  fieldvalueid INTEGER, sortorder INTEGER, parentfieldid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketcustomfield (ticketid INTEGER, fieldid INTEGER, value TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblsla (slaid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblslatickettypes (slaid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblslapriorities (slaid INTEGER, priority INTEGER);
+CREATE TABLE IF NOT EXISTS htblslasource (slaid INTEGER, sourceid INTEGER);
+CREATE TABLE IF NOT EXISTS htblcustomticketfilteritems (filterid INTEGER, type INTEGER, itemid INTEGER);
+CREATE TABLE IF NOT EXISTS htblassignexclusions (agentid INTEGER, typeid INTEGER, type INTEGER);
 
 -- Help desk e-mail (issue 13): mailboxes and their aliases, e-mail settings and filters, e-mail
 -- templates with their attachments, dispatching rules, automatic closing rules.
@@ -179,7 +276,147 @@ CREATE TABLE IF NOT EXISTS htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMEN
   ticketstateid INTEGER, priority INTEGER, sourceid INTEGER, autoclose INTEGER DEFAULT 0);
 CREATE TABLE IF NOT EXISTS htblnotes (noteid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, date DATETIME);
 
+-- Help desk configuration (issue 16): languages, main page news and reports.
+CREATE TABLE htbllanguages (languageid INTEGER PRIMARY KEY, code TEXT COLLATE NOCASE, name TEXT COLLATE NOCASE,
+  enabled BIT DEFAULT 0, isdefault BIT DEFAULT 0);
+INSERT INTO htbllanguages VALUES (1, 'en', 'English', 1, 1), (2, 'nl', 'Nederlands', 0, 0),
+  (3, 'de', 'Deutsch', 0, 0), (4, 'fr', 'Français', 0, 0), (5, 'es', 'Español', 0, 0);
+CREATE TABLE htblnews (newsid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, description TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, enabled BIT DEFAULT 1, sort INTEGER);
+CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
+  query TEXT COLLATE NOCASE);
+
 -- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
   displayname TEXT COLLATE NOCASE);
+
+-- Help desk tickets (issue 17): tickets with their notes, history, subscribers, teams and users,
+-- the help desk shortcuts and the first-run flag. A deleted ticket takes its rows along.
+ALTER TABLE tsysconfig ADD COLUMN Firstrun BIT DEFAULT 0;
+-- htblticket and htblnotes come from issue 13's block (created if not there yet).
+ALTER TABLE htblticket ADD COLUMN subject TEXT COLLATE NOCASE;
+ALTER TABLE htblticket ADD COLUMN fromuserid INTEGER;
+ALTER TABLE htblticket ADD COLUMN agentid INTEGER;
+ALTER TABLE htblticket ADD COLUMN date DATETIME;
+ALTER TABLE htblticket ADD COLUMN userid_lastnote INTEGER;
+ALTER TABLE htblnotes ADD COLUMN userid INTEGER;
+ALTER TABLE htblnotes ADD COLUMN note TEXT COLLATE NOCASE;
+ALTER TABLE htblnotes ADD COLUMN timeworked INTEGER;
+ALTER TABLE htblnotes ADD COLUMN timeworkeduserid INTEGER;
+ALTER TABLE htblnotes ADD COLUMN timeworkeddate DATETIME;
+CREATE TABLE IF NOT EXISTS htblhistory (histid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, typeid INTEGER,
+  date DATETIME, agentid INTEGER, agentid2 INTEGER, userid INTEGER, userid2 INTEGER, userid3 INTEGER,
+  noteid INTEGER, status INTEGER, type INTEGER, action TEXT COLLATE NOCASE, tickettypeid INTEGER,
+  priority INTEGER, luceneadded BIT DEFAULT 0);
+CREATE TABLE htblticketsubscribers (subscriberid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER,
+  agentid INTEGER, type INTEGER);
+CREATE TABLE htblticketuserrelation (ticketid INTEGER, userid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketteam (ticketid INTEGER, teamid INTEGER);
+CREATE TABLE htblshortcuts (keyid INTEGER PRIMARY KEY AUTOINCREMENT, code INTEGER, key TEXT COLLATE NOCASE,
+  effect TEXT COLLATE NOCASE);
+CREATE TRIGGER htblticket_delete AFTER DELETE ON htblticket BEGIN
+  DELETE FROM htblnotes WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblhistory WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketsubscribers WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketuserrelation WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketteam WHERE ticketid = OLD.ticketid;
+END;
+
+-- Help desk users, teams and web users (issue 14): team names and colours, user roles and their
+-- members, and the columns the users' and agents' jobs read and write.
+ALTER TABLE htblteams ADD COLUMN teamname TEXT COLLATE NOCASE;
+ALTER TABLE htblteams ADD COLUMN color TEXT COLLATE NOCASE;
+UPDATE htblteams SET teamname = team;
+ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
+UPDATE tsysRoles SET name = Rolename;
+CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
+
+-- Scanning configuration (issue 18): the scanning servers' settings (database server page), the update
+-- check, the scanning methods page's filters and domain controllers, and the scanning targets of every
+-- kind with their weekly schedules (Day1 is Monday; the times keep only their time of day).
+ALTER TABLE tsysconfig ADD COLUMN UpdateCheck BIT DEFAULT 1;
+ALTER TABLE tsysconfig ADD COLUMN UseFileEncryption BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN DELHIST BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN REFRADCOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN REFRADUSERS BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN RMADUSER BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN RMDIUSER BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN MAKEACTIVE BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN DELCOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN NACOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN RMADCOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN NAADCOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN RMDICOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN NADICOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN EVwarning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN EVinfo BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN EVsuccess BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN EVfailure BIT DEFAULT 1;
+ALTER TABLE tsysASServers ADD COLUMN enableProxy BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN enableProxyAuth BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN enableWarrantyScanning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN renamedComputerDetection BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN DoFallbackScanning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN DELHISTDAYS INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN DELEVENTDAYS INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN DELSYSLOGDAYS INTEGER DEFAULT 30;
+ALTER TABLE tsysASServers ADD COLUMN DELLOGONINFO INTEGER DEFAULT 240;
+ALTER TABLE tsysASServers ADD COLUMN DELDEPLOYMENTLOGDAYS INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN DELCOMPDAYS INTEGER DEFAULT 180;
+ALTER TABLE tsysASServers ADD COLUMN NACOMPDAYS INTEGER DEFAULT 180;
+ALTER TABLE tsysASServers ADD COLUMN DELUptimeDays INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN delconfigurationlogdays INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN delloginlogdays INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN delPerformanceCounterDays INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN ScanHistoryDays INTEGER DEFAULT -1;
+ALTER TABLE tsysASServers ADD COLUMN Listenport INTEGER DEFAULT 9524;
+ALTER TABLE tsysASServers ADD COLUMN ConcurrentThreads INTEGER DEFAULT 8;
+ALTER TABLE tsysASServers ADD COLUMN IPscanThreads INTEGER DEFAULT 8;
+ALTER TABLE tsysASServers ADD COLUMN MaxDeploymentThreads INTEGER DEFAULT 10;
+ALTER TABLE tsysASServers ADD COLUMN ProxyTimeout INTEGER DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN proxyPort INTEGER DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN proxyName TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN proxyLogin TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN proxyPassword TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN proxyDomain TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN ProxyPasswordKeyHash INTEGER;
+CREATE TABLE tsysASOU (OU TEXT COLLATE NOCASE, Servername TEXT COLLATE NOCASE);
+CREATE TABLE tsysASSites (Servername TEXT COLLATE NOCASE, Sitename TEXT COLLATE NOCASE, NetbiosName TEXT COLLATE NOCASE);
+CREATE TABLE tsysDomainControllers (DomainControllerID INTEGER PRIMARY KEY AUTOINCREMENT,
+  DomainControllerDns TEXT COLLATE NOCASE, DomainNetbios TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
+CREATE TABLE tsysASDomains (Servername TEXT COLLATE NOCASE, Domainname TEXT COLLATE NOCASE,
+  Netbiosname TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysASWorkgroups (Servername TEXT COLLATE NOCASE, Workgroup TEXT COLLATE NOCASE,
+  Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysIPScanRanges (IprangeID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Ipstart TEXT COLLATE NOCASE, Ipend TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, PingTimeout INTEGER,
+  IPIgnoreWindows BIT DEFAULT 0, IPIgnoreKnownWindows BIT DEFAULT 0, DontPing BIT DEFAULT 0, NoSSH BIT DEFAULT 0,
+  SSHport INTEGER, SIPport INTEGER, SavePingedIP BIT DEFAULT 0, Description TEXT COLLATE NOCASE,
+  Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT, Day5 BIT, Day6 BIT, Day7 BIT, Day1time DATETIME, Day2time DATETIME,
+  Day3time DATETIME, Day4time DATETIME, Day5time DATETIME, Day6time DATETIME, Day7time DATETIME,
+  Recurring BIT DEFAULT 0, Minutes BIT DEFAULT 0, Waittime INTEGER DEFAULT 0, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysAssetGroupScan (AssetGroupScanID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  AssetGroupID INTEGER, AssetType INTEGER, Report TEXT COLLATE NOCASE, Type INTEGER, Enabled BIT DEFAULT 1,
+  DNS BIT DEFAULT 0, Description TEXT COLLATE NOCASE,
+  Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT, Day5 BIT, Day6 BIT, Day7 BIT, Day1time DATETIME, Day2time DATETIME,
+  Day3time DATETIME, Day4time DATETIME, Day5time DATETIME, Day6time DATETIME, Day7time DATETIME,
+  Recurring BIT DEFAULT 0, Minutes BIT DEFAULT 0, Waittime INTEGER DEFAULT 0, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysAdsischedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Scantarget TEXT COLLATE NOCASE, Scantype INTEGER, Netbiosdomain TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1,
+  Description TEXT COLLATE NOCASE,
+  Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT, Day5 BIT, Day6 BIT, Day7 BIT, Day1time DATETIME, Day2time DATETIME,
+  Day3time DATETIME, Day4time DATETIME, Day5time DATETIME, Day6time DATETIME, Day7time DATETIME, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysUserSchedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Scantarget TEXT COLLATE NOCASE, Netbiosdomain TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, Description TEXT COLLATE NOCASE,
+  Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT, Day5 BIT, Day6 BIT, Day7 BIT, Day1time DATETIME, Day2time DATETIME,
+  Day3time DATETIME, Day4time DATETIME, Day5time DATETIME, Day6time DATETIME, Day7time DATETIME, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysLogSchedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Scantype INTEGER, Scantarget TEXT COLLATE NOCASE, Netbiosdomain TEXT COLLATE NOCASE, EveryXvalue INTEGER,
+  EveryX INTEGER, Enabled BIT DEFAULT 1, Description TEXT COLLATE NOCASE, ScanNow BIT DEFAULT 0);
+ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon16 TEXT COLLATE NOCASE;
+CREATE TABLE tsysIPExclude (Servername TEXT COLLATE NOCASE, IPaddress TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
+CREATE TABLE TsysDonotscan (AssetName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
+CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
+CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
+CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);

@@ -29,6 +29,18 @@ namespace GARTATRO
         }
 
         /// <summary>
+        /// A deployment step's path, command or parameters with typographic quotes (pasted from a
+        /// document) made plain, as the command line needs them: “ ” „ become " and ‘ ’ become '.
+        /// </summary>
+        public static string TransformQuotes(string value)
+        {
+            if (value == null)
+                return null;
+            return value.Replace('\u201C', '"').Replace('\u201D', '"').Replace('\u201E', '"')
+                        .Replace('\u2018', '\'').Replace('\u2019', '\'');
+        }
+
+        /// <summary>
         /// The extensions, lower case with their dot, of the files users may attach or upload
         /// (template attachments, licence documents): documents, images, archives and mail.
         /// </summary>

@@ -63,5 +63,36 @@ namespace GARTATRO
         {
             return text != null && text.Length > length ? text.Substring(0, length) : text;
         }
+
+        /// <summary>The current request's query string again, each name and value URL-encoded.</summary>
+        public static string GetEncodedQueryString()
+        {
+            var query = System.Web.HttpContext.Current.Request.QueryString;
+            var parts = new List<string>();
+            foreach (string key in query.AllKeys)
+            {
+                if (key == null)
+                {
+                    continue;
+                }
+                foreach (string value in query.GetValues(key) ?? new string[0])
+                {
+                    parts.Add(System.Web.HttpUtility.UrlEncode(key) + "=" + System.Web.HttpUtility.UrlEncode(value));
+                }
+            }
+            return string.Join("&", parts);
+        }
+
+        /// <summary>
+        /// Splits the text at each separator (ignoring case), trims the pieces and joins them again with
+        /// their separators: "OU=Sales , DC=corp" becomes "OU=Sales,DC=corp".
+        /// </summary>
+        public static string SplitTrimAndJoin(string text, List<string> separators)
+        {
+            if (text == null) return null;
+            var pattern = "(" + string.Join("|", separators.ConvertAll(System.Text.RegularExpressions.Regex.Escape)) + ")";
+            var pieces = System.Text.RegularExpressions.Regex.Split(text, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            return string.Concat(Array.ConvertAll(pieces, p => p.Trim()));
+        }
     }
 }

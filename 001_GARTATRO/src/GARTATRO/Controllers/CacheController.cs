@@ -71,6 +71,9 @@ namespace GARTATRO.Controllers
                 case CacheItem.Team:
                     SetCacheItem(CacheItem.Team, TeamController.LoadTeams());
                     break;
+                case CacheItem.WebRoles:
+                    SetCacheItem(CacheItem.WebRoles, WebroleController.LoadWebRoles());
+                    break;
                 case CacheItem.KBCategory:
                     SetCacheItem(CacheItem.KBCategory, KBCategoryController.LoadKbCategories());
                     break;
@@ -98,8 +101,20 @@ namespace GARTATRO.Controllers
                 case CacheItem.EmailTemplate:
                     SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
                     break;
+                case CacheItem.HDShortcut:
+                    SetCacheItem(CacheItem.HDShortcut, HDShortcutController.LoadShortcuts());
+                    break;
                 case CacheItem.AutomaticClosingRule:
                     SetCacheItem(CacheItem.AutomaticClosingRule, AutomaticClosingRuleController.GetAutomaticClosingRules());
+                    break;
+                case CacheItem.Languages:
+                    SetCacheItem(CacheItem.Languages, TranslationController.LoadLanguages());
+                    break;
+                case CacheItem.News:
+                    SetCacheItem(CacheItem.News, NewsController.LoadNews());
+                    break;
+                case CacheItem.HDReport:
+                    SetCacheItem(CacheItem.HDReport, HDReportController.LoadHDReports());
                     break;
             }
         }
