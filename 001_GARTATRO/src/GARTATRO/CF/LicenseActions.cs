@@ -13,6 +13,7 @@ using System.Web.Script.Serialization;
 using GARTATRO;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;
+using GARTATRO.Models;
 using GARTATRO.Extensions;
 using GARTATRO.WS.Exclude;
 

@@ -1,0 +1,10 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.Configuration.RelationalMappingPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Relation types</title></head>
+<body>
+  <h1>Relation types</h1>
+  <asp:GridView ID="RelationTypes" runat="server" EnableViewState="false" />
+  <p><a href="RelationalMappingActions.aspx">Add a relation type</a></p>
+</body>
+</html>
