@@ -45,6 +45,8 @@ namespace System.Data.SqlServerCe
             text = Regex.Replace(text, @"\bINSERT\s+(?!INTO\b)", "INSERT INTO ", I);
             text = Regex.Replace(text, @"\bDELETE\s+(?!FROM\b)(?=[\[\w])", "DELETE FROM ", I);
             text = Regex.Replace(text, @"@@IDENTITY\b", "last_insert_rowid()", I);
+            text = Regex.Replace(text, @"(\bUPDATE\s+(\w+)\s+SET\s+)(.*)", m => m.Groups[1].Value
+                + Regex.Replace(m.Groups[3].Value, @"\b" + m.Groups[2].Value + @"\.(\w+)(?=\s*=)", "$1", I), I | RegexOptions.Singleline);
             text = Regex.Replace(text, @"\bOFFSET\s+(\S+)\s+ROWS\s+FETCH\s+(?:NEXT|FIRST)\s+(\S+)\s+ROWS\s+ONLY", "LIMIT $2 OFFSET $1", I);
             text = Limit(text);
 

@@ -1,0 +1,36 @@
+<%@ Page Language="C#" AutoEventWireup="true" EnableEventValidation="false" Inherits="GARTATRO.WS.Configuration.AssetgroupsPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Asset groups and IP locations</title><script src="../chksm.js"></script></head>
+<body>
+  <form id="form1" runat="server" enctype="multipart/form-data">
+    <input type="hidden" name="chksm" />
+    <h1>Asset groups</h1>
+    <asp:GridView ID="Groups" runat="server" EnableViewState="false" />
+    <h2>Assets in groups</h2>
+    <asp:GridView ID="GroupAssets" runat="server" EnableViewState="false" />
+    <p><a href="AssetgroupsActions.aspx?action=loadiplocations">IP locations</a> <a href="AssetgroupsActions.aspx?action=addFilter">Filter choices</a></p>
+    <asp:PlaceHolder ID="Filled" runat="server" />
+    <h2>Add a group</h2>
+    <p><label>Name <input name="groupname" /></label>
+      <button type="submit" formaction="AssetgroupsActions.aspx?action=frmaddgroup" data-chksm="groupname">Add static group</button>
+      <button type="submit" formaction="AssetgroupsActions.aspx?action=adddynamicgroup" data-chksm="groupname">Add dynamic group</button></p>
+    <h2>Add or edit a dynamic group's filter</h2>
+    <p><label>Group ID <input name="assetGroupID" /></label> <label>Filter ID (edit) <input name="filterID" /></label>
+      <label>Type <input name="filterType" /></label>
+      <label>Operator <select name="operator"><option value="1">Equal To</option><option value="2">Not Equal To</option><option value="3">Like</option>
+        <option value="4">Not Like</option><option value="5">&gt;=</option><option value="6">&lt;=</option></select></label>
+      <label>Value <input name="filter" /></label> <label>Version <input name="version" /></label>
+      <button type="submit" formaction="AssetgroupsActions.aspx?action=addFilter">Add filter</button>
+      <button type="submit" formaction="AssetgroupsActions.aspx?action=editFilter">Save filter</button></p>
+    <h2>Add an IP location</h2>
+    <p><label>Name <input name="IPLocation" /></label> <label>Start IP <input name="Realstart" /></label> <label>End IP <input name="Realend" /></label>
+      <label>Package share <input name="PackageShare" /></label> <label>User <input name="ShareUsername" /></label>
+      <label>Password <input type="password" name="SharePassword" /></label>
+      <button type="submit" formaction="AssetgroupsActions.aspx?action=frmaddiprangelocation">Add</button></p>
+    <h2>Import IP locations (CSV: Name, StartIp, EndIp, Share, User, Password)</h2>
+    <p><asp:FileUpload ID="FileText" runat="server" />
+      <button type="submit" formaction="AssetgroupsActions.aspx?action=importiplocation">Import</button></p>
+  </form>
+</body>
+</html>
