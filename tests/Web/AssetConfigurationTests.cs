@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>
+    /// Product keys, relation types, asset types with their SNMP mapping, asset page options and asset
+    /// groups with IP locations, through their configuration pages as the administrator.
+    /// </summary>
+    public class AssetConfigurationTests : IClassFixture<SiteFixture>
+    {
+        readonly SiteFixture site;
+        readonly HttpClient admin;
+
+        public AssetConfigurationTests(SiteFixture site)
+        {
+            this.site = site;
+            admin = site.Administrator();
+        }
+
+        /// <summary>The pages' checksum of the posted values: Adler-32 of their UTF-8, in decimal.</summary>
+        internal static string Checksum(params string[] values)
+        {
+            long a = 1, b = 0;
+            foreach (byte c in Encoding.UTF8.GetBytes(string.Concat(values)))
+            {
+                a = (a + c) % 65521;
+                b = (b + a) % 65521;
+            }
+            return (b * 65536 + a).ToString();
+        }
+
+        /// <summary>Posts a form of the page as its postback (the handlers act on a postback only).</summary>
+        internal static string Post(SiteFixture site, HttpClient client, string path, params string[] fields)
+        {
+            var form = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("__EVENTTARGET", "") };
+            for (int i = 0; i < fields.Length; i += 2)
+                form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
+            return client.PostAsync(site.BaseUrl + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        string Post(string path, params string[] fields) => Post(site, admin, path, fields);
+
+        string Get(string path) => admin.GetStringAsync(site.BaseUrl + path).Result;
+
+        long Count(string sql) => Convert.ToInt64(site.Scalar(sql));
+
+        [Fact]
+        public void AProductKeySearchEntryIsAddedOnceWithItsChecksumAndDeleted()
+        {
+            const string page = "configuration/ProductKeys/ProductKeysActions.aspx";
+            string[] key = { "Product", "Visio", "Regkey", "HKLM\\SOFTWARE\\Visio", "value", "DigitalProductId", "Type", "1", "Enabled", "on" };
+            string added = Post(page + "?action=actproductkeyadd", key.Concat(new[] { "chksm", Checksum("Visio", "HKLM\\SOFTWARE\\Visio", "DigitalProductId") }).ToArray());
+            Assert.Contains("\"Error\":false", added);
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM TsysSerials WHERE Product = 'Visio' AND SerialID = 1 AND Enabled = 1 AND Variations = 0"));
+            Assert.Contains("HKLM\\SOFTWARE\\Visio", Get(page));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = 'Added product key: ''Visio''. (Scanned product keys)'"));
+
+            Assert.Contains("This Productname already exists!", Post(page + "?action=actproductkeyadd", key.Concat(new[] { "chksm", Checksum("Visio", "HKLM\\SOFTWARE\\Visio", "DigitalProductId") }).ToArray()));
+            Post(page + "?action=actproductkeyadd", "Product", "Project", "Regkey", "HKLM\\P", "value", "Id", "Type", "1", "chksm", "1");
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM TsysSerials WHERE Product = 'Project'"));
+
+            Get(page + "?action=delTsysSerials&Product=Visio");
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM TsysSerials WHERE Product = 'Visio'"));
+        }
+
+        [Fact]
+        public void ARelationTypeIsAddedFrom200AndAStandardOneStaysLocked()
+        {
+            const string page = "configuration/RelationalMapping/RelationalMappingActions.aspx";
+            string added = Post(page + "?action=addrelationtype", "name", "Backs up", "reversename", "Backed up by", "icon10", "b10.png", "icon16", "b16.png",
+                "chksm", Checksum("Backs up", "Backed up by", "b10.png", "b16.png"));
+            Assert.Contains("\"Error\":false", added);
+            Assert.Equal(200L, Count("SELECT RelationTypeID FROM tsysAssetRelationTypes WHERE Name = 'Backs up' AND ReverseName = 'Backed up by' AND Standard = 0"));
+            Assert.Contains("Backed up by", Get("configuration/RelationalMapping/RelationalMapping.aspx"));
+
+            Assert.Contains("This item is locked!!!", Get(page + "?action=relationtypestable&RelationType=1&RelationTypename=Linked"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetRelationTypes WHERE RelationTypeID = 1 AND Name = 'Connected to'"));
+
+            site.Scalar("INSERT INTO tblAssetRelations (Type) VALUES (200)");
+            Assert.Contains("There is still 1 asset using this relation type.", Get(page + "?action=removerelationtype&RelationType=200"));
+            site.Scalar("DELETE FROM tblAssetRelations WHERE Type = 200");
+            Assert.Contains("\"Error\":false", Get(page + "?action=removerelationtype&RelationType=200"));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysAssetRelationTypes WHERE RelationTypeID = 200"));
+        }
+
+        [Fact]
+        public void AnAssetTypeIsAddedFrom900AndAnSnmpModelMappedToItButNotAReservedOid()
+        {
+            const string page = "configuration/AssetMapping/AssetMappingActions.aspx";
+            string added = Post(page + "?action=addassettype", "name", "Label printer", "icon10", "p10.png", "icon16", "p16.png", "icon48", "p48.png",
+                "chksm", Checksum("Label printer", "p10.png", "p16.png", "p48.png"));
+            Assert.Contains("\"Error\":false", added);
+            long type = Count("SELECT AssetType FROM tsysAssetTypes WHERE AssetTypename = 'Label printer'");
+            Assert.True(type >= 900);
+
+            Assert.Contains("<option value=\"" + type + "\">Label printer</option>", Get(page + "?action=adddevice"));
+            const string oid = "1.3.6.1.4.1.11.2.3.9.1";
+            Assert.Contains("\"Error\":false", Post(page + "?action=adddevice", "OID", oid, "model", "LaserJet", "assetType", type.ToString(), "chksm", Checksum(oid, "LaserJet")));
+            Assert.Equal(type, Count("SELECT Itemtype FROM tsysOIDlookup WHERE OID = '" + oid + "' AND Model = 'LaserJet'"));
+            Assert.Contains("LaserJet", Get(page));
+
+            Assert.Contains("This OID already exists!", Post(page + "?action=adddevice", "OID", oid, "model", "LaserJet", "assetType", type.ToString(), "chksm", Checksum(oid, "LaserJet")));
+            Assert.Contains("This OID is reserved.", Post(page + "?action=adddevice", "OID", "1.3.6.1.4.1", "model", "Any", "assetType", type.ToString(), "chksm", Checksum("1.3.6.1.4.1", "Any")));
+            Assert.Contains("Assettypes below 900 are reserved", Get(page + "?action=removeassettype&AssetType=-1"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysOIDlookup"));
+
+            long lookup = Count("SELECT LookupID FROM tsysOIDlookup");
+            Assert.Contains("\"Error\":false", Get(page + "?action=removesnmp&id=" + lookup));
+            Assert.Contains("\"Error\":false", Get(page + "?action=removeassettype&AssetType=" + type));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysAssetTypes WHERE AssetType = " + type));
+        }
+
+        [Fact]
+        public void ACustomActionAndAnAssetStateAreAddedAndTheWolPortSaved()
+        {
+            const string page = "configuration/Assetpages/AssetpagesActions.aspx";
+            string added = Post(page + "?action=addassetaction", "description", "Ping", "action", "ping {computer}", "sortorder", "1", "Icon", "run.png",
+                "enabled", "on", "chksm", Checksum("Ping", "ping {computer}", "1"));
+            Assert.Contains("\"Error\":false", added);
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysactions WHERE Description = 'Ping' AND Action = 'ping {computer}' AND Icon = 'run.png' AND enabled = 1 AND ishyperlink = 0"));
+            Assert.Contains("Action should be a URL", Post(page + "?action=addassetaction", "description", "Site", "action", "open site", "sortorder", "2", "Icon", "run.png",
+                "ishyperlink", "on", "chksm", Checksum("Site", "open site", "2")));
+
+            Assert.Contains("\"Error\":false", Post(page + "?action=addassetstate", "statename", "In repair", "chksm", Checksum("In repair")));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblState WHERE Statename = 'In repair'"));
+            Assert.Contains("This State name already exists!", Post(page + "?action=addassetstate", "statename", "in repair", "chksm", Checksum("in repair")));
+            Assert.Contains("State name is empty.", Post(page + "?action=addassetstate", "statename", "", "chksm", Checksum("")));
+            Assert.Contains("State name is empty.", Post(page + "?action=addassetstate", "statename", "Sold", "chksm", "1"));
+            Assert.Equal(2L, Count("SELECT COUNT(*) FROM tblState"));
+
+            Get(page + "?action=save&id=txtwolport&val=7");
+            Assert.Equal(7L, Count("SELECT wolport FROM tsysconfig"));
+            string shown = Get(page);
+            Assert.Contains("ping {computer}", shown);
+            Assert.Contains("In repair", shown);
+        }
+
+        [Fact]
+        public void AStaticGroupGetsTwoAssetsAndLosesOne()
+        {
+            const string page = "configuration/Assetgroups/AssetgroupsActions.aspx";
+            site.Scalar("INSERT INTO tblAssets (AssetName) VALUES ('STATIC-A'), ('STATIC-B')");
+            long a = Count("SELECT AssetID FROM tblAssets WHERE AssetName = 'STATIC-A'"), b = Count("SELECT AssetID FROM tblAssets WHERE AssetName = 'STATIC-B'");
+
+            Assert.Contains("\"Error\":false", Post(page + "?action=frmaddgroup", "groupname", "Lab", "chksm", Checksum("Lab")));
+            long group = Count("SELECT AssetGroupID FROM tblAssetGroups WHERE AssetGroup = 'Lab' AND Dynamic = 0");
+            Assert.Contains("This Asset group already exists!", Post(page + "?action=frmaddgroup", "groupname", "LAB", "chksm", Checksum("LAB")));
+            Post(page + "?action=frmaddgroup", "groupname", "Unchecked", "chksm", "1");
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tblAssetGroups WHERE AssetGroup = 'Unchecked'"));
+
+            Get(page + "?action=addtogroup&ID=" + group + "&data=" + a + "|" + b);
+            Get(page + "?action=delfromgroup&ID=" + group + "&data=" + a);
+            Assert.Equal(b, Count("SELECT AssetID FROM tblAssetGroupLink WHERE AssetGroupID = " + group));
+            Assert.Contains("STATIC-B", Get(page));
+        }
+
+        [Fact]
+        public void ADynamicGroupStartsWithItsStateFilterAndTakesAnother()
+        {
+            const string page = "configuration/Assetgroups/AssetgroupsActions.aspx";
+            Assert.Contains("\"Error\":false", Post(page + "?action=adddynamicgroup", "groupname", "Printers", "chksm", Checksum("Printers")));
+            long group = Count("SELECT AssetGroupID FROM tblAssetGroups WHERE AssetGroup = 'Printers' AND Dynamic = 1");
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = " + group + " AND Compare = 12 AND Operator = 1 AND CompareValue = '1'"));
+
+            string filter = Post(page + "?action=addFilter", "assetGroupID", group.ToString(), "filterType", "1", "operator", "3", "filter", "PRN");
+            Assert.Contains("\"Asset Name\",\"Like\",\"PRN\"", filter);
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = " + group + " AND Compare = 1 AND Operator = 3 AND CompareValue = 'PRN'"));
+            Assert.Contains("<td>PRN</td>", Get(page + "?action=loadfilters&assetGroupID=" + group));
+        }
+
+        [Fact]
+        public void AnIpLocationIsImportedOnceAndItsAssetsPlacedInIt()
+        {
+            const string page = "configuration/Assetgroups/AssetgroupsActions.aspx";
+            site.Scalar("INSERT INTO tblAssets (AssetName, IPNumeric) VALUES ('IN-RANGE', 192168001010)");
+            string csv = "Name,StartIp,EndIp,Share,User,Password\nOffice,192.168.1.1,192.168.1.254,,,\n";
+            Func<string> import = () =>
+            {
+                var form = new MultipartFormDataContent { { new StringContent(""), "__EVENTTARGET" }, { new ByteArrayContent(Encoding.UTF8.GetBytes(csv)), "FileText", "locations.csv" } };
+                return admin.PostAsync(site.BaseUrl + page + "?action=importiplocation", form).Result.Content.ReadAsStringAsync().Result;
+            };
+
+            Assert.Contains("IP locations successfully imported.", import());
+            long location = Count("SELECT LocationID FROM tsysIPLocations WHERE IPLocation = 'Office' AND Realstart = '192.168.1.1' AND Realend = '192.168.1.254'");
+            Assert.Equal(location, Count("SELECT LocationID FROM tblAssets WHERE AssetName = 'IN-RANGE'"));
+
+            Assert.Contains("There was an overlap with an existing IP range.", import());
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysIPLocations WHERE IPLocation LIKE 'Office%'"));
+            Assert.Contains("192.168.1.254", Get(page + "?action=loadiplocations"));
+        }
+    }
+}
