@@ -10,8 +10,8 @@ namespace GARTATRO
 {
     /// <summary>
     /// The web console's licence: the key is read through the library's licence classes
-    /// (RalvorixLicenseFactory), whose own rules give the status and edition; a key that cannot be
-    /// read gives the library's unlicensed licence. FillLicenseWithDbData adds the agent rules.
+    /// (RalvorixLicenseFactory), whose own rules give the status and edition; no key gives the
+    /// library's unlicensed licence, a key that cannot be read is invalid. FillLicenseWithDbData adds the agent rules.
     /// </summary>
     public class License
     {
@@ -20,7 +20,9 @@ namespace GARTATRO
             Key = key;
             var license = new RalvorixLicenseFactory(new KeySource(key), new NoBlacklist(), new QueryCounter("SELECT COUNT(1) FROM tblAssets"),
                 new QueryCounter("SELECT COUNT(1) FROM tsysASServers"), new Today()).Build();
-            Status = (LicenseStatus)(int)license.Status;
+            // A key that is given but falls back to the unlicensed licence could not be read: it is an invalid key.
+            Status = !string.IsNullOrWhiteSpace(key) && license.type == Ralvorix.Service.Utilities.License.LicenseType.Unlicensed
+                ? LicenseStatus.InvalidKey : (LicenseStatus)(int)license.Status;
             Edition = (LicenseEdition)(int)license.type;
             OrderReference = license.OrderReference;
             Validto = license.LicenseEndDate;

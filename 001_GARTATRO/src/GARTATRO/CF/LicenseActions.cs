@@ -561,7 +561,7 @@ namespace GARTATRO.CF
                 int licenseid = Int32.Parse(context.Request["id"]);
 
                 JavaScriptSerializer jss = new JavaScriptSerializer();
-                Array arr = (Array)jss.Deserialize(context.Request["selected"], Type.GetType("Array"));
+                Array arr = (Array)jss.Deserialize(context.Request["selected"], typeof(string[]));
                 string str2 = "";
                 int success = 0;
 
@@ -892,7 +892,7 @@ namespace GARTATRO.CF
                 int licenseid = Int32.Parse(context.Request["id"]);
 
                 JavaScriptSerializer jss = new JavaScriptSerializer();
-                Array arr = (Array)jss.Deserialize(context.Request["selected"], Type.GetType("Array"));
+                Array arr = (Array)jss.Deserialize(context.Request["selected"], typeof(string[][]));
                 List<string> licensenames = new List<string>();
                 string str2 = "";
                 int success = 0;
@@ -2092,7 +2092,7 @@ namespace GARTATRO.CF
                 int licenseid = Int32.Parse(context.Request["id"]);
 
                 JavaScriptSerializer jss = new JavaScriptSerializer();
-                Array arr = (Array)jss.Deserialize(context.Request["selected"], Type.GetType("Array"));
+                Array arr = (Array)jss.Deserialize(context.Request["selected"], typeof(string[][]));
 
                 foreach (object o in arr)
                 {

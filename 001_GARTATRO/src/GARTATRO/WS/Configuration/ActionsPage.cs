@@ -4,9 +4,9 @@ using System.Web.UI;
 namespace GARTATRO.WS.Configuration
 {
     /// <summary>
-    /// A configuration page whose handler answers its actions itself: a request with an action gets
-    /// only the handler's answer, except the actions named as forms, which show the page when
-    /// first asked for; without an action the page shows its lists and forms.
+    /// A configuration page whose handler answers its actions itself: a postback, or a request with
+    /// an action, gets only the handler's answer, except the actions named as forms, which show the
+    /// page when first asked for; otherwise the page shows its lists and forms.
     /// </summary>
     public abstract class ActionsPage : Page
     {
@@ -16,7 +16,7 @@ namespace GARTATRO.WS.Configuration
         {
             handler(sender, e);
             string action = Request["action"];
-            _answered = !string.IsNullOrEmpty(action) && (IsPostBack || Array.IndexOf(formActions, action) < 0);
+            _answered = IsPostBack || (!string.IsNullOrEmpty(action) && Array.IndexOf(formActions, action) < 0);
         }
 
         protected override void Render(HtmlTextWriter writer)

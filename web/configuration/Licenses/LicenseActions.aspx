@@ -1,0 +1,31 @@
+<%@ Page Language="C#" AutoEventWireup="true" EnableEventValidation="false" Inherits="GARTATRO.WS.Configuration.LicenseActionsPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Licences</title></head>
+<body>
+  <form id="form1" runat="server" enctype="multipart/form-data">
+    <h1>Licences <asp:Literal ID="CurrencySymbol" runat="server" /></h1>
+    <p><a href="LicenseTracking.aspx">Licence tracking</a> <a href="LicenseActions.aspx?action=getsoftwarelist">Software</a>
+      <a href="LicenseActions.aspx?action=getsqllicenseslist">SQL Server licences</a> <a href="LicenseActions.aspx?action=getsqlservers">SQL Servers</a></p>
+    <asp:GridView ID="Results" runat="server" EnableViewState="false" />
+    <asp:GridView ID="LicenseTypes" runat="server" EnableViewState="false" />
+    <h2>Add licences</h2>
+    <p><label>Licence (id, -1 for new OS licences) <input name="id" value="-1" /></label>
+      <label>Add to <select name="to"><option value="licenses">software licences</option><option value="os">OS licences</option><option value="sql">SQL Server licences</option></select></label>
+      <label>Selected (software: [["name","version"]]; OS: ["os"]; SQL Server: a name) <input name="selected" /></label></p>
+    <p><button type="submit" formaction="LicenseActions.aspx?action=addsoftware">Add software</button>
+      <button type="submit" formaction="LicenseActions.aspx?action=addos">Add OS</button>
+      <button type="submit" formaction="LicenseActions.aspx?action=addsqllicense">Add SQL Server licence</button></p>
+    <h2>Add an order to the licence above</h2>
+    <p><label>Order date <input name="Orderdate" /></label> <label>Number <input name="Ordernumber" /></label>
+      <label>Licences <input name="Nrlicenses" /></label> <label>Price per licence <input name="Priceperlicense" /></label>
+      <label>Key <input name="Licensekey" /></label> <label>Comments <input name="Comments" /></label>
+      <label>SQL Server order type <select name="type"><option value="">CAL</option><option value="server">server</option></select></label>
+      <button type="submit" formaction="LicenseActions.aspx?action=addorder">Add order</button></p>
+    <h2>Add a document to the licence above</h2>
+    <p><asp:FileUpload ID="fileupload" runat="server" /> <label>Name <asp:TextBox ID="docname" runat="server" /></label>
+      <label>Comment <asp:TextBox ID="doccomment" runat="server" /></label>
+      <button type="submit" formaction="LicenseActions.aspx?action=adddoc">Add document</button></p>
+  </form>
+</body>
+</html>
