@@ -23,11 +23,15 @@
       <label>Value <input name="filter" /></label> <label>Version <input name="version" /></label>
       <button type="submit" formaction="AssetgroupsActions.aspx?action=addFilter">Add filter</button>
       <button type="submit" formaction="AssetgroupsActions.aspx?action=editFilter">Save filter</button></p>
-    <h2>Add an IP location</h2>
-    <p><label>Name <input name="IPLocation" /></label> <label>Start IP <input name="Realstart" /></label> <label>End IP <input name="Realend" /></label>
-      <label>Package share <input name="PackageShare" /></label> <label>User <input name="ShareUsername" /></label>
-      <label>Password <input type="password" name="SharePassword" /></label>
-      <button type="submit" formaction="AssetgroupsActions.aspx?action=frmaddiprangelocation">Add</button></p>
+    <h2>Add an IP location, or change the one shown</h2>
+    <input type="hidden" name="LocationID" value="<%: Shown("LocationID") %>" />
+    <input type="hidden" name="OldStartIP" value="<%: Shown("Realstart") %>" /><input type="hidden" name="OldEndIP" value="<%: Shown("Realend") %>" />
+    <p><label>Name <input name="IPLocation" value="<%: Shown("IPLocation") %>" /></label> <label>Start IP <input name="Realstart" value="<%: Shown("Realstart") %>" /></label>
+      <label>End IP <input name="Realend" value="<%: Shown("Realend") %>" /></label>
+      <label>Package share <input name="PackageShare" value="<%: Shown("PackageShare") %>" /></label> <label>User <input name="ShareUsername" value="<%: Shown("ShareUsername") %>" /></label>
+      <label>Password <input type="password" name="SharePassword" value="<%: Shown("LocationID") == "" ? "" : "*****" %>" /></label>
+      <button type="submit" formaction="AssetgroupsActions.aspx?action=frmaddiprangelocation">Add</button>
+      <button type="submit" formaction="AssetgroupsActions.aspx?action=editiplocation">Save the one shown</button></p>
     <h2>Import IP locations (CSV: Name, StartIp, EndIp, Share, User, Password)</h2>
     <p><asp:FileUpload ID="FileText" runat="server" />
       <button type="submit" formaction="AssetgroupsActions.aspx?action=importiplocation">Import</button></p>

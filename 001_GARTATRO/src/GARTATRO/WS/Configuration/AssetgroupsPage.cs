@@ -19,6 +19,7 @@ namespace GARTATRO.WS.Configuration
         protected GridView GroupAssets;
         protected PlaceHolder Filled;
         protected FileUpload FileText;
+        protected DataRow IPLocationShown;
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -49,10 +50,17 @@ namespace GARTATRO.WS.Configuration
             Show("IP locations" + (count > 0 ? " (" + count + ")" : "") + (hasherror ? ", some passwords under another key" : ""), iplocations);
             Show("Chassis types", chassiss);
             Show("IP location", currentIPLocation);
+            IPLocationShown = currentIPLocation;
             Groups.DataSource = DB.ExecuteDataset("SELECT AssetGroupID, AssetGroup, Builtin, Dynamic FROM tblAssetGroups ORDER BY AssetGroup");
             Groups.DataBind();
             GroupAssets.DataSource = DB.ExecuteDataset("SELECT l.AssetGroupID, l.AssetID, a.AssetName FROM tblAssetGroupLink l LEFT JOIN tblAssets a ON a.AssetID = l.AssetID ORDER BY l.AssetGroupID, l.AssetID");
             GroupAssets.DataBind();
+        }
+
+        /// <summary>A column of the IP location that "editiplocation" shows, for its form; "" when none is shown.</summary>
+        protected string Shown(string column)
+        {
+            return IPLocationShown == null ? "" : IPLocationShown[column].ToString();
         }
 
         private void Show(string title, object data)
