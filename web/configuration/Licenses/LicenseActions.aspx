@@ -5,8 +5,9 @@
 <body>
   <form id="form1" runat="server" enctype="multipart/form-data">
     <h1>Licences <asp:Literal ID="CurrencySymbol" runat="server" /></h1>
-    <p><a href="LicenseTracking.aspx">Licence tracking</a> <a href="LicenseActions.aspx?action=getsoftwarelist">Software</a>
-      <a href="LicenseActions.aspx?action=getsqllicenseslist">SQL Server licences</a> <a href="LicenseActions.aspx?action=getsqlservers">SQL Servers</a></p>
+    <p><a href="LicenseTracking.aspx">Licence tracking</a>
+      <a href="LicenseActions.aspx?action=getsoftwarelist&amp;id=-1&amp;sEcho=1&amp;iDisplayStart=0&amp;iDisplayLength=100">Software without a licence</a>
+      <a href="LicenseActions.aspx?action=getsqllicenseslist&amp;id=-1&amp;sEcho=1&amp;iDisplayStart=0&amp;iDisplayLength=100">SQL Servers without a licence</a></p>
     <asp:GridView ID="Results" runat="server" EnableViewState="false" />
     <asp:GridView ID="LicenseTypes" runat="server" EnableViewState="false" />
     <h2>Add licences</h2>
