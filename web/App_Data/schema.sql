@@ -83,12 +83,255 @@ INSERT INTO htblbusinesshours VALUES ('1900-01-01 08:00:00', '1900-01-01 17:00:0
   '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00',
   0, 0, 0, 0, 0, 1, 1);
 
+-- Reports: the viewer, its grid and the report editor. A report is a tsysreports row; its query (and
+-- that of each web50 object the code runs by name) is the tsysDBObjects row of that name.
+ALTER TABLE tblAssets ADD COLUMN IPAddress TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Lastseen DATETIME;
+ALTER TABLE tblAssets ADD COLUMN Lasttried DATETIME;
+CREATE TABLE tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypename TEXT COLLATE NOCASE,
+  AssetTypeIcon10 TEXT COLLATE NOCASE);
+CREATE TABLE tsysreports (Reportquery TEXT COLLATE NOCASE PRIMARY KEY, Reporttitle TEXT COLLATE NOCASE,
+  Total INTEGER, Created DATETIME, CreatedBy TEXT COLLATE NOCASE, LastChanged DATETIME,
+  ChangedBy TEXT COLLATE NOCASE);
+INSERT INTO tsysDBObjects (DBobjName, query) VALUES
+  ('web50GetReportTitle', 'SELECT Reporttitle AS reporttitle FROM tsysreports WHERE Reportquery = @p1'),
+  ('Web50getdevicebytype', 'Select Top 1000000 tblassets.AssetID,tblassets.AssetName,tsysassettypes.AssetTypename,tsysassettypes.AssetTypeIcon10 As icon, tblassets.IPAddress,tblassets.Lastseen, tblassets.Lasttried From tblassets Inner Join tblassetcustom On tblassets.AssetID = tblassetcustom.AssetID Inner Join tsysassettypes On tsysassettypes.AssetType = tblassets.Assettype Where tblassetcustom.State = 1 And tblassets.Assettype = @devicetype');
+
+-- Deployment: packages, their steps and conditions, schedules, configurations, package shares.
+-- Tables other areas may also use are made only when missing. SQL Server's foreign keys, which
+-- the code relies on (a package or schedule in use is refused; steps, conditions and asset links
+-- go with their owner), are triggers here.
+ALTER TABLE tsysconfig ADD COLUMN DeploymentRunMode INTEGER DEFAULT -1;
+ALTER TABLE tsysconfig ADD COLUMN DefaultPackageShare TEXT COLLATE NOCASE;
+ALTER TABLE tsysconfig ADD COLUMN DefaultShareUsername TEXT COLLATE NOCASE;
+ALTER TABLE tsysconfig ADD COLUMN DefaultSharePassword TEXT COLLATE NOCASE;
+ALTER TABLE tsysconfig ADD COLUMN DefaultShareKeyHash INTEGER;
+CREATE TABLE IF NOT EXISTS tblConfigLog (LogID INTEGER PRIMARY KEY AUTOINCREMENT, actionid INTEGER,
+  description TEXT COLLATE NOCASE, oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE,
+  userid INTEGER, date DATETIME, displayname TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypeIcon10 TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblAssetGroups (AssetGroupID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroup TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysReports (Reportquery TEXT COLLATE NOCASE PRIMARY KEY, Reporttitle TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLATE NOCASE, SortOrder INTEGER);
+CREATE TABLE IF NOT EXISTS tblSoftwareUni (SoftID INTEGER PRIMARY KEY AUTOINCREMENT, SoftwareName TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblSoftware (SoftID INTEGER, SoftwareVersion TEXT COLLATE NOCASE, MSI BIT DEFAULT 0);
+CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP TEXT COLLATE NOCASE,
+  EndIP TEXT COLLATE NOCASE, IPLocation TEXT COLLATE NOCASE, Realstart BIGINT, Realend BIGINT,
+  PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
+  ShareKeyHash INTEGER);
+CREATE TABLE IF NOT EXISTS tsysAlertSchedule (ScheduleID INTEGER);
+CREATE TABLE tsysPackages (PackageID INTEGER PRIMARY KEY AUTOINCREMENT, PackageName TEXT COLLATE NOCASE,
+  Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, Timeout INTEGER DEFAULT 0, Rescan BIT DEFAULT 0,
+  ShutdownOption INTEGER DEFAULT 0, ShutdownTime INTEGER DEFAULT 0, RunMode INTEGER DEFAULT -1,
+  Createdby TEXT COLLATE NOCASE, Changedby TEXT COLLATE NOCASE, Lastchanged DATETIME);
+CREATE TABLE tsysPackageStepTypes (StepType INTEGER PRIMARY KEY, StepTypeName TEXT COLLATE NOCASE);
+INSERT INTO tsysPackageStepTypes VALUES (1, 'Install'), (2, 'Command'), (3, 'Kill process'), (4, 'Script'),
+  (5, 'Condition'), (6, 'MSI uninstall');
+CREATE TABLE tsysPackageSteps (PackageStepID INTEGER PRIMARY KEY AUTOINCREMENT, PackageID INTEGER,
+  StepNr INTEGER, StepName TEXT COLLATE NOCASE, StepType INTEGER, Path TEXT COLLATE NOCASE,
+  Commandline TEXT COLLATE NOCASE, Parameters TEXT COLLATE NOCASE, MSIParameters TEXT COLLATE NOCASE,
+  Exitcodes TEXT COLLATE NOCASE, OnFailure INTEGER, OnSuccess INTEGER, MSIName TEXT COLLATE NOCASE,
+  MSIVersion TEXT COLLATE NOCASE, EditMode BIT DEFAULT 0);
+CREATE TABLE tsysPackageStepConditionTypes (ConditionTypeID INTEGER PRIMARY KEY, TypeName TEXT COLLATE NOCASE);
+INSERT INTO tsysPackageStepConditionTypes VALUES (1, 'Registry');
+CREATE TABLE tsysPackageStepConditionNames (ConditionNameID INTEGER PRIMARY KEY AUTOINCREMENT,
+  ConditionName TEXT COLLATE NOCASE);
+CREATE TABLE tsysPackageStepConditionLinks (ConditionNameID INTEGER, ConditionTypeID INTEGER);
+CREATE TABLE tsysPackageStepConditions (ConditionID INTEGER PRIMARY KEY AUTOINCREMENT, PackageStepID INTEGER,
+  ConditionTypeID INTEGER, ConditionNameID INTEGER, SpecificationOne TEXT COLLATE NOCASE,
+  SpecificationTwo TEXT COLLATE NOCASE, Value TEXT COLLATE NOCASE);
+CREATE TABLE tsysPackageLogs (Servername TEXT COLLATE NOCASE);
+CREATE TABLE tsysSchedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, ScheduleName TEXT COLLATE NOCASE,
+  StartTime DATETIME, MonthDays INTEGER DEFAULT 0, WeekDays TINYINT DEFAULT 0, Interval BIGINT DEFAULT 0,
+  ExecutionMode TEXT COLLATE NOCASE);
+CREATE TABLE tsysPackageSchedule (PackageScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, PackageID INTEGER,
+  ScheduleID INTEGER, AssetGroupID INTEGER, Reportquery TEXT COLLATE NOCASE, ReportParams TEXT COLLATE NOCASE,
+  Filters TEXT COLLATE NOCASE, LinkType INTEGER, Enabled BIT DEFAULT 1, Visible BIT DEFAULT 1,
+  CreationDate DATETIME, Creator TEXT COLLATE NOCASE, Executor TEXT COLLATE NOCASE, Modifier TEXT COLLATE NOCASE,
+  ModificationDate DATETIME, WOL BIT DEFAULT 0, WOLTime INTEGER, DeployAfterScan BIT DEFAULT 0,
+  RetryDate DATETIME, RetryTime INTEGER DEFAULT 0, RunMode INTEGER, RunNow BIT DEFAULT 0, HasChanged BIT DEFAULT 0);
+CREATE TABLE tsysPackageScheduleAsset (ScheduleID INTEGER, AssetID INTEGER);
+CREATE TABLE tsysPackageExecution (PackageScheduleID INTEGER, ScanServer TEXT COLLATE NOCASE, LastRun DATETIME);
+CREATE TRIGGER tsysPackagesInUse BEFORE DELETE ON tsysPackages
+  WHEN EXISTS (SELECT 1 FROM tsysPackageSchedule WHERE PackageID = OLD.PackageID)
+  BEGIN SELECT RAISE(ABORT, 'FOREIGN KEY constraint failed: tsysPackageSchedule.PackageID'); END;
+CREATE TRIGGER tsysPackagesSteps AFTER DELETE ON tsysPackages
+  BEGIN DELETE FROM tsysPackageSteps WHERE PackageID = OLD.PackageID; END;
+CREATE TRIGGER tsysPackageStepsConditions AFTER DELETE ON tsysPackageSteps
+  BEGIN DELETE FROM tsysPackageStepConditions WHERE PackageStepID = OLD.PackageStepID; END;
+CREATE TRIGGER tsysScheduleInUse BEFORE DELETE ON tsysSchedule
+  WHEN EXISTS (SELECT 1 FROM tsysPackageSchedule WHERE ScheduleID = OLD.ScheduleID)
+  BEGIN SELECT RAISE(ABORT, 'FOREIGN KEY constraint failed: tsysPackageSchedule.ScheduleID'); END;
+CREATE TRIGGER tsysPackageScheduleAssets AFTER DELETE ON tsysPackageSchedule
+  BEGIN DELETE FROM tsysPackageScheduleAsset WHERE ScheduleID = OLD.PackageScheduleID;
+  DELETE FROM tsysPackageExecution WHERE PackageScheduleID = OLD.PackageScheduleID; END;
+
+-- Help desk ticket content (issue 15): ticket types, states, priorities, sources, custom fields,
+-- templates and their categories. Start-up caches the first eight.
+ALTER TABLE htblsetup ADD COLUMN defaulttickettype INTEGER DEFAULT 1;
+ALTER TABLE htblsetup ADD COLUMN defaultpriority INTEGER DEFAULT 2;
+ALTER TABLE htblsetup ADD COLUMN defaultsourceid INTEGER DEFAULT 1;
+CREATE TABLE htbltickettypes (tickettypeid INTEGER PRIMARY KEY, typename TEXT COLLATE NOCASE,
+  icon TEXT COLLATE NOCASE, agentid INTEGER, notetype INTEGER, initialdescription INTEGER,
+  ignoredefaultstate BIT DEFAULT 0, extraticketoptions INTEGER DEFAULT 0, timeworked BIT DEFAULT 0,
+  addccusers BIT DEFAULT 0, initialpriority BIT DEFAULT 0, enabled BIT DEFAULT 1, replacementid INTEGER);
+INSERT INTO htbltickettypes (tickettypeid, typename, icon, agentid, notetype, initialdescription)
+  VALUES (1, 'Incident', 'incident.png', 0, 1, 0);
+CREATE TABLE htblticketstates (ticketstateid INTEGER PRIMARY KEY, statename TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE, trackaswork BIT DEFAULT 0,
+  sortorder INTEGER, "default" BIT DEFAULT 0, clientreplies BIT DEFAULT 0, taskstate BIT DEFAULT 0,
+  replacementid INTEGER);
+INSERT INTO htblticketstates (ticketstateid, statename, color, description, sortorder, "default")
+  VALUES (1, 'Closed', '#808080', 'The ticket is closed.', 1, 0),
+  (2, 'Open', '#2a9d2a', 'The ticket is open.', 2, 1);
+CREATE TABLE htblpriorities (priority INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, sortorder INTEGER);
+INSERT INTO htblpriorities (priority, name, color, sortorder)
+  VALUES (1, 'Low', '#7fbf7f', 1), (2, 'Medium', '#e0c040', 2), (3, 'High', '#e05050', 3);
+CREATE TABLE htblsource (sourceid INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE,
+  icon TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE);
+INSERT INTO htblsource (sourceid, name, icon, description) VALUES (1, 'Email', 'email.png', 'Tickets sent by e-mail.');
+CREATE TABLE htblcustomfields (fieldid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  type INTEGER, labeltext TEXT COLLATE NOCASE, editable BIT DEFAULT 1, showinoverview BIT DEFAULT 0,
+  showinsummary BIT DEFAULT 1);
+CREATE TABLE htblcustomfieldvalues (fieldvalueid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
+  value TEXT COLLATE NOCASE, color TEXT COLLATE NOCASE, color2 TEXT COLLATE NOCASE);
+CREATE TABLE tsysCustomFieldTypes (typeid INTEGER PRIMARY KEY, typename TEXT COLLATE NOCASE);
+INSERT INTO tsysCustomFieldTypes (typeid, typename)
+  VALUES (1, 'Textbox'), (4, 'Combobox'), (5, 'Listbox'), (10, 'Combobox with colors'), (12, 'Radio buttons');
+CREATE TABLE htbltickettypecustomfield (tickettypecustomfieldid INTEGER PRIMARY KEY AUTOINCREMENT,
+  tickettypeid INTEGER, fieldid INTEGER, orderindex INTEGER, agentonly BIT DEFAULT 0,
+  requiredoncreation BIT DEFAULT 0, requiredonclosing BIT DEFAULT 0, linked BIT DEFAULT 0,
+  collapsed BIT DEFAULT 0);
+CREATE TABLE htbltemplatecategories (categoryid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+INSERT INTO htbltemplatecategories (name) VALUES ('General');
+CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, categoryid INTEGER);
+-- What their additions and deletions look up, link or move. Tables of other areas only when
+-- missing, with the columns these jobs use.
+CREATE TABLE htbltickettypeteams (tickettypeid INTEGER, teamid INTEGER);
+INSERT INTO htbltickettypeteams (tickettypeid, teamid) VALUES (1, 1);
+CREATE TABLE htblcustomfieldvaluelinks (linkid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
+  fieldvalueid INTEGER, sortorder INTEGER, parentfieldid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketcustomfield (ticketid INTEGER, fieldid INTEGER, value TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblsla (slaid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblslatickettypes (slaid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblslapriorities (slaid INTEGER, priority INTEGER);
+CREATE TABLE IF NOT EXISTS htblslasource (slaid INTEGER, sourceid INTEGER);
+CREATE TABLE IF NOT EXISTS htblcustomticketfilteritems (filterid INTEGER, type INTEGER, itemid INTEGER);
+CREATE TABLE IF NOT EXISTS htblassignexclusions (agentid INTEGER, typeid INTEGER, type INTEGER);
+
+-- Help desk e-mail (issue 13): mailboxes and their aliases, e-mail settings and filters, e-mail
+-- templates with their attachments, dispatching rules, automatic closing rules.
+ALTER TABLE htblsetup ADD COLUMN firstrun BIT DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN emailtickets BIT DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN disablenoteemails BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN rejectunknownid INTEGER DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN addnewclient INTEGER DEFAULT 1;
+ALTER TABLE htblemailsetup ADD COLUMN timeout INTEGER DEFAULT 30;
+ALTER TABLE htblemailsetup ADD COLUMN emailprefix TEXT COLLATE NOCASE DEFAULT 'HD';
+ALTER TABLE htblemailsetup ADD COLUMN accepteddomains TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN cannotaddclient BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN cannotaddclienttext TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN footer TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN mailserver BIT DEFAULT 0;
+CREATE TABLE htblemailaccounts (accountid INTEGER PRIMARY KEY AUTOINCREMENT, address TEXT COLLATE NOCASE,
+  displayname TEXT COLLATE NOCASE, "default" BIT DEFAULT 0, noincoming BIT DEFAULT 0, nooutgoing BIT DEFAULT 0,
+  incomingmailserver TEXT COLLATE NOCASE, serverport INTEGER, protocol INTEGER, sslincoming INTEGER,
+  authenticationincoming BIT, usernameincoming TEXT COLLATE NOCASE, passwordincoming TEXT COLLATE NOCASE,
+  PasswordKeyHash INTEGER, inboxfolders TEXT COLLATE NOCASE, archivefolder TEXT COLLATE NOCASE,
+  trashfolder TEXT COLLATE NOCASE, SMTPserver TEXT COLLATE NOCASE, SMTPport INTEGER, protocoloutgoing INTEGER,
+  ssloutgoing INTEGER, authenticationoutgoing BIT, usernameoutgoing TEXT COLLATE NOCASE,
+  passwordoutgoing TEXT COLLATE NOCASE, lasttried DATETIME, lastchanged DATETIME, errorincoming INTEGER DEFAULT 0,
+  erroroutgoing INTEGER DEFAULT 0);
+CREATE TABLE htblemailaccountaliases (accountid INTEGER, displayname TEXT COLLATE NOCASE, email TEXT COLLATE NOCASE);
+CREATE TABLE htblemailfilters (filterid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, filter TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplates (templateid INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE, subject TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, outgoing BIT DEFAULT 1, replytype INTEGER, addnotehistory BIT DEFAULT 0, enabled BIT DEFAULT 1);
+CREATE TABLE IF NOT EXISTS htblemailtemplatestickettypes (templateid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatesticketstates (templateid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatespriorities (templateid INTEGER, priority INTEGER);
+CREATE TABLE htblfiles (fileid INTEGER PRIMARY KEY AUTOINCREMENT, uid TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplatesattachements (templateid INTEGER, fileid INTEGER, filename TEXT COLLATE NOCASE,
+  contentid TEXT COLLATE NOCASE);
+-- Issue 15's block may already hold htblspecialrules with its name only.
+DROP TABLE IF EXISTS htblspecialrules;
+CREATE TABLE htblspecialrules (ruleid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  description TEXT COLLATE NOCASE, sortorder INTEGER, stopdispatching BIT DEFAULT 0, enabled BIT DEFAULT 1);
+CREATE TABLE htblspecialrulesconditions (ruleid INTEGER, type INTEGER, condition INTEGER, text TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblspecialrulesactions (actionid INTEGER PRIMARY KEY AUTOINCREMENT, ruleid INTEGER,
+  type INTEGER, typeid INTEGER);
+CREATE TABLE htblspecialrulestasks (ruletaskid INTEGER PRIMARY KEY AUTOINCREMENT, ruleid INTEGER, typeid INTEGER,
+  minutesdelay INTEGER, minutesrequired INTEGER, title TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE,
+  allday BIT, showtoteam BIT);
+CREATE TABLE htblspecialrulestaskagents (ruletaskid INTEGER, agentid INTEGER, editallowed BIT);
+CREATE TABLE htblspecialrulestaskteams (ruletaskid INTEGER, teamid INTEGER, editallowed BIT);
+CREATE TABLE htblautomaticclose (autocloseid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  time1 INTEGER, time2 INTEGER, time3 INTEGER, day1 BIT, day2 BIT, day3 BIT, mail1 BIT, mail2 BIT,
+  message1 TEXT COLLATE NOCASE, message2 TEXT COLLATE NOCASE, lastedited DATETIME);
+CREATE TABLE IF NOT EXISTS htblautomaticclosetickettypes (autocloseid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblautomaticcloseticketstates (autocloseid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMENT, tickettypeid INTEGER,
+  ticketstateid INTEGER, priority INTEGER, sourceid INTEGER, autoclose INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS htblnotes (noteid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, date DATETIME);
+
+-- Help desk configuration (issue 16): languages, main page news and reports.
+CREATE TABLE htbllanguages (languageid INTEGER PRIMARY KEY, code TEXT COLLATE NOCASE, name TEXT COLLATE NOCASE,
+  enabled BIT DEFAULT 0, isdefault BIT DEFAULT 0);
+INSERT INTO htbllanguages VALUES (1, 'en', 'English', 1, 1), (2, 'nl', 'Nederlands', 0, 0),
+  (3, 'de', 'Deutsch', 0, 0), (4, 'fr', 'Français', 0, 0), (5, 'es', 'Español', 0, 0);
+CREATE TABLE htblnews (newsid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, description TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, enabled BIT DEFAULT 1, sort INTEGER);
+CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
+  query TEXT COLLATE NOCASE);
 -- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
   displayname TEXT COLLATE NOCASE);
 
--- Product keys, relation types, asset types and SNMP mapping, asset page options (issue 21).
+-- Help desk tickets (issue 17): tickets with their notes, history, subscribers, teams and users,
+-- the help desk shortcuts and the first-run flag. A deleted ticket takes its rows along.
+ALTER TABLE tsysconfig ADD COLUMN Firstrun BIT DEFAULT 0;
+-- htblticket and htblnotes come from issue 13's block (created if not there yet).
+ALTER TABLE htblticket ADD COLUMN subject TEXT COLLATE NOCASE;
+ALTER TABLE htblticket ADD COLUMN fromuserid INTEGER;
+ALTER TABLE htblticket ADD COLUMN agentid INTEGER;
+ALTER TABLE htblticket ADD COLUMN date DATETIME;
+ALTER TABLE htblticket ADD COLUMN userid_lastnote INTEGER;
+ALTER TABLE htblnotes ADD COLUMN userid INTEGER;
+ALTER TABLE htblnotes ADD COLUMN note TEXT COLLATE NOCASE;
+ALTER TABLE htblnotes ADD COLUMN timeworked INTEGER;
+ALTER TABLE htblnotes ADD COLUMN timeworkeduserid INTEGER;
+ALTER TABLE htblnotes ADD COLUMN timeworkeddate DATETIME;
+CREATE TABLE IF NOT EXISTS htblhistory (histid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, typeid INTEGER,
+  date DATETIME, agentid INTEGER, agentid2 INTEGER, userid INTEGER, userid2 INTEGER, userid3 INTEGER,
+  noteid INTEGER, status INTEGER, type INTEGER, action TEXT COLLATE NOCASE, tickettypeid INTEGER,
+  priority INTEGER, luceneadded BIT DEFAULT 0);
+CREATE TABLE htblticketsubscribers (subscriberid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER,
+  agentid INTEGER, type INTEGER);
+CREATE TABLE htblticketuserrelation (ticketid INTEGER, userid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketteam (ticketid INTEGER, teamid INTEGER);
+CREATE TABLE htblshortcuts (keyid INTEGER PRIMARY KEY AUTOINCREMENT, code INTEGER, key TEXT COLLATE NOCASE,
+  effect TEXT COLLATE NOCASE);
+CREATE TRIGGER htblticket_delete AFTER DELETE ON htblticket BEGIN
+  DELETE FROM htblnotes WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblhistory WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketsubscribers WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketuserrelation WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketteam WHERE ticketid = OLD.ticketid;
+END;
+
+-- Help desk users, teams and web users (issue 14): team names and colours, user roles and their
+-- members, and the columns the users' and agents' jobs read and write.
+ALTER TABLE htblteams ADD COLUMN teamname TEXT COLLATE NOCASE;
+ALTER TABLE htblteams ADD COLUMN color TEXT COLLATE NOCASE;
+UPDATE htblteams SET teamname = team;
+ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
+UPDATE tsysRoles SET name = Rolename;
+CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
+
+-- Product keys, relation types, asset types and SNMP mapping, asset page options, asset groups and
+-- IP locations, licences (issue 21).
 CREATE TABLE TsysSerials (Product TEXT COLLATE NOCASE PRIMARY KEY, Regkey TEXT COLLATE NOCASE,
   Value TEXT COLLATE NOCASE, SerialID INTEGER, Enabled BIT DEFAULT 1, Variations BIT DEFAULT 0);
 CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE,
@@ -97,8 +340,6 @@ CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TE
 INSERT INTO tsysAssetRelationTypes VALUES (1, 'Connected to', 'Connected to', 1, 'connected10.png', 'connected16.png');
 CREATE TABLE tblAssetRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
 CREATE TABLE tblAssetUserRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
-CREATE TABLE IF NOT EXISTS tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypeIcon10 TEXT COLLATE NOCASE);
-ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypename TEXT COLLATE NOCASE;
 ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon16 TEXT COLLATE NOCASE;
 ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon48 TEXT COLLATE NOCASE;
 INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)

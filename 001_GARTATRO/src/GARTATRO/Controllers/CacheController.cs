@@ -71,8 +71,50 @@ namespace GARTATRO.Controllers
                 case CacheItem.Team:
                     SetCacheItem(CacheItem.Team, TeamController.LoadTeams());
                     break;
+                case CacheItem.WebRoles:
+                    SetCacheItem(CacheItem.WebRoles, WebroleController.LoadWebRoles());
+                    break;
                 case CacheItem.KBCategory:
                     SetCacheItem(CacheItem.KBCategory, KBCategoryController.LoadKbCategories());
+                    break;
+                case CacheItem.TicketType:
+                    SetCacheItem(CacheItem.TicketType, TicketTypeController.LoadTicketTypes());
+                    break;
+                case CacheItem.TicketState:
+                    SetCacheItem(CacheItem.TicketState, StateController.LoadStates());
+                    break;
+                case CacheItem.Priority:
+                    SetCacheItem(CacheItem.Priority, PriorityController.LoadPriorities());
+                    break;
+                case CacheItem.HDSource:
+                    SetCacheItem(CacheItem.HDSource, HDSourceController.LoadSources());
+                    break;
+                case CacheItem.HDCustomField:
+                    SetCacheItem(CacheItem.HDCustomField, HDCustomFieldController.LoadCustomFields());
+                    break;
+                case CacheItem.Template:
+                    SetCacheItem(CacheItem.Template, TemplateController.LoadTemplates());
+                    break;
+                case CacheItem.TemplateCategory:
+                    SetCacheItem(CacheItem.TemplateCategory, TemplateCategoryController.LoadTemplateCategories());
+                    break;
+                case CacheItem.EmailTemplate:
+                    SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
+                    break;
+                case CacheItem.HDShortcut:
+                    SetCacheItem(CacheItem.HDShortcut, HDShortcutController.LoadShortcuts());
+                    break;
+                case CacheItem.AutomaticClosingRule:
+                    SetCacheItem(CacheItem.AutomaticClosingRule, AutomaticClosingRuleController.GetAutomaticClosingRules());
+                    break;
+                case CacheItem.Languages:
+                    SetCacheItem(CacheItem.Languages, TranslationController.LoadLanguages());
+                    break;
+                case CacheItem.News:
+                    SetCacheItem(CacheItem.News, NewsController.LoadNews());
+                    break;
+                case CacheItem.HDReport:
+                    SetCacheItem(CacheItem.HDReport, HDReportController.LoadHDReports());
                     break;
             }
         }
