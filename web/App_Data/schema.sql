@@ -420,3 +420,15 @@ CREATE TABLE TsysDonotscan (AssetName TEXT COLLATE NOCASE, Comment TEXT COLLATE 
 CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
+
+-- Agent assets (issue 26): the assets that report through the agent (Echo.GetAllAssets), their
+-- agent groups, and the asset and operating system columns the list shows.
+CREATE TABLE IF NOT EXISTS tblDalteLorGroup (DalteLorGroupID UNIQUEIDENTIFIER PRIMARY KEY, Name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblDalteLorAsset (DalteLorAssetID UNIQUEIDENTIFIER PRIMARY KEY, AssetID INTEGER,
+  DalteLorGroupID UNIQUEIDENTIFIER, Status INTEGER, ComputerUnique TEXT COLLATE NOCASE, PartofDomain BIT);
+CREATE TABLE IF NOT EXISTS tblOperatingsystem (AssetID INTEGER, Caption TEXT COLLATE NOCASE);
+ALTER TABLE tblAssets ADD COLUMN Domain TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Username TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN SP INTEGER;
+ALTER TABLE tblAssets ADD COLUMN Description TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN LastDalteLor DATETIME;
