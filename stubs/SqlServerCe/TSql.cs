@@ -1,5 +1,6 @@
 // Stand-in for System.Data.SqlServerCe: rewrites the T-SQL that the code sends into SQLite, and
-// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX);
+// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX) and
+// T-SQL's LIKE (bracket sets such as [%] and [_]);
 // Compact's INFORMATION_SCHEMA.TABLES and COLUMNS are read from SQLite's sqlite_master.
 // Only what the code's queries use.
 using System.Collections.Generic;
@@ -23,7 +24,7 @@ namespace System.Data.SqlServerCe
         {
             if (_registered)
                 return;
-            foreach (var type in new[] { typeof(GetDate), typeof(DateAdd), typeof(ConvertTo), typeof(Len), typeof(CharIndex) })
+            foreach (var type in new[] { typeof(GetDate), typeof(DateAdd), typeof(ConvertTo), typeof(Len), typeof(CharIndex), typeof(Like) })
                 SqliteFunction.RegisterFunction(type);
             _registered = true;
         }
@@ -206,6 +207,45 @@ namespace System.Data.SqlServerCe
                 string text = Convert.ToString(args[1], CultureInfo.InvariantCulture);
                 int start = args.Length > 2 ? Math.Max(0, Convert.ToInt32(args[2]) - 1) : 0;
                 return start >= text.Length ? 0L : (long)text.IndexOf(Convert.ToString(args[0], CultureInfo.InvariantCulture), start, StringComparison.OrdinalIgnoreCase) + 1;
+            }
+        }
+
+        /// <summary>
+        /// x LIKE pattern as SQL Server reads the pattern: % and _, and [set], [a-z] and [^set] matching one
+        /// character (so [%] and [_] match those characters); case-insensitive as SQL Server's default collation.
+        /// </summary>
+        [SqliteFunction(Name = "LIKE", Arguments = 2, FuncType = FunctionType.Scalar)]
+        private sealed class Like : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (args[0] == null || args[0] is DBNull || args[1] == null || args[1] is DBNull)
+                    return DBNull.Value;
+                string pattern = Convert.ToString(args[0], CultureInfo.InvariantCulture);
+                var regex = new StringBuilder("^");
+                for (int i = 0; i < pattern.Length; i++)
+                {
+                    char c = pattern[i];
+                    int end = c == '[' && i + 2 <= pattern.Length ? pattern.IndexOf(']', i + 2) : -1;
+                    if (c == '%')
+                        regex.Append(".*");
+                    else if (c == '_')
+                        regex.Append('.');
+                    else if (end > 0)
+                    {
+                        string set = pattern.Substring(i + 1, end - i - 1);
+                        regex.Append(set.StartsWith("^") ? "[^" : "[");
+                        foreach (char s in set.StartsWith("^") ? set.Substring(1) : set)
+                            regex.Append(s == '-' ? "-" : Regex.Escape(s.ToString()));
+                        regex.Append(']');
+                        i = end;
+                    }
+                    else
+                        regex.Append(Regex.Escape(c.ToString()));
+                }
+                regex.Append('$');
+                return Regex.IsMatch(Convert.ToString(args[1], CultureInfo.InvariantCulture), regex.ToString(),
+                    RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant) ? 1L : 0L;
             }
         }
     }
