@@ -107,6 +107,12 @@ namespace GARTATRO.Controllers
                 case CacheItem.HDReport:
                     SetCacheItem(CacheItem.HDReport, HDReportController.LoadHDReports());
                     break;
+                case CacheItem.EmailTemplate:
+                    SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
+                    break;
+                case CacheItem.AutomaticClosingRule:
+                    SetCacheItem(CacheItem.AutomaticClosingRule, AutomaticClosingRuleController.GetAutomaticClosingRules());
+                    break;
             }
         }
     }
