@@ -1,4 +1,7 @@
+using System.Collections;
 using System.Drawing;
+using System.Linq;
+using System.Web;
 
 namespace GARTATRO
 {
@@ -17,6 +20,38 @@ namespace GARTATRO
                 graphics.DrawRectangle(pen, 0, 0, width - 1, height - 1);
             }
             return image;
+        }
+
+        /// <summary>
+        /// Drops the user's cached pictures: its Windows picture (Application "userpictures", keys
+        /// holding user name and domain) and its help desk picture ("hduserpictures", keys holding
+        /// userid.jpg), so the next request reads them again.
+        /// </summary>
+        public static void ResetUserImage(string domain, string username, int userid)
+        {
+            var application = HttpContext.Current.Application;
+            if (domain != "" && username != "")
+            {
+                Remove(application, "userpictures", (username + domain).ToLowerInvariant());
+            }
+            Remove(application, "hduserpictures", userid + ".jpg");
+        }
+
+        private static void Remove(HttpApplicationState application, string name, string part)
+        {
+            var pictures = application[name] as Hashtable;
+            object picturesLock = application["lock_" + name];
+            if (pictures == null || picturesLock == null)
+            {
+                return;
+            }
+            lock (picturesLock)
+            {
+                foreach (string key in pictures.Keys.Cast<object>().Select(k => k.ToString()).Where(k => k.ToLowerInvariant().Contains(part)).ToList())
+                {
+                    pictures.Remove(key);
+                }
+            }
         }
     }
 }

@@ -71,6 +71,15 @@ namespace GARTATRO.Controllers
                 case CacheItem.Team:
                     SetCacheItem(CacheItem.Team, TeamController.LoadTeams());
                     break;
+                case CacheItem.EventType:
+                    SetCacheItem(CacheItem.EventType, EventTypeController.LoadEventTypes());
+                    break;
+                case CacheItem.Event:
+                    SetCacheItem(CacheItem.Event, EventController.LoadEvents());
+                    break;
+                case CacheItem.HDShortcut:
+                    SetCacheItem(CacheItem.HDShortcut, HDShortcutController.LoadShortcuts());
+                    break;
                 case CacheItem.WebRoles:
                     SetCacheItem(CacheItem.WebRoles, WebroleController.LoadWebRoles());
                     break;

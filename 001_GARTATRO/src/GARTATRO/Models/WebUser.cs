@@ -152,6 +152,28 @@ namespace GARTATRO.Models
             }
         }
 
+        /// <summary>
+        /// Gives a dashboard page a help desk tab (tsysWebTabs.Helpdesk) when it has none: the page
+        /// pageid, or with -1 the page of the help desk user userid.
+        /// </summary>
+        public static void SetHelpdeskTab(int pageid, int userid)
+        {
+            if (pageid == -1)
+            {
+                object page = DB.ExecuteScalar("SELECT tsysWebUsers.PageID FROM tsysWebUsers INNER JOIN htblusers ON tsysWebUsers.Username = htblusers.userdomain + '\\' + htblusers.username WHERE htblusers.userid = @userid",
+                    DB.NewDBParameter("@userid", userid));
+                if (page == null || page == DBNull.Value)
+                    return;
+                pageid = Convert.ToInt32(page);
+            }
+            if (DB.ExecuteDataset("SELECT TabID FROM tsysWebTabs WHERE PageID = @pageid AND Helpdesk = 1", DB.NewDBParameter("@pageid", pageid)).Rows.Count > 0)
+                return;
+            object sortorder = DB.ExecuteScalar("SELECT MAX(Sortorder) FROM tsysWebTabs WHERE PageID = @pageid", DB.NewDBParameter("@pageid", pageid));
+            DB.ExecuteNonQuery("INSERT INTO tsysWebTabs (TabName, PageID, TemplateID, Sortorder, GlobalTabs, Helpdesk) VALUES (@name, @pageid, 2, @sortorder, 0, 1)",
+                DB.NewDBParameter("@name", "Helpdesk"), DB.NewDBParameter("@pageid", pageid),
+                DB.NewDBParameter("@sortorder", sortorder == null || sortorder == DBNull.Value ? 1 : Convert.ToInt32(sortorder) + 1));
+        }
+
         /// <summary>An agent is a user with an active agent row.</summary>
         public bool IsAgent()
         {

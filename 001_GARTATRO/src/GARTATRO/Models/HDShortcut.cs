@@ -1,0 +1,11 @@
+namespace GARTATRO.Models
+{
+    /// <summary>A help desk keyboard shortcut (htblshortcuts), as cached under CacheItem.HDShortcut keyed by its id.</summary>
+    public class HDShortcut
+    {
+        public int KeyID { get; set; }
+        public int Code { get; set; }
+        public string Key { get; set; }
+        public string Effect { get; set; }
+    }
+}
