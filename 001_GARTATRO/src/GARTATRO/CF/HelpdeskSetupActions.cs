@@ -792,7 +792,7 @@ namespace GARTATRO.CF
                 foreach (FileInfo fi in fis)
                 {
                     deadlineicon += "<option value=\"" + fi.Name + "\" " +
-                        (TicketContent.getFileName(image) == fi.Name ? "selected=\"selected\"" : "") +
+                        (TicketContentActions.getFileName(image) == fi.Name ? "selected=\"selected\"" : "") +
                         ">" + fi.Name + "</option>";
                 }
                 deadlineicon += "</select>";
