@@ -226,3 +226,46 @@ UPDATE htblteams SET teamname = team;
 ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
 UPDATE tsysRoles SET name = Rolename;
 CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
+ALTER TABLE htblusers ADD COLUMN department TEXT COLLATE NOCASE;
+ALTER TABLE htblusers ADD COLUMN info TEXT COLLATE NOCASE;
+ALTER TABLE htblticket ADD COLUMN fromuserid INTEGER;
+ALTER TABLE htblticket ADD COLUMN agentid INTEGER;
+ALTER TABLE htblhistory ADD COLUMN userid INTEGER;
+CREATE TABLE htblemailverification (userid INTEGER, email TEXT COLLATE NOCASE);
+CREATE TABLE tsysuseractions (Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE,
+  Icon TEXT COLLATE NOCASE, Sortorder INTEGER, Advanced BIT DEFAULT 0, Confirmation BIT DEFAULT 0, Enabled BIT DEFAULT 1);
+CREATE TABLE tsysadmins (ID INTEGER PRIMARY KEY AUTOINCREMENT, Domain TEXT COLLATE NOCASE, AdminName TEXT COLLATE NOCASE);
+CREATE TABLE tsysWebRoles (AuthID INTEGER PRIMARY KEY AUTOINCREMENT, AuthName TEXT COLLATE NOCASE, AuthMembers TEXT COLLATE NOCASE);
+ALTER TABLE tsysconfig ADD COLUMN adminlogin BIT DEFAULT 1;
+CREATE TABLE TsysCustomLayout (loginlogo TEXT COLLATE NOCASE DEFAULT '', loginheaderheight INTEGER DEFAULT 40,
+  loginheaderimg TEXT COLLATE NOCASE DEFAULT '', loginheadercolor TEXT COLLATE NOCASE DEFAULT '#ffffff',
+  loginfootertext TEXT COLLATE NOCASE DEFAULT '', loginfootertextcolor TEXT COLLATE NOCASE DEFAULT '#000000',
+  loginfooterheight INTEGER DEFAULT 40, loginfooterimg TEXT COLLATE NOCASE DEFAULT '',
+  loginfootercolor TEXT COLLATE NOCASE DEFAULT '#ffffff', loginmessage TEXT COLLATE NOCASE DEFAULT '',
+  loginmessagecolor TEXT COLLATE NOCASE DEFAULT '#000000', loginmessageposition INTEGER DEFAULT 1,
+  showloginmessage BIT DEFAULT 0, showloginheader BIT DEFAULT 0, showloginfooter BIT DEFAULT 0);
+INSERT INTO TsysCustomLayout DEFAULT VALUES;
+-- Help desk setup (issue 14): SLAs with their targets, schedule types and events, shortcuts.
+ALTER TABLE htblsla ADD COLUMN initial DATETIME;
+ALTER TABLE htblsla ADD COLUMN resolved DATETIME;
+ALTER TABLE htblsla ADD COLUMN sortorder INTEGER;
+ALTER TABLE htblsla ADD COLUMN hours INTEGER DEFAULT 0;
+ALTER TABLE htblsla ADD COLUMN enabled BIT DEFAULT 1;
+CREATE TABLE htblslausers (slaid INTEGER, userid INTEGER);
+CREATE TABLE htblslacompanies (slaid INTEGER, company TEXT COLLATE NOCASE);
+CREATE TABLE htblsladepartments (slaid INTEGER, department TEXT COLLATE NOCASE);
+CREATE TABLE htblscheduletypes (typeid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, agentavailable BIT DEFAULT 1, "default" BIT DEFAULT 0);
+INSERT INTO htblscheduletypes (name, color, agentavailable, "default") VALUES ('Appointment', '#4a90d9', 0, 1);
+CREATE TABLE htblschedule (scheduleid INTEGER PRIMARY KEY AUTOINCREMENT, typeid INTEGER, title TEXT COLLATE NOCASE,
+  ticketid INTEGER);
+CREATE TABLE htblscheduleagents (scheduleid INTEGER, agentid INTEGER);
+CREATE TABLE htblshortcuts (keyid INTEGER PRIMARY KEY AUTOINCREMENT, code INTEGER, "key" TEXT COLLATE NOCASE,
+  effect TEXT COLLATE NOCASE);
+ALTER TABLE htblhistory ADD COLUMN userid2 INTEGER;
+ALTER TABLE htblhistory ADD COLUMN userid3 INTEGER;
+ALTER TABLE htblhistory ADD COLUMN agentid INTEGER;
+ALTER TABLE htblhistory ADD COLUMN agentid2 INTEGER;
+ALTER TABLE htblnotes ADD COLUMN userid INTEGER;
+ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblADusers ADD COLUMN Department TEXT COLLATE NOCASE;

@@ -25,8 +25,8 @@ namespace GARTATRO.WS
                 if (DB.ExecuteDataset("SELECT Username FROM tblADusers WHERE Username = @username AND Userdomain = @userdomain",
                     DB.NewDBParameter("@username", username), DB.NewDBParameter("@userdomain", domain)).Rows.Count == 0)
                 {
-                    DB.ExecuteNonQuery("INSERT INTO tblADusers (Username, Userdomain, Displayname) VALUES (@username, @userdomain, @displayname)",
-                        DB.NewDBParameter("@username", username), DB.NewDBParameter("@userdomain", domain), DB.NewDBParameter("@displayname", username));
+                    DB.ExecuteNonQuery("INSERT INTO tblADusers (Name, Username, Userdomain, Displayname) VALUES (@username, @username, @userdomain, @username)",
+                        DB.NewDBParameter("@username", username), DB.NewDBParameter("@userdomain", domain));
                 }
             }
         }

@@ -1,0 +1,39 @@
+using System;
+using System.Data;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using GARTATRO.Enums;
+
+namespace GARTATRO.WS
+{
+    /// <summary>
+    /// configuration/HelpdeskSetup/Default.aspx: the help desk's SLAs with their times, schedule
+    /// types, business hours, shortcuts and settings; its forms post to HelpdeskSetupActions.aspx.
+    /// </summary>
+    public class HelpdeskSetupPage : Page
+    {
+        protected GridView tblslas;
+        protected GridView tblscheduletypes;
+        protected GridView tblbusinesshours;
+        protected GridView tblshortcuts;
+        protected GridView tblsetup;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            General.CheckWebsiteAccess();
+            GARTATRO.User.Current().CheckRoleRedirect(Permission.EditConfiguration);
+
+            Show(tblslas, DB.ExecuteDataset("SELECT slaid, name, initial, resolved, hours, enabled, sortorder FROM htblsla ORDER BY sortorder"));
+            Show(tblscheduletypes, DB.ExecuteDataset("SELECT typeid, name, color, agentavailable, [default] FROM htblscheduletypes ORDER BY name"));
+            Show(tblbusinesshours, DB.ExecuteDataset("SELECT * FROM htblbusinesshours"));
+            Show(tblshortcuts, DB.ExecuteDataset("SELECT keyid, code, [key], effect FROM htblshortcuts ORDER BY keyid"));
+            Show(tblsetup, DB.ExecuteDataset("SELECT * FROM htblsetup"));
+        }
+
+        private static void Show(GridView grid, DataTable rows)
+        {
+            grid.DataSource = rows;
+            grid.DataBind();
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Data;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using GARTATRO.Enums;
+
+namespace GARTATRO.WS
+{
+    /// <summary>
+    /// configuration/Userpages/Default.aspx: the user actions and the allowed administrators; its
+    /// forms post to UserpagesActions.aspx.
+    /// </summary>
+    public class UserpagesPage : Page
+    {
+        protected GridView tbluseractions;
+        protected GridView tbladmins;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            General.CheckWebsiteAccess();
+            GARTATRO.User.Current().CheckRoleRedirect(Permission.EditConfiguration);
+
+            Show(tbluseractions, DB.ExecuteDataset("SELECT Description, Action, Icon, Sortorder, Enabled, Confirmation, Advanced FROM tsysuseractions ORDER BY Sortorder"));
+            Show(tbladmins, DB.ExecuteDataset("SELECT ID, Domain, AdminName FROM tsysadmins ORDER BY Domain, AdminName"));
+        }
+
+        private static void Show(GridView grid, DataTable rows)
+        {
+            grid.DataSource = rows;
+            grid.DataBind();
+        }
+    }
+}

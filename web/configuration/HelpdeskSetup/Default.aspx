@@ -1,0 +1,81 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.HelpdeskSetupPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Help desk setup</title></head>
+<body>
+  <form id="lists" runat="server">
+    <h2>Service-level agreements</h2><asp:GridView ID="tblslas" runat="server" />
+    <h2>Schedule types</h2><asp:GridView ID="tblscheduletypes" runat="server" />
+    <h2>Business hours</h2><asp:GridView ID="tblbusinesshours" runat="server" />
+    <h2>Shortcuts</h2><asp:GridView ID="tblshortcuts" runat="server" />
+    <h2>Settings</h2><asp:GridView ID="tblsetup" runat="server" />
+  </form>
+
+  <h2 id="sladd">SLA</h2>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="addsla" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Name <input name="name" /> <select name="hours"><option value="0">Calendar hours</option><option value="1">Business hours</option></select>
+    <input type="checkbox" name="enabled" checked="checked" /> enabled<br />
+    Initial response: days <input name="days1" value="0" /> hours <input name="hours1" value="4" /> minutes <input name="minutes1" value="0" /><br />
+    Resolved: days <input name="days2" value="1" /> hours <input name="hours2" value="0" /> minutes <input name="minutes2" value="0" /><br />
+    Ticket types <input name="selectedslatypes" /> priorities <input name="selectedslapriorities" /> sources <input name="selectedslasources" />
+    users <input name="selectedslaclients" /> companies <input name="selectedslacompanies" /> departments <input name="selectedsladeps" />
+    <button>Add</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="editslatimes" />
+    SLA <input name="id" /> initial: <input name="day1" value="0" /> d <input name="hour1" value="2" /> h <input name="minute1" value="0" /> m;
+    resolved: <input name="day2" value="2" /> d <input name="hour2" value="0" /> h <input name="minute2" value="0" /> m <button>Change times</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="deletesla" /> Delete SLA <input name="slaid" /><button>Delete</button>
+  </form>
+
+  <h2>Schedule type</h2>
+  <form method="post" action="HelpdeskSetupActions.aspx" data-chksm="name">
+    <input type="hidden" name="action" value="addscheduletype" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Name <input name="name" /> colour <input name="color" value="#4a90d9" /><input type="hidden" name="chksm" /><button>Add</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="scheduletypecolor" /> Type <input name="id" /> colour <input name="color" /><button>Change colour</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="setscheduletypedefault" /> Default type <input name="id" /><button>Set</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="deletescheduletype" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Delete type <input name="id" /> moving its events to type <input name="newid" /><button>Delete</button>
+  </form>
+
+  <h2>Business hours</h2>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="setbusinesshours" />
+    <% foreach (string day in new[] { "mon", "tue", "wed", "thu", "fri", "sat", "sun" }) { %>
+    <%= day %> <input name="hours[business<%= day %>]" value="08:00" /> - <input name="hours[business<%= day %>2]" value="17:00" />
+    <input type="checkbox" name="hours[nowork<%= day %>]" value="1" /> not a workday<br />
+    <% } %>
+    <button>Save</button>
+  </form>
+
+  <h2>Demo data</h2>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="deletedemotickets" /><button>Delete the demo tickets</button>
+  </form>
+  <script type="text/javascript">
+    // chksm: the Adler-32 of the named fields' values joined, as General.ValidChecksum reads it.
+    function adler32(text) {
+      var bytes = unescape(encodeURIComponent(text)), a = 1, b = 0;
+      for (var i = 0; i < bytes.length; i++) { a = (a + bytes.charCodeAt(i)) % 65521; b = (b + a) % 65521; }
+      return (b * 65536 + a).toString();
+    }
+    var forms = document.querySelectorAll('form[data-chksm]');
+    for (var i = 0; i < forms.length; i++) {
+      forms[i].addEventListener('submit', function () {
+        var names = this.getAttribute('data-chksm').split(' '), text = '';
+        for (var j = 0; j < names.length; j++) { text += this.elements[names[j]].value; }
+        this.elements['chksm'].value = adler32(text);
+      });
+    }
+  </script>
+</body>
+</html>

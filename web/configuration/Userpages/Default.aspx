@@ -1,0 +1,53 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.UserpagesPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>User actions</title></head>
+<body>
+  <form id="lists" runat="server">
+    <h2>User actions</h2><asp:GridView ID="tbluseractions" runat="server" />
+    <h2>Allowed administrators</h2><asp:GridView ID="tbladmins" runat="server" />
+  </form>
+
+  <h2>User action</h2>
+  <form method="post" action="UserpagesActions.aspx" data-chksm="Description aAction Sortorder">
+    <input type="hidden" name="action" value="adduseraction" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Description <input name="Description" /> action <input name="aAction" size="50" /> icon <input name="Icon" />
+    sort order <input name="Sortorder" value="1" /> <input type="checkbox" name="Enabled" checked="checked" /> enabled
+    <input type="checkbox" name="Confirmation" /> confirmation <input type="checkbox" name="Advanced" /> advanced
+    <input type="hidden" name="chksm" /><button>Add</button>
+  </form>
+  <form method="post" action="UserpagesActions.aspx">
+    <input type="hidden" name="action" value="editTsysuseractions" />
+    Description <input name="Description" /> action <input name="aAction" /> sort order <input name="Sortorder" /><button>Change</button>
+  </form>
+  <form method="post" action="UserpagesActions.aspx">
+    <input type="hidden" name="action" value="delTsysuseractions" /> Delete action <input name="Description" /><button>Delete</button>
+  </form>
+
+  <h2>Allowed administrator</h2>
+  <form method="post" action="UserpagesActions.aspx" data-chksm="Domain AdminName">
+    <input type="hidden" name="action" value="actallowedadminadd" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Domain <input name="Domain" /> name <input name="AdminName" /><input type="hidden" name="chksm" /><button>Add</button>
+  </form>
+  <form method="post" action="UserpagesActions.aspx">
+    <input type="hidden" name="action" value="deladmin" /> Delete administrator <input name="IDdom" /><button>Delete</button>
+  </form>
+  <p><a href="UserpagesActions.aspx?action=getallowedadmins">Find administrators</a></p>
+  <script type="text/javascript">
+    // chksm: the Adler-32 of the named fields' values joined, as General.ValidChecksum reads it.
+    function adler32(text) {
+      var bytes = unescape(encodeURIComponent(text)), a = 1, b = 0;
+      for (var i = 0; i < bytes.length; i++) { a = (a + bytes.charCodeAt(i)) % 65521; b = (b + a) % 65521; }
+      return (b * 65536 + a).toString();
+    }
+    var forms = document.querySelectorAll('form[data-chksm]');
+    for (var i = 0; i < forms.length; i++) {
+      forms[i].addEventListener('submit', function () {
+        var names = this.getAttribute('data-chksm').split(' '), text = '';
+        for (var j = 0; j < names.length; j++) { text += this.elements[names[j]].value; }
+        this.elements['chksm'].value = adler32(text);
+      });
+    }
+  </script>
+</body>
+</html>
