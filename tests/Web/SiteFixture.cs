@@ -33,12 +33,12 @@ namespace Tests.Web
             Start();
         }
 
-        /// <summary>Adds DOMAIN\user with this password to the sign-in stand-in's accounts file.</summary>
-        public void AddAccount(string account, string password)
+        /// <summary>Adds DOMAIN\user with this password (and its Windows groups, comma between) to the sign-in stand-in's accounts file.</summary>
+        public void AddAccount(string account, string password, string groups = null)
         {
             using (var sha = SHA256.Create())
                 File.AppendAllText(Path.Combine(Site, "App_Data", "accounts.txt"), account + ":" +
-                    BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(password))).Replace("-", "") + "\n");
+                    BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(password))).Replace("-", "") + (groups == null ? "" : ":" + groups) + "\n");
         }
 
         public object Scalar(string sql)
@@ -79,7 +79,7 @@ namespace Tests.Web
                 {
                     Stop();
                     Scalar("UPDATE tsysconfig SET AgentsTrialMode = 1");
-                    AddAccount("LAB\\admin", "admin-pw");
+                    AddAccount("LAB\\admin", "admin-pw", "LAB\\Admins");
                     Start();
                     adminMade = true;
                 }

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>Posts to an actions page as its forms do (a postback: __EVENTTARGET), with the checksum the pages compute.</summary>
+    static class Forms
+    {
+        public static HttpResponseMessage Post(HttpClient client, string url, params string[] fields)
+        {
+            var form = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("__EVENTTARGET", "") };
+            for (int i = 0; i < fields.Length; i += 2)
+                form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
+            return client.PostAsync(url, new FormUrlEncodedContent(form)).Result;
+        }
+
+        public static string Text(HttpClient client, string url, params string[] fields) =>
+            Post(client, url, fields).Content.ReadAsStringAsync().Result.Trim();
+
+        public static JObject Json(HttpClient client, string url, params string[] fields)
+        {
+            string body = Text(client, url, fields);
+            Assert.True(body.StartsWith("{"), body);
+            return JObject.Parse(body);
+        }
+
+        /// <summary>The Adler-32 of the value's UTF-8, in decimal, as General.ValidChecksum reads chksm.</summary>
+        public static string Checksum(string value)
+        {
+            uint a = 1, b = 0;
+            foreach (byte c in Encoding.UTF8.GetBytes(value))
+            {
+                a = (a + c) % 65521;
+                b = (b + a) % 65521;
+            }
+            return ((b << 16) | a).ToString();
+        }
+    }
+
+    /// <summary>The help desk users pages through the running site, as administrator: teams, users, CSV import, roles, directory users.</summary>
+    public class HelpdeskUsersTests : IClassFixture<SiteFixture>
+    {
+        const string Actions = "configuration/HelpdeskUsers/HelpdeskUsersActions.aspx";
+        readonly SiteFixture site;
+        readonly HttpClient admin;
+
+        public HelpdeskUsersTests(SiteFixture site)
+        {
+            this.site = site;
+            admin = site.Administrator();
+        }
+
+        JObject Act(params string[] fields) => Forms.Json(admin, site.BaseUrl + Actions, fields);
+
+        long Count(string sql) => Convert.ToInt64(site.Scalar(sql));
+
+        [Fact]
+        public void TeamGetsTheAgentAsLeadWhoLeavesItAndOnlyThenTheTeamIsDeleted()
+        {
+            var added = Act("action", "addteam", "teamname", "Field", "color", "#00ff00", "typeids", "1", "chksm", Forms.Checksum("Field"));
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            string team = (string)added["AddedRows"][0][1];
+            Assert.Equal("Incident", (string)added["AddedRows"][0][3]);
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM htbltickettypeteams WHERE tickettypeid = 1 AND teamid = " + team));
+            Assert.Empty(Act("action", "addteam", "teamname", "Desk", "color", "#00ff00", "typeids", "", "chksm", "1")["AddedRows"]);
+            Assert.Empty(Act("action", "addteam", "teamname", "", "color", "#00ff00", "typeids", "", "chksm", Forms.Checksum(""))["AddedRows"]);
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblteams WHERE teamname IN ('Desk', '')"));
+
+            string userid = Convert.ToString(site.Scalar("SELECT userid FROM htblusers WHERE username = 'admin'"));
+            string agentid = Convert.ToString(site.Scalar("SELECT agentid FROM htblagents WHERE userid = " + userid));
+            var member = Act("action", "changeteams", "id", userid, "teams", "1," + team, "leaders", team);
+            Assert.Contains("Field", (string)member["AddedRows"][0][0]);
+            Assert.Contains("crown.png", (string)member["AddedRows"][0][0]);
+            Assert.Equal(2L, Count("SELECT webroleid FROM htblagentteam WHERE agentid = " + agentid + " AND teamid = " + team));
+            Assert.Equal("This team still has some agents.", (string)Act("action", "delteam", "teamid", team)["Emsg"]);
+            Assert.Equal("Agents need to belong to at least one team.", (string)Act("action", "changeteams", "id", userid, "teams", "", "leaders", "")["Emsg"]);
+
+            Act("action", "changeteams", "id", userid, "teams", "1", "leaders", "");
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblagentteam WHERE teamid = " + team));
+            Assert.Equal("This team still has some linked ticket types.", (string)Act("action", "delteam", "teamid", team)["Emsg"]);
+            Act("action", "alterteamstypes", "id", team, "typeids", "");
+            Assert.False((bool)Act("action", "delteam", "teamid", team)["Error"]);
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblteams WHERE teamid = " + team));
+        }
+
+        [Fact]
+        public void ClientIsAddedAndDeletedButNotOnceItHasATicket()
+        {
+            var added = Act("action", "addclient", "name", "Carol", "email", "carol@example.test", "company", "Acme", "chksm", Forms.Checksum("Carolcarol@example.test"));
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            string userid = (string)added["AddedRows"][0][0];
+            Assert.Equal("Acme", site.Scalar("SELECT company FROM htblusers WHERE name = 'Carol' AND email = 'carol@example.test' AND userid = " + userid));
+            Assert.Contains("carol@example.test", admin.GetStringAsync(site.BaseUrl + "configuration/HelpdeskUsers/Default.aspx").Result);
+
+            var twice = Act("action", "addclient", "name", "Caroline", "email", "CAROL@example.test", "chksm", Forms.Checksum("CarolineCAROL@example.test"));
+            Assert.Equal("This email is already in use!", (string)twice["Emsg"]);
+            Act("action", "addclient", "name", "Dave", "email", "dave@example.test", "chksm", Forms.Checksum("Dave"));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblusers WHERE name IN ('Caroline', 'Dave')"));
+
+            site.Scalar("INSERT INTO htblticket (fromuserid) VALUES (" + userid + ")");
+            var refused = Forms.Post(admin, site.BaseUrl + Actions, "action", "delclient", "userid", userid);
+            Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+            Assert.Equal("This client still has some tickets.", refused.Content.ReadAsStringAsync().Result.Trim());
+            site.Scalar("DELETE FROM htblticket WHERE fromuserid = " + userid);
+
+            Assert.Equal(HttpStatusCode.OK, Forms.Post(admin, site.BaseUrl + Actions, "action", "delclient", "userid", userid).StatusCode);
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblusers WHERE userid = " + userid));
+        }
+
+        JObject Import(string csv)
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new StringContent("addcsvusers"), "action");
+            form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(csv)), "uploadedcsv", "users.csv");
+            return JObject.Parse(admin.PostAsync(site.BaseUrl + Actions, form).Result.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void CsvImportAddsItsClientsOrNoneWhenARowIsWrong()
+        {
+            const string header = "Name,Email,Picture,Description,Address,Telephone,Mobile,Fax,Company,Department,Info\r\n";
+            var bad = Import(header + "Gina,gina@example.test,,,,,,,Acme,IT,\r\nHank,not-an-address,,,,,,,Acme,HR,\r\n");
+            Assert.True((bool)bad["error"]);
+            Assert.Equal(3, (int)bad["rowerrors"][0]["rowNumber"]);
+            Assert.Contains("Invalid email: 'not-an-address'.", (string)bad["rowerrors"][0]["message"]);
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblusers WHERE name IN ('Gina', 'Hank')"));
+
+            var good = Import(header + "Gina,gina@example.test,,,,,,,Acme,IT,\r\nHank,hank@example.test,,,,,,,Acme,HR,\r\n");
+            Assert.False((bool)good["error"], (string)good["message"]);
+            Assert.Equal(2, (int)good["success"]);
+            Assert.Equal("HR", site.Scalar("SELECT department FROM htblusers WHERE name = 'Hank' AND email = 'hank@example.test'"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM htblusers WHERE name = 'Gina' AND department = 'IT'"));
+
+            Assert.Contains("missing Email column", (string)Import("Name,Mail,Picture,Description,Address,Telephone,Mobile,Fax,Company,Department,Info\r\nIvy,ivy@example.test,,,,,,,,,\r\n")["message"]);
+        }
+
+        [Fact]
+        public void UserRoleIsAddedWithItsRightsAndGivenToAUser()
+        {
+            var role = Act("action", "addpermission", "name", "Reporters", "permission_13", "on", "chksm", Forms.Checksum("Reporters"));
+            Assert.False((bool)role["Error"], (string)role["Emsg"]);
+            string roleid = (string)role["AddedRows"][0][1];
+            Assert.Equal(13L, Count("SELECT PermissionID FROM tsysRolePermissions WHERE RoleID = " + roleid));
+
+            string userid = (string)Act("action", "addclient", "name", "Ivan", "email", "ivan@example.test", "chksm", Forms.Checksum("Ivanivan@example.test"))["AddedRows"][0][0];
+            Assert.Equal("ok", Forms.Text(admin, site.BaseUrl + Actions, "action", "SELECTtblusers", "userid", userid, "permissionselect", roleid));
+            Assert.Equal(Convert.ToInt64(roleid), Count("SELECT roleid FROM htblusers WHERE userid = " + userid));
+            Forms.Text(admin, site.BaseUrl + Actions, "action", "SELECTtblusers", "userid", userid, "permissionselect", "0");
+            Assert.Equal(DBNull.Value, site.Scalar("SELECT roleid FROM htblusers WHERE userid = " + userid));
+        }
+
+        [Fact]
+        public void UsersOfTheSignInDirectoryAreAddedAsHelpdeskUsers()
+        {
+            site.AddAccount("LAB\\judy", "judy-pw", "LAB\\Helpdesk");
+            Assert.False((bool)Forms.Json(admin, site.BaseUrl + "configuration/WebUser/WebUserActions.aspx", "action", "refreshadgroups")["Error"]);
+            Assert.Contains("judy", admin.GetStringAsync(site.BaseUrl + Actions + "?action=addadclients").Result);
+
+            Assert.False((bool)Forms.Json(admin, site.BaseUrl + Actions + "?action=addadclients", "userSelect", "judy|||LAB")["Error"]);
+            Assert.Equal("judy", site.Scalar("SELECT name FROM htblusers WHERE username = 'judy' AND userdomain = 'LAB'"));
+            Assert.Equal("<ul><li>This user is already created (judy|||LAB).</li></ul>",
+                (string)Forms.Json(admin, site.BaseUrl + Actions + "?action=addadclients", "userSelect", "judy|||LAB")["Emsg"]);
+        }
+    }
+}
