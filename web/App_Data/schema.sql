@@ -269,3 +269,24 @@ ALTER TABLE htblhistory ADD COLUMN agentid2 INTEGER;
 ALTER TABLE htblnotes ADD COLUMN userid INTEGER;
 ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
 ALTER TABLE tblADusers ADD COLUMN Department TEXT COLLATE NOCASE;
+-- Deadlines, exclusions from automatic assignment (issue 15's placeholder lacks its key), relations
+-- shown to users, settings, and what making an agent and moving an agent's or user's data touch.
+CREATE TABLE htbldeadlines (deadlineid INTEGER PRIMARY KEY AUTOINCREMENT, image TEXT COLLATE NOCASE, time INTEGER,
+  description TEXT COLLATE NOCASE);
+DROP TABLE IF EXISTS htblassignexclusions;
+CREATE TABLE htblassignexclusions (assignexclusionid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, typeid INTEGER,
+  agentid INTEGER);
+CREATE TABLE htblshownclientrelations (RelationTypeID INTEGER);
+CREATE TABLE IF NOT EXISTS tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE,
+  RelationTypeIcon16 TEXT COLLATE NOCASE);
+ALTER TABLE htblsetup ADD COLUMN ticketshover INTEGER DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN attfolderpass TEXT COLLATE NOCASE;
+ALTER TABLE htblsetup ADD COLUMN attfolderkeyhash TEXT COLLATE NOCASE;
+ALTER TABLE htblemailsetup ADD COLUMN interfacelinks BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN interfacelinkhostname TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN allowkblinks BIT DEFAULT 0;
+CREATE TABLE IF NOT EXISTS htblcustomticketfilters (filterid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
+  userid INTEGER, assigned BIT DEFAULT 0, unassigned BIT DEFAULT 0, slaovertime BIT DEFAULT 0, related BIT DEFAULT 0);
+CREATE TABLE IF NOT EXISTS htblticketsubscribers (ticketid INTEGER, agentid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketuserrelation (ticketid INTEGER, userid INTEGER);
+CREATE TABLE IF NOT EXISTS htbloldticketdata (ticketid INTEGER, userid INTEGER);
