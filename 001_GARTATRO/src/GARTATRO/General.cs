@@ -29,6 +29,28 @@ namespace GARTATRO
         }
 
         /// <summary>
+        /// A deployment step's path, command or parameters with typographic quotes (pasted from a
+        /// document) made plain, as the command line needs them: “ ” „ become " and ‘ ’ become '.
+        /// </summary>
+        public static string TransformQuotes(string value)
+        {
+            if (value == null)
+                return null;
+            return value.Replace('\u201C', '"').Replace('\u201D', '"').Replace('\u201E', '"')
+                        .Replace('\u2018', '\'').Replace('\u2019', '\'');
+        }
+
+        /// <summary>
+        /// The extensions, lower case with their dot, of the files users may attach or upload
+        /// (template attachments, licence documents): documents, images, archives and mail.
+        /// </summary>
+        public static readonly string[] AllowedExtensions =
+        {
+            ".txt", ".csv", ".log", ".xml", ".pdf", ".rtf", ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".odt", ".ods", ".odp",
+            ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".tif", ".tiff", ".zip", ".7z", ".rar", ".msg", ".eml", ".ics", ".vcf"
+        };
+
+        /// <summary>
         /// A report saved in the report editor, named "web50rep" and a GUID (EditReportActions); the
         /// other web50 objects come with the product and are read-only.
         /// </summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Lucene.Net.Index;
 using Lucene.Net.Store;
 using Lucene.Net.Util;
@@ -18,25 +19,6 @@ namespace GARTATRO
             OpenLocks(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "tickets_index"));
         }
 
-        /// <summary>Removes the tickets' documents (field "ticketid") from the index, when there is one.</summary>
-        public static void PushRecordsToDelete(int[] ticketids)
-        {
-            string indexPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "tickets_index");
-            if (ticketids.Length == 0 || !System.IO.Directory.Exists(indexPath))
-            {
-                return;
-            }
-            using (FSDirectory directory = FSDirectory.Open(new DirectoryInfo(indexPath), new SimpleFSLockFactory()))
-            using (var writer = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, null)))
-            {
-                foreach (int ticketid in ticketids)
-                {
-                    writer.DeleteDocuments(new Term("ticketid", ticketid.ToString()));
-                }
-                writer.Commit();
-            }
-        }
-
         internal static void OpenLocks(string indexPath)
         {
             if (!System.IO.Directory.Exists(indexPath))
@@ -49,6 +31,26 @@ namespace GARTATRO
                 {
                     IndexWriter.Unlock(directory);
                 }
+            }
+        }
+
+        /// <summary>Takes the deleted tickets out of the index (documents by their ticketid), when there is one.</summary>
+        public static void PushRecordsToDelete(int[] ticketIds)
+        {
+            PushRecordsToDelete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "tickets_index"), ticketIds);
+        }
+
+        internal static void PushRecordsToDelete(string indexPath, int[] ticketIds)
+        {
+            if (!System.IO.Directory.Exists(indexPath) || !System.IO.Directory.EnumerateFiles(indexPath, "segments*").Any())
+            {
+                return;
+            }
+            using (FSDirectory directory = FSDirectory.Open(new DirectoryInfo(indexPath), new SimpleFSLockFactory()))
+            using (var writer = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, null) { OpenMode = OpenMode.APPEND }))
+            {
+                writer.DeleteDocuments(ticketIds.Select(id => new Term("ticketid", id.ToString())).ToArray());
+                writer.Commit();
             }
         }
     }

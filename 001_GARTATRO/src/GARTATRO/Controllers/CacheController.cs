@@ -77,9 +77,6 @@ namespace GARTATRO.Controllers
                 case CacheItem.Event:
                     SetCacheItem(CacheItem.Event, EventController.LoadEvents());
                     break;
-                case CacheItem.HDShortcut:
-                    SetCacheItem(CacheItem.HDShortcut, HDShortcutController.LoadShortcuts());
-                    break;
                 case CacheItem.WebRoles:
                     SetCacheItem(CacheItem.WebRoles, WebroleController.LoadWebRoles());
                     break;
@@ -107,6 +104,15 @@ namespace GARTATRO.Controllers
                 case CacheItem.TemplateCategory:
                     SetCacheItem(CacheItem.TemplateCategory, TemplateCategoryController.LoadTemplateCategories());
                     break;
+                case CacheItem.EmailTemplate:
+                    SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
+                    break;
+                case CacheItem.HDShortcut:
+                    SetCacheItem(CacheItem.HDShortcut, HDShortcutController.LoadShortcuts());
+                    break;
+                case CacheItem.AutomaticClosingRule:
+                    SetCacheItem(CacheItem.AutomaticClosingRule, AutomaticClosingRuleController.GetAutomaticClosingRules());
+                    break;
                 case CacheItem.Languages:
                     SetCacheItem(CacheItem.Languages, TranslationController.LoadLanguages());
                     break;
@@ -115,12 +121,6 @@ namespace GARTATRO.Controllers
                     break;
                 case CacheItem.HDReport:
                     SetCacheItem(CacheItem.HDReport, HDReportController.LoadHDReports());
-                    break;
-                case CacheItem.EmailTemplate:
-                    SetCacheItem(CacheItem.EmailTemplate, EmailTemplateController.GetEmailTemplates());
-                    break;
-                case CacheItem.AutomaticClosingRule:
-                    SetCacheItem(CacheItem.AutomaticClosingRule, AutomaticClosingRuleController.GetAutomaticClosingRules());
                     break;
             }
         }

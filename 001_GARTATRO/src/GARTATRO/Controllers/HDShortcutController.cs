@@ -1,59 +1,55 @@
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using GARTATRO.Enums;
 using GARTATRO.Models;
 
 namespace GARTATRO.Controllers
 {
-    /// <summary>The cached help desk shortcuts (CacheItem.HDShortcut), keyed by keyid.</summary>
+    /// <summary>The cached help desk keyboard shortcuts (CacheItem.HDShortcut), keyed by keyid.</summary>
     public static class HDShortcutController
     {
-        private const string ShortcutSql = "SELECT keyid, code, [key], effect FROM htblshortcuts";
-
         private static Dictionary<int, HDShortcut> GetCachedShortcuts()
         {
             return (Dictionary<int, HDShortcut>)CacheController.GetFromCache(CacheItem.HDShortcut) ?? new Dictionary<int, HDShortcut>();
         }
 
-        /// <summary>Copies of the cached shortcuts, which the caller may change.</summary>
-        public static Dictionary<int, HDShortcut> GetClonedCachedShortcuts()
-        {
-            return GetCachedShortcuts().Values.ToDictionary(s => s.KeyID, s => new HDShortcut { KeyID = s.KeyID, Code = s.Code, Key = s.Key, Effect = s.Effect });
-        }
-
-        internal static Dictionary<int, HDShortcut> LoadShortcuts()
+        internal static Dictionary<int, HDShortcut> LoadShortcuts(int? keyId = null)
         {
             var shortcuts = new Dictionary<int, HDShortcut>();
-            using (DataTable rows = DB.ExecuteDataset(ShortcutSql))
+            using (DataTable rows = keyId == null
+                ? DB.ExecuteDataset("SELECT keyid, code, [key], effect FROM htblshortcuts")
+                : DB.ExecuteDataset("SELECT keyid, code, [key], effect FROM htblshortcuts WHERE keyid = @p1", DB.NewDBParameter("@p1", keyId.Value)))
             {
                 foreach (DataRow row in rows.Rows)
                 {
-                    HDShortcut shortcut = ToShortcut(row);
-                    shortcuts[shortcut.KeyID] = shortcut;
+                    int id = Utils.FixDbNull<int>(row["keyid"]);
+                    shortcuts[id] = new HDShortcut { KeyID = id, Code = Utils.FixDbNull<int>(row["code"]), Key = Utils.FixDbNull<string>(row["key"]), Effect = Utils.FixDbNull<string>(row["effect"]) };
                 }
             }
             return shortcuts;
         }
 
-        /// <summary>Reads the shortcut's row again into the cache; a shortcut whose row is gone leaves it.</summary>
-        public static void UpdateHDShortcut(int keyid)
+        /// <summary>Copies of the cached shortcuts, which the caller may change.</summary>
+        public static Dictionary<int, HDShortcut> GetClonedCachedShortcuts()
         {
-            var shortcuts = new Dictionary<int, HDShortcut>(GetCachedShortcuts());
-            shortcuts.Remove(keyid);
-            using (DataTable rows = DB.ExecuteDataset(ShortcutSql + " WHERE keyid = @keyid", DB.NewDBParameter("@keyid", keyid)))
+            var cloned = new Dictionary<int, HDShortcut>();
+            foreach (var shortcut in GetCachedShortcuts().Values)
             {
-                foreach (DataRow row in rows.Rows)
-                {
-                    shortcuts[keyid] = ToShortcut(row);
-                }
+                cloned.Add(shortcut.KeyID, shortcut.Clone());
             }
-            CacheController.SetCacheItem(CacheItem.HDShortcut, shortcuts);
+            return cloned;
         }
 
-        private static HDShortcut ToShortcut(DataRow row)
+        /// <summary>Reads the shortcut's row again into the cache.</summary>
+        public static void UpdateHDShortcut(int keyId)
         {
-            return new HDShortcut { KeyID = Utils.FixDbNull<int>(row["keyid"]), Code = Utils.FixDbNull<int>(row["code"]), Key = Utils.FixDbNull<string>(row["key"]), Effect = Utils.FixDbNull<string>(row["effect"]) };
+            var shortcuts = new Dictionary<int, HDShortcut>(GetCachedShortcuts());
+            shortcuts.Remove(keyId);
+            foreach (var loaded in LoadShortcuts(keyId))
+            {
+                shortcuts[loaded.Key] = loaded.Value;
+            }
+            CacheController.SetCacheItem(CacheItem.HDShortcut, shortcuts);
         }
     }
 }

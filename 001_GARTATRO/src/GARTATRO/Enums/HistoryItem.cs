@@ -1,6 +1,6 @@
 namespace GARTATRO.Enums
 {
-    /// <summary>The htblhistory columns a ticket's history row can carry besides its ticket, type and user.</summary>
+    /// <summary>A column of a ticket's history row (htblhistory), named as the column.</summary>
     public enum HistoryItem
     {
         Action,

@@ -1,14 +1,14 @@
 namespace GARTATRO.Enums
 {
-    /// <summary>What a ticket's history row tells (htblhistory.typeid).</summary>
+    /// <summary>What a ticket's history row (htblhistory.typeid) tells of.</summary>
     public enum HistoryType
     {
-        AgentTransferAgent = 1,
-        AgentTransferClient,
-        SubscriberAdded,
-        Subscriberremoved,
-        TimeWorkedEdited,
-        TimeWorkedRemoved,
-        UserTransfer
+        SubscriberAdded = 10,
+        Subscriberremoved = 11,
+        TimeWorkedEdited = 12,
+        TimeWorkedRemoved = 13,
+        UserTransfer = 14,
+        AgentTransferClient = 15,
+        AgentTransferAgent = 16
     }
 }
