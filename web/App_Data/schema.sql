@@ -381,6 +381,24 @@ ALTER TABLE htblemailsetup ADD COLUMN allowkblinks BIT DEFAULT 0;
 CREATE TABLE IF NOT EXISTS htblcustomticketfilters (filterid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
   userid INTEGER, assigned BIT DEFAULT 0, unassigned BIT DEFAULT 0, slaovertime BIT DEFAULT 0, related BIT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS htbloldticketdata (ticketid INTEGER, userid INTEGER);
+ALTER TABLE htblusers ADD COLUMN nameLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN emailLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN descriptionLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN addressLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN telephoneLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN mobileLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN faxLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN companyLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN departmentLock BIT DEFAULT 0;
+-- A deleted user takes its agent along, and a deleted agent its team rows and settings, as the code
+-- deletes only the user's row (or, making an agent a user again, only the agent's).
+CREATE TRIGGER htblusers_delete AFTER DELETE ON htblusers BEGIN
+  DELETE FROM htblagents WHERE userid = OLD.userid;
+END;
+CREATE TRIGGER htblagents_delete AFTER DELETE ON htblagents BEGIN
+  DELETE FROM htblagentteam WHERE agentid = OLD.agentid;
+  DELETE FROM htblagentconfig WHERE agentid = OLD.agentid;
+END;
 
 -- Scanning configuration (issue 18): the scanning servers' settings (database server page), the update
 -- check, the scanning methods page's filters and domain controllers, and the scanning targets of every

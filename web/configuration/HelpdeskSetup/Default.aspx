@@ -7,6 +7,8 @@
     <h2>Service-level agreements</h2><asp:GridView ID="tblslas" runat="server" />
     <h2>Schedule types</h2><asp:GridView ID="tblscheduletypes" runat="server" />
     <h2>Business hours</h2><asp:GridView ID="tblbusinesshours" runat="server" />
+    <h2>Deadlines</h2><asp:GridView ID="tbldeadlines" runat="server" />
+    <h2>Exclusions from automatic assignment</h2><asp:GridView ID="tblexclusions" runat="server" />
     <h2>Shortcuts</h2><asp:GridView ID="tblshortcuts" runat="server" />
     <h2>Settings</h2><asp:GridView ID="tblsetup" runat="server" />
   </form>
@@ -57,6 +59,57 @@
     <button>Save</button>
   </form>
 
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="CHKtblslas" /> SLA <input name="slaid" />
+    <select name="slaenable"><option value="1">enabled</option><option value="0">disabled</option></select><button>Set</button>
+  </form>
+
+  <h2>Deadlines</h2>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="adddeadline" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Icon <input name="image" value="incident.png" /> after <input name="time" value="1" />
+    <select name="deadlinetype"><option value="1">minutes</option><option value="60">hours</option><option value="1440">days</option></select>
+    description <input name="description" /><button>Add</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="deletedeadline" /> Delete deadline <input name="deadlineid" /><button>Delete</button>
+  </form>
+
+  <h2>Exclusions from automatic assignment</h2>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="addexclusion" /><input type="hidden" name="__EVENTTARGET" value="" />
+    <select name="selectedtype"><option value="2">team</option><option value="1">agent</option></select> id <input name="itemid" /> name <input name="itemname" /><button>Add</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="addagentexclusion" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Agent <input name="agentid" /> name <input name="agentname" /><button>Add</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="deleteexclusion" /> Delete exclusion <input name="exclusionid" /><button>Delete</button>
+  </form>
+
+  <h2>Shortcuts and settings</h2>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="editshortcut" /> Shortcut <input name="id" /> key code <input name="code" /> key <input name="key" /><button>Save</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx" id="setting">
+    <input type="hidden" name="action" value="editsetting" /><input type="hidden" name="value" />
+    <select name="field">
+      <option value="disablehelpdesk">disable the help desk (checkbox)</option><option value="interfacelinks">links to the interface in e-mails (checkbox)</option>
+      <option value="interfacelinkhostname">interface host name</option><option value="allowkblinks">knowledge base links (checkbox)</option>
+      <option value="ticketshover">shown on ticket hover</option>
+    </select>
+    <select name="type"><option value="0">text</option><option value="2">checkbox</option><option value="1">radio button</option></select>
+    <input name="setting" /> (a checkbox: on or off)<button>Save</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="addshownrelations" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Relation types shown to users <input name="showthese" /><button>Show</button>
+  </form>
+  <form method="post" action="HelpdeskSetupActions.aspx">
+    <input type="hidden" name="action" value="hideallrelations" /><button>Hide all relations</button>
+  </form>
+
   <h2>Demo data</h2>
   <form method="post" action="HelpdeskSetupActions.aspx">
     <input type="hidden" name="action" value="deletedemotickets" /><button>Delete the demo tickets</button>
@@ -68,6 +121,11 @@
       for (var i = 0; i < bytes.length; i++) { a = (a + bytes.charCodeAt(i)) % 65521; b = (b + a) % 65521; }
       return (b * 65536 + a).toString();
     }
+    document.getElementById('setting').addEventListener('submit', function () {
+      var value = {};
+      value[this.elements['field'].value] = this.elements['setting'].value;
+      this.elements['value'].value = JSON.stringify(value);
+    });
     var forms = document.querySelectorAll('form[data-chksm]');
     for (var i = 0; i < forms.length; i++) {
       forms[i].addEventListener('submit', function () {

@@ -5,6 +5,7 @@
 <body>
   <form id="lists" runat="server">
     <h2>Users</h2><asp:GridView ID="tblusers" runat="server" />
+    <h3>E-mail requests</h3><asp:GridView ID="tblemailverification" runat="server" />
     <h2>Agents</h2><asp:GridView ID="tblagents" runat="server" />
     <h2>Teams</h2><asp:GridView ID="tblteams" runat="server" />
     <h3>Members</h3><asp:GridView ID="tblagentteam" runat="server" />
@@ -49,6 +50,33 @@
   <form method="post" action="HelpdeskUsersActions.aspx">
     <input type="hidden" name="action" value="agentactivity" /> Agent's user <input name="id" />
     <select name="active"><option value="1">active</option><option value="0">inactive</option></select><button>Set</button>
+  </form>
+
+  <form method="post" action="HelpdeskUsersActions.aspx">
+    <input type="hidden" name="action" value="delagent" /> Delete agent's user <input name="userid" /><button>Delete</button>
+  </form>
+  <form method="post" action="HelpdeskUsersActions.aspx">
+    <input type="hidden" name="action" value="copyfromagent" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Agent's user <input name="id" /> takes the teams and settings of agent <input name="agentselect" /><input type="hidden" name="senddata" value="0" /><button>Copy</button>
+  </form>
+  <form method="post" action="HelpdeskUsersActions.aspx">
+    <input type="hidden" name="action" value="transferfromagent" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Agent's user <input name="id" /> takes over the tickets and history of agent <input name="agentselect" /><button>Transfer</button>
+  </form>
+
+  <h2>User data</h2>
+  <form method="post" action="HelpdeskUsersActions.aspx">
+    <input type="hidden" name="action" value="editclientdata" /><input type="hidden" name="__EVENTTARGET" value="" /><input type="hidden" name="delimg" value="0" />
+    User <input name="id" /> name <input name="displayname" /> e-mail <input name="email" /> description <input name="description" />
+    address <input name="address" /> telephone <input name="telephone" /> mobile <input name="mobile" /> fax <input name="fax" />
+    company <input name="company" /> department <input name="department" /> info <input name="info" />
+    <input type="checkbox" name="namelock" /> keep the name when the directory is read <button>Save</button>
+  </form>
+  <form method="post" action="HelpdeskUsersActions.aspx">
+    <input type="hidden" name="action" value="validateemailrequest" /> Merge user <input name="userid" /> into the user of e-mail <input name="email" /><button>Merge</button>
+  </form>
+  <form method="post" action="HelpdeskUsersActions.aspx">
+    <input type="hidden" name="action" value="deleteemailrequest" /> Delete the e-mail request of user <input name="userid" /><button>Delete</button>
   </form>
 
   <h2>Team</h2>

@@ -8,13 +8,15 @@ namespace GARTATRO.WS
 {
     /// <summary>
     /// configuration/HelpdeskSetup/Default.aspx: the help desk's SLAs with their times, schedule
-    /// types, business hours, shortcuts and settings; its forms post to HelpdeskSetupActions.aspx.
+    /// types, business hours, deadlines, exclusions, shortcuts and settings; its forms post to HelpdeskSetupActions.aspx.
     /// </summary>
     public class HelpdeskSetupPage : Page
     {
         protected GridView tblslas;
         protected GridView tblscheduletypes;
         protected GridView tblbusinesshours;
+        protected GridView tbldeadlines;
+        protected GridView tblexclusions;
         protected GridView tblshortcuts;
         protected GridView tblsetup;
 
@@ -26,6 +28,8 @@ namespace GARTATRO.WS
             Show(tblslas, DB.ExecuteDataset("SELECT slaid, name, initial, resolved, hours, enabled, sortorder FROM htblsla ORDER BY sortorder"));
             Show(tblscheduletypes, DB.ExecuteDataset("SELECT typeid, name, color, agentavailable, [default] FROM htblscheduletypes ORDER BY name"));
             Show(tblbusinesshours, DB.ExecuteDataset("SELECT * FROM htblbusinesshours"));
+            Show(tbldeadlines, DB.ExecuteDataset("SELECT deadlineid, image, [time], description FROM htbldeadlines ORDER BY [time]"));
+            Show(tblexclusions, DB.ExecuteDataset("SELECT assignexclusionid, type, typeid FROM htblassignexclusions ORDER BY type, typeid"));
             Show(tblshortcuts, DB.ExecuteDataset("SELECT keyid, code, [key], effect FROM htblshortcuts ORDER BY keyid"));
             Show(tblsetup, DB.ExecuteDataset("SELECT * FROM htblsetup"));
         }

@@ -13,6 +13,7 @@ namespace GARTATRO.WS
     public class HelpdeskUsersPage : Page
     {
         protected GridView tblusers;
+        protected GridView tblemailverification;
         protected GridView tblagents;
         protected GridView tblteams;
         protected GridView tblagentteam;
@@ -26,6 +27,7 @@ namespace GARTATRO.WS
             GARTATRO.User.Current().CheckRoleRedirect(Permission.EditConfiguration);
 
             Show(tblusers, DB.ExecuteDataset("SELECT userid, name, email, userdomain, username, roleid, company, department FROM htblusers ORDER BY name"));
+            Show(tblemailverification, DB.ExecuteDataset("SELECT userid, email FROM htblemailverification ORDER BY userid"));
             Show(tblagents, DB.ExecuteDataset("SELECT htblagents.agentid, htblagents.userid, htblusers.name, htblagents.active FROM htblagents INNER JOIN htblusers ON htblusers.userid = htblagents.userid ORDER BY htblusers.name"));
             Show(tblteams, DB.ExecuteDataset("SELECT teamid, teamname, color FROM htblteams ORDER BY teamname"));
             Show(tblagentteam, DB.ExecuteDataset("SELECT htblagentteam.teamid, htblagentteam.agentid, htblagentteam.webroleid FROM htblagentteam ORDER BY teamid, agentid"));
