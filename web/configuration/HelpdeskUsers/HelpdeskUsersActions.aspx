@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.HelpdeskUsersActionsPage" %><% if (!IsPostBack && (Data.Rows.Count > 0 || UserDomains.Rows.Count > 0)) { %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.HelpdeskUsersActionsPage" %><% if (!IsPostBack && (Data.DataSource != null || UserDomains.DataSource != null)) { %>
 <!DOCTYPE html>
 <html>
 <head><title>Help desk users</title></head>
