@@ -331,6 +331,74 @@ UPDATE htblteams SET teamname = team;
 ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
 UPDATE tsysRoles SET name = Rolename;
 CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
+ALTER TABLE htblusers ADD COLUMN department TEXT COLLATE NOCASE;
+ALTER TABLE htblusers ADD COLUMN info TEXT COLLATE NOCASE;
+CREATE TABLE htblemailverification (userid INTEGER, email TEXT COLLATE NOCASE);
+CREATE TABLE tsysuseractions (Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE,
+  Icon TEXT COLLATE NOCASE, Sortorder INTEGER, Advanced BIT DEFAULT 0, Confirmation BIT DEFAULT 0, Enabled BIT DEFAULT 1);
+CREATE TABLE tsysadmins (ID INTEGER PRIMARY KEY AUTOINCREMENT, Domain TEXT COLLATE NOCASE, AdminName TEXT COLLATE NOCASE);
+CREATE TABLE tsysWebRoles (AuthID INTEGER PRIMARY KEY AUTOINCREMENT, AuthName TEXT COLLATE NOCASE, AuthMembers TEXT COLLATE NOCASE);
+ALTER TABLE tsysconfig ADD COLUMN adminlogin BIT DEFAULT 1;
+CREATE TABLE TsysCustomLayout (loginlogo TEXT COLLATE NOCASE DEFAULT '', loginheaderheight INTEGER DEFAULT 40,
+  loginheaderimg TEXT COLLATE NOCASE DEFAULT '', loginheadercolor TEXT COLLATE NOCASE DEFAULT '#ffffff',
+  loginfootertext TEXT COLLATE NOCASE DEFAULT '', loginfootertextcolor TEXT COLLATE NOCASE DEFAULT '#000000',
+  loginfooterheight INTEGER DEFAULT 40, loginfooterimg TEXT COLLATE NOCASE DEFAULT '',
+  loginfootercolor TEXT COLLATE NOCASE DEFAULT '#ffffff', loginmessage TEXT COLLATE NOCASE DEFAULT '',
+  loginmessagecolor TEXT COLLATE NOCASE DEFAULT '#000000', loginmessageposition INTEGER DEFAULT 1,
+  showloginmessage BIT DEFAULT 0, showloginheader BIT DEFAULT 0, showloginfooter BIT DEFAULT 0);
+INSERT INTO TsysCustomLayout DEFAULT VALUES;
+-- Help desk setup (issue 14): SLAs with their targets, schedule types and events.
+ALTER TABLE htblsla ADD COLUMN initial DATETIME;
+ALTER TABLE htblsla ADD COLUMN resolved DATETIME;
+ALTER TABLE htblsla ADD COLUMN sortorder INTEGER;
+ALTER TABLE htblsla ADD COLUMN hours INTEGER DEFAULT 0;
+ALTER TABLE htblsla ADD COLUMN enabled BIT DEFAULT 1;
+CREATE TABLE htblslausers (slaid INTEGER, userid INTEGER);
+CREATE TABLE htblslacompanies (slaid INTEGER, company TEXT COLLATE NOCASE);
+CREATE TABLE htblsladepartments (slaid INTEGER, department TEXT COLLATE NOCASE);
+CREATE TABLE htblscheduletypes (typeid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, agentavailable BIT DEFAULT 1, "default" BIT DEFAULT 0);
+INSERT INTO htblscheduletypes (name, color, agentavailable, "default") VALUES ('Appointment', '#4a90d9', 0, 1);
+CREATE TABLE htblschedule (scheduleid INTEGER PRIMARY KEY AUTOINCREMENT, typeid INTEGER, title TEXT COLLATE NOCASE,
+  ticketid INTEGER);
+CREATE TABLE htblscheduleagents (scheduleid INTEGER, agentid INTEGER);
+ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblADusers ADD COLUMN Department TEXT COLLATE NOCASE;
+-- Deadlines, exclusions from automatic assignment (issue 15's placeholder lacks its key), relations
+-- shown to users (their types, tsysAssetRelationTypes, are the assets'), settings, and what making an agent and moving a user's data touch.
+CREATE TABLE htbldeadlines (deadlineid INTEGER PRIMARY KEY AUTOINCREMENT, image TEXT COLLATE NOCASE, time INTEGER,
+  description TEXT COLLATE NOCASE);
+DROP TABLE IF EXISTS htblassignexclusions;
+CREATE TABLE htblassignexclusions (assignexclusionid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, typeid INTEGER,
+  agentid INTEGER);
+CREATE TABLE htblshownclientrelations (RelationTypeID INTEGER);
+ALTER TABLE htblsetup ADD COLUMN ticketshover INTEGER DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN attfolderpass TEXT COLLATE NOCASE;
+ALTER TABLE htblsetup ADD COLUMN attfolderkeyhash TEXT COLLATE NOCASE;
+ALTER TABLE htblemailsetup ADD COLUMN interfacelinks BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN interfacelinkhostname TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN allowkblinks BIT DEFAULT 0;
+CREATE TABLE IF NOT EXISTS htblcustomticketfilters (filterid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
+  userid INTEGER, assigned BIT DEFAULT 0, unassigned BIT DEFAULT 0, slaovertime BIT DEFAULT 0, related BIT DEFAULT 0);
+CREATE TABLE IF NOT EXISTS htbloldticketdata (ticketid INTEGER, userid INTEGER);
+ALTER TABLE htblusers ADD COLUMN nameLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN emailLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN descriptionLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN addressLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN telephoneLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN mobileLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN faxLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN companyLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN departmentLock BIT DEFAULT 0;
+-- A deleted user takes its agent along, and a deleted agent its team rows and settings, as the code
+-- deletes only the user's row (or, making an agent a user again, only the agent's).
+CREATE TRIGGER htblusers_delete AFTER DELETE ON htblusers BEGIN
+  DELETE FROM htblagents WHERE userid = OLD.userid;
+END;
+CREATE TRIGGER htblagents_delete AFTER DELETE ON htblagents BEGIN
+  DELETE FROM htblagentteam WHERE agentid = OLD.agentid;
+  DELETE FROM htblagentconfig WHERE agentid = OLD.agentid;
+END;
 
 -- Scanning configuration (issue 18): the scanning servers' settings (database server page), the update
 -- check, the scanning methods page's filters and domain controllers, and the scanning targets of every
