@@ -92,3 +92,23 @@ CREATE TABLE htblnews (newsid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, d
   text TEXT COLLATE NOCASE, enabled BIT DEFAULT 1, sort INTEGER);
 CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
   query TEXT COLLATE NOCASE);
+-- The help desk's look (its text fields and background choice), agent licence keys, custom widgets.
+ALTER TABLE htbllook ADD COLUMN name TEXT COLLATE NOCASE DEFAULT 'Helpdesk';
+ALTER TABLE htbllook ADD COLUMN colorbg TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN colorgradient1 TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN colorgradient2 TEXT COLLATE NOCASE DEFAULT '#e5e5e5';
+ALTER TABLE htbllook ADD COLUMN colortext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN font TEXT COLLATE NOCASE DEFAULT 'Segoe UI';
+ALTER TABLE htbllook ADD COLUMN selectedtabcolor TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN selectedtabtext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN tabcolor TEXT COLLATE NOCASE DEFAULT '#e5e5e5';
+ALTER TABLE htbllook ADD COLUMN tabtext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN singlebg BIT DEFAULT 0;
+CREATE TABLE htblagentlicenses (licenseid INTEGER PRIMARY KEY AUTOINCREMENT, "key" TEXT COLLATE NOCASE);
+ALTER TABLE tsysWebControls ADD COLUMN Isdefault BIT DEFAULT 0;
+ALTER TABLE tsysWebControls ADD COLUMN NoHelpdesk BIT DEFAULT 0;
+INSERT INTO tsysWebControls (ControlID, ControlName, Path, Icon) VALUES
+  (40, 'Tickets solved', '/configuration/Widgets/TicketSolvedWidget.aspx', '/WidgetsCustom/images/widget.png');
+CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
+  oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
+  displayname TEXT COLLATE NOCASE);

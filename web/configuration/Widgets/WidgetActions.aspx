@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.WidgetActionsPage" %><asp:Repeater ID="Icons" runat="server"><HeaderTemplate><ul id="icons"></HeaderTemplate><ItemTemplate><li><%# HttpUtility.HtmlEncode(Container.DataItem) %></li></ItemTemplate><FooterTemplate></ul></FooterTemplate></asp:Repeater>
