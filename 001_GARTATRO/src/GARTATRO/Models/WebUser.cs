@@ -29,7 +29,7 @@ namespace GARTATRO.Models
         /// <summary>The refusal of a sign-in whose Windows credentials don't check out.</summary>
         public const string BadCredentials = "Unknown user name or bad password.";
 
-        private readonly HashSet<Permission> _rights = new HashSet<Permission>();
+        private HashSet<Permission> _rights = new HashSet<Permission>();
 
         public int UserID { get; set; }
         public string UserName { get; set; }
@@ -136,7 +136,7 @@ namespace GARTATRO.Models
                 }
             }
 
-            _rights.Clear();
+            var granted = new HashSet<Permission>();
             using (DataTable rights = DB.ExecuteDataset("SELECT tsysPermissions.Name FROM tsysPermissions INNER JOIN tsysRolePermissions ON tsysRolePermissions.PermissionID = tsysPermissions.PermissionID WHERE tsysRolePermissions.RoleID = @roleid",
                 DB.NewDBParameter("@roleid", RoleID)))
             {
@@ -144,9 +144,10 @@ namespace GARTATRO.Models
                 {
                     Permission permission;
                     if (Enum.TryParse(Utils.FixDbNull<string>(right["Name"]), true, out permission))
-                        _rights.Add(permission);
+                        granted.Add(permission);
                 }
             }
+            _rights = granted;
         }
 
         /// <summary>An agent is a user with an active agent row.</summary>
