@@ -8,7 +8,7 @@ public partial class UserActions : NoViewStatePage
     {
         // The role check runs first, so users without Change_Users are redirected before
         // WS.UserActions.Load.
-        GARTATRO.User.Current().CheckRoleRedirect(Enums.Permission.Change_Users);
-        WS.UserActions.Load();
+        GARTATRO.User.Current().CheckRoleRedirect(GARTATRO.Enums.Permission.Change_Users);
+        GARTATRO.WS.UserActions.Load();
     }
 }
