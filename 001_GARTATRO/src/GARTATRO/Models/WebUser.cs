@@ -15,6 +15,9 @@ namespace GARTATRO.Models
 
         /// <summary>The Windows groups of an account.</summary>
         List<string> GetGroups(string domain, string username);
+
+        /// <summary>Every account of the directory (DOMAIN\user), as the sign-in check knows them.</summary>
+        List<string> GetAccounts();
     }
 
     /// <summary>
@@ -136,6 +139,7 @@ namespace GARTATRO.Models
                 }
             }
 
+            // The rights are swapped in whole: the session's refresh thread rereads them while requests check them.
             var granted = new HashSet<Permission>();
             using (DataTable rights = DB.ExecuteDataset("SELECT tsysPermissions.Name FROM tsysPermissions INNER JOIN tsysRolePermissions ON tsysRolePermissions.PermissionID = tsysPermissions.PermissionID WHERE tsysRolePermissions.RoleID = @roleid",
                 DB.NewDBParameter("@roleid", RoleID)))
