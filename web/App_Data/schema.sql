@@ -130,6 +130,8 @@ CREATE TABLE htbltickettypeteams (tickettypeid INTEGER, teamid INTEGER);
 INSERT INTO htbltickettypeteams (tickettypeid, teamid) VALUES (1, 1);
 CREATE TABLE htblcustomfieldvaluelinks (linkid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
   fieldvalueid INTEGER, sortorder INTEGER, parentfieldid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMENT, tickettypeid INTEGER,
+  ticketstateid INTEGER, priority INTEGER, sourceid INTEGER);
 CREATE TABLE IF NOT EXISTS htblhistory (historyid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER,
   typeid INTEGER, tickettypeid INTEGER, priority INTEGER);
 CREATE TABLE IF NOT EXISTS htblticketcustomfield (ticketid INTEGER, fieldid INTEGER, value TEXT COLLATE NOCASE);
@@ -140,6 +142,14 @@ CREATE TABLE IF NOT EXISTS htblslapriorities (slaid INTEGER, priority INTEGER);
 CREATE TABLE IF NOT EXISTS htblslasource (slaid INTEGER, sourceid INTEGER);
 CREATE TABLE IF NOT EXISTS htblcustomticketfilteritems (filterid INTEGER, type INTEGER, itemid INTEGER);
 CREATE TABLE IF NOT EXISTS htblassignexclusions (agentid INTEGER, typeid INTEGER, type INTEGER);
+CREATE TABLE IF NOT EXISTS htblspecialrules (ruleid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblspecialrulesactions (actionid INTEGER PRIMARY KEY AUTOINCREMENT, ruleid INTEGER,
+  type INTEGER, typeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblautomaticclosetickettypes (autocloseid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblautomaticcloseticketstates (autocloseid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatestickettypes (templateid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatesticketstates (templateid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatespriorities (templateid INTEGER, priority INTEGER);
 
 -- Help desk e-mail (issue 13): mailboxes and their aliases, e-mail settings and filters, e-mail
 -- templates with their attachments, dispatching rules, automatic closing rules.
@@ -221,10 +231,10 @@ ALTER TABLE tsysWebControls ADD COLUMN Isdefault BIT DEFAULT 0;
 ALTER TABLE tsysWebControls ADD COLUMN NoHelpdesk BIT DEFAULT 0;
 INSERT INTO tsysWebControls (ControlID, ControlName, Path, Icon) VALUES
   (40, 'Tickets solved', '/configuration/Widgets/TicketSolvedWidget.aspx', '/WidgetsCustom/images/widget.png');
+-- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
   displayname TEXT COLLATE NOCASE);
--- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
 -- Help desk users, teams and web users (issue 14): team names and colours, user roles and their
 -- members, and the columns the users' and agents' jobs read and write.
 ALTER TABLE htblteams ADD COLUMN teamname TEXT COLLATE NOCASE;
@@ -233,3 +243,46 @@ UPDATE htblteams SET teamname = team;
 ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
 UPDATE tsysRoles SET name = Rolename;
 CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
+ALTER TABLE htblusers ADD COLUMN department TEXT COLLATE NOCASE;
+ALTER TABLE htblusers ADD COLUMN info TEXT COLLATE NOCASE;
+ALTER TABLE htblticket ADD COLUMN fromuserid INTEGER;
+ALTER TABLE htblticket ADD COLUMN agentid INTEGER;
+ALTER TABLE htblhistory ADD COLUMN userid INTEGER;
+CREATE TABLE htblemailverification (userid INTEGER, email TEXT COLLATE NOCASE);
+CREATE TABLE tsysuseractions (Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE,
+  Icon TEXT COLLATE NOCASE, Sortorder INTEGER, Advanced BIT DEFAULT 0, Confirmation BIT DEFAULT 0, Enabled BIT DEFAULT 1);
+CREATE TABLE tsysadmins (ID INTEGER PRIMARY KEY AUTOINCREMENT, Domain TEXT COLLATE NOCASE, AdminName TEXT COLLATE NOCASE);
+CREATE TABLE tsysWebRoles (AuthID INTEGER PRIMARY KEY AUTOINCREMENT, AuthName TEXT COLLATE NOCASE, AuthMembers TEXT COLLATE NOCASE);
+ALTER TABLE tsysconfig ADD COLUMN adminlogin BIT DEFAULT 1;
+CREATE TABLE TsysCustomLayout (loginlogo TEXT COLLATE NOCASE DEFAULT '', loginheaderheight INTEGER DEFAULT 40,
+  loginheaderimg TEXT COLLATE NOCASE DEFAULT '', loginheadercolor TEXT COLLATE NOCASE DEFAULT '#ffffff',
+  loginfootertext TEXT COLLATE NOCASE DEFAULT '', loginfootertextcolor TEXT COLLATE NOCASE DEFAULT '#000000',
+  loginfooterheight INTEGER DEFAULT 40, loginfooterimg TEXT COLLATE NOCASE DEFAULT '',
+  loginfootercolor TEXT COLLATE NOCASE DEFAULT '#ffffff', loginmessage TEXT COLLATE NOCASE DEFAULT '',
+  loginmessagecolor TEXT COLLATE NOCASE DEFAULT '#000000', loginmessageposition INTEGER DEFAULT 1,
+  showloginmessage BIT DEFAULT 0, showloginheader BIT DEFAULT 0, showloginfooter BIT DEFAULT 0);
+INSERT INTO TsysCustomLayout DEFAULT VALUES;
+-- Help desk setup (issue 14): SLAs with their targets, schedule types and events, shortcuts.
+ALTER TABLE htblsla ADD COLUMN initial DATETIME;
+ALTER TABLE htblsla ADD COLUMN resolved DATETIME;
+ALTER TABLE htblsla ADD COLUMN sortorder INTEGER;
+ALTER TABLE htblsla ADD COLUMN hours INTEGER DEFAULT 0;
+ALTER TABLE htblsla ADD COLUMN enabled BIT DEFAULT 1;
+CREATE TABLE htblslausers (slaid INTEGER, userid INTEGER);
+CREATE TABLE htblslacompanies (slaid INTEGER, company TEXT COLLATE NOCASE);
+CREATE TABLE htblsladepartments (slaid INTEGER, department TEXT COLLATE NOCASE);
+CREATE TABLE htblscheduletypes (typeid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, agentavailable BIT DEFAULT 1, "default" BIT DEFAULT 0);
+INSERT INTO htblscheduletypes (name, color, agentavailable, "default") VALUES ('Appointment', '#4a90d9', 0, 1);
+CREATE TABLE htblschedule (scheduleid INTEGER PRIMARY KEY AUTOINCREMENT, typeid INTEGER, title TEXT COLLATE NOCASE,
+  ticketid INTEGER);
+CREATE TABLE htblscheduleagents (scheduleid INTEGER, agentid INTEGER);
+CREATE TABLE htblshortcuts (keyid INTEGER PRIMARY KEY AUTOINCREMENT, code INTEGER, "key" TEXT COLLATE NOCASE,
+  effect TEXT COLLATE NOCASE);
+ALTER TABLE htblhistory ADD COLUMN userid2 INTEGER;
+ALTER TABLE htblhistory ADD COLUMN userid3 INTEGER;
+ALTER TABLE htblhistory ADD COLUMN agentid INTEGER;
+ALTER TABLE htblhistory ADD COLUMN agentid2 INTEGER;
+ALTER TABLE htblnotes ADD COLUMN userid INTEGER;
+ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblADusers ADD COLUMN Department TEXT COLLATE NOCASE;
