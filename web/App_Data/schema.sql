@@ -231,6 +231,29 @@ ALTER TABLE tsysWebControls ADD COLUMN Isdefault BIT DEFAULT 0;
 ALTER TABLE tsysWebControls ADD COLUMN NoHelpdesk BIT DEFAULT 0;
 INSERT INTO tsysWebControls (ControlID, ControlName, Path, Icon) VALUES
   (40, 'Tickets solved', '/configuration/Widgets/TicketSolvedWidget.aspx', '/WidgetsCustom/images/widget.png');
+-- Each item's texts in the other languages (HdConfigActions), the knowledge base's articles and category names.
+CREATE TABLE IF NOT EXISTS htblknowledgebase (kbid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  message TEXT COLLATE NOCASE, altered DATETIME, alteredby INTEGER);
+ALTER TABLE htblknowledgebasecategories ADD COLUMN name TEXT COLLATE NOCASE;
+CREATE TABLE htbltickettypesLang (tickettypeid INTEGER, language INTEGER, typename TEXT COLLATE NOCASE);
+CREATE TABLE htblticketstatesLang (ticketstateid INTEGER, language INTEGER, statename TEXT COLLATE NOCASE);
+CREATE TABLE htblprioritiesLang (priority INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblcustomfieldsLang (fieldid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, labeltext TEXT COLLATE NOCASE);
+CREATE TABLE htblscheduletypesLang (typeid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblspecialrulesLang (ruleid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblteamsLang (teamid INTEGER, language INTEGER, teamname TEXT COLLATE NOCASE);
+CREATE TABLE htblknowledgebasecategoriesLang (categoryid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htbltemplatesLang (templateid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblknowledgebaseLang (kbid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, message TEXT COLLATE NOCASE);
+CREATE TABLE htblemailaccountsLang (accountid INTEGER, language INTEGER, displayname TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplatesLang (templateid INTEGER, language INTEGER, name TEXT COLLATE NOCASE,
+  subject TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblnewsLang (newsid INTEGER, language INTEGER, description TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblreportsLang (reportid INTEGER, language INTEGER, title TEXT COLLATE NOCASE);
+CREATE TABLE htblshortcutsLang (keyid INTEGER, language INTEGER, effect TEXT COLLATE NOCASE);
+CREATE TABLE htblsourceLang (sourceid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE);
+CREATE TABLE htblautomaticcloseLang (autocloseid INTEGER, language INTEGER, message1 TEXT COLLATE NOCASE,
+  message2 TEXT COLLATE NOCASE);
 -- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,

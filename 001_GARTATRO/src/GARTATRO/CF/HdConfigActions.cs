@@ -4,7 +4,6 @@ namespace GARTATRO.CF {
     using System.Data;
     using System.Linq;
     using System.Web;
-    using Templates;
     using Enums;
     using Exceptions;
     using Models;
@@ -370,7 +369,7 @@ namespace GARTATRO.CF {
                     }
                     foreach (Language enumVal in Enum.GetValues(typeof(Language))) {
                         if (enumVal != Language.Eng) {
-                            DB.ExecuteNonQuery(insertsql, DB.NewDBParameter("@p1", id), DB.NewDBParameter("@p2", ((int) (enumVal))), DB.NewDBParameter("@p3", context.Request["lang" + (int) enumVal] ?? ""), DB.NewDBParameter("@p4", textarr[((int) (enumVal)) - 1]), DB.NewDBParameter("@p5", context.Request["type"] == "news" ? Vereyon.Web.HtmlSanitizer.SanitizeHtml(checkmail[enumVal]) : checkmail[enumVal]));
+                            DB.ExecuteNonQuery(insertsql, DB.NewDBParameter("@p1", id), DB.NewDBParameter("@p2", ((int) (enumVal))), DB.NewDBParameter("@p3", context.Request["lang" + (int) enumVal] ?? ""), DB.NewDBParameter("@p4", context.Request["type"] == "news" ? Vereyon.Web.HtmlSanitizer.SanitizeHtml(textarr[((int) (enumVal)) - 1]) : textarr[((int) (enumVal)) - 1]), DB.NewDBParameter("@p5", checkmail[enumVal]));
                         }
                     }
 

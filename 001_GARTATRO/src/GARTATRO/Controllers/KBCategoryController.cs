@@ -15,6 +15,12 @@ namespace GARTATRO.Controllers
             return ((Dictionary<int, KBCategory>)CacheController.GetFromCache(CacheItem.KBCategory)).ToDictionary(kv => kv.Key, kv => kv.Value.Clone());
         }
 
+        /// <summary>Reads the categories again into the cache, the changed one with them.</summary>
+        public static void UpdateKBCategory(int categoryid)
+        {
+            CacheController.SetCacheItem(CacheItem.KBCategory, LoadKbCategories());
+        }
+
         internal static Dictionary<int, KBCategory> LoadKbCategories()
         {
             var categories = new Dictionary<int, KBCategory>();
