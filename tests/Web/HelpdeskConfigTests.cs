@@ -151,6 +151,52 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void AnItemsTextsInEachLanguageAreShownAndSaved()
+        {
+            using (var admin = site.Administrator())
+            {
+                Post(admin, "configuration/MainPage/MainPageActions.aspx", "action", "addnews", "description", "Maintenance",
+                    "addnewstext", "tonight", "type", "4", "chksm", Adler32("Maintenance"));
+                string id = Scalar("SELECT newsid FROM htblnews WHERE description = 'Maintenance'");
+                string texts = "configuration/HdConfig/HdConfigActions.aspx?type=news&id=" + id;
+                Assert.Contains("<textarea name=\"lang1\">Maintenance</textarea></td><td><textarea name=\"lang1x\">tonight</textarea>", Get(admin, texts));
+
+                Assert.Contains("\"Error\":false", Post(admin, texts, "lang1", "Maintenance", "lang1x", "tonight at ten",
+                    "lang2", "Onderhoud", "lang2x", "<b>vanavond</b><script>x()</script>"));
+                Assert.Equal("tonight at ten", Scalar("SELECT text FROM htblnews WHERE newsid = " + id));
+                Assert.Equal("<b>vanavond</b>", Scalar("SELECT text FROM htblnewsLang WHERE language = 2 AND newsid = " + id));
+                Assert.Contains("<textarea name=\"lang2\">Onderhoud</textarea>", Get(admin, texts));
+
+                Assert.Contains("Please enter a shorter title. (Maximum 100 characters)", Post(admin, texts, "lang1", new string('x', 101), "lang1x", "y"));
+                Assert.Equal("Maintenance", Scalar("SELECT description FROM htblnews WHERE newsid = " + id));
+            }
+        }
+
+        [Fact]
+        public void AKnowledgeBaseArticlesTextsAreSavedAndWrittenIntoItsSearchIndex()
+        {
+            using (var admin = site.Administrator())
+            {
+                site.Scalar("INSERT INTO htblknowledgebase (name, message, altered) VALUES ('Printer jams', 'old', '2026-01-01 10:00:00')");
+                string id = Scalar("SELECT MAX(kbid) FROM htblknowledgebase");
+                Assert.Contains("\"Error\":false", Post(admin, "configuration/HdConfig/HdConfigActions.aspx?type=kb&id=" + id,
+                    "lang1", "Printer jams", "lang1x", "<p>Open the <b>tray</b></p>", "lang2", "Printer loopt vast", "lang2x", "<p>Open de lade</p>"));
+                Assert.Equal("Printer loopt vast", Scalar("SELECT name FROM htblknowledgebaseLang WHERE language = 2 AND kbid = " + id));
+
+                using (var directory = Lucene.Net.Store.FSDirectory.Open(Path.Combine(site.Site, "App_Data", "kbs_index")))
+                using (var reader = Lucene.Net.Index.DirectoryReader.Open(directory))
+                {
+                    var searcher = new Lucene.Net.Search.IndexSearcher(reader);
+                    var hits = searcher.Search(new Lucene.Net.Search.TermQuery(new Lucene.Net.Index.Term("kbid", id)), 10);
+                    Assert.Equal(1, hits.TotalHits);
+                    Assert.Contains("Printer loopt vast", searcher.Doc(hits.ScoreDocs[0].Doc).GetValues("name"));
+                    Assert.Equal(1, searcher.Search(new Lucene.Net.Search.TermQuery(new Lucene.Net.Index.Term("message", "lade")), 10).TotalHits);
+                    Assert.Equal(0, searcher.Search(new Lucene.Net.Search.TermQuery(new Lucene.Net.Index.Term("message", "p")), 10).TotalHits);
+                }
+            }
+        }
+
+        [Fact]
         public void AReportIsAddedToTheMainPageEditedAndDeleted()
         {
             using (var admin = site.Administrator())
