@@ -120,6 +120,26 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void TheCodesTextsComeInTheUsersLanguage()
+        {
+            const string text = "Please enter a shorter title. (Maximum 100 characters)";
+            using (var admin = site.Administrator())
+                Post(admin, "configuration/Translation/TranslationActions.aspx", "action", "tblTranslations", "selectedLanguageCode", "nl",
+                    "key", text, "value", "Een kortere titel graag (hoogstens 100 tekens)");
+            site.Scalar("UPDATE htblusers SET language = 2 WHERE username = 'admin'");
+            try
+            {
+                using (var admin = site.Administrator())
+                    Assert.Contains("\"Emsg\":\"Een kortere titel graag (hoogstens 100 tekens)\"",
+                        Post(admin, "configuration/HdConfig/HdConfigActions.aspx?type=report&id=1", "lang1", new string('x', 101)));
+            }
+            finally
+            {
+                site.Scalar("UPDATE htblusers SET language = 1 WHERE username = 'admin'");
+            }
+        }
+
+        [Fact]
         public void NewsIsAddedEditedReorderedAndDeleted()
         {
             using (var admin = site.Administrator())
