@@ -71,6 +71,34 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void TheHelpdeskLogoIsUploadedUnderTheNameSentBackAndOtherKindsAreRefused()
+        {
+            using (var admin = site.Administrator())
+            {
+                const string upload = "configuration/HelpdeskLook/HelpdeskLookActions.aspx?action=hdlogo";
+                string form = Get(admin, upload);
+                Func<string, HttpResponseMessage> send = name =>
+                {
+                    var content = new MultipartFormDataContent();
+                    foreach (Match m in Regex.Matches(form, "name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\""))
+                        content.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
+                    content.Add(new ByteArrayContent(new byte[] { 137, 80, 78, 71 }), "FileLogo", name);
+                    return admin.PostAsync(site.BaseUrl + upload, content).Result;
+                };
+
+                string answer = send("logo.png").Content.ReadAsStringAsync().Result;
+                string saved = Regex.Match(answer, "\"AddedRows\":\\[\\[\"([^\"]+)\"").Groups[1].Value;
+                Assert.EndsWith("_logo.png", saved);
+                Assert.True(File.Exists(Path.Combine(site.Site, "helpdesk", "logo", saved)));
+
+                var refused = send("logo.exe");
+                Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
+                Assert.Contains("(.exe)", WebUtility.UrlDecode(refused.Headers.Location.OriginalString));
+                Assert.Equal(new[] { saved }, Directory.GetFiles(Path.Combine(site.Site, "helpdesk", "logo")).Select(Path.GetFileName));
+            }
+        }
+
+        [Fact]
         public void AnAgentLicenceKeyIsRefusedByTheLicenceRules()
         {
             using (var admin = site.Administrator())

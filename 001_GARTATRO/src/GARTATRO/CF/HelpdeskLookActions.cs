@@ -75,7 +75,7 @@ namespace GARTATRO.CF
 
                             logo.PostedFile.SaveAs(path);
                             LoggingController.InsertLogItem(1, "Altered helpdesk logo. (Helpdesk look)", User.Current());
-                            returnObject.AddedRows.Add(new string[] { Guid + "_" + Name + System.IO.Path.GetExtension(logo.FileName) });
+                            returnObject.AddedRows.Add(new string[] { Guid + "_" + Name });
                             Context.Response.Clear();
                             Context.Response.Write("<script>window.parent.closeIframe(" + returnObject.GetJson() + ");</script>");
                         }
