@@ -286,6 +286,46 @@ CREATE TABLE htblnews (newsid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, d
 CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
   query TEXT COLLATE NOCASE);
 
+-- The help desk's look (its text fields and background choice), agent licence keys, custom widgets.
+ALTER TABLE htbllook ADD COLUMN name TEXT COLLATE NOCASE DEFAULT 'Helpdesk';
+ALTER TABLE htbllook ADD COLUMN colorbg TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN colorgradient1 TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN colorgradient2 TEXT COLLATE NOCASE DEFAULT '#e5e5e5';
+ALTER TABLE htbllook ADD COLUMN colortext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN font TEXT COLLATE NOCASE DEFAULT 'Segoe UI';
+ALTER TABLE htbllook ADD COLUMN selectedtabcolor TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN selectedtabtext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN tabcolor TEXT COLLATE NOCASE DEFAULT '#e5e5e5';
+ALTER TABLE htbllook ADD COLUMN tabtext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN singlebg BIT DEFAULT 0;
+CREATE TABLE htblagentlicenses (licenseid INTEGER PRIMARY KEY AUTOINCREMENT, "key" TEXT COLLATE NOCASE);
+ALTER TABLE tsysWebControls ADD COLUMN Isdefault BIT DEFAULT 0;
+ALTER TABLE tsysWebControls ADD COLUMN NoHelpdesk BIT DEFAULT 0;
+INSERT INTO tsysWebControls (ControlID, ControlName, Path, Icon) VALUES
+  (40, 'Tickets solved', '/configuration/Widgets/TicketSolvedWidget.aspx', '/WidgetsCustom/images/widget.png');
+-- Each item's texts in the other languages (HdConfigActions), the knowledge base's articles and category names.
+CREATE TABLE IF NOT EXISTS htblknowledgebase (kbid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  message TEXT COLLATE NOCASE, altered DATETIME, alteredby INTEGER);
+ALTER TABLE htblknowledgebasecategories ADD COLUMN name TEXT COLLATE NOCASE;
+CREATE TABLE htbltickettypesLang (tickettypeid INTEGER, language INTEGER, typename TEXT COLLATE NOCASE);
+CREATE TABLE htblticketstatesLang (ticketstateid INTEGER, language INTEGER, statename TEXT COLLATE NOCASE);
+CREATE TABLE htblprioritiesLang (priority INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblcustomfieldsLang (fieldid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, labeltext TEXT COLLATE NOCASE);
+CREATE TABLE htblscheduletypesLang (typeid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblspecialrulesLang (ruleid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblteamsLang (teamid INTEGER, language INTEGER, teamname TEXT COLLATE NOCASE);
+CREATE TABLE htblknowledgebasecategoriesLang (categoryid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htbltemplatesLang (templateid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblknowledgebaseLang (kbid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, message TEXT COLLATE NOCASE);
+CREATE TABLE htblemailaccountsLang (accountid INTEGER, language INTEGER, displayname TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplatesLang (templateid INTEGER, language INTEGER, name TEXT COLLATE NOCASE,
+  subject TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblnewsLang (newsid INTEGER, language INTEGER, description TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblreportsLang (reportid INTEGER, language INTEGER, title TEXT COLLATE NOCASE);
+CREATE TABLE htblshortcutsLang (keyid INTEGER, language INTEGER, effect TEXT COLLATE NOCASE);
+CREATE TABLE htblsourceLang (sourceid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE);
+CREATE TABLE htblautomaticcloseLang (autocloseid INTEGER, language INTEGER, message1 TEXT COLLATE NOCASE,
+  message2 TEXT COLLATE NOCASE);
 -- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
