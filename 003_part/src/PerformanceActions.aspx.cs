@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Linq;
+using GARTATRO;
 using GARTATRO.Controllers;
 using GARTATRO.DAL;
 using GARTATRO.Enums;
