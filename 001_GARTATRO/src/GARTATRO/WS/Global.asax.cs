@@ -1384,6 +1384,7 @@ namespace GARTATRO.WS
                     //SQL Compact connecties
                     context.Application["IsSqlServer"] = false;
                     HttpRuntime.Cache.Insert(CacheItem.IsSqlServer.GetDescription(), false, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.Zero, CacheItemPriority.NotRemovable, null);
+                    HttpRuntime.Cache.Insert(CacheItem.ReportSqlCe.GetDescription(), true, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.Zero, CacheItemPriority.NotRemovable, null);
 
                     // A SQL Compact connection is opened once and kept in Application. Later calls
                     // reuse it.
@@ -1398,6 +1399,7 @@ namespace GARTATRO.WS
                     //SQL connecties van versie 5.0 en hoger
                     context.Application["IsSqlServer"] = true;
                     HttpRuntime.Cache.Insert(CacheItem.IsSqlServer.GetDescription(), true, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.Zero, CacheItemPriority.NotRemovable, null);
+                    HttpRuntime.Cache.Insert(CacheItem.ReportSqlCe.GetDescription(), false, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.Zero, CacheItemPriority.NotRemovable, null);
 
                     // Only the major version is stored. For example, "11.0.2100.60" gives 11. Text
                     // that is empty or cannot be parsed leaves SQLVersion unset.

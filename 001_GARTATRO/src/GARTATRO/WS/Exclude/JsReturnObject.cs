@@ -15,6 +15,8 @@ namespace GARTATRO.WS.Exclude
         public List<string> Columns { get; } = new List<string>();
         public Dictionary<string, object> ReturnValues { get; set; } = new Dictionary<string, object>();
         public object ReturnValue { get; set; }
+        /// <summary>The object an edit hands back to the page (an edited performance target).</summary>
+        public object ReturnObject { get; set; }
 
         public string GetJson()
         {
