@@ -9,7 +9,7 @@ public partial class Scanning_PerformanceScanning : System.Web.UI.Page
 {
   public List<PerformanceTarget> PerformanceTargets;
   public string ScanServer;
-  public License License = (License)CacheController.GetFromCache(Enums.CacheItem.License);
+  public License License = (License)CacheController.GetFromCache(GARTATRO.Enums.CacheItem.License);
 
   protected void Page_Load(object sender, EventArgs e)
   {

@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using GARTATRO;
+using GARTATRO.CF;
 using GARTATRO.Controllers;
 using System.Data.SqlClient;
 using System.Data.SqlServerCe;
@@ -26,7 +27,7 @@ public partial class UpgradeInProgress : NoViewStatePage
             string inSetup = "";
             try
             {
-                inSetup = (string)CacheController.GetFromCache(Enums.CacheItem.InSetup);
+                inSetup = (string)CacheController.GetFromCache(GARTATRO.Enums.CacheItem.InSetup);
                 dtschema = DB.ExecuteDataset("select schemaversion from tsysconfig");
             }
             catch (Exception ex)
@@ -77,7 +78,7 @@ public partial class UpgradeInProgress : NoViewStatePage
             // No row, no column or a null value leaves CurrentSchema at -1.
             if (dtschema.Rows.Count > 0 && dtschema.Columns.Contains("schemaversion") && dtschema.Rows[0]["schemaversion"] != null)
             {
-                CurrentSchema = (int)dtschema.Rows[0]["schemaversion"];
+                General.SchemaVersionUpToDate(ref CurrentSchema);
                 // ServerCurrentlyUpdating is only read above schema 133; at or below that it stays
                 // empty.
                 if (CurrentSchema > 133)
@@ -109,7 +110,7 @@ public partial class UpgradeInProgress : NoViewStatePage
             }
             // Output order is schemaUpToDate, everythingReady, CurrentSchema, server name, e.g.
             // "True,True,140,SRV1".
-            Response.Write(schemaUpToDate + "," + everythingReady + "," + CurrentSchema + "," + ServerCurrentlyUpdating.HtmlEncode());
+            Response.Write(schemaUpToDate + "," + everythingReady + "," + CurrentSchema + "," + System.Web.HttpUtility.HtmlEncode(ServerCurrentlyUpdating));
         }
         #endregion
     }

@@ -420,3 +420,12 @@ CREATE TABLE TsysDonotscan (AssetName TEXT COLLATE NOCASE, Comment TEXT COLLATE 
 CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
+
+-- Performance scanning targets, the first-run wizard, the upgrade page and the custom actions help page.
+CREATE TABLE tblPerformanceTargets (TargetID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE,
+  TargetGroupType INTEGER, Interval INTEGER, AssetGroupID INTEGER, ReportQuery TEXT COLLATE NOCASE,
+  Enabled BIT DEFAULT 1, Lastscanned DATETIME, Errortext TEXT COLLATE NOCASE);
+CREATE TABLE tblPerformanceTargetAssets (TargetID INTEGER, AssetID INTEGER);
+ALTER TABLE tsysconfig ADD COLUMN ServerCurrentlyUpdating TEXT COLLATE NOCASE;
+INSERT INTO tsysPermissions (Name) VALUES ('System_configuration');
+INSERT INTO tsysRolePermissions SELECT 1, PermissionID FROM tsysPermissions WHERE Name = 'System_configuration';

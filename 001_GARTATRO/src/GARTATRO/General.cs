@@ -91,6 +91,32 @@ namespace GARTATRO
             }
         }
 
+        /// <summary>
+        /// The database's schema version (tsysconfig.schemaversion, its whole number; -1 when none is
+        /// stored) and whether the upgrade is done: a version is stored and no scanning server is
+        /// upgrading the database (tsysconfig.ServerCurrentlyUpdating empty).
+        /// </summary>
+        public static bool SchemaVersionUpToDate(ref int currentSchema)
+        {
+            object version = DB.ExecuteScalar("SELECT TOP 1 schemaversion FROM tsysconfig");
+            decimal schema;
+            currentSchema = version != null && version != DBNull.Value && decimal.TryParse(version.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out schema) ? (int)schema : -1;
+            return currentSchema >= 0 && string.IsNullOrWhiteSpace(Convert.ToString(DB.ExecuteScalar("SELECT TOP 1 ServerCurrentlyUpdating FROM tsysconfig")));
+        }
+
+        /// <summary>True when the scanning service of a listed scanning server answers (see ServiceDown).</summary>
+        public static bool ServiceReady()
+        {
+            foreach (System.Data.DataRow server in DB.ExecuteDataset("SELECT Servername FROM tsysASServers").Rows)
+            {
+                if (!ServiceDown(Convert.ToString(server["Servername"])))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         /// <summary>The parts joined into one relative path (Path.Combine), for callers that append it to a site folder.</summary>
         public static string PathCombine(params string[] parts)
         {

@@ -19,6 +19,7 @@ namespace GARTATRO.Enums
         PerformTicketActions,
         Rescan,
         Sysadmin,
+        System_configuration,
         Tab,
         ViewLicenseKeys,
         WakeOnLan

@@ -16,7 +16,7 @@ namespace GARTATRO.WS.Exclude
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            User.Current();
+            GARTATRO.User.Current();
             General.CheckWebsiteAccess();
 
             string action = Request["action"];

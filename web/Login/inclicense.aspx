@@ -1,8 +1,8 @@
 <%@ Page Language="C#" EnableViewState="False" AutoEventWireup="false" %>
-<%@ Import Namespace="LS" %>
-<%@ Import Namespace="LS.Extensions" %>
+<%@ Import Namespace="GARTATRO" %>
+<%@ Import Namespace="GARTATRO.Extensions" %>
 <%
-        License license = (License)Controllers.CacheController.GetFromCache(Enums.CacheItem.License);
+        License license = (License)GARTATRO.Controllers.CacheController.GetFromCache(GARTATRO.Enums.CacheItem.License);
         if ((int)license.Edition != Int32.Parse(Request["req"]))
         {%>
                        <table border="0" cellspacing="0" cellpadding="20" width="100%" style="height: 350px;">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="PerformanceActions.aspx.cs" Inherits="Scanning_PerformanceScanning_PerformanceActions" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Scanning_PerformanceScanning_PerformanceActions" %>
 <%@ Import Namespace="System.Linq" %>
 <%@ Import Namespace="System.Text" %>
 <% if (Request["action"].ToLower() == "addperformancetarget" || Request["action"].ToLower() == "editperformancetarget")
@@ -8,7 +8,7 @@
     <script type="text/javascript">
         var targetType = <%: (int)PerformanceTarget.TargetGroupType %>;
         var rootUrl = "<%: ResolveUrl("~/") %>";
-        var imagePath = "<%= LS.General.PathPrefix() %>images/";
+        var imagePath = "<%= GARTATRO.General.PathPrefix() %>images/";
 
         $(document).ready(function () {
             //show the selector of the checked target group type
@@ -30,8 +30,9 @@
     </script>
     <form id="perfTargetForm" runat="server">
         <input type="hidden" name="id" value="<%: Request["TargetId"] %>"/>
+        <input type="hidden" name="action" value="<%: Request["action"] %>"/>
         <div class="infoBlock">
-            <table><tr><td><img src="<%= LS.General.PathPrefix() %>images/info.png" width="16" height="16" /></td><td>The performance counters of the assets in the target group are scanned at the chosen interval.</td></tr></table>
+            <table><tr><td><img src="<%= GARTATRO.General.PathPrefix() %>images/info.png" width="16" height="16" /></td><td>The performance counters of the assets in the target group are scanned at the chosen interval.</td></tr></table>
         </div>
         <table class="formTable">
             <tr>
@@ -42,8 +43,8 @@
                 <td>Target</td>
                 <td>
                     <input type="radio" id="assetGroupRbtn" class="targetGroupRbtn" name="targetGroupType" ref="assetGroupDrp" value="1" checked /><label for="assetGroupRbtn" style="margin-right:44px; padding-left: 3px;">Asset group</label>
-                    <input type="radio" id="reportRbtn" class="targetGroupRbtn" name="targetGroupType" ref="reportDrp" value="2" <% if (PerformanceTarget.TargetGroupType == LS.Enums.TargetGroupType.Report) { Response.Write("checked"); } %>/><label for="reportRbtn" style="margin-right:44px; padding-left: 3px;">Report</label>
-                    <input type="radio" id="assetsRbtn" class="targetGroupRbtn" name="targetGroupType" ref="assetsbox" value="3" <% if (PerformanceTarget.TargetGroupType == LS.Enums.TargetGroupType.AssetSelection) { Response.Write("checked"); } %>/><label for="assetsRbtn" style="padding-left: 3px;">Assets</label>
+                    <input type="radio" id="reportRbtn" class="targetGroupRbtn" name="targetGroupType" ref="reportDrp" value="2" <% if (PerformanceTarget.TargetGroupType == GARTATRO.Enums.TargetGroupType.Report) { Response.Write("checked"); } %>/><label for="reportRbtn" style="margin-right:44px; padding-left: 3px;">Report</label>
+                    <input type="radio" id="assetsRbtn" class="targetGroupRbtn" name="targetGroupType" ref="assetsbox" value="3" <% if (PerformanceTarget.TargetGroupType == GARTATRO.Enums.TargetGroupType.AssetSelection) { Response.Write("checked"); } %>/><label for="assetsRbtn" style="padding-left: 3px;">Assets</label>
                 </td>
             </tr>
             <tr>
@@ -62,10 +63,10 @@
                         <% } %>
                     </select>
                     <div class="assetSelector" rel="3" style="display: none;" id="assetsbox">
-                        <input type="hidden" name="assets" id="selectedAssetIds" value="<% if (PerformanceTarget.TargetGroupType == LS.Enums.TargetGroupType.AssetSelection)
+                        <input type="hidden" name="assets" id="selectedAssetIds" value="<% if (PerformanceTarget.TargetGroupType == GARTATRO.Enums.TargetGroupType.AssetSelection)
                                                                                  { %><%: string.Join(",", PerformanceTarget.Assets.Select(x => x.AssetId)) %>
                                                                                  <% } %>" />
-                        <input type="hidden" id="selectedAssets" <% if (PerformanceTarget.TargetGroupType == LS.Enums.TargetGroupType.AssetSelection)
+                        <input type="hidden" id="selectedAssets" <% if (PerformanceTarget.TargetGroupType == GARTATRO.Enums.TargetGroupType.AssetSelection)
                                                                    {
                                                                        var selectedAssets = new StringBuilder();
                                                                        selectedAssets.Append("{");
@@ -83,13 +84,13 @@
                         <a class="btn" id="addAssetsBtn" style="margin-bottom: 5px;"><img class="icon" src="<%: ResolveUrl("~/") %>images/add16.png" /> Add assets</a>
                         <table id="selectedAssetsTable" class="table table-striped">
                             <tbody>
-                                <% if (PerformanceTarget.TargetGroupType == LS.Enums.TargetGroupType.AssetSelection)
+                                <% if (PerformanceTarget.TargetGroupType == GARTATRO.Enums.TargetGroupType.AssetSelection)
                                    {
                                        foreach (var asset in PerformanceTarget.Assets)
                                        { %>
                                         <tr <% if (PerformanceTarget.Assets.Any(x => x.AssetId == asset.AssetId)) { Response.Write("class=\"selected\""); } %>>
                                             <td style="display:none"><%: asset.AssetId %></td>
-                                            <td style="width: 16px"><img src="<%= LS.General.PathPrefix() %>images/windows16.png" /></td>
+                                            <td style="width: 16px"><img src="<%= GARTATRO.General.PathPrefix() %>images/windows16.png" /></td>
                                             <td><%: asset.AssetName %></td>
                                         </tr>
                                     <% }

@@ -1,4 +1,4 @@
-<%@ Page Title="" Language="C#" MasterPageFile="~/Scanning/Scanning.master" AutoEventWireup="true" CodeFile="Default.aspx.cs" Inherits="Scanning_PerformanceScanning" %>
+<%@ Page Title="" Language="C#" MasterPageFile="~/Scanning/Scanning.master" AutoEventWireup="true" Inherits="Scanning_PerformanceScanning" %>
 
 <asp:Content ID="Content2" ContentPlaceHolderID="HeadContent" runat="server">
     <title>Performance Scanning</title>
@@ -24,7 +24,7 @@
                     buttons: [
                         { addClass: 'btn-primary', text: 'Ok', onClick: function ($noty) {
                             $noty.close();
-                            $.post('<%=LS.General.PathPrefix()%>Scanning/PerformanceScanning/PerformanceActions.aspx',
+                            $.post('<%=GARTATRO.General.PathPrefix()%>Scanning/PerformanceScanning/PerformanceActions.aspx',
                                    {
                                        action: 'DeletePerformanceTarget',
                                        TargetId: $(self).closest('tr').attr("data-id")
@@ -332,18 +332,18 @@
         <div class="configbartop">
             Performance Scanning Targets
             <a href="https://www.ralvorix.com/knowledgebase/performanceCounters/" class="onlinehelp" target="_blank">
-            <img src="<%=LS.General.PathPrefix()%>images/linkext.png" width="15" height="10" style="padding-right: 2px;" />Online Help</a>
+            <img src="<%=GARTATRO.General.PathPrefix()%>images/linkext.png" width="15" height="10" style="padding-right: 2px;" />Online Help</a>
         </div>
 
         <% if (!License.HasAccessToFeatures())
            { %>
             <div style="margin-bottom: 10px;">
-                <% Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?feature=" + 24); %>
+                <% Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?feature=" + 24); %>
             </div>
         <% } %>
         <div id="echoGroupsConfigurationPanel">
-            <a href="<%=LS.General.PathPrefix()%>Scanning/PerformanceScanning/PerformanceActions.aspx?action=AddPerformanceTarget" title="Add Performance Target" class="btn AddForm" rel="tblPerformanceTargets" id="addPerformanceTargetBtn">
-                <img src="<%=LS.General.PathPrefix()%>images/plus16.png" />
+            <a href="<%=GARTATRO.General.PathPrefix()%>Scanning/PerformanceScanning/PerformanceActions.aspx?action=AddPerformanceTarget" title="Add Performance Target" class="btn AddForm" rel="tblPerformanceTargets" id="addPerformanceTargetBtn">
+                <img src="<%=GARTATRO.General.PathPrefix()%>images/plus16.png" />
             </a>
         </div>
         <table rel="left" class="Table table-striped table-nohover" id="tblPerformanceScanning">
@@ -390,7 +390,7 @@
                    { %>
                     <tr data-id="<%:performanceTarget.Id %>" class="groupRow">
                         <td>
-                            <img src="<%=LS.General.PathPrefix()%>images/performance.png" width="16"/>
+                            <img src="<%=GARTATRO.General.PathPrefix()%>images/performance.png" width="16"/>
                         </td>
                         <td class="dummy" axis="TargetId"><%:performanceTarget.Id %></td>
                         <td class="enbledCell"><input type="checkbox" title="enabled" <% if(performanceTarget.Enabled) { %>checked<%} %>/></td>
@@ -400,12 +400,12 @@
                         <td class="intervalCell lock"><%:performanceTarget.IntervalText %></td>
                         <td class="lock lastscanned"><span class="lastScan" <% if (!String.IsNullOrEmpty(performanceTarget.ErrorText))
                                                                                          { %>style="background-color:#ffffff;color:red;"<%} %>><%if (performanceTarget.Lastscanned != null)
-                                                                                                                                               { %><%:performanceTarget.Lastscanned.Value.ToString(LS.User.Current().DateFormat + " HH:mm") %><%} %></span>
+                                                                                                                                               { %><%:performanceTarget.Lastscanned.Value.ToString(GARTATRO.User.Current().DateFormat + " HH:mm") %><%} %></span>
                         </td>
                             <td>
                                 <a title="Edit Performance Target" class="editTarget"><img alt="edit" src="../../images/edit.png"  width="16" height="16"/></a><br />
                                 <a  rel="DeletePerformanceTarget" title="Delete Performance Target" class="table-action-deletelink">
-                                    <img src="<%=LS.General.PathPrefix()%>images/delete16.png" />
+                                    <img src="<%=GARTATRO.General.PathPrefix()%>images/delete16.png" />
                                 </a>
                             </td>
                         <td class="lock errortext" style="color:red;padding: 0;"><%:performanceTarget.ErrorText %></td>
@@ -413,7 +413,7 @@
                 <% } %>
                     <tr class="dummy">
                         <td>
-                            <img src="<%=LS.General.PathPrefix()%>images/performance.png" />
+                            <img src="<%=GARTATRO.General.PathPrefix()%>images/performance.png" />
                         </td>
                         <td>
                         </td>
@@ -428,7 +428,7 @@
                         <td>
                             <a title="Edit Performance Target" class="editTarget"><img alt="edit" src="../../images/edit.png"  width="16" height="16"/></a><br />
                             <a  rel="DeletePerformanceTarget" title="Delete Performance Target" class="table-action-deletelink">
-                                <img src="<%=LS.General.PathPrefix()%>images/delete16.png" />
+                                <img src="<%=GARTATRO.General.PathPrefix()%>images/delete16.png" />
                             </a>
                         </td>
                         <td class="lock errortext"></td>
