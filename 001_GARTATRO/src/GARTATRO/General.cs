@@ -107,10 +107,34 @@ namespace GARTATRO
             return checksum == new Adler32().adler32(1, bytes, 0, bytes.Length).ToString();
         }
 
+        /// <summary>True when the value is one e-mail address (user@host), as the mail classes read it.</summary>
+        public static bool IsValidEmail(string value)
+        {
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                return false;
+            }
+            try
+            {
+                return new System.Net.Mail.MailAddress(value.Trim()).Address == value.Trim();
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+        }
+
         /// <summary>The part of an asset name, AssetUnique, ticket or e-mail value after its last backslash; the whole value when it has none.</summary>
         public static string GetAssetID(string value)
         {
             return value == null ? null : value.Substring(value.LastIndexOf('\\') + 1);
+        }
+
+        /// <summary>True when the value is a GUID written as xxxxxxxx-xxxx-xxxx-xxxx-xxxxxxxxxxxx.</summary>
+        public static bool IsValidGuid(string value)
+        {
+            Guid guid;
+            return Guid.TryParseExact(value, "D", out guid);
         }
 
         /// <summary>Refuses the page to a signed-in user who is in none of the Windows groups of tsysConfig.WebsiteAccess.</summary>

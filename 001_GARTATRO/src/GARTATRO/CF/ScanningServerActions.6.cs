@@ -2,35 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using HtmlAgilityPack;
-using GARTATRO.AssetScanning;
-using GARTATRO.CredentialManagement;
-using GARTATRO.DomainScanning;
-using GARTATRO.DomainScanning.ActiveDirectory;
-using GARTATRO.Entity;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;
 using GARTATRO.Extensions;
 using GARTATRO.WS.Exclude;
-using GARTATRO.Models.ScanningTargets;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using GARTATRO.Controllers.Scanning;
-using GARTATRO.Repositories.Azure.Filters.FIltersRepoResources;
 using GARTATRO.Models.AWS;
-using GARTATRO.Controllers.StatusChecker;
 using GARTATRO.Controllers.Azure;
 using GARTATRO.Controllers.Intune;
 using GARTATRO.Controllers.Office365;
-using GARTATRO.DB.CustomQuery;
-using GARTATRO.DB.CustomQuery.QueryModels;
-using GARTATRO.DB.CustomQuery.WhereClause;
-using GARTATRO.EventLog;
-using GARTATRO.Controllers.Trends;
 using GARTATRO.Controllers;
 using GARTATRO.Controllers.Aws;
 using GARTATRO.Models.Azure;
-using GARTATRO.Controllers.PowerShell;
 
 namespace GARTATRO.CF
 {

@@ -21,20 +21,6 @@ namespace GARTATRO.CF
 public static partial class ScanningServerActions
 {
 
-    private static Controllers.Azure.AzureConfigController AzureConfigController
-    {
-        get
-        {
-            return new Controllers.Azure.AzureConfigController();
-        }
-    }
-    private static Controllers.Intune.IntuneConfigController IntuneConfigController
-    {
-        get
-        {
-            return new Controllers.Intune.IntuneConfigController();
-        }
-    }
     private static Controllers.CredentialController CredentialController
     {
         get

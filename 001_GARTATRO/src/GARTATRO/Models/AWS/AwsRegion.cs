@@ -5,5 +5,6 @@ namespace GARTATRO.Models.AWS
     {
         public int RegionId { get; set; }
         public string Name { get; set; }
+        public string Icon { get; set; }
     }
 }
