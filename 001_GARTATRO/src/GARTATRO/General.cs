@@ -117,6 +117,36 @@ namespace GARTATRO
             return false;
         }
 
+        /// <summary>A DNS domain as an LDAP path: "corp.local" gives "DC=corp,DC=local".</summary>
+        public static string ConvertDNSToADSI(string dnsName)
+        {
+            return string.Join(",", Array.ConvertAll((dnsName ?? "").Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries), part => "DC=" + part));
+        }
+
+        /// <summary>The schedule a new scanning target starts with: every day at noon (the date is 1 January 1900).</summary>
+        public static Models.ScanSchedule CreateDefaultScanSchedule()
+        {
+            var noon = new DateTime(1900, 1, 1, 12, 0, 0);
+            return new Models.ScanSchedule
+            {
+                Day1 = true, Day2 = true, Day3 = true, Day4 = true, Day5 = true, Day6 = true, Day7 = true,
+                Day1Time = noon, Day2Time = noon, Day3Time = noon, Day4Time = noon, Day5Time = noon, Day6Time = noon, Day7Time = noon
+            };
+        }
+
+        /// <summary>The newest .NET Framework 4 installed (the registry's NDP\v4\Full Version); null when it is not there.</summary>
+        public static string GetLatestDotNetVersion()
+        {
+            try
+            {
+                return Controllers.RegistryController.Read32BitStringFromRegistry(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Version");
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         /// <summary>The parts joined into one relative path (Path.Combine), for callers that append it to a site folder.</summary>
         public static string PathCombine(params string[] parts)
         {

@@ -20,5 +20,20 @@ namespace GARTATRO
                 throw new LoggedOutException();
             return user;
         }
+
+        /// <summary>
+        /// The session's WebUser; a signed-in request whose session has none yet gets it first, as
+        /// Session_Start gives it (Global.ContinueSessionStart).
+        /// </summary>
+        public static WebUser Create()
+        {
+            var users = (Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
+            var context = HttpContext.Current;
+            if ((users == null || context?.Session == null || !users.ContainsKey(context.Session.SessionID)) && context?.User?.Identity?.IsAuthenticated == true)
+            {
+                WS.Global.ContinueSessionStart();
+            }
+            return Current();
+        }
     }
 }

@@ -47,6 +47,9 @@ namespace GARTATRO.Models
         public string TicketsSort { get; set; }
         public string DateFormat { get; set; } = "M/d/yyyy";
         public string DateTimeFormat => DateFormat + " HH:mm";
+        /// <summary>This installation's id, as its setup stored it (Tracker's key, value "Inno Setup CodeFile: AssetState"); empty when none.</summary>
+        public string AssetState => Controllers.RegistryController.Read32BitStringFromRegistry(Microsoft.Win32.RegistryHive.LocalMachine,
+            @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Ralvorix_is1", "Inno Setup CodeFile: AssetState") ?? "";
         public Hashtable SessionObjects { get; } = new Hashtable { { "firstrun", "" } };
         public JsHelpdeskCache Cache { get; }
         /// <summary>The account's Windows groups (DOMAIN\Group), as the sign-in check gives them.</summary>

@@ -93,6 +93,7 @@ namespace GARTATRO.WS
                 CacheController.SetCacheItem(CacheItem.TerminateThreads, new Dictionary<int, Thread>());
                 CacheController.SetCacheItem(CacheItem.RefreshThreads, new Dictionary<string, Thread>());
                 CacheController.SetCacheItem(CacheItem.WebVersion, General.GetWebversion(false));
+                CacheController.SetCacheItem(CacheItem.IISVersion, HttpRuntime.IISVersion != null ? "IIS Server" : "Other web server");
                 context.Application["webversion"] = General.GetWebversion(false);
 
                 
