@@ -21,11 +21,13 @@ public partial class Wizard : NoViewStatePage
     public List<FirstrunCredential> Credentials = new List<FirstrunCredential>();
 
     public bool is64bit;
+    protected Label lblDomain;
+    protected CheckBox ScanDom;
 
     protected void Page_init(object sender, EventArgs e)
     {
         // User.Create runs at init, before CheckWebsiteAccess and before Page_Load.
-        User.Create();
+        GARTATRO.User.Create();
         General.CheckWebsiteAccess();
     }
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -115,19 +117,74 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void TheCustomActionsHelpPageOpensForAdministratorsOnly()
+        public void TheCustomActionsHelpPageOpens()
         {
-            const string page = "configuration/CustomActions/ConfigureCustomActions.aspx";
-            Assert.Contains("Configure Custom actions", admin.GetStringAsync(site.BaseUrl + page).Result);
+            Assert.Contains("Configure Custom actions", admin.GetStringAsync(site.BaseUrl + "configuration/CustomActions/ConfigureCustomActions.aspx").Result);
+        }
 
+        [Fact]
+        public void AUserWithoutTheRightsIsSentHomeFromTheWizardAndTheCustomActionsPage()
+        {
             site.AddAccount("LAB\\dora", "d0ra-pw");
             using (var client = site.NewClient())
             {
                 Assert.Equal(HttpStatusCode.Found, site.SignIn(client, "LAB", "dora", "d0ra-pw").StatusCode);
-                var answer = client.GetAsync(site.BaseUrl + page).Result;
-                Assert.Equal(HttpStatusCode.Found, answer.StatusCode);
-                Assert.EndsWith("default.aspx", answer.Headers.Location.ToString());
+                foreach (string page in new[] { "firstrun.aspx", "configuration/CustomActions/ConfigureCustomActions.aspx" })
+                {
+                    var answer = client.GetAsync(site.BaseUrl + page).Result;
+                    Assert.Equal(HttpStatusCode.Found, answer.StatusCode);
+                    Assert.EndsWith("default.aspx", answer.Headers.Location.ToString());
+                }
             }
+        }
+
+        [Fact]
+        public void TheFirstRunWizardShowsThisMachineAndStoresTheFirstCredentialEncrypted()
+        {
+            string host = Dns.GetHostName();
+            site.Scalar("DELETE FROM tsysASServers");
+            site.Scalar("INSERT INTO tsysASServers (Servername, DomainName, IsDomain, Currentuser, startIP, endIP, is64bit) VALUES ('" + host + "', 'WORKGROUP', 0, '" + host + "\\" + Environment.UserName + "', '', '', 1)");
+            var interfaces = new List<string[]>();
+            foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+                foreach (UnicastIPAddressInformation a in nic.GetIPProperties().UnicastAddresses)
+                    if (a.Address.AddressFamily == AddressFamily.InterNetwork && a.IPv4Mask != null)
+                    {
+                        byte[] ip = a.Address.GetAddressBytes(), mask = a.IPv4Mask.GetAddressBytes(), start = new byte[4], end = new byte[4];
+                        for (int i = 0; i < 4; i++)
+                        {
+                            start[i] = (byte)(ip[i] & mask[i]);
+                            end[i] = (byte)(ip[i] | ~mask[i]);
+                        }
+                        interfaces.Add(new[] { nic.Name, new IPAddress(start).ToString(), new IPAddress(end).ToString() });
+                        site.Scalar("INSERT INTO tsysInitialNetworkInterfaces (Name, Ipstart, Ipend) VALUES ('" + nic.Name + "', '" + interfaces[interfaces.Count - 1][1] + "', '" + interfaces[interfaces.Count - 1][2] + "')");
+                    }
+            site.Scalar("UPDATE tsysconfig SET Firstrun = 1");
+
+            var sent = admin.GetAsync(site.BaseUrl + "helpdesk/client.aspx").Result;
+            Assert.Equal(HttpStatusCode.Found, sent.StatusCode);
+            Assert.EndsWith("firstrun.aspx", sent.Headers.Location.ToString());
+            string wizard = admin.GetStringAsync(site.BaseUrl + "firstrun.aspx").Result;
+            Assert.Contains("name=\"WinUsername\" class=\"stylish windowslogin usernamecheck medium\"  type=\"text\" value=\"" + host + "\\" + Environment.UserName + "\"", wizard);
+            Assert.Contains("Enable Workgroup scanning? (recommended)", wizard);
+            foreach (string[] nic in interfaces)
+                Assert.Contains("class=\"startipwizard stylish\"  value=\"" + nic[1] + "\"", wizard);
+
+            var form = new Dictionary<string, string>
+            {
+                { "__VIEWSTATE", "" }, { "WinUsername", "scanner" }, { "WinPass", "Secr3t!" }, { "SNMPcom", "private" },
+                { "cbScanIP", "on" }, { "cbIPRange1", "on" }, { "txtIPStart1", "10.9.8.1" }, { "txtIPEnd1", "10.9.8.254" }, { "dateformat", "3" }
+            };
+            form["__EVENTVALIDATION"] = WebUtility.HtmlDecode(Regex.Match(wizard, "name=\"__EVENTVALIDATION\" id=\"__EVENTVALIDATION\" value=\"([^\"]*)\"").Groups[1].Value);
+            Assert.Equal(HttpStatusCode.OK, admin.PostAsync(site.BaseUrl + "firstrun.aspx", new FormUrlEncodedContent(form)).Result.StatusCode);
+
+            Assert.Equal(0, Count("SELECT Firstrun FROM tsysconfig"));
+            Assert.Equal(".\\scanner", site.Scalar("SELECT Username FROM tsysCredentials WHERE GlobalKey = 1 AND CredType = 1"));
+            string stored = (string)site.Scalar("SELECT Password FROM tsysCredentials WHERE GlobalKey = 1 AND CredType = 1");
+            Assert.False(string.IsNullOrEmpty(stored));
+            Assert.DoesNotContain("Secr3t!", stored);
+            Assert.NotEqual(DBNull.Value, site.Scalar("SELECT KeyHash FROM tsysCredentials WHERE GlobalKey = 1 AND CredType = 1"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.9.8.1' AND Ipend = '10.9.8.254' AND Enabled = 1"));
+            Assert.Equal("yyyy-MM-dd", site.Scalar("SELECT DateFormat FROM tsysWebUsers WHERE Username = 'LAB\\admin'"));
         }
     }
 }

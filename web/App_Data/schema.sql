@@ -429,3 +429,30 @@ CREATE TABLE tblPerformanceTargetAssets (TargetID INTEGER, AssetID INTEGER);
 ALTER TABLE tsysconfig ADD COLUMN ServerCurrentlyUpdating TEXT COLLATE NOCASE;
 INSERT INTO tsysPermissions (Name) VALUES ('System_configuration');
 INSERT INTO tsysRolePermissions SELECT 1, PermissionID FROM tsysPermissions WHERE Name = 'System_configuration';
+-- The first-run wizard: the scanning server's setup facts and the network interfaces its setup found (written by
+-- the setup), the global credentials it fills (one row per type, GlobalKey = 1), the update check's time.
+ALTER TABLE tsysASServers ADD COLUMN DNSName TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN DomainName TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN IsDomain BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN Currentuser TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN startIP TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN endIP TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN is64bit BIT DEFAULT 1;
+ALTER TABLE tsysASServers ADD COLUMN activescanning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN workgroupscanning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN IPscannow BIT DEFAULT 0;
+ALTER TABLE tsysconfig ADD COLUMN LastUpdateCheck DATETIME;
+CREATE TABLE tsysInitialNetworkInterfaces (InterfaceID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE,
+  Ipstart TEXT COLLATE NOCASE, Ipend TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysCredentials (CredID INTEGER PRIMARY KEY AUTOINCREMENT, Credname TEXT COLLATE NOCASE,
+  Username TEXT COLLATE NOCASE, Password TEXT COLLATE NOCASE, Blank BIT DEFAULT 0, CredType INTEGER,
+  IsGlobal BIT DEFAULT 0, KeyHash INTEGER, ApplicationId TEXT COLLATE NOCASE, GlobalKey INTEGER,
+  AzureApplicationID TEXT COLLATE NOCASE);
+INSERT INTO tsysCredentials (Credname, Username, Password, CredType, IsGlobal, GlobalKey)
+  SELECT 'Global ' || t.n, '', '', t.n, 1, 1 FROM (SELECT 1 AS n UNION SELECT 2 UNION SELECT 3 UNION SELECT 4
+  UNION SELECT 7 UNION SELECT 8 UNION SELECT 10 UNION SELECT 11) t
+  WHERE NOT EXISTS (SELECT 1 FROM tsysCredentials c WHERE c.GlobalKey = 1 AND c.CredType = t.n);
+CREATE TABLE IF NOT EXISTS tsysAWSRegion (RegionId INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE, Icon TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysAWSScanningRegion (ScanningRegionId INTEGER PRIMARY KEY AUTOINCREMENT, RegionId INTEGER,
+  Servername TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScheduleId INTEGER,
+  ScanNow BIT DEFAULT 0);

@@ -8,6 +8,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Net;
 using GARTATRO;
+using GARTATRO.CF;
 using GARTATRO.Models.AWS;
 using GARTATRO.Models.Azure;
 using GARTATRO.Models.Intune;

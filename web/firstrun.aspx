@@ -1,8 +1,10 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="wizard.aspx.cs" Inherits="Wizard" EnableViewState="false" ValidateRequest="false" ResponseEncoding="utf-8" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Wizard" EnableViewState="false" ValidateRequest="false" ResponseEncoding="utf-8" %>
 <%@ Import Namespace="System.Data" %>
-<%@ Import Namespace="LS" %>
-<%@ Import Namespace="LS.Models" %>
-<%@ Import Namespace="LS.Extensions" %>
+<%@ Import Namespace="System.Collections.Generic" %>
+<%@ Import Namespace="System.Linq" %>
+<%@ Import Namespace="GARTATRO" %>
+<%@ Import Namespace="GARTATRO.Models" %>
+<%@ Import Namespace="GARTATRO.Extensions" %>
     <%
             Response.CacheControl = "no-cache";
             Response.AddHeader("Pragma", "no-cache");
@@ -18,7 +20,7 @@
 <p style="font-size:16px; margin:0 0 30px 0; width: 680px;">Here you can quickly set up additional credentials for scanning. When you're finished, we recommend the scanning of one of the auto-detected ranges to check if you can see results, then to proceed to the full range-scanning page to scan all relevant network ranges. When you're finished scanning you'll have a complete overview of all assets in your network.</p>
 
         <form id="frmwizard" runat="server" style="height: 350px; font-family:'Segoe UI', Tahoma, Geneva, Verdana, sans-serif;">
-            <%var license = (License)Controllers.CacheController.GetFromCache(Enums.CacheItem.License);%>
+            <%var license = (License)GARTATRO.Controllers.CacheController.GetFromCache(GARTATRO.Enums.CacheItem.License);%>
             <h2 class="blue">1. Scanning settings</h2>
             <div class="shuvdiv" data-divid="1">
                 <table style="border-spacing: 0;">
@@ -135,13 +137,13 @@
                                         </tr>
                                     </table>
                                 </td>
-                                <%if (!is64bit && credential.Type == Enums.CredentialType.Office365)
+                                <%if (!is64bit && credential.Type == GARTATRO.Enums.CredentialType.Office365)
                                 { %>
                                     <td style="border-bottom: solid 1px #ccc; width: 416px;">&nbsp;</td>
                                 <%} %>
                             </tr>
                             <tr><td></td><td></td></tr>
-                            <%if (is64bit || credential.Type != Enums.CredentialType.Office365)
+                            <%if (is64bit || credential.Type != GARTATRO.Enums.CredentialType.Office365)
                             { %>
                                 <%foreach (var field in credential.Fields)
                                   { %>
@@ -161,7 +163,7 @@
                                     </tr>
                                 <%} %>
                             <%} %>
-                            <%if (credential.Type == Enums.CredentialType.SNMP)
+                            <%if (credential.Type == GARTATRO.Enums.CredentialType.SNMP)
                             { %>
                                 <tr>
                                     <td></td>
@@ -170,9 +172,9 @@
                                     </td>
                                 </tr>
                             <%} %>
-                            <%if (credential.Type == Enums.CredentialType.AWS)
+                            <%if (credential.Type == GARTATRO.Enums.CredentialType.AWS)
                             { %>
-                                <%var regions = Controllers.Aws.AwsConfigController.GetAllRegions(ServerName);
+                                <%var regions = GARTATRO.Controllers.Aws.AwsConfigController.GetAllRegions(ServerName);
                                 if (regions.Count > 0)
                                 { %>
                                     <tr>
@@ -192,7 +194,7 @@
                             <%} %>
                         </table>
                     </td>
-                    <%if (is64bit || credential.Type != Enums.CredentialType.Office365)
+                    <%if (is64bit || credential.Type != GARTATRO.Enums.CredentialType.Office365)
                     { %>
                     <td valign="bottom">
                         <span class="buttons padding7">
@@ -210,28 +212,28 @@
 
             <%if (!license.HasAccessToFeatures())  
               { %>
-                        <%if (credential.Type == Enums.CredentialType.VMware || credential.Type == Enums.CredentialType.VCenter) { %>
-                        <%Server.Execute(General.PathPrefix() + "FeatureError.aspx?feature=" + ((int)Enums.LicenseFeature.VMwareVirtualization).ToString());%>
+                        <%if (credential.Type == GARTATRO.Enums.CredentialType.VMware || credential.Type == GARTATRO.Enums.CredentialType.VCenter) { %>
+                        <%Server.Execute(General.PathPrefix() + "FeatureError.aspx?feature=" + ((int)GARTATRO.Enums.LicenseFeature.VMwareVirtualization).ToString());%>
                         <%} %>
                <%} %>
             <%if (!license.HasAccessToFeatures())  
               { %>
-                        <%if (credential.Type == Enums.CredentialType.AWS || credential.Type == Enums.CredentialType.Citrix) { %>
-                        <%Server.Execute(General.PathPrefix() + "FeatureError.aspx?feature=" + ((int)Enums.LicenseFeature.VirtualPlatforms).ToString());%>
+                        <%if (credential.Type == GARTATRO.Enums.CredentialType.AWS || credential.Type == GARTATRO.Enums.CredentialType.Citrix) { %>
+                        <%Server.Execute(General.PathPrefix() + "FeatureError.aspx?feature=" + ((int)GARTATRO.Enums.LicenseFeature.VirtualPlatforms).ToString());%>
                         <%} %>
                <%} %>
-                <%if (!license.HasAccessToFeatures() && credential.Type == Enums.CredentialType.Office365) { %>
-                        <%Server.Execute(General.PathPrefix() + "FeatureError.aspx?feature=" + ((int)Enums.LicenseFeature.Office365).ToString());%>
+                <%if (!license.HasAccessToFeatures() && credential.Type == GARTATRO.Enums.CredentialType.Office365) { %>
+                        <%Server.Execute(General.PathPrefix() + "FeatureError.aspx?feature=" + ((int)GARTATRO.Enums.LicenseFeature.Office365).ToString());%>
                 <%} %>
-                <%if (!license.HasAccessToFeatures() && credential.Type == Enums.CredentialType.Shodan) { %>
-                        <%Server.Execute(General.PathPrefix() + "FeatureError.aspx?feature=" + ((int)Enums.LicenseFeature.Shodan).ToString());%>
+                <%if (!license.HasAccessToFeatures() && credential.Type == GARTATRO.Enums.CredentialType.Shodan) { %>
+                        <%Server.Execute(General.PathPrefix() + "FeatureError.aspx?feature=" + ((int)GARTATRO.Enums.LicenseFeature.Shodan).ToString());%>
                 <%} %>
-            <%if (credential.Type == Enums.CredentialType.Office365 && !is64bit)
+            <%if (credential.Type == GARTATRO.Enums.CredentialType.Office365 && !is64bit)
                                                 { %>
                 <table>
                     <tr class="office365error">
                         <td>
-                            <img src="<%=General.PathPrefix() %>images/warning16.png" width="16" height="16" align="bottom" hspace="10"/><span style="color: red;">Office 365 can only be scanned on the <a href="wizard.aspx">64 bit operator interface</a></span>
+                            <img src="<%=General.PathPrefix() %>images/warning16.png" width="16" height="16" align="bottom" hspace="10"/><span style="color: red;">Office 365 can only be scanned on the <a href="firstrun.aspx">64 bit operator interface</a></span>
                         </td>
                     </tr>
                 </table>
@@ -241,7 +243,7 @@
                 <table border="0" cellspacing="0" cellpadding="0">
                     <tr>
                         <td><img src="<%=General.PathPrefix() %>images/unknown16.png" width="16" height="16" hspace="4" align="absbottom" /></td>
-                        <td>You can add and change <strong><%: credential.Type == Enums.CredentialType.SNMPv3 ? "SNMP (v1/v2/v3)" : credential.Type.GetDescription().Replace("VMware", "VMware ESXi").Replace("VCenter", "VMware vCenter").Replace("Citrix", "Citrix XenServer") %> credentials</strong> after completing this wizard!</td>
+                        <td>You can add and change <strong><%: credential.Type == GARTATRO.Enums.CredentialType.SNMPv3 ? "SNMP (v1/v2/v3)" : credential.Type.GetDescription().Replace("VMware", "VMware ESXi").Replace("VCenter", "VMware vCenter").Replace("Citrix", "Citrix XenServer") %> credentials</strong> after completing this wizard!</td>
                     </tr>
                 </table>
             </div>
