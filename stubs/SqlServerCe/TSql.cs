@@ -1,5 +1,6 @@
 // Stand-in for System.Data.SqlServerCe: rewrites the T-SQL that the code sends into SQLite, and
-// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX);
+// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX) and
+// T-SQL's LIKE (bracket sets such as [%] and [_]);
 // Compact's INFORMATION_SCHEMA.TABLES and COLUMNS are read from SQLite's sqlite_master.
 // Only what the code's queries use.
 using System.Collections.Generic;
@@ -23,7 +24,7 @@ namespace System.Data.SqlServerCe
         {
             if (_registered)
                 return;
-            foreach (var type in new[] { typeof(GetDate), typeof(DateAdd), typeof(ConvertTo), typeof(Len), typeof(CharIndex) })
+            foreach (var type in new[] { typeof(GetDate), typeof(DateAdd), typeof(ConvertTo), typeof(Len), typeof(CharIndex), typeof(Like) })
                 SqliteFunction.RegisterFunction(type);
             _registered = true;
         }
@@ -46,8 +47,11 @@ namespace System.Data.SqlServerCe
             text = Regex.Replace(text, @"\bINSERT\s+(?!INTO\b)", "INSERT INTO ", I);
             text = Regex.Replace(text, @"\bDELETE\s+(?!FROM\b)(?=[\[\w])", "DELETE FROM ", I);
             text = Regex.Replace(text, @"@@IDENTITY\b", "last_insert_rowid()", I);
+            text = Regex.Replace(text, @"(\bUPDATE\s+(\w+)\s+SET\s+)(.*)", m => m.Groups[1].Value
+                + Regex.Replace(m.Groups[3].Value, @"\b" + m.Groups[2].Value + @"\.(\w+)(?=\s*=)", "$1", I), I | RegexOptions.Singleline);
             text = Regex.Replace(text, @"\bOFFSET\s+(\S+)\s+ROWS\s+FETCH\s+(?:NEXT|FIRST)\s+(\S+)\s+ROWS\s+ONLY", "LIMIT $2 OFFSET $1", I);
             text = Limit(text);
+            text = NestedJoins(text);
             text = Regex.Replace(text, @"\bINFORMATION_SCHEMA\.TABLES\b", "(SELECT name AS TABLE_NAME, CASE type WHEN 'table' THEN 'TABLE' ELSE 'VIEW' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%')", I);
             text = Regex.Replace(text, @"\bINFORMATION_SCHEMA\.COLUMNS\b", "(SELECT m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%')", I);
 
@@ -72,6 +76,56 @@ namespace System.Data.SqlServerCe
                 text = text.Insert(end, " LIMIT " + m.Groups[1].Value + " ");
             }
             return text;
+        }
+
+        private static readonly Regex JoinToken = new Regex(@"\(|\)|\bJOIN\b|\bON\b|\b(?:WHERE|GROUP|ORDER|HAVING|UNION)\b", I);
+
+        /// <summary>
+        /// T-SQL nests a join by naming its ON after the inner join's ON (A JOIN B JOIN C ON c1 ON c2);
+        /// SQLite needs the inner join in parentheses: A JOIN (B JOIN C ON c1) ON c2.
+        /// </summary>
+        private static string NestedJoins(string text)
+        {
+            var inserts = new List<KeyValuePair<int, string>>();
+            var levels = new Stack<Stack<int[]>>();
+            levels.Push(new Stack<int[]>());
+            foreach (Match m in JoinToken.Matches(text))
+            {
+                string token = m.Value.ToUpperInvariant();
+                Stack<int[]> joins = levels.Peek();
+                if (token == "(")
+                    levels.Push(new Stack<int[]>());
+                else if (token == ")")
+                {
+                    if (levels.Count > 1) levels.Pop();
+                }
+                else if (token == "JOIN" && !Regex.IsMatch(text.Substring(0, m.Index), @"\bCROSS\s+$", I))
+                {
+                    // A join whose ON has not come yet when the next JOIN comes holds that join.
+                    if (joins.Count > 0 && joins.Peek()[1] == 0)
+                    {
+                        joins.Peek()[1] = 1;
+                        inserts.Add(new KeyValuePair<int, string>(joins.Peek()[0], "("));
+                    }
+                    joins.Push(new[] { m.Index + m.Length, 0 });
+                }
+                else if (token == "ON")
+                {
+                    if (joins.Count > 0)
+                    {
+                        if (joins.Peek()[1] == 1)
+                            inserts.Add(new KeyValuePair<int, string>(m.Index, ") "));
+                        joins.Pop();
+                    }
+                }
+                else
+                    joins.Clear();
+            }
+            inserts.Sort((a, b) => b.Key.CompareTo(a.Key));
+            var result = new StringBuilder(text);
+            foreach (var insert in inserts)
+                result.Insert(insert.Key, insert.Value);
+            return result.ToString();
         }
 
         /// <summary>
@@ -206,6 +260,45 @@ namespace System.Data.SqlServerCe
                 string text = Convert.ToString(args[1], CultureInfo.InvariantCulture);
                 int start = args.Length > 2 ? Math.Max(0, Convert.ToInt32(args[2]) - 1) : 0;
                 return start >= text.Length ? 0L : (long)text.IndexOf(Convert.ToString(args[0], CultureInfo.InvariantCulture), start, StringComparison.OrdinalIgnoreCase) + 1;
+            }
+        }
+
+        /// <summary>
+        /// x LIKE pattern as SQL Server reads the pattern: % and _, and [set], [a-z] and [^set] matching one
+        /// character (so [%] and [_] match those characters); case-insensitive as SQL Server's default collation.
+        /// </summary>
+        [SqliteFunction(Name = "LIKE", Arguments = 2, FuncType = FunctionType.Scalar)]
+        private sealed class Like : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (args[0] == null || args[0] is DBNull || args[1] == null || args[1] is DBNull)
+                    return DBNull.Value;
+                string pattern = Convert.ToString(args[0], CultureInfo.InvariantCulture);
+                var regex = new StringBuilder("^");
+                for (int i = 0; i < pattern.Length; i++)
+                {
+                    char c = pattern[i];
+                    int end = c == '[' && i + 2 <= pattern.Length ? pattern.IndexOf(']', i + 2) : -1;
+                    if (c == '%')
+                        regex.Append(".*");
+                    else if (c == '_')
+                        regex.Append('.');
+                    else if (end > 0)
+                    {
+                        string set = pattern.Substring(i + 1, end - i - 1);
+                        regex.Append(set.StartsWith("^") ? "[^" : "[");
+                        foreach (char s in set.StartsWith("^") ? set.Substring(1) : set)
+                            regex.Append(s == '-' ? "-" : Regex.Escape(s.ToString()));
+                        regex.Append(']');
+                        i = end;
+                    }
+                    else
+                        regex.Append(Regex.Escape(c.ToString()));
+                }
+                regex.Append('$');
+                return Regex.IsMatch(Convert.ToString(args[1], CultureInfo.InvariantCulture), regex.ToString(),
+                    RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant) ? 1L : 0L;
             }
         }
     }

@@ -116,7 +116,7 @@ CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLA
 CREATE TABLE IF NOT EXISTS tblSoftwareUni (SoftID INTEGER PRIMARY KEY AUTOINCREMENT, SoftwareName TEXT COLLATE NOCASE);
 CREATE TABLE IF NOT EXISTS tblSoftware (SoftID INTEGER, SoftwareVersion TEXT COLLATE NOCASE, MSI BIT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP TEXT COLLATE NOCASE,
-  EndIP TEXT COLLATE NOCASE, IPLocation TEXT COLLATE NOCASE, Realstart BIGINT, Realend BIGINT,
+  EndIP TEXT COLLATE NOCASE, IPLocation TEXT COLLATE NOCASE, Realstart TEXT COLLATE NOCASE, Realend TEXT COLLATE NOCASE,
   PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
   ShareKeyHash INTEGER);
 CREATE TABLE IF NOT EXISTS tsysAlertSchedule (ScheduleID INTEGER);
@@ -331,6 +331,74 @@ UPDATE htblteams SET teamname = team;
 ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
 UPDATE tsysRoles SET name = Rolename;
 CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
+ALTER TABLE htblusers ADD COLUMN department TEXT COLLATE NOCASE;
+ALTER TABLE htblusers ADD COLUMN info TEXT COLLATE NOCASE;
+CREATE TABLE htblemailverification (userid INTEGER, email TEXT COLLATE NOCASE);
+CREATE TABLE tsysuseractions (Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE,
+  Icon TEXT COLLATE NOCASE, Sortorder INTEGER, Advanced BIT DEFAULT 0, Confirmation BIT DEFAULT 0, Enabled BIT DEFAULT 1);
+CREATE TABLE tsysadmins (ID INTEGER PRIMARY KEY AUTOINCREMENT, Domain TEXT COLLATE NOCASE, AdminName TEXT COLLATE NOCASE);
+CREATE TABLE tsysWebRoles (AuthID INTEGER PRIMARY KEY AUTOINCREMENT, AuthName TEXT COLLATE NOCASE, AuthMembers TEXT COLLATE NOCASE);
+ALTER TABLE tsysconfig ADD COLUMN adminlogin BIT DEFAULT 1;
+CREATE TABLE TsysCustomLayout (loginlogo TEXT COLLATE NOCASE DEFAULT '', loginheaderheight INTEGER DEFAULT 40,
+  loginheaderimg TEXT COLLATE NOCASE DEFAULT '', loginheadercolor TEXT COLLATE NOCASE DEFAULT '#ffffff',
+  loginfootertext TEXT COLLATE NOCASE DEFAULT '', loginfootertextcolor TEXT COLLATE NOCASE DEFAULT '#000000',
+  loginfooterheight INTEGER DEFAULT 40, loginfooterimg TEXT COLLATE NOCASE DEFAULT '',
+  loginfootercolor TEXT COLLATE NOCASE DEFAULT '#ffffff', loginmessage TEXT COLLATE NOCASE DEFAULT '',
+  loginmessagecolor TEXT COLLATE NOCASE DEFAULT '#000000', loginmessageposition INTEGER DEFAULT 1,
+  showloginmessage BIT DEFAULT 0, showloginheader BIT DEFAULT 0, showloginfooter BIT DEFAULT 0);
+INSERT INTO TsysCustomLayout DEFAULT VALUES;
+-- Help desk setup (issue 14): SLAs with their targets, schedule types and events.
+ALTER TABLE htblsla ADD COLUMN initial DATETIME;
+ALTER TABLE htblsla ADD COLUMN resolved DATETIME;
+ALTER TABLE htblsla ADD COLUMN sortorder INTEGER;
+ALTER TABLE htblsla ADD COLUMN hours INTEGER DEFAULT 0;
+ALTER TABLE htblsla ADD COLUMN enabled BIT DEFAULT 1;
+CREATE TABLE htblslausers (slaid INTEGER, userid INTEGER);
+CREATE TABLE htblslacompanies (slaid INTEGER, company TEXT COLLATE NOCASE);
+CREATE TABLE htblsladepartments (slaid INTEGER, department TEXT COLLATE NOCASE);
+CREATE TABLE htblscheduletypes (typeid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, agentavailable BIT DEFAULT 1, "default" BIT DEFAULT 0);
+INSERT INTO htblscheduletypes (name, color, agentavailable, "default") VALUES ('Appointment', '#4a90d9', 0, 1);
+CREATE TABLE htblschedule (scheduleid INTEGER PRIMARY KEY AUTOINCREMENT, typeid INTEGER, title TEXT COLLATE NOCASE,
+  ticketid INTEGER);
+CREATE TABLE htblscheduleagents (scheduleid INTEGER, agentid INTEGER);
+ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblADusers ADD COLUMN Department TEXT COLLATE NOCASE;
+-- Deadlines, exclusions from automatic assignment (issue 15's placeholder lacks its key), relations
+-- shown to users (their types, tsysAssetRelationTypes, are the assets'), settings, and what making an agent and moving a user's data touch.
+CREATE TABLE htbldeadlines (deadlineid INTEGER PRIMARY KEY AUTOINCREMENT, image TEXT COLLATE NOCASE, time INTEGER,
+  description TEXT COLLATE NOCASE);
+DROP TABLE IF EXISTS htblassignexclusions;
+CREATE TABLE htblassignexclusions (assignexclusionid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, typeid INTEGER,
+  agentid INTEGER);
+CREATE TABLE htblshownclientrelations (RelationTypeID INTEGER);
+ALTER TABLE htblsetup ADD COLUMN ticketshover INTEGER DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN attfolderpass TEXT COLLATE NOCASE;
+ALTER TABLE htblsetup ADD COLUMN attfolderkeyhash TEXT COLLATE NOCASE;
+ALTER TABLE htblemailsetup ADD COLUMN interfacelinks BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN interfacelinkhostname TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN allowkblinks BIT DEFAULT 0;
+CREATE TABLE IF NOT EXISTS htblcustomticketfilters (filterid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
+  userid INTEGER, assigned BIT DEFAULT 0, unassigned BIT DEFAULT 0, slaovertime BIT DEFAULT 0, related BIT DEFAULT 0);
+CREATE TABLE IF NOT EXISTS htbloldticketdata (ticketid INTEGER, userid INTEGER);
+ALTER TABLE htblusers ADD COLUMN nameLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN emailLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN descriptionLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN addressLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN telephoneLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN mobileLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN faxLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN companyLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN departmentLock BIT DEFAULT 0;
+-- A deleted user takes its agent along, and a deleted agent its team rows and settings, as the code
+-- deletes only the user's row (or, making an agent a user again, only the agent's).
+CREATE TRIGGER htblusers_delete AFTER DELETE ON htblusers BEGIN
+  DELETE FROM htblagents WHERE userid = OLD.userid;
+END;
+CREATE TRIGGER htblagents_delete AFTER DELETE ON htblagents BEGIN
+  DELETE FROM htblagentteam WHERE agentid = OLD.agentid;
+  DELETE FROM htblagentconfig WHERE agentid = OLD.agentid;
+END;
 
 -- Scanning configuration (issue 18): the scanning servers' settings (database server page), the update
 -- check, the scanning methods page's filters and domain controllers, and the scanning targets of every
@@ -420,6 +488,103 @@ CREATE TABLE TsysDonotscan (AssetName TEXT COLLATE NOCASE, Comment TEXT COLLATE 
 CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
+
+-- Product keys, relation types, asset types and SNMP mapping, asset page options, asset groups and
+-- IP locations, licences (issue 21).
+CREATE TABLE TsysSerials (Product TEXT COLLATE NOCASE PRIMARY KEY, Regkey TEXT COLLATE NOCASE,
+  Value TEXT COLLATE NOCASE, SerialID INTEGER, Enabled BIT DEFAULT 1, Variations BIT DEFAULT 0);
+CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE,
+  ReverseName TEXT COLLATE NOCASE, Standard INTEGER DEFAULT 0, RelationTypeIcon10 TEXT COLLATE NOCASE,
+  RelationTypeIcon16 TEXT COLLATE NOCASE);
+INSERT INTO tsysAssetRelationTypes VALUES (1, 'Connected to', 'Connected to', 1, 'connected10.png', 'connected16.png');
+CREATE TABLE tblAssetRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
+CREATE TABLE tblAssetUserRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
+ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon48 TEXT COLLATE NOCASE;
+INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
+  VALUES (-1, 'Windows', 'windows10.png', 'windows16.png', 'windows48.png');
+CREATE TABLE tsysOIDlookup (LookupID INTEGER PRIMARY KEY AUTOINCREMENT, OID TEXT COLLATE NOCASE UNIQUE,
+  Itemtype INTEGER, Model TEXT COLLATE NOCASE);
+ALTER TABLE tsysconfig ADD COLUMN Config TEXT COLLATE NOCASE DEFAULT 'LSW';
+ALTER TABLE tsysconfig ADD COLUMN Actionpath TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysconfig ADD COLUMN wolport INTEGER DEFAULT 9;
+ALTER TABLE tsysconfig ADD COLUMN Qrcodehostname TEXT COLLATE NOCASE DEFAULT '';
+CREATE TABLE tsysactions (ActionID INTEGER PRIMARY KEY AUTOINCREMENT, Icon TEXT COLLATE NOCASE,
+  Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE, sortorder INTEGER,
+  enabled BIT DEFAULT 1, confirmation BIT DEFAULT 0, Advanced BIT, ishyperlink BIT DEFAULT 0);
+CREATE TABLE tsysassetlinks (Vendor TEXT COLLATE NOCASE PRIMARY KEY, Assetlink TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblState (State INTEGER PRIMARY KEY, Statename TEXT COLLATE NOCASE);
+INSERT OR IGNORE INTO tblState VALUES (1, 'Active');
+CREATE TABLE IF NOT EXISTS tsysCustomNames (CustomName TEXT COLLATE NOCASE PRIMARY KEY, DisplayName TEXT COLLATE NOCASE,
+  Type INTEGER DEFAULT 1, "Values" TEXT COLLATE NOCASE, Info TEXT COLLATE NOCASE);
+INSERT OR IGNORE INTO tsysCustomNames (CustomName, DisplayName)
+  WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 20) SELECT 'Custom' || i, 'Custom' || i FROM n;
+CREATE TABLE IF NOT EXISTS tblAssetGroups (AssetGroupID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroup TEXT COLLATE NOCASE);
+ALTER TABLE tblAssetGroups ADD COLUMN Builtin BIT DEFAULT 0;
+ALTER TABLE tblAssetGroups ADD COLUMN Dynamic BIT DEFAULT 0;
+CREATE UNIQUE INDEX tblAssetGroups_AssetGroup ON tblAssetGroups (AssetGroup);
+INSERT OR IGNORE INTO tblAssetGroups (AssetGroupID, AssetGroup, Builtin, Dynamic) VALUES (1, 'Servers', 1, 0);
+CREATE TABLE tblAssetGroupLink (AssetID INTEGER, AssetGroupID INTEGER);
+CREATE TABLE tsysAssetGroupFilter (FilterID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroupID INTEGER,
+  Compare INTEGER, Operator INTEGER, CompareValue TEXT COLLATE NOCASE, VersionCompareValue TEXT COLLATE NOCASE);
+ALTER TABLE tblAssets ADD COLUMN IPNumeric BIGINT;
+ALTER TABLE tblAssets ADD COLUMN LocationID INTEGER;
+CREATE TABLE tbldomainroles (Domainrole INTEGER PRIMARY KEY, Domainrolename TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLATE NOCASE, SortOrder INTEGER);
+CREATE TABLE tsysChassisTypes (ChassisType INTEGER PRIMARY KEY, Chassisname TEXT COLLATE NOCASE);
+CREATE TABLE tsyslicensetype (LicenseType INTEGER PRIMARY KEY, LicenseTypename TEXT COLLATE NOCASE);
+CREATE TABLE tblLicenses (LicenseidID INTEGER PRIMARY KEY AUTOINCREMENT, softwareName TEXT COLLATE NOCASE UNIQUE,
+  Priceperlicense DECIMAL DEFAULT 0, LicenseType INTEGER, LicenseTypeComments TEXT COLLATE NOCASE,
+  Comments TEXT COLLATE NOCASE, LicenseContact TEXT COLLATE NOCASE, LicenseContract TEXT COLLATE NOCASE,
+  LicenseOwner TEXT COLLATE NOCASE, LicenseExpiration DATETIME);
+CREATE TABLE tblSublicenses (LicensesubID INTEGER PRIMARY KEY AUTOINCREMENT, LicenseidID INTEGER,
+  softwareName TEXT COLLATE NOCASE, softwareVersion TEXT COLLATE NOCASE, UNIQUE (softwareName, softwareVersion));
+CREATE TABLE tblSublicensesOrders (LicensesuborderID INTEGER PRIMARY KEY AUTOINCREMENT, LicenseidID INTEGER,
+  Comments TEXT COLLATE NOCASE, Licensekey TEXT COLLATE NOCASE, Ordernumber TEXT COLLATE NOCASE,
+  Priceperlicense DECIMAL, Nrlicenses INTEGER, Orderdate DATETIME);
+CREATE TABLE tblSublicenseDocs (LicenseidID INTEGER, Docname TEXT COLLATE NOCASE, Doclink TEXT COLLATE NOCASE,
+  Comments TEXT COLLATE NOCASE);
+CREATE TABLE tblOsLicenses (OSLicenseidID INTEGER PRIMARY KEY AUTOINCREMENT, OS TEXT COLLATE NOCASE UNIQUE,
+  Priceperlicense DECIMAL DEFAULT 0, Comments TEXT COLLATE NOCASE, LicenseContact TEXT COLLATE NOCASE,
+  LicenseOwner TEXT COLLATE NOCASE);
+CREATE TABLE tblOssubLicenses (OSLicensesubid INTEGER PRIMARY KEY AUTOINCREMENT, OSLicenseidID INTEGER,
+  OS TEXT COLLATE NOCASE UNIQUE);
+CREATE TABLE tblOSSublicensesOrders (OSLicensesuborderid INTEGER PRIMARY KEY AUTOINCREMENT, OSLicenseidID INTEGER,
+  Comments TEXT COLLATE NOCASE, Licensekey TEXT COLLATE NOCASE, Ordernumber TEXT COLLATE NOCASE,
+  Priceperlicense DECIMAL, Nrlicenses INTEGER, Orderdate DATETIME);
+CREATE TABLE tblOSSublicenseDocs (OSLicenseidID INTEGER, Docname TEXT COLLATE NOCASE, Doclink TEXT COLLATE NOCASE,
+  Comments TEXT COLLATE NOCASE);
+CREATE TABLE tsysSqlLicenseTypes (LicenseType INTEGER PRIMARY KEY, LicenseTypename TEXT COLLATE NOCASE);
+CREATE TABLE tblSqlLicenses (LicenseID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE,
+  LicenseType INTEGER, LicenseTypeComments TEXT COLLATE NOCASE, PricePerServer DECIMAL, NrOfTerms INTEGER,
+  PricePerTerm DECIMAL, SharedCAL BIT DEFAULT 0, Comments TEXT COLLATE NOCASE, LicenseContact TEXT COLLATE NOCASE,
+  LicenseOwner TEXT COLLATE NOCASE, LicenseExpiration DATETIME);
+CREATE TABLE tblSqlLicensesOrders (Licenseorderid INTEGER PRIMARY KEY AUTOINCREMENT, LicenseID INTEGER,
+  Comments TEXT COLLATE NOCASE, Ordernumber TEXT COLLATE NOCASE, Priceperlicense DECIMAL, Nrlicenses INTEGER,
+  Orderdate DATETIME);
+CREATE TABLE tblSqlLicensesServerOrders (Licenseorderid INTEGER PRIMARY KEY AUTOINCREMENT, LicenseID INTEGER,
+  Comments TEXT COLLATE NOCASE, Ordernumber TEXT COLLATE NOCASE, Priceperlicense DECIMAL, Nrlicenses INTEGER,
+  Orderdate DATETIME);
+CREATE TABLE tblSqlLicenseDocs (LicenseID INTEGER, Docname TEXT COLLATE NOCASE, Doclink TEXT COLLATE NOCASE,
+  Comments TEXT COLLATE NOCASE);
+CREATE TABLE tblSqlSubServers (SubServerID INTEGER PRIMARY KEY AUTOINCREMENT, LicenseID INTEGER,
+  Name TEXT COLLATE NOCASE, AssetName TEXT COLLATE NOCASE);
+CREATE TABLE tblSqlServers (AssetID INTEGER, displayVersion TEXT COLLATE NOCASE, skuName TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblSoftwareUni (SoftID INTEGER PRIMARY KEY AUTOINCREMENT, SoftwareName TEXT COLLATE NOCASE);
+ALTER TABLE tblSoftwareUni ADD COLUMN SoftwarePublisher TEXT COLLATE NOCASE;
+CREATE TABLE IF NOT EXISTS tblSoftware (SoftID INTEGER, SoftwareVersion TEXT COLLATE NOCASE, MSI BIT DEFAULT 0);
+ALTER TABLE tblSoftware ADD COLUMN AssetID INTEGER;
+
+-- Agent assets (issue 26): the assets that report through the agent (Echo.GetAllAssets), their
+-- agent groups, and the asset and operating system columns the list shows.
+CREATE TABLE IF NOT EXISTS tblDalteLorGroup (DalteLorGroupID UNIQUEIDENTIFIER PRIMARY KEY, Name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblDalteLorAsset (DalteLorAssetID UNIQUEIDENTIFIER PRIMARY KEY, AssetID INTEGER,
+  DalteLorGroupID UNIQUEIDENTIFIER, Status INTEGER, ComputerUnique TEXT COLLATE NOCASE, PartofDomain BIT);
+CREATE TABLE IF NOT EXISTS tblOperatingsystem (AssetID INTEGER, Caption TEXT COLLATE NOCASE);
+ALTER TABLE tblAssets ADD COLUMN Domain TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Username TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN SP INTEGER;
+ALTER TABLE tblAssets ADD COLUMN Description TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN LastDalteLor DATETIME;
 
 -- Performance scanning targets, the first-run wizard, the upgrade page and the custom actions help page.
 CREATE TABLE tblPerformanceTargets (TargetID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE,

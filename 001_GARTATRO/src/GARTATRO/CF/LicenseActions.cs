@@ -13,6 +13,7 @@ using System.Web.Script.Serialization;
 using GARTATRO;
 using GARTATRO.Enums;
 using GARTATRO.Exceptions;
+using GARTATRO.Models;
 using GARTATRO.Extensions;
 using GARTATRO.WS.Exclude;
 
@@ -560,7 +561,7 @@ namespace GARTATRO.CF
                 int licenseid = Int32.Parse(context.Request["id"]);
 
                 JavaScriptSerializer jss = new JavaScriptSerializer();
-                Array arr = (Array)jss.Deserialize(context.Request["selected"], Type.GetType("Array"));
+                Array arr = (Array)jss.Deserialize(context.Request["selected"], typeof(string[]));
                 string str2 = "";
                 int success = 0;
 
@@ -891,7 +892,7 @@ namespace GARTATRO.CF
                 int licenseid = Int32.Parse(context.Request["id"]);
 
                 JavaScriptSerializer jss = new JavaScriptSerializer();
-                Array arr = (Array)jss.Deserialize(context.Request["selected"], Type.GetType("Array"));
+                Array arr = (Array)jss.Deserialize(context.Request["selected"], typeof(string[][]));
                 List<string> licensenames = new List<string>();
                 string str2 = "";
                 int success = 0;
@@ -2091,7 +2092,7 @@ namespace GARTATRO.CF
                 int licenseid = Int32.Parse(context.Request["id"]);
 
                 JavaScriptSerializer jss = new JavaScriptSerializer();
-                Array arr = (Array)jss.Deserialize(context.Request["selected"], Type.GetType("Array"));
+                Array arr = (Array)jss.Deserialize(context.Request["selected"], typeof(string[][]));
 
                 foreach (object o in arr)
                 {
