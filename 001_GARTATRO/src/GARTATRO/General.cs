@@ -91,6 +91,62 @@ namespace GARTATRO
             }
         }
 
+        /// <summary>
+        /// The database's schema version (tsysconfig.schemaversion, its whole number; -1 when none is
+        /// stored) and whether the upgrade is done: a version is stored and no scanning server is
+        /// upgrading the database (tsysconfig.ServerCurrentlyUpdating empty).
+        /// </summary>
+        public static bool SchemaVersionUpToDate(ref int currentSchema)
+        {
+            object version = DB.ExecuteScalar("SELECT TOP 1 schemaversion FROM tsysconfig");
+            decimal schema;
+            currentSchema = version != null && version != DBNull.Value && decimal.TryParse(version.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out schema) ? (int)schema : -1;
+            return currentSchema >= 0 && string.IsNullOrWhiteSpace(Convert.ToString(DB.ExecuteScalar("SELECT TOP 1 ServerCurrentlyUpdating FROM tsysconfig")));
+        }
+
+        /// <summary>True when the scanning service of a listed scanning server answers (see ServiceDown).</summary>
+        public static bool ServiceReady()
+        {
+            foreach (System.Data.DataRow server in DB.ExecuteDataset("SELECT Servername FROM tsysASServers").Rows)
+            {
+                if (!ServiceDown(Convert.ToString(server["Servername"])))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>A DNS domain as an LDAP path: "corp.local" gives "DC=corp,DC=local".</summary>
+        public static string ConvertDNSToADSI(string dnsName)
+        {
+            return string.Join(",", Array.ConvertAll((dnsName ?? "").Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries), part => "DC=" + part));
+        }
+
+        /// <summary>The schedule a new scanning target starts with: every day at noon (the date is 1 January 1900).</summary>
+        public static Models.ScanSchedule CreateDefaultScanSchedule()
+        {
+            var noon = new DateTime(1900, 1, 1, 12, 0, 0);
+            return new Models.ScanSchedule
+            {
+                Day1 = true, Day2 = true, Day3 = true, Day4 = true, Day5 = true, Day6 = true, Day7 = true,
+                Day1Time = noon, Day2Time = noon, Day3Time = noon, Day4Time = noon, Day5Time = noon, Day6Time = noon, Day7Time = noon
+            };
+        }
+
+        /// <summary>The newest .NET Framework 4 installed (the registry's NDP\v4\Full Version); null when it is not there.</summary>
+        public static string GetLatestDotNetVersion()
+        {
+            try
+            {
+                return Controllers.RegistryController.Read32BitStringFromRegistry(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full", "Version");
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         /// <summary>The parts joined into one relative path (Path.Combine), for callers that append it to a site folder.</summary>
         public static string PathCombine(params string[] parts)
         {
@@ -128,6 +184,13 @@ namespace GARTATRO
         public static string GetAssetID(string value)
         {
             return value == null ? null : value.Substring(value.LastIndexOf('\\') + 1);
+        }
+
+        /// <summary>True when the value is a GUID written as xxxxxxxx-xxxx-xxxx-xxxx-xxxxxxxxxxxx.</summary>
+        public static bool IsValidGuid(string value)
+        {
+            Guid guid;
+            return Guid.TryParseExact(value, "D", out guid);
         }
 
         /// <summary>Refuses the page to a signed-in user who is in none of the Windows groups of tsysConfig.WebsiteAccess.</summary>
