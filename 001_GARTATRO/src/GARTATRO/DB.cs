@@ -87,6 +87,11 @@ namespace GARTATRO
             return Fill(commandText, startRecord, maxRecords, parameterValues);
         }
 
+        public static DataTable ExecuteDataset(string commandText, int startRecord, int maxRecords, bool readUncommitted, params IDbDataParameter[] parameterValues)
+        {
+            return Fill(ReadUncommitted(commandText, readUncommitted), startRecord, maxRecords, parameterValues);
+        }
+
         private static DataTable Fill(string commandText, int startRecord, int maxRecords, IDbDataParameter[] parameterValues)
         {
             using (IDbConnection connection = NewDbConnection())

@@ -12,7 +12,7 @@ using GARTATRO.Exceptions;
 namespace GARTATRO
 {
     /// <summary>The web console's general helpers, each as its callers use it.</summary>
-    public static class General
+    public static partial class General
     {
         /// <summary>The site's root URL path, ending in "/" ("/" at the root, "/sub/" in a sub-application).</summary>
         public static string PathPrefix()

@@ -52,6 +52,13 @@ namespace GARTATRO
             LicensedAgents = 0;
         }
 
+        /// <summary>True when the given number of assets is over the asset limit of the key (under the library's own limit rules).</summary>
+        public bool AboveAssetLimit(int total)
+        {
+            return new RalvorixLicenseFactory(new KeySource(Key), new NoBlacklist(), new FixedCounter(total),
+                new QueryCounter("SELECT COUNT(1) FROM tsysASServers"), new Today()).Build().IsOverAssetLimit();
+        }
+
         /// <summary>
         /// An agent licence key's status and the agents it adds. Agent keys need the same key
         /// material as the main key, which is not in the tree: every key is invalid and adds none.
@@ -84,6 +91,13 @@ namespace GARTATRO
             private readonly string _sql;
             public QueryCounter(string sql) { _sql = sql; }
             public int Count() { return Convert.ToInt32(DB.ExecuteScalar(_sql)); }
+        }
+
+        private class FixedCounter : ICounter
+        {
+            private readonly int _count;
+            public FixedCounter(int count) { _count = count; }
+            public int Count() { return _count; }
         }
 
         private class Today : IDateSource

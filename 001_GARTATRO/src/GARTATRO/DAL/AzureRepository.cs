@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GARTATRO.Models.Azure;
 
 namespace GARTATRO.DAL
@@ -39,6 +40,25 @@ namespace GARTATRO.DAL
         public void DeleteResourceGroup(int assetId)
         {
             DB.ExecuteNonQuery("DELETE FROM tblAzureResourceGroup WHERE AssetId = @assetId", DB.NewDBParameter("@assetId", assetId));
+        }
+
+        public ResourceGroup GetResourceGroupByAssetId(int assetId)
+        {
+            return Utils.DataTableToList<ResourceGroup>(DB.ExecuteDataset(
+                "SELECT Id, AssetId FROM tblAzureResourceGroup WHERE AssetId = @assetId", DB.NewDBParameter("@assetId", assetId))).FirstOrDefault();
+        }
+
+        public AzureVirtualMachine GetVmByAssetId(int assetId)
+        {
+            return Utils.DataTableToList<AzureVirtualMachine>(DB.ExecuteDataset(
+                "SELECT Id, AssetId, AzureResourceGroupId FROM tblAzureVirtualMachine WHERE AssetId = @assetId", DB.NewDBParameter("@assetId", assetId))).FirstOrDefault();
+        }
+
+        public string GetVmPublicIpAddress(int assetId)
+        {
+            object ip = DB.ExecuteScalar("SELECT TOP 1 tblAzureNetworkInterface.PublicIpAddress FROM tblAzureNetworkInterface INNER JOIN tblAzureVirtualMachine ON tblAzureVirtualMachine.Id = tblAzureNetworkInterface.AzureVirtualMachineId "
+                                         + "WHERE tblAzureVirtualMachine.AssetId = @assetId AND tblAzureNetworkInterface.PublicIpAddress IS NOT NULL", DB.NewDBParameter("@assetId", assetId));
+            return ip == null || ip == DBNull.Value ? null : ip.ToString();
         }
 
         private static int ToId(object id)

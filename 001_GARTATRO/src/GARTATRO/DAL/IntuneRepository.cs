@@ -1,3 +1,6 @@
+using System.Linq;
+using GARTATRO.Models.Intune;
+
 namespace GARTATRO.DAL
 {
     /// <summary>
@@ -6,6 +9,11 @@ namespace GARTATRO.DAL
     /// </summary>
     public class IntuneRepository
     {
+        public IntuneDevice GetDeviceForAssetId(int assetId)
+        {
+            return Utils.DataTableToList<IntuneDevice>(DB.ExecuteDataset("SELECT Id, AssetId FROM tblIntuneDevice WHERE AssetId = @assetId", DB.NewDBParameter("@assetId", assetId))).FirstOrDefault();
+        }
+
         public void DeleteIntuneDeviceForAsset(int assetId)
         {
             DB.ExecuteNonQuery("DELETE FROM tblIntuneDevice WHERE AssetId = @assetId", DB.NewDBParameter("@assetId", assetId));

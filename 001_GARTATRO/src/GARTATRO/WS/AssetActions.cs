@@ -28,7 +28,8 @@ using GARTATRO.Models;
 using GARTATRO.Models.Citrix;
 using GARTATRO.WS.Exclude;
 using Newtonsoft.Json;
-using License = GARTATRO.WS.Exclude.License;
+using License = GARTATRO.License;
+using AssetType = Ralvorix.Service.Utilities.BaseClasses.AssetTypes;
 
 namespace GARTATRO.WS
 {

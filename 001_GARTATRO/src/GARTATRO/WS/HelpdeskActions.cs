@@ -76,5 +76,50 @@ namespace GARTATRO.WS
                 }
             }
         }
+
+        #region GetUserImageVersion
+
+        /// <summary>
+        /// Versienummer van avatar afbeelding opvragen
+        /// </summary>
+        public static string GetUserImageVersion(string userid, string userdomain, string username)
+        {
+            string strRet = "";
+            try
+            {
+                var context = System.Web.HttpContext.Current;
+                if (context.Application["UserThumbnailVersions"] == null)
+                {                    
+                    context.Application["UserThumbnailVersions"] = new Dictionary<string, int>();
+                }
+                else if (userdomain != "" && username != "")
+                {
+                    var versions = (Dictionary<string, int>)context.Application["UserThumbnailVersions"];
+                    var key = userdomain + "\\" + username;
+
+                    if (versions.ContainsKey(key))
+                    {
+                        strRet = "&imageversion=" + versions[key];
+                    }                    
+                }
+                else
+                {
+                    var versions = (Dictionary<string, int>)context.Application["UserThumbnailVersions"];
+                    if (versions.ContainsKey(userid))
+                    {
+                        strRet = "&imageversion=" + versions[userid];
+                    }                    
+                }
+
+            }
+            catch (Exception e)
+            {
+                ErrorLogging.LogToFile(e);
+            }
+
+            return strRet;
+        }
+
+        #endregion
     }
 }

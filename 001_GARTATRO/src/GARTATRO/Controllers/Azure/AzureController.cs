@@ -44,5 +44,23 @@ namespace GARTATRO.Controllers.Azure
         {
             _azureRepository.DeleteResourceGroup(assetId);
         }
+
+        /// <summary>Null when the asset is no Azure resource group.</summary>
+        public ResourceGroup GetResourceGroupByAssetId(int assetId)
+        {
+            return _azureRepository.GetResourceGroupByAssetId(assetId);
+        }
+
+        /// <summary>Null when the asset is no Azure virtual machine.</summary>
+        public AzureVirtualMachine GetVmByAssetId(int assetId)
+        {
+            return _azureRepository.GetVmByAssetId(assetId);
+        }
+
+        /// <summary>The public IP address of the virtual machine's network interfaces; null when it has none.</summary>
+        public string GetAzureVmPublicIpAddress(int assetId)
+        {
+            return _azureRepository.GetVmPublicIpAddress(assetId);
+        }
     }
 }
