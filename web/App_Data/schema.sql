@@ -166,6 +166,58 @@ CREATE TRIGGER tsysPackageScheduleAssets AFTER DELETE ON tsysPackageSchedule
   BEGIN DELETE FROM tsysPackageScheduleAsset WHERE ScheduleID = OLD.PackageScheduleID;
   DELETE FROM tsysPackageExecution WHERE PackageScheduleID = OLD.PackageScheduleID; END;
 
+-- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
+CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
+  oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
+  displayname TEXT COLLATE NOCASE);
+
+-- Product keys, relation types, asset types and SNMP mapping, asset page options (issue 21).
+CREATE TABLE TsysSerials (Product TEXT COLLATE NOCASE PRIMARY KEY, Regkey TEXT COLLATE NOCASE,
+  Value TEXT COLLATE NOCASE, SerialID INTEGER, Enabled BIT DEFAULT 1, Variations BIT DEFAULT 0);
+CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE,
+  ReverseName TEXT COLLATE NOCASE, Standard INTEGER DEFAULT 0, RelationTypeIcon10 TEXT COLLATE NOCASE,
+  RelationTypeIcon16 TEXT COLLATE NOCASE);
+INSERT INTO tsysAssetRelationTypes VALUES (1, 'Connected to', 'Connected to', 1, 'connected10.png', 'connected16.png');
+CREATE TABLE tblAssetRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
+CREATE TABLE tblAssetUserRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
+CREATE TABLE IF NOT EXISTS tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypeIcon10 TEXT COLLATE NOCASE);
+ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon16 TEXT COLLATE NOCASE;
+ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon48 TEXT COLLATE NOCASE;
+INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
+  VALUES (-1, 'Windows', 'windows10.png', 'windows16.png', 'windows48.png');
+CREATE TABLE tsysOIDlookup (LookupID INTEGER PRIMARY KEY AUTOINCREMENT, OID TEXT COLLATE NOCASE UNIQUE,
+  Itemtype INTEGER, Model TEXT COLLATE NOCASE);
+ALTER TABLE tsysconfig ADD COLUMN Config TEXT COLLATE NOCASE DEFAULT 'LSW';
+ALTER TABLE tsysconfig ADD COLUMN Actionpath TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysconfig ADD COLUMN wolport INTEGER DEFAULT 9;
+ALTER TABLE tsysconfig ADD COLUMN Qrcodehostname TEXT COLLATE NOCASE DEFAULT '';
+CREATE TABLE tsysactions (ActionID INTEGER PRIMARY KEY AUTOINCREMENT, Icon TEXT COLLATE NOCASE,
+  Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE, sortorder INTEGER,
+  enabled BIT DEFAULT 1, confirmation BIT DEFAULT 0, Advanced BIT, ishyperlink BIT DEFAULT 0);
+CREATE TABLE tsysassetlinks (Vendor TEXT COLLATE NOCASE PRIMARY KEY, Assetlink TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblState (State INTEGER PRIMARY KEY, Statename TEXT COLLATE NOCASE);
+INSERT OR IGNORE INTO tblState VALUES (1, 'Active');
+CREATE TABLE IF NOT EXISTS tsysCustomNames (CustomName TEXT COLLATE NOCASE PRIMARY KEY, DisplayName TEXT COLLATE NOCASE,
+  Type INTEGER DEFAULT 1, "Values" TEXT COLLATE NOCASE, Info TEXT COLLATE NOCASE);
+INSERT OR IGNORE INTO tsysCustomNames (CustomName, DisplayName)
+  WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 20) SELECT 'Custom' || i, 'Custom' || i FROM n;
+CREATE TABLE IF NOT EXISTS tblAssetGroups (AssetGroupID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroup TEXT COLLATE NOCASE);
+ALTER TABLE tblAssetGroups ADD COLUMN Builtin BIT DEFAULT 0;
+ALTER TABLE tblAssetGroups ADD COLUMN Dynamic BIT DEFAULT 0;
+CREATE UNIQUE INDEX tblAssetGroups_AssetGroup ON tblAssetGroups (AssetGroup);
+INSERT OR IGNORE INTO tblAssetGroups (AssetGroupID, AssetGroup, Builtin, Dynamic) VALUES (1, 'Servers', 1, 0);
+CREATE TABLE tblAssetGroupLink (AssetID INTEGER, AssetGroupID INTEGER);
+CREATE TABLE tsysAssetGroupFilter (FilterID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroupID INTEGER,
+  Compare INTEGER, Operator INTEGER, CompareValue TEXT COLLATE NOCASE, VersionCompareValue TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP BIGINT,
+  EndIP BIGINT, IPLocation TEXT COLLATE NOCASE, Realstart TEXT COLLATE NOCASE, Realend TEXT COLLATE NOCASE,
+  PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
+  ShareKeyHash INTEGER);
+ALTER TABLE tblAssets ADD COLUMN IPNumeric BIGINT;
+ALTER TABLE tblAssets ADD COLUMN LocationID INTEGER;
+CREATE TABLE tbldomainroles (Domainrole INTEGER PRIMARY KEY, Domainrolename TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLATE NOCASE, SortOrder INTEGER);
+CREATE TABLE tsysChassisTypes (ChassisType INTEGER PRIMARY KEY, Chassisname TEXT COLLATE NOCASE);
 
 -- Help desk ticket content (issue 15): ticket types, states, priorities, sources, custom fields,
 -- templates and their categories. Start-up caches the first eight.
@@ -414,7 +466,6 @@ CREATE TABLE tsysUserSchedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, Ser
 CREATE TABLE tsysLogSchedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
   Scantype INTEGER, Scantarget TEXT COLLATE NOCASE, Netbiosdomain TEXT COLLATE NOCASE, EveryXvalue INTEGER,
   EveryX INTEGER, Enabled BIT DEFAULT 1, Description TEXT COLLATE NOCASE, ScanNow BIT DEFAULT 0);
-ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon16 TEXT COLLATE NOCASE;
 CREATE TABLE tsysIPExclude (Servername TEXT COLLATE NOCASE, IPaddress TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE TsysDonotscan (AssetName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
 CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
