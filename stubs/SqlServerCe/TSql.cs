@@ -1,5 +1,6 @@
 // Stand-in for System.Data.SqlServerCe: rewrites the T-SQL that the code sends into SQLite, and
-// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX).
+// registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX);
+// Compact's INFORMATION_SCHEMA.TABLES and COLUMNS are read from SQLite's sqlite_master.
 // Only what the code's queries use.
 using System.Collections.Generic;
 using System.Globalization;
@@ -49,6 +50,9 @@ namespace System.Data.SqlServerCe
                 + Regex.Replace(m.Groups[3].Value, @"\b" + m.Groups[2].Value + @"\.(\w+)(?=\s*=)", "$1", I), I | RegexOptions.Singleline);
             text = Regex.Replace(text, @"\bOFFSET\s+(\S+)\s+ROWS\s+FETCH\s+(?:NEXT|FIRST)\s+(\S+)\s+ROWS\s+ONLY", "LIMIT $2 OFFSET $1", I);
             text = Limit(text);
+            text = NestedJoins(text);
+            text = Regex.Replace(text, @"\bINFORMATION_SCHEMA\.TABLES\b", "(SELECT name AS TABLE_NAME, CASE type WHEN 'table' THEN 'TABLE' ELSE 'VIEW' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%')", I);
+            text = Regex.Replace(text, @"\bINFORMATION_SCHEMA\.COLUMNS\b", "(SELECT m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%')", I);
 
             return Regex.Replace(text, "\u0001(\\d+)\u0002", m => literals[int.Parse(m.Groups[1].Value)]);
         }
@@ -71,6 +75,56 @@ namespace System.Data.SqlServerCe
                 text = text.Insert(end, " LIMIT " + m.Groups[1].Value + " ");
             }
             return text;
+        }
+
+        private static readonly Regex JoinToken = new Regex(@"\(|\)|\bJOIN\b|\bON\b|\b(?:WHERE|GROUP|ORDER|HAVING|UNION)\b", I);
+
+        /// <summary>
+        /// T-SQL nests a join by naming its ON after the inner join's ON (A JOIN B JOIN C ON c1 ON c2);
+        /// SQLite needs the inner join in parentheses: A JOIN (B JOIN C ON c1) ON c2.
+        /// </summary>
+        private static string NestedJoins(string text)
+        {
+            var inserts = new List<KeyValuePair<int, string>>();
+            var levels = new Stack<Stack<int[]>>();
+            levels.Push(new Stack<int[]>());
+            foreach (Match m in JoinToken.Matches(text))
+            {
+                string token = m.Value.ToUpperInvariant();
+                Stack<int[]> joins = levels.Peek();
+                if (token == "(")
+                    levels.Push(new Stack<int[]>());
+                else if (token == ")")
+                {
+                    if (levels.Count > 1) levels.Pop();
+                }
+                else if (token == "JOIN" && !Regex.IsMatch(text.Substring(0, m.Index), @"\bCROSS\s+$", I))
+                {
+                    // A join whose ON has not come yet when the next JOIN comes holds that join.
+                    if (joins.Count > 0 && joins.Peek()[1] == 0)
+                    {
+                        joins.Peek()[1] = 1;
+                        inserts.Add(new KeyValuePair<int, string>(joins.Peek()[0], "("));
+                    }
+                    joins.Push(new[] { m.Index + m.Length, 0 });
+                }
+                else if (token == "ON")
+                {
+                    if (joins.Count > 0)
+                    {
+                        if (joins.Peek()[1] == 1)
+                            inserts.Add(new KeyValuePair<int, string>(m.Index, ") "));
+                        joins.Pop();
+                    }
+                }
+                else
+                    joins.Clear();
+            }
+            inserts.Sort((a, b) => b.Key.CompareTo(a.Key));
+            var result = new StringBuilder(text);
+            foreach (var insert in inserts)
+                result.Insert(insert.Key, insert.Value);
+            return result.ToString();
         }
 
         /// <summary>

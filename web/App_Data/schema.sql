@@ -83,6 +83,20 @@ INSERT INTO htblbusinesshours VALUES ('1900-01-01 08:00:00', '1900-01-01 17:00:0
   '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00', '1900-01-01 00:00:00',
   0, 0, 0, 0, 0, 1, 1);
 
+-- Reports: the viewer, its grid and the report editor. A report is a tsysreports row; its query (and
+-- that of each web50 object the code runs by name) is the tsysDBObjects row of that name.
+ALTER TABLE tblAssets ADD COLUMN IPAddress TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Lastseen DATETIME;
+ALTER TABLE tblAssets ADD COLUMN Lasttried DATETIME;
+CREATE TABLE tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypename TEXT COLLATE NOCASE,
+  AssetTypeIcon10 TEXT COLLATE NOCASE);
+CREATE TABLE tsysreports (Reportquery TEXT COLLATE NOCASE PRIMARY KEY, Reporttitle TEXT COLLATE NOCASE,
+  Total INTEGER, Created DATETIME, CreatedBy TEXT COLLATE NOCASE, LastChanged DATETIME,
+  ChangedBy TEXT COLLATE NOCASE);
+INSERT INTO tsysDBObjects (DBobjName, query) VALUES
+  ('web50GetReportTitle', 'SELECT Reporttitle AS reporttitle FROM tsysreports WHERE Reportquery = @p1'),
+  ('Web50getdevicebytype', 'Select Top 1000000 tblassets.AssetID,tblassets.AssetName,tsysassettypes.AssetTypename,tsysassettypes.AssetTypeIcon10 As icon, tblassets.IPAddress,tblassets.Lastseen, tblassets.Lasttried From tblassets Inner Join tblassetcustom On tblassets.AssetID = tblassetcustom.AssetID Inner Join tsysassettypes On tsysassettypes.AssetType = tblassets.Assettype Where tblassetcustom.State = 1 And tblassets.Assettype = @devicetype');
+
 -- Deployment: packages, their steps and conditions, schedules, configurations, package shares.
 -- Tables other areas may also use are made only when missing. SQL Server's foreign keys, which
 -- the code relies on (a package or schedule in use is refused; steps, conditions and asset links
@@ -152,59 +166,6 @@ CREATE TRIGGER tsysPackageScheduleAssets AFTER DELETE ON tsysPackageSchedule
   BEGIN DELETE FROM tsysPackageScheduleAsset WHERE ScheduleID = OLD.PackageScheduleID;
   DELETE FROM tsysPackageExecution WHERE PackageScheduleID = OLD.PackageScheduleID; END;
 
--- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
-CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
-  oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
-  displayname TEXT COLLATE NOCASE);
-
--- Product keys, relation types, asset types and SNMP mapping, asset page options (issue 21).
-CREATE TABLE TsysSerials (Product TEXT COLLATE NOCASE PRIMARY KEY, Regkey TEXT COLLATE NOCASE,
-  Value TEXT COLLATE NOCASE, SerialID INTEGER, Enabled BIT DEFAULT 1, Variations BIT DEFAULT 0);
-CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE,
-  ReverseName TEXT COLLATE NOCASE, Standard INTEGER DEFAULT 0, RelationTypeIcon10 TEXT COLLATE NOCASE,
-  RelationTypeIcon16 TEXT COLLATE NOCASE);
-INSERT INTO tsysAssetRelationTypes VALUES (1, 'Connected to', 'Connected to', 1, 'connected10.png', 'connected16.png');
-CREATE TABLE tblAssetRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
-CREATE TABLE tblAssetUserRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
-CREATE TABLE IF NOT EXISTS tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypeIcon10 TEXT COLLATE NOCASE);
-ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypename TEXT COLLATE NOCASE;
-ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon16 TEXT COLLATE NOCASE;
-ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon48 TEXT COLLATE NOCASE;
-INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
-  VALUES (-1, 'Windows', 'windows10.png', 'windows16.png', 'windows48.png');
-CREATE TABLE tsysOIDlookup (LookupID INTEGER PRIMARY KEY AUTOINCREMENT, OID TEXT COLLATE NOCASE UNIQUE,
-  Itemtype INTEGER, Model TEXT COLLATE NOCASE);
-ALTER TABLE tsysconfig ADD COLUMN Config TEXT COLLATE NOCASE DEFAULT 'LSW';
-ALTER TABLE tsysconfig ADD COLUMN Actionpath TEXT COLLATE NOCASE DEFAULT '';
-ALTER TABLE tsysconfig ADD COLUMN wolport INTEGER DEFAULT 9;
-ALTER TABLE tsysconfig ADD COLUMN Qrcodehostname TEXT COLLATE NOCASE DEFAULT '';
-CREATE TABLE tsysactions (ActionID INTEGER PRIMARY KEY AUTOINCREMENT, Icon TEXT COLLATE NOCASE,
-  Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE, sortorder INTEGER,
-  enabled BIT DEFAULT 1, confirmation BIT DEFAULT 0, Advanced BIT, ishyperlink BIT DEFAULT 0);
-CREATE TABLE tsysassetlinks (Vendor TEXT COLLATE NOCASE PRIMARY KEY, Assetlink TEXT COLLATE NOCASE);
-CREATE TABLE IF NOT EXISTS tblState (State INTEGER PRIMARY KEY, Statename TEXT COLLATE NOCASE);
-INSERT OR IGNORE INTO tblState VALUES (1, 'Active');
-CREATE TABLE IF NOT EXISTS tsysCustomNames (CustomName TEXT COLLATE NOCASE PRIMARY KEY, DisplayName TEXT COLLATE NOCASE,
-  Type INTEGER DEFAULT 1, "Values" TEXT COLLATE NOCASE, Info TEXT COLLATE NOCASE);
-INSERT OR IGNORE INTO tsysCustomNames (CustomName, DisplayName)
-  WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 20) SELECT 'Custom' || i, 'Custom' || i FROM n;
-CREATE TABLE IF NOT EXISTS tblAssetGroups (AssetGroupID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroup TEXT COLLATE NOCASE);
-ALTER TABLE tblAssetGroups ADD COLUMN Builtin BIT DEFAULT 0;
-ALTER TABLE tblAssetGroups ADD COLUMN Dynamic BIT DEFAULT 0;
-CREATE UNIQUE INDEX tblAssetGroups_AssetGroup ON tblAssetGroups (AssetGroup);
-INSERT OR IGNORE INTO tblAssetGroups (AssetGroupID, AssetGroup, Builtin, Dynamic) VALUES (1, 'Servers', 1, 0);
-CREATE TABLE tblAssetGroupLink (AssetID INTEGER, AssetGroupID INTEGER);
-CREATE TABLE tsysAssetGroupFilter (FilterID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroupID INTEGER,
-  Compare INTEGER, Operator INTEGER, CompareValue TEXT COLLATE NOCASE, VersionCompareValue TEXT COLLATE NOCASE);
-CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP BIGINT,
-  EndIP BIGINT, IPLocation TEXT COLLATE NOCASE, Realstart TEXT COLLATE NOCASE, Realend TEXT COLLATE NOCASE,
-  PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
-  ShareKeyHash INTEGER);
-ALTER TABLE tblAssets ADD COLUMN IPNumeric BIGINT;
-ALTER TABLE tblAssets ADD COLUMN LocationID INTEGER;
-CREATE TABLE tbldomainroles (Domainrole INTEGER PRIMARY KEY, Domainrolename TEXT COLLATE NOCASE);
-CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLATE NOCASE, SortOrder INTEGER);
-CREATE TABLE tsysChassisTypes (ChassisType INTEGER PRIMARY KEY, Chassisname TEXT COLLATE NOCASE);
 
 -- Help desk ticket content (issue 15): ticket types, states, priorities, sources, custom fields,
 -- templates and their categories. Start-up caches the first eight.
@@ -247,3 +208,439 @@ CREATE TABLE htbltemplatecategories (categoryid INTEGER PRIMARY KEY AUTOINCREMEN
 INSERT INTO htbltemplatecategories (name) VALUES ('General');
 CREATE TABLE htbltemplates (templateid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
   text TEXT COLLATE NOCASE, categoryid INTEGER);
+-- What their additions and deletions look up, link or move. Tables of other areas only when
+-- missing, with the columns these jobs use.
+CREATE TABLE htbltickettypeteams (tickettypeid INTEGER, teamid INTEGER);
+INSERT INTO htbltickettypeteams (tickettypeid, teamid) VALUES (1, 1);
+CREATE TABLE htblcustomfieldvaluelinks (linkid INTEGER PRIMARY KEY AUTOINCREMENT, fieldid INTEGER,
+  fieldvalueid INTEGER, sortorder INTEGER, parentfieldid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketcustomfield (ticketid INTEGER, fieldid INTEGER, value TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblsla (slaid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblslatickettypes (slaid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblslapriorities (slaid INTEGER, priority INTEGER);
+CREATE TABLE IF NOT EXISTS htblslasource (slaid INTEGER, sourceid INTEGER);
+CREATE TABLE IF NOT EXISTS htblcustomticketfilteritems (filterid INTEGER, type INTEGER, itemid INTEGER);
+CREATE TABLE IF NOT EXISTS htblassignexclusions (agentid INTEGER, typeid INTEGER, type INTEGER);
+
+-- Help desk e-mail (issue 13): mailboxes and their aliases, e-mail settings and filters, e-mail
+-- templates with their attachments, dispatching rules, automatic closing rules.
+ALTER TABLE htblsetup ADD COLUMN firstrun BIT DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN emailtickets BIT DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN disablenoteemails BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN rejectunknownid INTEGER DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN addnewclient INTEGER DEFAULT 1;
+ALTER TABLE htblemailsetup ADD COLUMN timeout INTEGER DEFAULT 30;
+ALTER TABLE htblemailsetup ADD COLUMN emailprefix TEXT COLLATE NOCASE DEFAULT 'HD';
+ALTER TABLE htblemailsetup ADD COLUMN accepteddomains TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN cannotaddclient BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN cannotaddclienttext TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN footer TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN mailserver BIT DEFAULT 0;
+CREATE TABLE htblemailaccounts (accountid INTEGER PRIMARY KEY AUTOINCREMENT, address TEXT COLLATE NOCASE,
+  displayname TEXT COLLATE NOCASE, "default" BIT DEFAULT 0, noincoming BIT DEFAULT 0, nooutgoing BIT DEFAULT 0,
+  incomingmailserver TEXT COLLATE NOCASE, serverport INTEGER, protocol INTEGER, sslincoming INTEGER,
+  authenticationincoming BIT, usernameincoming TEXT COLLATE NOCASE, passwordincoming TEXT COLLATE NOCASE,
+  PasswordKeyHash INTEGER, inboxfolders TEXT COLLATE NOCASE, archivefolder TEXT COLLATE NOCASE,
+  trashfolder TEXT COLLATE NOCASE, SMTPserver TEXT COLLATE NOCASE, SMTPport INTEGER, protocoloutgoing INTEGER,
+  ssloutgoing INTEGER, authenticationoutgoing BIT, usernameoutgoing TEXT COLLATE NOCASE,
+  passwordoutgoing TEXT COLLATE NOCASE, lasttried DATETIME, lastchanged DATETIME, errorincoming INTEGER DEFAULT 0,
+  erroroutgoing INTEGER DEFAULT 0);
+CREATE TABLE htblemailaccountaliases (accountid INTEGER, displayname TEXT COLLATE NOCASE, email TEXT COLLATE NOCASE);
+CREATE TABLE htblemailfilters (filterid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, filter TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplates (templateid INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE, subject TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, outgoing BIT DEFAULT 1, replytype INTEGER, addnotehistory BIT DEFAULT 0, enabled BIT DEFAULT 1);
+CREATE TABLE IF NOT EXISTS htblemailtemplatestickettypes (templateid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatesticketstates (templateid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblemailtemplatespriorities (templateid INTEGER, priority INTEGER);
+CREATE TABLE htblfiles (fileid INTEGER PRIMARY KEY AUTOINCREMENT, uid TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplatesattachements (templateid INTEGER, fileid INTEGER, filename TEXT COLLATE NOCASE,
+  contentid TEXT COLLATE NOCASE);
+-- Issue 15's block may already hold htblspecialrules with its name only.
+DROP TABLE IF EXISTS htblspecialrules;
+CREATE TABLE htblspecialrules (ruleid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  description TEXT COLLATE NOCASE, sortorder INTEGER, stopdispatching BIT DEFAULT 0, enabled BIT DEFAULT 1);
+CREATE TABLE htblspecialrulesconditions (ruleid INTEGER, type INTEGER, condition INTEGER, text TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblspecialrulesactions (actionid INTEGER PRIMARY KEY AUTOINCREMENT, ruleid INTEGER,
+  type INTEGER, typeid INTEGER);
+CREATE TABLE htblspecialrulestasks (ruletaskid INTEGER PRIMARY KEY AUTOINCREMENT, ruleid INTEGER, typeid INTEGER,
+  minutesdelay INTEGER, minutesrequired INTEGER, title TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE,
+  allday BIT, showtoteam BIT);
+CREATE TABLE htblspecialrulestaskagents (ruletaskid INTEGER, agentid INTEGER, editallowed BIT);
+CREATE TABLE htblspecialrulestaskteams (ruletaskid INTEGER, teamid INTEGER, editallowed BIT);
+CREATE TABLE htblautomaticclose (autocloseid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  time1 INTEGER, time2 INTEGER, time3 INTEGER, day1 BIT, day2 BIT, day3 BIT, mail1 BIT, mail2 BIT,
+  message1 TEXT COLLATE NOCASE, message2 TEXT COLLATE NOCASE, lastedited DATETIME);
+CREATE TABLE IF NOT EXISTS htblautomaticclosetickettypes (autocloseid INTEGER, tickettypeid INTEGER);
+CREATE TABLE IF NOT EXISTS htblautomaticcloseticketstates (autocloseid INTEGER, ticketstateid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMENT, tickettypeid INTEGER,
+  ticketstateid INTEGER, priority INTEGER, sourceid INTEGER, autoclose INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS htblnotes (noteid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, date DATETIME);
+
+-- Help desk configuration (issue 16): languages, main page news and reports.
+CREATE TABLE htbllanguages (languageid INTEGER PRIMARY KEY, code TEXT COLLATE NOCASE, name TEXT COLLATE NOCASE,
+  enabled BIT DEFAULT 0, isdefault BIT DEFAULT 0);
+INSERT INTO htbllanguages VALUES (1, 'en', 'English', 1, 1), (2, 'nl', 'Nederlands', 0, 0),
+  (3, 'de', 'Deutsch', 0, 0), (4, 'fr', 'Français', 0, 0), (5, 'es', 'Español', 0, 0);
+CREATE TABLE htblnews (newsid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, description TEXT COLLATE NOCASE,
+  text TEXT COLLATE NOCASE, enabled BIT DEFAULT 1, sort INTEGER);
+CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
+  query TEXT COLLATE NOCASE);
+
+-- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
+CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
+  oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
+  displayname TEXT COLLATE NOCASE);
+
+-- Help desk tickets (issue 17): tickets with their notes, history, subscribers, teams and users,
+-- the help desk shortcuts and the first-run flag. A deleted ticket takes its rows along.
+ALTER TABLE tsysconfig ADD COLUMN Firstrun BIT DEFAULT 0;
+-- htblticket and htblnotes come from issue 13's block (created if not there yet).
+ALTER TABLE htblticket ADD COLUMN subject TEXT COLLATE NOCASE;
+ALTER TABLE htblticket ADD COLUMN fromuserid INTEGER;
+ALTER TABLE htblticket ADD COLUMN agentid INTEGER;
+ALTER TABLE htblticket ADD COLUMN date DATETIME;
+ALTER TABLE htblticket ADD COLUMN userid_lastnote INTEGER;
+ALTER TABLE htblnotes ADD COLUMN userid INTEGER;
+ALTER TABLE htblnotes ADD COLUMN note TEXT COLLATE NOCASE;
+ALTER TABLE htblnotes ADD COLUMN timeworked INTEGER;
+ALTER TABLE htblnotes ADD COLUMN timeworkeduserid INTEGER;
+ALTER TABLE htblnotes ADD COLUMN timeworkeddate DATETIME;
+CREATE TABLE IF NOT EXISTS htblhistory (histid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, typeid INTEGER,
+  date DATETIME, agentid INTEGER, agentid2 INTEGER, userid INTEGER, userid2 INTEGER, userid3 INTEGER,
+  noteid INTEGER, status INTEGER, type INTEGER, action TEXT COLLATE NOCASE, tickettypeid INTEGER,
+  priority INTEGER, luceneadded BIT DEFAULT 0);
+CREATE TABLE htblticketsubscribers (subscriberid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER,
+  agentid INTEGER, type INTEGER);
+CREATE TABLE htblticketuserrelation (ticketid INTEGER, userid INTEGER);
+CREATE TABLE IF NOT EXISTS htblticketteam (ticketid INTEGER, teamid INTEGER);
+CREATE TABLE htblshortcuts (keyid INTEGER PRIMARY KEY AUTOINCREMENT, code INTEGER, key TEXT COLLATE NOCASE,
+  effect TEXT COLLATE NOCASE);
+CREATE TRIGGER htblticket_delete AFTER DELETE ON htblticket BEGIN
+  DELETE FROM htblnotes WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblhistory WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketsubscribers WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketuserrelation WHERE ticketid = OLD.ticketid;
+  DELETE FROM htblticketteam WHERE ticketid = OLD.ticketid;
+END;
+
+-- Help desk users, teams and web users (issue 14): team names and colours, user roles and their
+-- members, and the columns the users' and agents' jobs read and write.
+ALTER TABLE htblteams ADD COLUMN teamname TEXT COLLATE NOCASE;
+ALTER TABLE htblteams ADD COLUMN color TEXT COLLATE NOCASE;
+UPDATE htblteams SET teamname = team;
+ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
+UPDATE tsysRoles SET name = Rolename;
+CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
+
+-- Scanning configuration (issue 18): the scanning servers' settings (database server page), the update
+-- check, the scanning methods page's filters and domain controllers, and the scanning targets of every
+-- kind with their weekly schedules (Day1 is Monday; the times keep only their time of day).
+ALTER TABLE tsysconfig ADD COLUMN UpdateCheck BIT DEFAULT 1;
+ALTER TABLE tsysconfig ADD COLUMN UseFileEncryption BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN DELHIST BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN REFRADCOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN REFRADUSERS BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN RMADUSER BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN RMDIUSER BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN MAKEACTIVE BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN DELCOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN NACOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN RMADCOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN NAADCOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN RMDICOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN NADICOMP BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN EVwarning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN EVinfo BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN EVsuccess BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN EVfailure BIT DEFAULT 1;
+ALTER TABLE tsysASServers ADD COLUMN enableProxy BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN enableProxyAuth BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN enableWarrantyScanning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN renamedComputerDetection BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN DoFallbackScanning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN DELHISTDAYS INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN DELEVENTDAYS INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN DELSYSLOGDAYS INTEGER DEFAULT 30;
+ALTER TABLE tsysASServers ADD COLUMN DELLOGONINFO INTEGER DEFAULT 240;
+ALTER TABLE tsysASServers ADD COLUMN DELDEPLOYMENTLOGDAYS INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN DELCOMPDAYS INTEGER DEFAULT 180;
+ALTER TABLE tsysASServers ADD COLUMN NACOMPDAYS INTEGER DEFAULT 180;
+ALTER TABLE tsysASServers ADD COLUMN DELUptimeDays INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN delconfigurationlogdays INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN delloginlogdays INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN delPerformanceCounterDays INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN ScanHistoryDays INTEGER DEFAULT -1;
+ALTER TABLE tsysASServers ADD COLUMN Listenport INTEGER DEFAULT 9524;
+ALTER TABLE tsysASServers ADD COLUMN ConcurrentThreads INTEGER DEFAULT 8;
+ALTER TABLE tsysASServers ADD COLUMN IPscanThreads INTEGER DEFAULT 8;
+ALTER TABLE tsysASServers ADD COLUMN MaxDeploymentThreads INTEGER DEFAULT 10;
+ALTER TABLE tsysASServers ADD COLUMN ProxyTimeout INTEGER DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN proxyPort INTEGER DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN proxyName TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN proxyLogin TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN proxyPassword TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN proxyDomain TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysASServers ADD COLUMN ProxyPasswordKeyHash INTEGER;
+CREATE TABLE tsysASOU (OU TEXT COLLATE NOCASE, Servername TEXT COLLATE NOCASE);
+CREATE TABLE tsysASSites (Servername TEXT COLLATE NOCASE, Sitename TEXT COLLATE NOCASE, NetbiosName TEXT COLLATE NOCASE);
+CREATE TABLE tsysDomainControllers (DomainControllerID INTEGER PRIMARY KEY AUTOINCREMENT,
+  DomainControllerDns TEXT COLLATE NOCASE, DomainNetbios TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
+CREATE TABLE tsysASDomains (Servername TEXT COLLATE NOCASE, Domainname TEXT COLLATE NOCASE,
+  Netbiosname TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysASWorkgroups (Servername TEXT COLLATE NOCASE, Workgroup TEXT COLLATE NOCASE,
+  Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysIPScanRanges (IprangeID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Ipstart TEXT COLLATE NOCASE, Ipend TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, PingTimeout INTEGER,
+  IPIgnoreWindows BIT DEFAULT 0, IPIgnoreKnownWindows BIT DEFAULT 0, DontPing BIT DEFAULT 0, NoSSH BIT DEFAULT 0,
+  SSHport INTEGER, SIPport INTEGER, SavePingedIP BIT DEFAULT 0, Description TEXT COLLATE NOCASE,
+  Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT, Day5 BIT, Day6 BIT, Day7 BIT, Day1time DATETIME, Day2time DATETIME,
+  Day3time DATETIME, Day4time DATETIME, Day5time DATETIME, Day6time DATETIME, Day7time DATETIME,
+  Recurring BIT DEFAULT 0, Minutes BIT DEFAULT 0, Waittime INTEGER DEFAULT 0, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysAssetGroupScan (AssetGroupScanID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  AssetGroupID INTEGER, AssetType INTEGER, Report TEXT COLLATE NOCASE, Type INTEGER, Enabled BIT DEFAULT 1,
+  DNS BIT DEFAULT 0, Description TEXT COLLATE NOCASE,
+  Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT, Day5 BIT, Day6 BIT, Day7 BIT, Day1time DATETIME, Day2time DATETIME,
+  Day3time DATETIME, Day4time DATETIME, Day5time DATETIME, Day6time DATETIME, Day7time DATETIME,
+  Recurring BIT DEFAULT 0, Minutes BIT DEFAULT 0, Waittime INTEGER DEFAULT 0, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysAdsischedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Scantarget TEXT COLLATE NOCASE, Scantype INTEGER, Netbiosdomain TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1,
+  Description TEXT COLLATE NOCASE,
+  Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT, Day5 BIT, Day6 BIT, Day7 BIT, Day1time DATETIME, Day2time DATETIME,
+  Day3time DATETIME, Day4time DATETIME, Day5time DATETIME, Day6time DATETIME, Day7time DATETIME, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysUserSchedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Scantarget TEXT COLLATE NOCASE, Netbiosdomain TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, Description TEXT COLLATE NOCASE,
+  Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT, Day5 BIT, Day6 BIT, Day7 BIT, Day1time DATETIME, Day2time DATETIME,
+  Day3time DATETIME, Day4time DATETIME, Day5time DATETIME, Day6time DATETIME, Day7time DATETIME, ScanNow BIT DEFAULT 0);
+CREATE TABLE tsysLogSchedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Scantype INTEGER, Scantarget TEXT COLLATE NOCASE, Netbiosdomain TEXT COLLATE NOCASE, EveryXvalue INTEGER,
+  EveryX INTEGER, Enabled BIT DEFAULT 1, Description TEXT COLLATE NOCASE, ScanNow BIT DEFAULT 0);
+ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon16 TEXT COLLATE NOCASE;
+CREATE TABLE tsysIPExclude (Servername TEXT COLLATE NOCASE, IPaddress TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
+CREATE TABLE TsysDonotscan (AssetName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
+CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
+CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
+CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
+
+-- Product keys, relation types, asset types and SNMP mapping, asset page options (issue 21).
+CREATE TABLE TsysSerials (Product TEXT COLLATE NOCASE PRIMARY KEY, Regkey TEXT COLLATE NOCASE,
+  Value TEXT COLLATE NOCASE, SerialID INTEGER, Enabled BIT DEFAULT 1, Variations BIT DEFAULT 0);
+CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE,
+  ReverseName TEXT COLLATE NOCASE, Standard INTEGER DEFAULT 0, RelationTypeIcon10 TEXT COLLATE NOCASE,
+  RelationTypeIcon16 TEXT COLLATE NOCASE);
+INSERT INTO tsysAssetRelationTypes VALUES (1, 'Connected to', 'Connected to', 1, 'connected10.png', 'connected16.png');
+CREATE TABLE tblAssetRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
+CREATE TABLE tblAssetUserRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
+CREATE TABLE IF NOT EXISTS tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypeIcon10 TEXT COLLATE NOCASE);
+ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon48 TEXT COLLATE NOCASE;
+INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
+  VALUES (-1, 'Windows', 'windows10.png', 'windows16.png', 'windows48.png');
+CREATE TABLE tsysOIDlookup (LookupID INTEGER PRIMARY KEY AUTOINCREMENT, OID TEXT COLLATE NOCASE UNIQUE,
+  Itemtype INTEGER, Model TEXT COLLATE NOCASE);
+ALTER TABLE tsysconfig ADD COLUMN Config TEXT COLLATE NOCASE DEFAULT 'LSW';
+ALTER TABLE tsysconfig ADD COLUMN Actionpath TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE tsysconfig ADD COLUMN wolport INTEGER DEFAULT 9;
+ALTER TABLE tsysconfig ADD COLUMN Qrcodehostname TEXT COLLATE NOCASE DEFAULT '';
+CREATE TABLE tsysactions (ActionID INTEGER PRIMARY KEY AUTOINCREMENT, Icon TEXT COLLATE NOCASE,
+  Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE, sortorder INTEGER,
+  enabled BIT DEFAULT 1, confirmation BIT DEFAULT 0, Advanced BIT, ishyperlink BIT DEFAULT 0);
+CREATE TABLE tsysassetlinks (Vendor TEXT COLLATE NOCASE PRIMARY KEY, Assetlink TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblState (State INTEGER PRIMARY KEY, Statename TEXT COLLATE NOCASE);
+INSERT OR IGNORE INTO tblState VALUES (1, 'Active');
+CREATE TABLE IF NOT EXISTS tsysCustomNames (CustomName TEXT COLLATE NOCASE PRIMARY KEY, DisplayName TEXT COLLATE NOCASE,
+  Type INTEGER DEFAULT 1, "Values" TEXT COLLATE NOCASE, Info TEXT COLLATE NOCASE);
+INSERT OR IGNORE INTO tsysCustomNames (CustomName, DisplayName)
+  WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 20) SELECT 'Custom' || i, 'Custom' || i FROM n;
+CREATE TABLE IF NOT EXISTS tblAssetGroups (AssetGroupID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroup TEXT COLLATE NOCASE);
+ALTER TABLE tblAssetGroups ADD COLUMN Builtin BIT DEFAULT 0;
+ALTER TABLE tblAssetGroups ADD COLUMN Dynamic BIT DEFAULT 0;
+CREATE UNIQUE INDEX tblAssetGroups_AssetGroup ON tblAssetGroups (AssetGroup);
+INSERT OR IGNORE INTO tblAssetGroups (AssetGroupID, AssetGroup, Builtin, Dynamic) VALUES (1, 'Servers', 1, 0);
+CREATE TABLE tblAssetGroupLink (AssetID INTEGER, AssetGroupID INTEGER);
+CREATE TABLE tsysAssetGroupFilter (FilterID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroupID INTEGER,
+  Compare INTEGER, Operator INTEGER, CompareValue TEXT COLLATE NOCASE, VersionCompareValue TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP BIGINT,
+  EndIP BIGINT, IPLocation TEXT COLLATE NOCASE, Realstart TEXT COLLATE NOCASE, Realend TEXT COLLATE NOCASE,
+  PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
+  ShareKeyHash INTEGER);
+ALTER TABLE tblAssets ADD COLUMN IPNumeric BIGINT;
+ALTER TABLE tblAssets ADD COLUMN LocationID INTEGER;
+CREATE TABLE tbldomainroles (Domainrole INTEGER PRIMARY KEY, Domainrolename TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLATE NOCASE, SortOrder INTEGER);
+CREATE TABLE tsysChassisTypes (ChassisType INTEGER PRIMARY KEY, Chassisname TEXT COLLATE NOCASE);
+
+-- Assets (issue 22): the asset list and search, the asset page and its menu, editing, comments,
+-- documents, relations, groups, locations, maps, rescans, Wake-on-LAN, QR codes, mass edit, delete;
+-- the scanned VMware, Citrix, Exchange, Intune, PowerShell, AWS and Azure data the asset page reads.
+ALTER TABLE tblAssets ADD COLUMN ManualMAC BIT DEFAULT 0;
+ALTER TABLE tblAssets ADD COLUMN OScode TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN FQDN TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Description TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Uptime INTEGER;
+ALTER TABLE tblAssets ADD COLUMN SP INTEGER;
+ALTER TABLE tblAssets ADD COLUMN Memory INTEGER;
+ALTER TABLE tblAssets ADD COLUMN Processor TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN NrProcessors INTEGER;
+ALTER TABLE tblAssets ADD COLUMN Domain TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Firstseen DATETIME;
+ALTER TABLE tblAssets ADD COLUMN LastDalteLor DATETIME;
+ALTER TABLE tblAssets ADD COLUMN Userdomain TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Username TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN BuildNumber TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Scanserver TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Mac TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN LastSaved DATETIME;
+ALTER TABLE tblAssets ADD COLUMN HostTypeId INTEGER;
+ALTER TABLE tblAssets ADD COLUMN AssetNameLock BIT DEFAULT 0;
+ALTER TABLE tblAssets ADD COLUMN AssetTypeLock BIT DEFAULT 0;
+ALTER TABLE tblAssets ADD COLUMN Descriptionlock BIT DEFAULT 0;
+ALTER TABLE tblAssets ADD COLUMN Version TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN LastLsFallBack DATETIME;
+ALTER TABLE tblAssetCustom ADD COLUMN CustID INTEGER;
+ALTER TABLE tblAssetCustom ADD COLUMN LockSystemSKU BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN SystemSKU TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN PurchaseDate DATETIME;
+ALTER TABLE tblAssetCustom ADD COLUMN Warrantydate DATETIME;
+ALTER TABLE tblAssetCustom ADD COLUMN LastPatched DATETIME;
+ALTER TABLE tblAssetCustom ADD COLUMN LastFullbackup DATETIME;
+ALTER TABLE tblAssetCustom ADD COLUMN LastFullimage DATETIME;
+ALTER TABLE tblAssetCustom ADD COLUMN OrderNumber TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Comments TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Location TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN LocationLock BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN Building TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Department TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Branchoffice TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN BarCode TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Manufacturer TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN ManufacturerLock BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN Contact TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN ContactLock BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN Model TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN ModelLock BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN HTTPTitle TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN HttpServer TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN HttpsServer TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN SnmpOID TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN SMTPheader TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN FTPheader TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Serialnumber TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN SerialnumberLock BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN Printedpages INTEGER;
+ALTER TABLE tblAssetCustom ADD COLUMN Printerstatus TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom1 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom2 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom3 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom4 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom5 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom6 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom7 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom8 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom9 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom10 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom11 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom12 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom13 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom14 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom15 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom16 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom17 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom18 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom19 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN Custom20 TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN DNSName TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN PurchaseDateLock BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN WarrantyDateLock BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN SSHServer TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN HardwareVersion TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN SoftwareVersion TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN FirmwareVersion TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN DeviceVersion TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetCustom ADD COLUMN PreventCleanup BIT DEFAULT 0;
+ALTER TABLE tblAssetCustom ADD COLUMN PrintedColorPages INTEGER;
+ALTER TABLE tblAssetCustom ADD COLUMN PrintedMonoPages INTEGER;
+ALTER TABLE tsysconfig ADD COLUMN MassEditInfo BIT DEFAULT 1;
+ALTER TABLE tblAssetRelations ADD COLUMN ParentAssetID INTEGER;
+ALTER TABLE tblAssetRelations ADD COLUMN ChildAssetID INTEGER;
+ALTER TABLE tblAssetRelations ADD COLUMN Comments TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetRelations ADD COLUMN StartDate DATETIME;
+ALTER TABLE tblAssetRelations ADD COLUMN EndDate DATETIME;
+ALTER TABLE tblAssetRelations ADD COLUMN posX INTEGER;
+ALTER TABLE tblAssetRelations ADD COLUMN posY INTEGER;
+ALTER TABLE tblAssetRelations ADD COLUMN Lastchanged DATETIME;
+ALTER TABLE tblAssetUserRelations ADD COLUMN Username TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetUserRelations ADD COLUMN Userdomain TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetUserRelations ADD COLUMN AssetID INTEGER;
+ALTER TABLE tblAssetUserRelations ADD COLUMN Comments TEXT COLLATE NOCASE;
+ALTER TABLE tblAssetUserRelations ADD COLUMN StartDate DATETIME;
+ALTER TABLE tblAssetUserRelations ADD COLUMN EndDate DATETIME;
+ALTER TABLE tsysPackageLogs ADD COLUMN PackageID INTEGER;
+ALTER TABLE tsysPackageLogs ADD COLUMN AssetID INTEGER;
+ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
+INSERT OR IGNORE INTO tsysAssetRelationTypes VALUES (14, 'Location', 'Location of', 1, 'location10.png', 'location16.png');
+INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
+  VALUES (0, 'Unknown', 'unknown10.png', 'unknown16.png', 'unknown48.png'), (66, 'Location', 'location10.png', 'location16.png', 'location48.png');
+INSERT OR IGNORE INTO tsysIPLocations (LocationID, StartIP, EndIP, IPLocation) VALUES (1, 0, 0, 'Default location');
+CREATE TABLE tblAssetComments (CommentID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, Comment TEXT COLLATE NOCASE,
+  AddedBy TEXT COLLATE NOCASE, Added DATETIME DEFAULT (datetime('now','localtime')));
+CREATE TABLE tblAssetDocs (DocID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, Docname TEXT COLLATE NOCASE,
+  Docguid TEXT COLLATE NOCASE, AddedBy TEXT COLLATE NOCASE, Added DATETIME DEFAULT (datetime('now','localtime')));
+CREATE TABLE tsysscanqueue (QueueID INTEGER PRIMARY KEY AUTOINCREMENT, Scantarget TEXT COLLATE NOCASE, Type INTEGER,
+  Servername TEXT COLLATE NOCASE, Queued DATETIME DEFAULT (datetime('now','localtime')));
+CREATE TABLE tsysWarrantyQueue (AssetID INTEGER);
+CREATE TABLE tblAssetMergeLinks (OldAssetID INTEGER, NewAssetID INTEGER);
+CREATE TABLE tblAssetMacAddress (MacID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, Mac TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblDalteLorAsset (DalteLorAssetID TEXT COLLATE NOCASE PRIMARY KEY, AssetID INTEGER, HostType INTEGER,
+  Status INTEGER, LastChanged DATETIME);
+CREATE TABLE tblADComputers (AssetID INTEGER, OU TEXT COLLATE NOCASE);
+CREATE TABLE tblLinuxSystem (AssetID INTEGER, OSRelease TEXT COLLATE NOCASE);
+CREATE TABLE tblMacOSInfo (AssetID INTEGER, SystemVersion TEXT COLLATE NOCASE);
+CREATE TABLE tblOperatingsystem (AssetID INTEGER, Caption TEXT COLLATE NOCASE);
+CREATE TABLE tblComputersystem (AssetID INTEGER, SystemType TEXT COLLATE NOCASE);
+CREATE TABLE tsysvendorlogos (Vendor TEXT COLLATE NOCASE, logo TEXT COLLATE NOCASE);
+CREATE TABLE tsysHostType (HostTypeId INTEGER PRIMARY KEY, HostTypeIcon TEXT COLLATE NOCASE);
+CREATE TABLE tblCPlogoninfo (AssetID INTEGER, Username TEXT COLLATE NOCASE, Domain TEXT COLLATE NOCASE, logontime DATETIME);
+CREATE TABLE tblSNMPAssetMac (AssetID INTEGER, AssetMacAddress TEXT COLLATE NOCASE, IfIndex INTEGER, LastSeen DATETIME, online BIT DEFAULT 1);
+CREATE TABLE tblOIDKeys (AssetID INTEGER, OID TEXT COLLATE NOCASE, Value TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysDonotscan (AssetName TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysIPExclude (StartIP TEXT COLLATE NOCASE, EndIP TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysDomainExclude (DomainName TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE);
+CREATE TABLE tblVmwareVcenters (VcenterID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER);
+CREATE TABLE tblVmwareDatacenters (DatacenterID INTEGER PRIMARY KEY AUTOINCREMENT, VcenterID INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblVmwareHostCluster (HostClusterID INTEGER PRIMARY KEY AUTOINCREMENT, DatacenterID INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblVmwareDatastoreCluster (DatastoreClusterID INTEGER PRIMARY KEY AUTOINCREMENT, DatacenterID INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblVmwareDatastoreClusterRule (DatastoreClusterID INTEGER);
+CREATE TABLE tblVmwareDatastoreClusterVmOverride (DatastoreClusterID INTEGER);
+CREATE TABLE tblVmwareInfo (VmwareID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, HostName TEXT COLLATE NOCASE,
+  ManagementServerIp TEXT COLLATE NOCASE, DatacenterID INTEGER, HostClusterID INTEGER, DatastoreClusterID INTEGER);
+CREATE TABLE tblVmwareNetwork (VmwareID INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblVmwareDatastore (DatastoreID INTEGER PRIMARY KEY AUTOINCREMENT, DatacenterID INTEGER, DatastoreClusterID INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblVmwareHostDatastore (VmwareID INTEGER, DatastoreID INTEGER);
+CREATE TABLE tblVmwareDisk (DatastoreID INTEGER);
+CREATE TABLE tblVmwareProductInfo (VmwareID INTEGER, VcenterID INTEGER);
+CREATE TABLE tblVmwareGuest (GuestID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, HostID INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblVmwareGuestNetwork (GuestID INTEGER);
+CREATE TABLE tblVmwareSnapshot (GuestID INTEGER);
+CREATE TABLE tblCitrixPool (PoolId INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER, Name TEXT COLLATE NOCASE, MasterHostId INTEGER,
+  DefaultStorageId INTEGER, CrashDumpStorageId INTEGER, SuspendImageStorageId INTEGER);
+CREATE TABLE tblCitrixHost (HostId INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER, PoolId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblCitrixGuest (GuestId INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER, HostId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblCitrixNetwork (NetworkId INTEGER PRIMARY KEY AUTOINCREMENT, PoolId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblCitrixPhysicalInterface (PhysicalInterfaceId INTEGER PRIMARY KEY AUTOINCREMENT, HostId INTEGER);
+CREATE TABLE tblCitrixVirtualInterface (VirtualInterfaceId INTEGER PRIMARY KEY AUTOINCREMENT, GuestId INTEGER);
+CREATE TABLE tblCitrixStorage (StorageId INTEGER PRIMARY KEY AUTOINCREMENT, PoolId INTEGER);
+CREATE TABLE tblCitrixPhysicalBlockDevice (PhysicalBlockDeviceId INTEGER PRIMARY KEY AUTOINCREMENT, HostId INTEGER, StorageId INTEGER);
+CREATE TABLE tblCitrixVirtualDiskImage (VirtualDiskImageId INTEGER PRIMARY KEY AUTOINCREMENT, StorageId INTEGER);
+CREATE TABLE tblCitrixVirtualBlockDevice (VirtualBlockDeviceId INTEGER PRIMARY KEY AUTOINCREMENT, GuestId INTEGER);
+CREATE TABLE tblCitrixAppliance (ApplianceId INTEGER PRIMARY KEY AUTOINCREMENT, PoolId INTEGER);
+CREATE TABLE tsysCitrixHostExtraInfoTypes (InfoTypeId INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE, ExtraInfoTypeIcon16 TEXT COLLATE NOCASE);
+CREATE TABLE tsysCitrixGuestExtraInfoTypes (InfoTypeId INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE, ExtraInfoTypeIcon16 TEXT COLLATE NOCASE);
+CREATE TABLE tblIntuneDevice (Id INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER, IntuneContainerId INTEGER,
+  AdministrativeUnitId INTEGER, DeviceCategoryId INTEGER);
+CREATE TABLE tblIntuneAdministrativeUnit (Id INTEGER PRIMARY KEY AUTOINCREMENT);
+CREATE TABLE tblIntuneDeviceCategory (Id INTEGER PRIMARY KEY AUTOINCREMENT);
+CREATE TABLE tblAzureResourceGroup (Id INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER, Name TEXT COLLATE NOCASE, SubscriptionId TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureVirtualMachine (Id INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER, AzureResourceGroupId INTEGER);
+CREATE TABLE tblAzureNetworkInterface (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureVirtualMachineId INTEGER, PublicIpAddress TEXT COLLATE NOCASE);
+CREATE TABLE tblAWSContainer (AwsContainerId INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER);
+CREATE TABLE tblAWSInstance (AwsInstanceId INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER, AwsContainerId INTEGER);

@@ -31,8 +31,7 @@ namespace GARTATRO.WS
                 Thread.Sleep(RefreshInterval);
                 try
                 {
-                    application["hdlook"] = DB.ExecuteDataset("SELECT * FROM htbllook");
-                    application["hdsetup"] = DB.ExecuteDataset("SELECT * FROM htblsetup");
+                    ReloadSettings(application);
                 }
                 catch (Exception ex)
                 {
@@ -52,13 +51,31 @@ namespace GARTATRO.WS
                 Thread.Sleep(RefreshInterval);
                 try
                 {
-                    CacheController.FillCache(new List<CacheItem> { CacheItem.Client, CacheItem.Agent, CacheItem.Team, CacheItem.KBCategory }, lockRequest: true);
+                    CacheController.FillCache(RefreshedCaches, lockRequest: true);
                 }
                 catch (Exception ex)
                 {
                     ErrorLogging.LogToFile(ex, "RefreshCacheData");
                 }
             }
+        }
+
+        private static readonly List<CacheItem> RefreshedCaches = new List<CacheItem> { CacheItem.Client, CacheItem.Agent, CacheItem.Team, CacheItem.KBCategory };
+
+        private static void ReloadSettings(HttpApplicationState application)
+        {
+            application["hdlook"] = DB.ExecuteDataset("SELECT * FROM htbllook");
+            application["hdsetup"] = DB.ExecuteDataset("SELECT * FROM htblsetup");
+        }
+
+        /// <summary>
+        /// helpdesk/refreshcache.aspx: what both refresh threads read, read again at once, with the help desk
+        /// shortcuts that the masters hand to the page.
+        /// </summary>
+        public static void RefreshCache()
+        {
+            ReloadSettings(HttpContext.Current.Application);
+            CacheController.FillCache(new List<CacheItem>(RefreshedCaches) { CacheItem.HDShortcut }, lockRequest: true);
         }
 
         public static void SetLoginReturn(string url)
@@ -76,50 +93,5 @@ namespace GARTATRO.WS
                 }
             }
         }
-
-        #region GetUserImageVersion
-
-        /// <summary>
-        /// Versienummer van avatar afbeelding opvragen
-        /// </summary>
-        public static string GetUserImageVersion(string userid, string userdomain, string username)
-        {
-            string strRet = "";
-            try
-            {
-                var context = System.Web.HttpContext.Current;
-                if (context.Application["UserThumbnailVersions"] == null)
-                {                    
-                    context.Application["UserThumbnailVersions"] = new Dictionary<string, int>();
-                }
-                else if (userdomain != "" && username != "")
-                {
-                    var versions = (Dictionary<string, int>)context.Application["UserThumbnailVersions"];
-                    var key = userdomain + "\\" + username;
-
-                    if (versions.ContainsKey(key))
-                    {
-                        strRet = "&imageversion=" + versions[key];
-                    }                    
-                }
-                else
-                {
-                    var versions = (Dictionary<string, int>)context.Application["UserThumbnailVersions"];
-                    if (versions.ContainsKey(userid))
-                    {
-                        strRet = "&imageversion=" + versions[userid];
-                    }                    
-                }
-
-            }
-            catch (Exception e)
-            {
-                ErrorLogging.LogToFile(e);
-            }
-
-            return strRet;
-        }
-
-        #endregion
     }
 }
