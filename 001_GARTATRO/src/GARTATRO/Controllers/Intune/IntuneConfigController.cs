@@ -6,7 +6,7 @@ using GARTATRO.Models.Intune;
 
 namespace GARTATRO.Controllers.Intune
 {
-    /// <summary>The Intune scanning targets of the scanning servers and their schedules, and the scanning containers (tenants) that the scanned Intune devices came from.</summary>
+    /// <summary>The Intune scanning targets of the scanning servers and their schedules.</summary>
     public class IntuneConfigController
     {
         public List<IntuneScanningTarget> GetAllScanningTargets(string servername)
