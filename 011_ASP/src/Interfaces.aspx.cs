@@ -27,7 +27,7 @@ public partial class Asset_Aws_Interfaces : System.Web.UI.Page
 
         Interfaces = c.GetAwsNetworkInterfacesByAwsInstanceId(awsInstanceId);
         // The license is taken from the cache, not loaded here.
-        Licence = (License)CacheController.GetFromCache(CacheItem.LicenseInformation);
+        Licence = (License)CacheController.GetFromCache(CacheItem.License);
 
     }
 }

@@ -27,6 +27,6 @@ public partial class Asset_Aws_SecurityGroups : System.Web.UI.Page
 
         InstanceSecurityGroups = c.GetAwsInstanceSecurityGroupsByAwsInstanceId(awsInstanceId);
         // The markup uses this to choose between the group rows and the feature notice.
-        Licence = (License)CacheController.GetFromCache(CacheItem.LicenseInformation);
+        Licence = (License)CacheController.GetFromCache(CacheItem.License);
     }
 }

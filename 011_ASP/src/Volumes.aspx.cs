@@ -25,6 +25,6 @@ public partial class Asset_Aws_Volumes : System.Web.UI.Page
         var awsInstanceId = c.GetAwsInstanceByAwsAssetId(assetId).AwsInstanceId;
 
         Volumes = c.GetAwsVolumesByAwsInstanceId(awsInstanceId);
-        Licence = (License)CacheController.GetFromCache(CacheItem.LicenseInformation);
+        Licence = (License)CacheController.GetFromCache(CacheItem.License);
     }
 }

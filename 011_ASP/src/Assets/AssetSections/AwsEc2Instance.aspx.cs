@@ -28,7 +28,7 @@ namespace Assets.AssetSections
             AwsInstance = c.GetAwsInstanceAndExtrasByAwsAssetId(assetId, true, true, true, true, true, true, true, true, true);
 
             // Cached license information, cast to License.
-            Licence = (License)CacheController.GetFromCache(CacheItem.LicenseInformation);
+            Licence = (License)CacheController.GetFromCache(CacheItem.License);
 
         }
     }

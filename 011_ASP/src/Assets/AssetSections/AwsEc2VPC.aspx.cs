@@ -28,7 +28,7 @@ namespace Assets.AssetSections
                 true, true, true, true, true);
 
             // Named License, unlike the Licence field on the other pages.
-            License = (License)CacheController.GetFromCache(CacheItem.LicenseInformation);
+            License = (License)CacheController.GetFromCache(CacheItem.License);
         }
     }
 }

@@ -1,10 +1,11 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="Volumes.aspx.cs" Inherits="Asset_Aws_Volumes" Title="" %>
-<%@ MasterType VirtualPath="~/asset.master" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Asset_Aws_Volumes" Title="" %>
+<%@ Import Namespace="GARTATRO.Enums" %>
+<%@ Import Namespace="GARTATRO.Models.AWS" %>
 
     <table width="100%" border="0" cellpadding="0" cellspacing="0">
             <tr>
                 <td width="50%" valign="middle" class="compmenu" style="border-bottom: 1px solid #CCCCCC; border-top: 1px solid #CCCCCC; white-space: nowrap;">
-                    <img src="<%= LS.General.PathPrefix() %>images/diskpartition.png" alt="" width="16" height="16" hspace="1" align="absbottom" /><strong>Volumes</strong> 
+                    <img src="<%= GARTATRO.General.PathPrefix() %>images/diskpartition.png" alt="" width="16" height="16" hspace="1" align="absbottom" /><strong>Volumes</strong> 
 
                 </td>
             </tr>
@@ -29,7 +30,7 @@
                             <table width="100%" border="0" cellpadding="2" cellspacing="0">
                                 <tr>
                                     <td>
-                                        <% Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)Feature.Pluton);  %>
+                                        <% Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)Feature.Pluton);  %>
                                     </td>
                                 </tr>
                             </table>
@@ -38,15 +39,15 @@
                             else
                             { %>
                             <% 
-                            foreach (LS.Models.AWS.AwsVolume a in Volumes) { %>
+                            foreach (GARTATRO.Models.AWS.AwsVolume a in Volumes) { %>
                             <tr>
                                 <td width="20" align="center" class="stippel">
-                                    <img src="<%= LS.General.PathPrefix() %>images/diskpartition.png" alt="" width="16" height="16" /></td>
+                                    <img src="<%= GARTATRO.General.PathPrefix() %>images/diskpartition.png" alt="" width="16" height="16" /></td>
                                 <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(a.VolumeId)%></td>
-                                <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(LS.General.FormatMemory(a.Size.ToString(), false))%></td>
+                                <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(GARTATRO.General.FormatMemory(a.Size.ToString(), false))%></td>
                                 <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(a.VolumeType)%></td>
                                 <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(a.Encrypted ? "yes" : "no")%></td>
-                                <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(a.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss"))%></td>
+                                <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(a.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss"))%></td>
                                 <td class="lef" style="white-space: nowrap">&nbsp;</td>
                             </tr>
                             <% } %>

@@ -1,10 +1,12 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="SecurityGroups.aspx.cs" Inherits="Asset_Aws_SecurityGroups" Title="" %>
-<%@ MasterType VirtualPath="~/asset.master" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Asset_Aws_SecurityGroups" Title="" %>
+<%@ Import Namespace="System.Linq" %>
+<%@ Import Namespace="GARTATRO.Enums" %>
+<%@ Import Namespace="GARTATRO.Models.AWS" %>
 
     <table width="100%" border="0" cellpadding="0" cellspacing="0">
         <tr>
             <td width="50%" valign="middle" class="compmenu" style="border-bottom: 1px solid #CCCCCC; border-top: 1px solid #CCCCCC; white-space: nowrap;">
-                <img src="<%= LS.General.PathPrefix() %>images/awsSecurities.png" alt="" width="16" height="16" hspace="1" align="absbottom" /><strong>Security groups</strong>
+                <img src="<%= GARTATRO.General.PathPrefix() %>images/awsSecurities.png" alt="" width="16" height="16" hspace="1" align="absbottom" /><strong>Security groups</strong>
                 <%
                     var hasPermissions = InstanceSecurityGroups.Select(x => x.AwsSecurityGroups.Select(y => y.AwsSecurityGroupPermissions.Count()).Sum()).Sum() > 0;
                      if (Licence.HasAccessToFeatures())
@@ -13,7 +15,7 @@
                          {
                       %>
                 <a data-expanded="0" class="toggleAllBtn showdetails" style="margin-left: 3px;">
-                    <img src="<%= LS.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" />&nbsp;
+                    <img src="<%= GARTATRO.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" />&nbsp;
                         <span>Show all</span>
                 </a>
                 <%      }
@@ -46,7 +48,7 @@
                 <table width="100%" border="0" cellpadding="2" cellspacing="0">
                     <tr>
                         <td>
-                            <% Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)Feature.Pluton);   %>
+                            <% Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)Feature.Pluton);   %>
                         </td>
                     </tr>
                 </table>
@@ -67,18 +69,18 @@
                         <td class="lef">
                             <% if (sg.AwsSecurityGroupPermissions.Count > 0)
                                 { %>
-                                <img src="<%= LS.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" class="toggleBtn" data-expanded="0" />
+                                <img src="<%= GARTATRO.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" class="toggleBtn" data-expanded="0" />
                             <% } %>
                         </td>   
                         <% } %>
                         <td width="20" align="center" class="stippel">
-                            <img src="<%= LS.General.PathPrefix() %>images/Security.png" alt="" width="16" height="16" />
+                            <img src="<%= GARTATRO.General.PathPrefix() %>images/Security.png" alt="" width="16" height="16" />
                         </td>
                         <td class="lef" style="white-space: nowrap">
-                            <a href="<%= LS.General.PathPrefix() %>Report/report.aspx?det=web50getassetsbyawssecuritygroupid&title=All%20assets%20with%20security%20group <%= System.Web.HttpUtility.HtmlEncode(sg.GroupId) %>&@AWSSecurityGroupId=<%= System.Web.HttpUtility.HtmlEncode(sg.AwsSecurityGroupId) %>"><%= System.Web.HttpUtility.HtmlEncode(sg.GroupId)%></a>
+                            <a href="<%= GARTATRO.General.PathPrefix() %>Report/report.aspx?det=web50getassetsbyawssecuritygroupid&title=All%20assets%20with%20security%20group <%= System.Web.HttpUtility.HtmlEncode(sg.GroupId) %>&@AWSSecurityGroupId=<%= System.Web.HttpUtility.HtmlEncode(sg.AwsSecurityGroupId) %>"><%= System.Web.HttpUtility.HtmlEncode(sg.GroupId)%></a>
                         </td>
                         <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(sg.Name)%></td>
-                        <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(sg.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss"))%></td>
+                        <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(sg.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss"))%></td>
                         <td class="lef" style="white-space: nowrap">&nbsp;</td>
                     </tr>
                     <% if (sg.AwsSecurityGroupPermissions.Count > 0) { %>
@@ -91,7 +93,7 @@
                         <td style="background: white" colspan="5">
                             <table width="100%" border="0" cellpadding="2" cellspacing="0">
                                 <tr class="sml">
-                                    <td class="tblcell"><img src="<%= LS.General.PathPrefix() %>images/awsSecurityGroupPermissions.png" alt="" width="16" height="16" hspace="1" align="absbottom" class="titleIcon" /><strong>Permissions</strong>
+                                    <td class="tblcell"><img src="<%= GARTATRO.General.PathPrefix() %>images/awsSecurityGroupPermissions.png" alt="" width="16" height="16" hspace="1" align="absbottom" class="titleIcon" /><strong>Permissions</strong>
                                         <%
                                             var hasIpRanges = sg.AwsSecurityGroupPermissions.Select(x => x.AwsSecurityGroupPermissionIpRanges.Count()).Sum() > 0;
                                             if (Licence.HasAccessToFeatures())
@@ -100,7 +102,7 @@
                                                 {
                                               %>
                                                     <a data-expanded="0" class="toggleAllBtn showdetails" style="margin-left: 3px;">
-                                                        <img src="<%= LS.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" />&nbsp;
+                                                        <img src="<%= GARTATRO.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" />&nbsp;
                                                         <span>Show all</span>
                                                     </a>
                                                  <% }
@@ -131,7 +133,7 @@
                                <tr>
                                    <td>
                                        <%
-                                        Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)Feature.Pluton);
+                                        Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)Feature.Pluton);
                                        %>
                                    </td>
                                </tr>
@@ -151,15 +153,15 @@
                                                 <td class="lef">
                                                     <% if (perm.AwsSecurityGroupPermissionIpRanges.Count > 0)
                                                         { %>
-                                                        <img src="<%= LS.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" class="toggleBtn" data-expanded="0" />
+                                                        <img src="<%= GARTATRO.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" class="toggleBtn" data-expanded="0" />
                                                     <% } %>
                                                 </td>
                                                 <% } %> 
-                                                <td class="lef"><img src="<%= LS.General.PathPrefix() %>images/shield.png" alt="" width="16" height="16" /></td>
+                                                <td class="lef"><img src="<%= GARTATRO.General.PathPrefix() %>images/shield.png" alt="" width="16" height="16" /></td>
                                                 <td class="lef" style="white-space: nowrap"><%=System.Web.HttpUtility.HtmlEncode(perm.FromPort)%></td>
                                                 <td class="lef" style="white-space: nowrap"><%=System.Web.HttpUtility.HtmlEncode(perm.ToPort)%></td>
                                                 <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(perm.IpProtocol)%></td>
-                                                <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(perm.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss"))%></td>
+                                                <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(perm.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss"))%></td>
                                                 <td></td>
                                             </tr>
                                               <% if (perm.AwsSecurityGroupPermissionIpRanges.Count > 0) { %>
@@ -168,7 +170,7 @@
                                                 <td style="background: white" colspan="6">
                                                     <table width="100%" border="0" cellpadding="2" cellspacing="0">
                                                         <tr class="sml">
-                                                            <td class="tblcell"><img src="<%= LS.General.PathPrefix() %>images/awsSecurityGroupPermissionIpRanges.png" alt="" width="16" height="16" hspace="1" align="absbottom" class="titleIcon" /><strong>IP ranges</strong></td>                                            
+                                                            <td class="tblcell"><img src="<%= GARTATRO.General.PathPrefix() %>images/awsSecurityGroupPermissionIpRanges.png" alt="" width="16" height="16" hspace="1" align="absbottom" class="titleIcon" /><strong>IP ranges</strong></td>                                            
                                                         </tr>
                                                         <tr>
                                                             <td valign="top">
@@ -190,11 +192,11 @@
                                                                             <tr class="<% if (k % 2 == 0)
                                                                                           { %>ne<% } %>">
                                                                                 <td class="lef">
-                                                                                    <img src="<%= LS.General.PathPrefix() %>images/awsSecurityGroupPermissionIpRanges.png" alt="" width="16" height="16" />
+                                                                                    <img src="<%= GARTATRO.General.PathPrefix() %>images/awsSecurityGroupPermissionIpRanges.png" alt="" width="16" height="16" />
                                                                                 </td>
                                                                                 <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(range.CidrIp)%></td>
                                                                                 <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(range.Decription)%></td>                                            
-                                                                                <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(range.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss")) %></td>
+                                                                                <td class="lef" style="white-space: nowrap"><%= System.Web.HttpUtility.HtmlEncode(range.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")) %></td>
                                                                                 <td class="lef"></td>                   
                                                                             </tr>         
                                                                     <% k++;
