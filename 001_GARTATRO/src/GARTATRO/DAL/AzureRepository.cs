@@ -5,7 +5,11 @@ using GARTATRO.Models.Azure;
 
 namespace GARTATRO.DAL
 {
-    /// <summary>The Azure data: resource groups (tblAzureResourceGroup), their virtual machines (tblAzureVirtualMachine) and network interfaces (tblAzureNetworkInterface).</summary>
+    /// <summary>
+    /// The Azure data: resource groups (tblAzureResourceGroup) with their networks and subnets, disks and network
+    /// security groups with their rules; their virtual machines (tblAzureVirtualMachine) with their network
+    /// interfaces (tblAzureNetworkInterface), data disks and extensions.
+    /// </summary>
     public class AzureRepository
     {
         /// <summary>0 when the asset is no Azure virtual machine.</summary>
@@ -52,6 +56,56 @@ namespace GARTATRO.DAL
         {
             return Utils.DataTableToList<AzureVirtualMachine>(DB.ExecuteDataset(
                 "SELECT Id, AssetId, AzureResourceGroupId FROM tblAzureVirtualMachine WHERE AssetId = @assetId", DB.NewDBParameter("@assetId", assetId))).FirstOrDefault();
+        }
+
+        public List<ResourceGroup> GetResourceGroups()
+        {
+            return Utils.DataTableToList<ResourceGroup>(DB.ExecuteDataset("SELECT Id, AssetId, Name, SubscriptionId FROM tblAzureResourceGroup ORDER BY Name"));
+        }
+
+        public List<AzureVirtualMachine> GetVirtualMachines()
+        {
+            return Utils.DataTableToList<AzureVirtualMachine>(DB.ExecuteDataset("SELECT Id, AssetId, AzureResourceGroupId, Name FROM tblAzureVirtualMachine ORDER BY Name"));
+        }
+
+        public List<NetworkInterface> GetNetworkInterfaces()
+        {
+            return Utils.DataTableToList<NetworkInterface>(DB.ExecuteDataset("SELECT Id, AzureVirtualMachineId, Name, PublicIpAddress FROM tblAzureNetworkInterface ORDER BY Name"));
+        }
+
+        public List<Extension> GetExtensions()
+        {
+            return Utils.DataTableToList<Extension>(DB.ExecuteDataset("SELECT Id, AzureVirtualMachineId, Name FROM tblAzureExtension ORDER BY Name"));
+        }
+
+        public List<Disk> GetDisks()
+        {
+            return Utils.DataTableToList<Disk>(DB.ExecuteDataset("SELECT Id, AzureResourceGroupId, Name FROM tblAzureDisk ORDER BY Name"));
+        }
+
+        public List<DataDisk> GetDataDisks()
+        {
+            return Utils.DataTableToList<DataDisk>(DB.ExecuteDataset("SELECT AzureVirtualMachineId, AzureDiskId FROM tblAzureVirtualMachineDataDisk"));
+        }
+
+        public List<Network> GetNetworks()
+        {
+            return Utils.DataTableToList<Network>(DB.ExecuteDataset("SELECT Id, AzureResourceGroupId, Name FROM tblAzureNetwork ORDER BY Name"));
+        }
+
+        public List<Subnet> GetSubnets()
+        {
+            return Utils.DataTableToList<Subnet>(DB.ExecuteDataset("SELECT Id, AzureNetworkId, Name FROM tblAzureSubnet ORDER BY Name"));
+        }
+
+        public List<NetworkSecurityGroup> GetNetworkSecurityGroups()
+        {
+            return Utils.DataTableToList<NetworkSecurityGroup>(DB.ExecuteDataset("SELECT Id, AzureResourceGroupId, Name FROM tblAzureNetworkSecurityGroup ORDER BY Name"));
+        }
+
+        public List<SecurityRule> GetSecurityRules()
+        {
+            return Utils.DataTableToList<SecurityRule>(DB.ExecuteDataset("SELECT Id, AzureNetworkSecurityGroupId, Name FROM tblAzureSecurityRule ORDER BY Name"));
         }
 
         public string GetVmPublicIpAddress(int assetId)
