@@ -679,3 +679,18 @@ CREATE TABLE tblAWSSubnet (AwsSubnetId INTEGER PRIMARY KEY AUTOINCREMENT, AwsCon
   DefaultForAz BIT DEFAULT 0, MapPublicIpOnLaunch BIT DEFAULT 0, State TEXT COLLATE NOCASE, LastChanged DATETIME);
 CREATE TABLE tblAWSSubnetIpv6CidrBlock (AwsSubnetId INTEGER, Ipv6CidrBlock TEXT COLLATE NOCASE, State TEXT COLLATE NOCASE,
   LastChanged DATETIME);
+-- The Azure overview widget (issue 23): each resource group's virtual machines (with their network interfaces,
+-- data disks and extensions), networks and subnets, disks, network security groups and rules; a widget's
+-- settings kept with its place on a tab.
+ALTER TABLE tblAzureVirtualMachine ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblAzureNetworkInterface ADD COLUMN Name TEXT COLLATE NOCASE;
+CREATE TABLE tblAzureExtension (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureVirtualMachineId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureDisk (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureResourceGroupId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureVirtualMachineDataDisk (AzureVirtualMachineId INTEGER, AzureDiskId INTEGER);
+CREATE TABLE tblAzureNetwork (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureResourceGroupId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureSubnet (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureNetworkId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureNetworkSecurityGroup (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureResourceGroupId INTEGER,
+  Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureSecurityRule (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureNetworkSecurityGroupId INTEGER,
+  Name TEXT COLLATE NOCASE);
+ALTER TABLE tsysWebTabControls ADD COLUMN Settings TEXT COLLATE NOCASE;
