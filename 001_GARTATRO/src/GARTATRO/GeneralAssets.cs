@@ -27,6 +27,12 @@ namespace GARTATRO
             return (value ?? "").Replace("*", "%");
         }
 
+        /// <summary>The setting Actionpath (tsysconfig), the folder the asset page's actions run from; "" when not set.</summary>
+        public static string GetActionPath()
+        {
+            return Convert.ToString(DB.ExecuteScalar("SELECT TOP 1 Actionpath FROM tsysconfig"));
+        }
+
         /// <summary>The asset menu's class for the item of this sub page: "seltext" when the request shows it (subdet).</summary>
         public static string getSubclass(string subdet)
         {

@@ -9,7 +9,7 @@ using LibraryUtils = Ralvorix.Service.Utilities.Utils;
 namespace GARTATRO
 {
     /// <summary>The web console's helpers; the data ones are the library's (Ralvorix.Service.Utilities.Utils).</summary>
-    public static class Utils
+    public static partial class Utils
     {
         public static T FixDbNull<T>(object o)
         {

@@ -1297,7 +1297,7 @@ namespace GARTATRO.WS
 
                     var typeselect = int.Parse(c.Request["typeSelect"]);
                     DateTime startDate = DateTime.Now;
-                    DateTime.TryParseExact(c.Request["startdate"], User.Current().DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate);
+                    if (!DateTime.TryParseExact(c.Request["startdate"], User.Current().DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate)) startDate = DateTime.Now;
                     if (c.Request["assetOrUser"] == "-1")
                     {
                         foreach (var addRelation in addRelations)

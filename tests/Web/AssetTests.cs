@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>The asset list, the asset actions and the asset pages through the running site, as administrator.</summary>
+    public class AssetTests : IClassFixture<SiteFixture>
+    {
+        const string Actions = "AssetActions.aspx";
+
+        readonly SiteFixture site;
+        readonly HttpClient admin;
+
+        public AssetTests(SiteFixture site)
+        {
+            this.site = site;
+            admin = site.Administrator();
+        }
+
+        string Get(string url) => admin.GetStringAsync(site.BaseUrl + url).Result;
+
+        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+
+        /// <summary>A scanned Windows asset in the default location, as the scanning service stores it.</summary>
+        int AddAsset(string name, string domain = "LAB")
+        {
+            site.Scalar("INSERT INTO tblAssets (Assettype, AssetUnique, AssetName, Domain, LocationID, IPAddress, Mac, Scanserver) VALUES (-1, '" +
+                domain + "\\" + name + "\\1', '" + name + "', '" + domain + "', 1, '127.0.0.1', '00:11:22:33:44:55', 'SCANNER')");
+            int id = Count("SELECT MAX(AssetID) FROM tblAssets");
+            site.Scalar("INSERT INTO tblAssetCustom (AssetID, State, Lastchanged) VALUES (" + id + ", 1, datetime('now'))");
+            return id;
+        }
+
+        /// <summary>Opens the page and posts its form back with these fields, as the browser does.</summary>
+        HttpResponseMessage PostBack(string url, params string[] fields)
+        {
+            string page = Get(url);
+            var form = new List<KeyValuePair<string, string>>
+            {
+                new KeyValuePair<string, string>("__VIEWSTATE", Regex.Match(page, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value)
+            };
+            for (int i = 0; i < fields.Length; i += 2)
+                form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
+            return admin.PostAsync(site.BaseUrl + url, new FormUrlEncodedContent(form)).Result;
+        }
+
+        string PostText(string url, params string[] fields)
+        {
+            var answer = PostBack(url, fields);
+            Assert.True(answer.StatusCode == HttpStatusCode.OK, url + ": " + answer.StatusCode + " " + answer.Headers.Location);
+            return answer.Content.ReadAsStringAsync().Result;
+        }
+
+        JObject PostJson(string url, params string[] fields) => JObject.Parse(PostText(url, fields));
+
+        [Fact]
+        public void TheAssetListShowsTheAssetsAndASearchNarrowsIt()
+        {
+            AddAsset("LISTPC1");
+            AddAsset("LISTPC2");
+            AddAsset("OTHERBOX");
+            string list = Actions + "?action=getallassets&orderby=1&order=desc&top=10&page=1&s52=-1&s1=";
+            var all = JObject.Parse(Get(list + "LISTPC"));
+            Assert.False((bool)all["Error"], (string)all["Emsg"]);
+            Assert.Equal("2", (string)all["Emsg"]);
+            Assert.Equal("LISTPC2", (string)all["AddedRows"][0][2]);
+            Assert.Equal("LISTPC1", (string)all["AddedRows"][1][2]);
+            var one = JObject.Parse(Get(list + "other"));
+            Assert.Equal("1", (string)one["Emsg"]);
+            Assert.Equal("OTHERBOX", (string)one["AddedRows"][0][2]);
+        }
+
+        [Fact]
+        public void ACommentIsAddedEditedAndDeleted()
+        {
+            int asset = AddAsset("COMMENTPC");
+            var added = PostJson(Actions + "?action=addcomment&assetId=" + asset, "txtcomment", "First line\nsecond & third");
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            Assert.Equal("First line<br />second &amp; third", (string)added["ReturnValues"]["comment"]);
+            int id = (int)added["ReturnValues"]["id"];
+            Assert.Equal("LAB\\admin", site.Scalar("SELECT AddedBy FROM tblAssetComments WHERE CommentID = " + id));
+
+            Assert.Contains("First line", Get(Actions + "?action=editcomment&commentId=" + id));
+            var edited = PostJson(Actions + "?action=editcomment&commentId=" + id, "txtcomment", "Changed");
+            Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
+            Assert.Equal("Changed", site.Scalar("SELECT Comment FROM tblAssetComments WHERE CommentID = " + id));
+            Assert.True((bool)PostJson(Actions + "?action=editcomment&commentId=" + id, "txtcomment", new string('x', 4001))["Error"]);
+
+            Get(Actions + "?action=delcomment&commentId=" + id);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetComments WHERE CommentID = " + id));
+        }
+
+        [Fact]
+        public void ADocumentIsUploadedDownloadedAndDeleted()
+        {
+            int asset = AddAsset("DOCPC");
+            string url = Actions + "?action=addDoc&assetId=" + asset;
+            string page = Get(url);
+            var file = new ByteArrayContent(Encoding.UTF8.GetBytes("the manual"));
+            var upload = new MultipartFormDataContent
+            {
+                { new StringContent(Regex.Match(page, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value), "__VIEWSTATE" },
+                { new StringContent("Manual"), "docname" },
+                { file, "fileup", "manual.txt" }
+            };
+            string answer = admin.PostAsync(site.BaseUrl + url, upload).Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("closeIframe", answer);
+            string guid = (string)site.Scalar("SELECT Docguid FROM tblAssetDocs WHERE AssetID = " + asset + " AND Docname = 'Manual.txt'");
+            Assert.NotNull(guid);
+
+            var download = admin.GetAsync(site.BaseUrl + Actions + "?action=getDoc&assetId=" + asset + "&docId=" + guid).Result;
+            Assert.Equal("the manual", download.Content.ReadAsStringAsync().Result);
+            Assert.Contains("Manual.txt", download.Content.Headers.ContentDisposition.ToString());
+
+            Get(Actions + "?action=delDoc&assetId=" + asset + "&docId=" + guid);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetDocs WHERE AssetID = " + asset));
+            Assert.False(File.Exists(Path.Combine(site.Site, "DOCS", guid + "_Manual.txt")));
+        }
+
+        [Fact]
+        public void AnAssetGetsARelationAGroupAndALocationOnAMap()
+        {
+            int parent = AddAsset("RELPARENT");
+            int child = AddAsset("RELCHILD");
+            Assert.Equal("ok", PostText(Actions + "?action=addrelation", "AddRelation(s)", "{\"" + child + "\":\"RELCHILD\"}", "typeSelect", "1",
+                "startdate", "12/01/2026", "assetOrUser", "1", "assetOrUserData", parent.ToString(), "comments", "cable"));
+            Assert.Equal("2026-12-01", site.Scalar("SELECT date(StartDate) FROM tblAssetRelations WHERE ParentAssetID = " + parent + " AND ChildAssetID = " + child + " AND Type = 1"));
+            Assert.Equal("Could not complete the action: the selected parent asset was found in the group of selected assets.",
+                PostText(Actions + "?action=addrelation", "AddRelation(s)", "{\"" + parent + "\":\"x\"}", "typeSelect", "1", "startdate", "",
+                    "assetOrUser", "1", "assetOrUserData", parent.ToString(), "comments", ""));
+
+            // A relation without a start date starts today.
+            Assert.Equal("ok", PostText(Actions + "?action=addrelation", "AddRelation(s)", "{\"" + child + "\":\"RELCHILD\"}", "typeSelect", "1",
+                "startdate", "", "assetOrUser", "0", "assetOrUserData", "bob|||lab", "comments", ""));
+            Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), site.Scalar("SELECT date(StartDate) FROM tblAssetUserRelations WHERE AssetID = " + child + " AND Username = 'bob'"));
+
+            PostBack(Actions + "?action=addtogroup", "AddToGroupSelect", "1", "AddToGroup", "{\"" + child + "\":\"RELCHILD\"}");
+            PostBack(Actions + "?action=addtogroup", "AddToGroupSelect", "1", "AddToGroup", "{\"" + child + "\":\"RELCHILD\"}");
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetGroupLink WHERE AssetGroupID = 1 AND AssetID = " + child));
+
+            var map = JObject.Parse(admin.PostAsync(site.BaseUrl + Actions + "?action=savemap", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                { "Relations", "{\"-1\":\"40;60\"}" }, { "delete", "[]" }, { "relationsadd", "-1|" + parent + ";" }, { "assetid", "-1" }, { "location", "Server room" }
+            })).Result.Content.ReadAsStringAsync().Result);
+            Assert.False((bool)map["Error"], (string)map["Emsg"]);
+            int room = Count("SELECT AssetID FROM tblAssets WHERE Assettype = 66 AND AssetName = 'Server room'");
+            Assert.Equal("40;60", site.Scalar("SELECT posX || ';' || posY FROM tblAssetRelations WHERE Type = 14 AND ParentAssetID = " + room + " AND ChildAssetID = " + parent));
+
+            var located = PostJson(Actions + "?action=addtolocation&assetid=" + child, "locationSelect", room.ToString());
+            Assert.False((bool)located["Error"], (string)located["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE Type = 14 AND ParentAssetID = " + room + " AND ChildAssetID = " + child));
+            Get(Actions + "?action=removelocation&assetid=" + child);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE Type = 14 AND ChildAssetID = " + child));
+        }
+
+        [Fact]
+        public void RescansAndWakeOnLanAreQueuedForTheAssetsScanningServer()
+        {
+            int asset = AddAsset("QUEUEPC");
+            Get(Actions + "?action=rescans&AssetIDS=" + WebUtility.UrlEncode("{\"" + asset + "\":\"SCANNER\"}"));
+            Assert.Equal("SCANNER", site.Scalar("SELECT Servername FROM tsysscanqueue WHERE Type = 2 AND Scantarget = '" + asset + "'"));
+            Get(Actions + "?action=wol&AssetIDS=" + WebUtility.UrlEncode("{\"" + asset + "\":\"SCANNER\"}"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 5 AND Scantarget = '" + asset + "'"));
+        }
+
+        [Fact]
+        public void QrCodesNeedASerialWhenTheyShowIt()
+        {
+            int asset = AddAsset("QRPC");
+            string[] fields = { "Ok", "[\"" + asset + "\"]", "hostname", "assets.lab", "typeselect", "1", "ToAppend", "x", "orientation", "1",
+                "papertype", "A4", "color", "black", "url", "" };
+            var label = JArray.Parse(PostText(Actions + "?action=qrcodes", fields));
+            Assert.Equal(new[] { "1", "2", "x", "black", "A4", "", "", "" }, label.ToObject<string[]>());
+            fields[5] = "3";
+            Assert.Equal("No serial found.", (string)PostJson(Actions + "?action=qrcodes", fields)["Emsg"]);
+        }
+
+        [Fact]
+        public void MassEditChangesTwoAssetsAndLocksTheField()
+        {
+            int a = AddAsset("MASS1");
+            int b = AddAsset("MASS2");
+            var edited = PostJson(Actions + "?action=assetfieldschange", "fieldselect", "Location",
+                "ChangeField(s)", "{\"" + a + "\":\"MASS1\",\"" + b + "\":\"MASS2\"}", "xxLocation", "Floor 2");
+            Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tblAssetCustom WHERE Location = 'Floor 2' AND LocationLock = 1 AND AssetID IN (" + a + ", " + b + ")"));
+        }
+
+        [Fact]
+        public void AnAssetIsDeletedWithItsRelations()
+        {
+            int asset = AddAsset("GONEPC");
+            int other = AddAsset("STAYPC");
+            site.Scalar("INSERT INTO tblAssetRelations (ParentAssetID, ChildAssetID, Type) VALUES (" + other + ", " + asset + ", 1)");
+            var deleted = JObject.Parse(Get(Actions + "?action=delete&assetid=" + asset));
+            Assert.False((bool)deleted["Error"], (string)deleted["Emsg"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetID = " + asset));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE ChildAssetID = " + asset));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetID = " + other));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description LIKE '%GONEPC%'"));
+        }
+
+        [Fact]
+        public void TheAssetLimitAndUsersWithoutTheAssetRightAreRefused()
+        {
+            AddAsset("LIMITPC");
+            // No licence key can be read here, so the unlicensed limit of no assets applies.
+            Assert.True((bool)JObject.Parse(Get(Actions + "?action=aboveassetlimit"))["Error"]);
+
+            site.AddAccount("LAB\\dave", "dave-pw");
+            using (var user = site.NewClient())
+            {
+                Assert.Equal(HttpStatusCode.Found, site.SignIn(user, "LAB", "dave", "dave-pw").StatusCode);
+                var answer = user.GetAsync(site.BaseUrl + Actions + "?action=getallassets&orderby=1&order=asc&top=10&page=1&s52=-1").Result;
+                Assert.Equal(HttpStatusCode.Found, answer.StatusCode);
+                int before = Count("SELECT COUNT(*) FROM tsysscanqueue");
+                user.GetAsync(site.BaseUrl + Actions + "?action=rescans&AssetIDS=" + WebUtility.UrlEncode("{\"1\":\"SCANNER\"}")).Wait();
+                Assert.Equal(before, Count("SELECT COUNT(*) FROM tsysscanqueue"));
+            }
+        }
+    }
+}

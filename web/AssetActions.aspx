@@ -1,0 +1,21 @@
+<%@ Page Language="C#" AutoEventWireup="true" EnableEventValidation="false" Inherits="GARTATRO.WS.AssetActionsPage" %>
+<% if (ShowPage) { %><!DOCTYPE html>
+<html>
+<head><title>Asset actions</title></head>
+<body>
+<form id="form1" runat="server" enctype="multipart/form-data">
+<% if (Request["action"] == "addDoc") { %>
+  <h1>Add a document</h1>
+  <p id="error"><%= H(Request["error"]) %></p>
+  <p>File <asp:FileUpload ID="fileup" runat="server" /></p>
+  <p>Name <asp:TextBox ID="docname" runat="server" /></p>
+  <input type="submit" value="Upload" />
+<% } else if (Request["action"] == "editcomment") { %>
+  <h1>Edit comment</h1>
+  <textarea name="txtcomment" id="txtcomment"><%= H(Comment) %></textarea>
+  <input type="submit" value="Save" />
+<% } %>
+</form>
+</body>
+</html>
+<% } %>
