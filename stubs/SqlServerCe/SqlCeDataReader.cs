@@ -11,6 +11,7 @@ namespace System.Data.SqlServerCe
 {
     public sealed class SqlCeDataReader : DbDataReader
     {
+        private static readonly Regex SeenTwice = new Regex(@":\d+$");
         private static readonly Regex DateText = new Regex(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}(\.\d+)?$");
         private readonly SqliteDataReader _inner;
         private readonly SqliteCommand _command;
@@ -77,8 +78,15 @@ namespace System.Data.SqlServerCe
         public override bool HasRows => _inner.HasRows;
         public override bool IsClosed => _inner.IsClosed;
         public override int RecordsAffected => _inner.RecordsAffected;
-        public override string GetName(int ordinal) => _inner.GetName(ordinal);
-        public override int GetOrdinal(string name) => _inner.GetOrdinal(name);
+        /// <summary>The column's name as written: SQLite marks a name it sees twice with ":n" (as in a join nested by its ON), SQL Server does not.</summary>
+        public override string GetName(int ordinal) => SeenTwice.Replace(_inner.GetName(ordinal), "");
+        public override int GetOrdinal(string name)
+        {
+            for (int i = 0; i < FieldCount; i++)
+                if (string.Equals(GetName(i), name, StringComparison.OrdinalIgnoreCase))
+                    return i;
+            return _inner.GetOrdinal(name);
+        }
         public override string GetDataTypeName(int ordinal) => _inner.GetDataTypeName(ordinal);
         public override DataTable GetSchemaTable() => _inner.GetSchemaTable();
         public override bool IsDBNull(int ordinal) => _inner.IsDBNull(ordinal);

@@ -117,6 +117,42 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void TheAssetPageShowsTheAssetAndItsMenu()
+        {
+            int asset = AddAsset("PAGEPC");
+            site.Scalar("INSERT INTO tblOperatingsystem (AssetID, Caption) VALUES (" + asset + ", 'Microsoft Windows 11 Pro')");
+            site.Scalar("UPDATE tblAssets SET Memory = 8192, OScode = '10.0.22631' WHERE AssetID = " + asset);
+            site.Scalar("INSERT INTO tblAssetComments (AssetID, Comment, AddedBy) VALUES (" + asset + ", 'c', 'x')");
+            string page = Get("asset.aspx?AssetID=" + asset);
+            Assert.Contains("<title>\r\n\tPAGEPC\r\n</title>".Replace("\r\n", "\n"), page.Replace("\r\n", "\n"));
+            Assert.Contains("<li class=\"seltext\"><a href=\"/asset.aspx?AssetID=" + asset + "\">", page);
+            Assert.Contains(">Software</a>", page);
+            Assert.Contains("Documents: 0, comments: 1", page);
+            Assert.Contains("<tr><th>IP location</th><td>Default location</td></tr>", page);
+
+            // An ESXi host reads its scanned VMware data: its guests and its cluster's datacenter.
+            int host = AddAsset("ESXI1");
+            site.Scalar("UPDATE tblAssets SET Assettype = 18 WHERE AssetID = " + host);
+            site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon16) SELECT 18, 'VMware', 'vmware16.png' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 18)");
+            site.Scalar("INSERT INTO tblVmwareDatacenters (VcenterID, Name) VALUES (1, 'DC1')");
+            site.Scalar("INSERT INTO tblVmwareInfo (AssetID, HostName, DatacenterID) VALUES (" + host + ", 'esxi1', (SELECT MAX(DatacenterID) FROM tblVmwareDatacenters))");
+            site.Scalar("INSERT INTO tblVmwareGuest (AssetID, HostID, Name) VALUES (" + asset + ", (SELECT MAX(VmwareID) FROM tblVmwareInfo), 'PAGEPC')");
+            Assert.Contains(">ESXi server</a>", Get("asset.aspx?AssetID=" + host));
+            Assert.Contains(">VMware Guest</a>", Get("asset.aspx?AssetID=" + asset));
+        }
+
+        [Fact]
+        public void AnUnknownOrMergedAssetIsNotShown()
+        {
+            int asset = AddAsset("MERGEDPC");
+            site.Scalar("INSERT INTO tblAssetMergeLinks (OldAssetID, NewAssetID) VALUES (99990, " + asset + ")");
+            Assert.Equal("/asset.aspx?AssetID=" + asset, admin.GetAsync(site.BaseUrl + "asset.aspx?AssetID=99990").Result.Headers.Location.ToString());
+            var unknown = admin.GetAsync(site.BaseUrl + "asset.aspx?AssetID=99991").Result;
+            Assert.Equal("/AssetNotFound.aspx", unknown.Headers.Location.ToString());
+            Assert.Equal(HttpStatusCode.InternalServerError, admin.GetAsync(site.BaseUrl + "asset.aspx?AssetID=x1").Result.StatusCode);
+        }
+
+        [Fact]
         public void ACommentIsAddedEditedAndDeleted()
         {
             int asset = AddAsset("COMMENTPC");

@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Collections.Generic;
+using GARTATRO.Models.vCenter;
 
 namespace GARTATRO.DAL
 {
@@ -145,6 +147,103 @@ namespace GARTATRO.DAL
         public void DeleteVcenter(int vcenterId)
         {
             Execute("DELETE FROM tblVmwareVcenters WHERE VcenterID = @id", vcenterId);
+        }
+
+        private const string HostColumns = "tblVmwareInfo.VmwareID AS VmwareId, tblVmwareInfo.AssetID AS AssetId, tblVmwareInfo.HostClusterID AS EsxiClusterId, tblVmwareInfo.DatacenterID AS DatacenterId";
+        private const string DatastoreColumns = "tblVmwareDatastore.DatastoreID AS DatastoreId, tblVmwareDatastore.DatacenterID AS DatacenterId";
+
+        public Esxi GetHostByAssetId(int assetId)
+        {
+            return List<Esxi>("SELECT " + HostColumns + " FROM tblVmwareInfo WHERE AssetID = @id", assetId).FirstOrDefault();
+        }
+
+        public List<VirtualMachine> GetGuestsByHostId(int hostId, bool orderByName)
+        {
+            return List<VirtualMachine>("SELECT GuestID AS GuestId, AssetID AS AssetId, HostID AS HostId FROM tblVmwareGuest WHERE HostID = @id" + (orderByName ? " ORDER BY Name" : ""), hostId);
+        }
+
+        public List<Datastore> GetDatastoresByHostId(int hostId, bool orderByName)
+        {
+            return List<Datastore>("SELECT " + DatastoreColumns + " FROM tblVmwareDatastore INNER JOIN tblVmwareHostDatastore ON tblVmwareHostDatastore.DatastoreID = tblVmwareDatastore.DatastoreID WHERE tblVmwareHostDatastore.VmwareID = @id"
+                + (orderByName ? " ORDER BY tblVmwareDatastore.Name" : ""), hostId);
+        }
+
+        public DataTable GetNetworksByHostId(int hostId)
+        {
+            return DB.ExecuteDataset("SELECT * FROM tblVmwareNetwork WHERE VmwareID = @id", DB.NewDBParameter("@id", hostId));
+        }
+
+        public EsxiCluster GetHostCluster(int clusterId)
+        {
+            return List<EsxiCluster>("SELECT HostClusterID AS EsxiClusterId, DatacenterID AS DatacenterId FROM tblVmwareHostCluster WHERE HostClusterID = @id", clusterId).FirstOrDefault();
+        }
+
+        public DataCenter GetDatacenter(int datacenterId)
+        {
+            return List<DataCenter>("SELECT DatacenterID AS DatacenterId, VcenterID AS VcenterId FROM tblVmwareDatacenters WHERE DatacenterID = @id", datacenterId).FirstOrDefault();
+        }
+
+        /// <summary>The product information of the vCenter that is this asset.</summary>
+        public VmwareProductInfo GetVcenterProductInfoByAssetId(int assetId)
+        {
+            return List<VmwareProductInfo>("SELECT tblVmwareProductInfo.VcenterID AS VCenterID FROM tblVmwareProductInfo INNER JOIN tblVmwareVcenters ON tblVmwareVcenters.VcenterID = tblVmwareProductInfo.VcenterID WHERE tblVmwareVcenters.AssetID = @id", assetId).FirstOrDefault();
+        }
+
+        public List<DataCenter> GetDatacentersByVcenterId(int vcenterId, bool orderByName)
+        {
+            return List<DataCenter>("SELECT DatacenterID AS DatacenterId, VcenterID AS VcenterId FROM tblVmwareDatacenters WHERE VcenterID = @id" + (orderByName ? " ORDER BY Name" : ""), vcenterId);
+        }
+
+        public List<EsxiCluster> GetHostClustersByVcenterId(int vcenterId)
+        {
+            return List<EsxiCluster>("SELECT tblVmwareHostCluster.HostClusterID AS EsxiClusterId, tblVmwareHostCluster.DatacenterID AS DatacenterId FROM tblVmwareHostCluster " + InVcenter("tblVmwareHostCluster"), vcenterId);
+        }
+
+        public List<DatastoreCluster> GetDatastoreClustersByVcenterId(int vcenterId)
+        {
+            return List<DatastoreCluster>("SELECT tblVmwareDatastoreCluster.DatastoreClusterID AS DatastoreClusterId, tblVmwareDatastoreCluster.DatacenterID AS DatacenterId FROM tblVmwareDatastoreCluster " + InVcenter("tblVmwareDatastoreCluster"), vcenterId);
+        }
+
+        public List<Esxi> GetHostsByVcenterId(int vcenterId)
+        {
+            return List<Esxi>("SELECT " + HostColumns + " FROM tblVmwareInfo " + InVcenter("tblVmwareInfo"), vcenterId);
+        }
+
+        public List<Datastore> GetDatastoresByVcenterId(int vcenterId)
+        {
+            return List<Datastore>("SELECT " + DatastoreColumns + " FROM tblVmwareDatastore " + InVcenter("tblVmwareDatastore"), vcenterId);
+        }
+
+        public DataTable GetNetworksByVcenterId(int vcenterId)
+        {
+            return DB.ExecuteDataset("SELECT tblVmwareNetwork.* FROM tblVmwareNetwork INNER JOIN tblVmwareInfo ON tblVmwareInfo.VmwareID = tblVmwareNetwork.VmwareID " + InVcenter("tblVmwareInfo"),
+                DB.NewDBParameter("@id", vcenterId));
+        }
+
+        public VirtualMachine GetGuestByAssetId(int assetId)
+        {
+            return List<VirtualMachine>("SELECT GuestID AS GuestId, AssetID AS AssetId, HostID AS HostId FROM tblVmwareGuest WHERE AssetID = @id", assetId).FirstOrDefault();
+        }
+
+        public List<VmwareGuestNetwork> GetGuestNetworks(int guestId)
+        {
+            return List<VmwareGuestNetwork>("SELECT GuestID AS GuestId FROM tblVmwareGuestNetwork WHERE GuestID = @id", guestId);
+        }
+
+        public List<Snapshot> GetGuestSnapshots(int guestId)
+        {
+            return List<Snapshot>("SELECT GuestID AS GuestId FROM tblVmwareSnapshot WHERE GuestID = @id", guestId);
+        }
+
+        /// <summary>The join and condition that keep the rows of a table whose DatacenterID is a datacenter of the vCenter @id.</summary>
+        private static string InVcenter(string table)
+        {
+            return "INNER JOIN tblVmwareDatacenters ON tblVmwareDatacenters.DatacenterID = " + table + ".DatacenterID WHERE tblVmwareDatacenters.VcenterID = @id";
+        }
+
+        private static List<T> List<T>(string sql, int id) where T : class, new()
+        {
+            return Utils.DataTableToList<T>(DB.ExecuteDataset(sql, DB.NewDBParameter("@id", id)));
         }
 
         private static int ScalarId(string sql, int id)

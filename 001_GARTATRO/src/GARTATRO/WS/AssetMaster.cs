@@ -124,7 +124,7 @@ namespace GARTATRO.WS {
                                             LEFT OUTER JOIN tblVmwareInfo ON tblVmwareInfo.VmwareID = tblVmwareGuest.HostID
                                             LEFT OUTER JOIN tblVmwareInfo AS tblVmwareInfo_host ON tblVmwareInfo_host.AssetID = tblAssets.AssetID
                                             LEFT OUTER JOIN tblVmwareDatacenters ON tblVmwareDatacenters.DatacenterID = tblVmwareInfo_host.DatacenterID
-                                            LEFT OUTER JOIN tblVmwareVcenters ON tblVmwareDatacenters.VcenterID = tblVmwareDatacenters.VcenterID
+                                            LEFT OUTER JOIN tblVmwareVcenters ON tblVmwareVcenters.VcenterID = tblVmwareDatacenters.VcenterID
                                             LEFT OUTER JOIN tblAssets AS VmwareAsset ON VmwareAsset.AssetID = tblVmwareVcenters.AssetID
                                             LEFT OUTER JOIN tblAssets AS vCenterAsset ON tblVmwareVCenters.AssetID = vCenterAsset.AssetID
                                             LEFT OUTER JOIN tblCitrixGuest AS tblCitrixGuest_current ON tblCitrixGuest_current.AssetID = tblAssets.AssetID

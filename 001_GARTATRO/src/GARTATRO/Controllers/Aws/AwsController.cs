@@ -39,5 +39,54 @@ namespace GARTATRO.Controllers.Aws
 
             return container;
         }
+
+        /// <summary>
+        /// The asset's container with the related sets the flags ask for; the container holds its
+        /// instances (the first flag) and no other set, so the further flags load nothing.
+        /// </summary>
+        public AwsContainer GetAwsContainerByAssetId(int assetId, bool includeInstances, params bool[] includeOthers)
+        {
+            return GetAwsContainerByAssetId(assetId, includeInstances);
+        }
+
+        /// <summary>The container with its instances when includeInstances (see GetAwsContainerByAssetId); null when there is none.</summary>
+        public AwsContainer GetAwsContainerByAwsContainerId(int awsContainerId, bool includeInstances, params bool[] includeOthers)
+        {
+            AwsContainer container = _awsRepository.GetAwsContainer(awsContainerId);
+            if (container != null && includeInstances)
+            {
+                container.AwsInstances = _awsRepository.GetAwsInstancesByContainerId(awsContainerId);
+            }
+
+            return container;
+        }
+
+        /// <summary>
+        /// The asset's instance with its network interfaces, volumes and security groups as the
+        /// first three flags ask; the instance holds no other set. Null when the asset is no instance.
+        /// </summary>
+        public AwsInstance GetAwsInstanceAndExtrasByAwsAssetId(int assetId, bool includeNetworkInterfaces, bool includeVolumes, bool includeSecurityGroups, params bool[] includeOthers)
+        {
+            AwsInstance instance = _awsRepository.GetAwsInstanceByAssetId(assetId);
+            if (instance == null)
+            {
+                return null;
+            }
+
+            if (includeNetworkInterfaces)
+            {
+                instance.AwsNetworkInterfaces = _awsRepository.GetNetworkInterfaces(instance.AwsInstanceId);
+            }
+            if (includeVolumes)
+            {
+                instance.AwsVolumes = _awsRepository.GetVolumes(instance.AwsInstanceId);
+            }
+            if (includeSecurityGroups)
+            {
+                instance.AwsInstanceSecurityGroups = _awsRepository.GetInstanceSecurityGroups(instance.AwsInstanceId);
+            }
+
+            return instance;
+        }
     }
 }
