@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Security.Cryptography;
 using System.Management;
-using WMI;
 
 public partial class api : NoViewStatePage, IReadOnlySessionState
 {

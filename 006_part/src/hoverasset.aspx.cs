@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Security.Cryptography;
 using System.Management;
-using WMI;
 
 public partial class hoverasset : NoViewStatePage, IReadOnlySessionState
 {
