@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.Sockets;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -14,6 +17,7 @@ namespace Tests.Web
     public class AssetTests : IClassFixture<SiteFixture>
     {
         const string Actions = "AssetActions.aspx";
+        static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 
         readonly SiteFixture site;
         readonly HttpClient admin;
@@ -236,13 +240,29 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void RescansAndWakeOnLanAreQueuedForTheAssetsScanningServer()
+        public void RescansAndWakeOnLanAreQueuedAndTheWakeOnLanPacketIsSent()
         {
             int asset = AddAsset("QUEUEPC");
             Get(Actions + "?action=rescans&AssetIDS=" + WebUtility.UrlEncode("{\"" + asset + "\":\"SCANNER\"}"));
             Assert.Equal("SCANNER", site.Scalar("SELECT Servername FROM tsysscanqueue WHERE Type = 2 AND Scantarget = '" + asset + "'"));
-            Get(Actions + "?action=wol&AssetIDS=" + WebUtility.UrlEncode("{\"" + asset + "\":\"SCANNER\"}"));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 5 AND Scantarget = '" + asset + "'"));
+
+            using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                site.Scalar("UPDATE tsysconfig SET wolport = " + ((IPEndPoint)listener.Client.LocalEndPoint).Port);
+                Get(Actions + "?action=wol&AssetIDS=" + WebUtility.UrlEncode("{\"" + asset + "\":\"SCANNER\"}"));
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 5 AND Scantarget = '" + asset + "'"));
+
+                var sender = Process.Start(new ProcessStartInfo("python3", string.Join(" ", Path.Combine(Repo, "stubs", "ScanQueue", "wakeonlan.py"),
+                    "--db", Path.Combine(site.Site, "App_Data", "ralvorix.sdf"), "--server", "SCANNER")) { UseShellExecute = false });
+                Assert.True(sender.WaitForExit(60000));
+                var received = listener.ReceiveAsync();
+                Assert.True(received.Wait(30000));
+                byte[] packet = received.Result.Buffer;
+                Assert.Equal(102, packet.Length);
+                Assert.Equal("FFFFFFFFFFFF" + string.Concat(Enumerable.Repeat("001122334455", 16)), BitConverter.ToString(packet).Replace("-", ""));
+            }
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 5"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 2 AND Scantarget = '" + asset + "'"));
         }
 
         [Fact]

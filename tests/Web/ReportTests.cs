@@ -112,7 +112,7 @@ namespace Tests.Web
             using (var client = site.Administrator())
             {
                 string editor = client.GetStringAsync(site.BaseUrl + "configuration/Report/EditReport.aspx").Result;
-                Assert.Contains("<li>tblAssets: AssetID, Assettype, AssetUnique, AssetName, IPAddress, Lastseen, Lasttried</li>", editor);
+                Assert.Contains("<li>tblAssets: AssetID, Assettype, AssetUnique, AssetName, IPAddress, Lastseen, Lasttried, ", editor);
                 Assert.DoesNotContain("<li>tsysconfig", editor);
 
                 var saved = Save(client, site, "Type4 assets", "Select tblAssets.AssetID, tblAssets.AssetName From tblAssets Where tblAssets.Assettype = -4");
