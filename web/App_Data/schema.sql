@@ -644,6 +644,41 @@ CREATE TABLE tblAzureVirtualMachine (Id INTEGER PRIMARY KEY AUTOINCREMENT, Asset
 CREATE TABLE tblAzureNetworkInterface (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureVirtualMachineId INTEGER, PublicIpAddress TEXT COLLATE NOCASE);
 CREATE TABLE tblAWSContainer (AwsContainerId INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER);
 CREATE TABLE tblAWSInstance (AwsInstanceId INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER, AwsContainerId INTEGER);
+CREATE TABLE tblExchangeServer (ExchangeServerId INTEGER PRIMARY KEY AUTOINCREMENT, AssetId INTEGER);
+CREATE TABLE tsysPowershellDefinitions (PowershellDefinitionId INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblPowershellResults (PowershellDefinitionId INTEGER, AssetId INTEGER, Result TEXT COLLATE NOCASE);
+CREATE TABLE tblAWSNetworkInterface (AwsNetworkInterfaceId INTEGER PRIMARY KEY AUTOINCREMENT, AwsInstanceId INTEGER);
+CREATE TABLE tblAWSVolume (AwsVolumeId INTEGER PRIMARY KEY AUTOINCREMENT, AwsInstanceId INTEGER);
+CREATE TABLE tblAWSSecurityGroup (AwsSecurityGroupId INTEGER PRIMARY KEY AUTOINCREMENT, AwsContainerId INTEGER);
+CREATE TABLE tblAWSInstanceSecurityGroup (AwsInstanceId INTEGER, AwsSecurityGroupId INTEGER);
+INSERT INTO tsysDBObjects (DBobjName, query) VALUES
+  ('web50getassetlink', 'SELECT Vendor, Assetlink FROM tsysassetlinks WHERE Vendor = @vendor'),
+  ('web50errors', 'SELECT ErrorText, ErrorType, Lastchanged FROM tblErrors WHERE AssetID = @AssetID ORDER BY Lastchanged DESC'),
+  ('Web50GetAD', 'SELECT * FROM tblADComputers WHERE AssetID = @comp'),
+  ('web50getdiskspace', 'SELECT Caption, Size, Freespace FROM tblDiskdrives WHERE AssetID = @comp ORDER BY Caption');
+CREATE TABLE tblErrors (AssetID INTEGER, ErrorText TEXT COLLATE NOCASE, ErrorType INTEGER, Lastchanged DATETIME);
+CREATE TABLE tblDiskdrives (AssetID INTEGER, Caption TEXT COLLATE NOCASE, Size BIGINT, Freespace BIGINT);
+CREATE TABLE TsysMemorytypes (Memorytype INTEGER PRIMARY KEY, MemoryName TEXT COLLATE NOCASE);
+CREATE TABLE tblPhysicalMemory (AssetID INTEGER, MemoryType INTEGER);
+CREATE TABLE tblSoundDevice (AssetID INTEGER, Caption TEXT COLLATE NOCASE);
+CREATE TABLE tblBaseBoard (AssetID INTEGER, Manufacturer TEXT COLLATE NOCASE, Product TEXT COLLATE NOCASE);
+CREATE TABLE tblVideoController (AssetID INTEGER, AdapterRAM BIGINT, AdapterCompatibility TEXT COLLATE NOCASE, Caption TEXT COLLATE NOCASE);
+CREATE TABLE tblCDROMDrive (AssetID INTEGER, Caption TEXT COLLATE NOCASE, Drive TEXT COLLATE NOCASE);
+CREATE TABLE tblNetwork (AssetID INTEGER, DefaultIPGateway TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE, IPAddress TEXT COLLATE NOCASE,
+  IPSubnet TEXT COLLATE NOCASE, MACaddress TEXT COLLATE NOCASE, IPEnabled BIT);
+CREATE TABLE tblSNMPInfo (AssetID INTEGER, IfIndex INTEGER, Portname TEXT COLLATE NOCASE, IfDescription TEXT COLLATE NOCASE,
+  ifName TEXT COLLATE NOCASE, ifAlias TEXT COLLATE NOCASE, IfType INTEGER, Uplink BIT, IfMTU INTEGER, IfSpeed BIGINT,
+  IfIPAddress TEXT COLLATE NOCASE, IfMask TEXT COLLATE NOCASE, IfMacaddress TEXT COLLATE NOCASE, IfAdminstatus INTEGER,
+  IfOperstatus INTEGER, Vlan TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS htblticketasset (ticketid INTEGER, assetid INTEGER);
+CREATE TABLE IF NOT EXISTS htblshownclientrelations (RelationTypeID INTEGER);
+CREATE TABLE tblVproAMT (AssetID INTEGER, HTTPVersion TEXT COLLATE NOCASE, RMCPPingVersion TEXT COLLATE NOCASE, HTTPS BIT);
+CREATE TABLE tblcustdevprinter (AssetID INTEGER, Tonernr INTEGER, Tonername TEXT COLLATE NOCASE, Tonerpercentage INTEGER);
+CREATE TABLE tblLinuxNetworkDetection (AssetID INTEGER, Name TEXT COLLATE NOCASE, Ipv4 TEXT COLLATE NOCASE, Ipv6 TEXT COLLATE NOCASE,
+  Subnetmask TEXT COLLATE NOCASE, Mac TEXT COLLATE NOCASE);
+CREATE TABLE tblMacNetwork (AssetID INTEGER, Name TEXT COLLATE NOCASE, Ipv4 TEXT COLLATE NOCASE, Ipv4Mask TEXT COLLATE NOCASE,
+  Mac TEXT COLLATE NOCASE, Gateway TEXT COLLATE NOCASE);
+CREATE TABLE tblSNMPIfTypes (IfType INTEGER PRIMARY KEY, IfTypename TEXT COLLATE NOCASE);
 
 -- AWS asset sections (issue 23): an EC2 instance's interfaces, volumes and security groups (with their
 -- permissions and IP ranges), a VPC's subnets (with their IPv6 blocks), security groups and instances.
@@ -661,15 +696,25 @@ ALTER TABLE tblAWSInstance ADD COLUMN CoreCount INTEGER;
 ALTER TABLE tblAWSInstance ADD COLUMN LastSeen DATETIME;
 ALTER TABLE tblAWSInstance ADD COLUMN LastTried DATETIME;
 ALTER TABLE tblAWSInstance ADD COLUMN LastChanged DATETIME;
-CREATE TABLE tblAWSNetworkInterface (AwsNetworkInterfaceId INTEGER PRIMARY KEY AUTOINCREMENT, AwsInstanceId INTEGER,
-  NetworkInterfaceId TEXT COLLATE NOCASE, PrivateDnsName TEXT COLLATE NOCASE, PrivateIpAddress TEXT COLLATE NOCASE,
-  SubnetId TEXT COLLATE NOCASE, MacAddress TEXT COLLATE NOCASE, OwnerId TEXT COLLATE NOCASE, Status TEXT COLLATE NOCASE,
-  SourceDestCheck BIT DEFAULT 0, DeleteOnTermination BIT DEFAULT 0, AttachTime DATETIME, LastChanged DATETIME);
-CREATE TABLE tblAWSVolume (AwsVolumeId INTEGER PRIMARY KEY AUTOINCREMENT, AwsInstanceId INTEGER,
-  VolumeId TEXT COLLATE NOCASE, Size BIGINT, VolumeType TEXT COLLATE NOCASE, Encrypted BIT DEFAULT 0, LastChanged DATETIME);
-CREATE TABLE tblAWSSecurityGroup (AwsSecurityGroupId INTEGER PRIMARY KEY AUTOINCREMENT, AwsContainerId INTEGER,
-  GroupId TEXT COLLATE NOCASE, Name TEXT COLLATE NOCASE, LastChanged DATETIME);
-CREATE TABLE tblAWSInstanceSecurityGroup (AwsInstanceId INTEGER, AwsSecurityGroupId INTEGER);
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN NetworkInterfaceId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN PrivateDnsName TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN PrivateIpAddress TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN SubnetId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN MacAddress TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN OwnerId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN Status TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN SourceDestCheck BIT DEFAULT 0;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN DeleteOnTermination BIT DEFAULT 0;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN AttachTime DATETIME;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN LastChanged DATETIME;
+ALTER TABLE tblAWSVolume ADD COLUMN VolumeId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSVolume ADD COLUMN Size BIGINT;
+ALTER TABLE tblAWSVolume ADD COLUMN VolumeType TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSVolume ADD COLUMN Encrypted BIT DEFAULT 0;
+ALTER TABLE tblAWSVolume ADD COLUMN LastChanged DATETIME;
+ALTER TABLE tblAWSSecurityGroup ADD COLUMN GroupId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSSecurityGroup ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSSecurityGroup ADD COLUMN LastChanged DATETIME;
 CREATE TABLE tblAWSSecurityGroupPermission (AwsSecurityGroupPermissionId INTEGER PRIMARY KEY AUTOINCREMENT,
   AwsSecurityGroupId INTEGER, FromPort INTEGER, ToPort INTEGER, IpProtocol TEXT COLLATE NOCASE, LastChanged DATETIME);
 CREATE TABLE tblAWSSecurityGroupPermissionIpRange (AwsSecurityGroupPermissionId INTEGER, CidrIp TEXT COLLATE NOCASE,
@@ -679,6 +724,7 @@ CREATE TABLE tblAWSSubnet (AwsSubnetId INTEGER PRIMARY KEY AUTOINCREMENT, AwsCon
   DefaultForAz BIT DEFAULT 0, MapPublicIpOnLaunch BIT DEFAULT 0, State TEXT COLLATE NOCASE, LastChanged DATETIME);
 CREATE TABLE tblAWSSubnetIpv6CidrBlock (AwsSubnetId INTEGER, Ipv6CidrBlock TEXT COLLATE NOCASE, State TEXT COLLATE NOCASE,
   LastChanged DATETIME);
+
 -- The Azure overview widget (issue 23): each resource group's virtual machines (with their network interfaces,
 -- data disks and extensions), networks and subnets, disks, network security groups and rules; a widget's
 -- settings kept with its place on a tab.
