@@ -125,6 +125,13 @@ namespace Tests.Web
             Assert.Empty(bare.AwsVolumes);
             Assert.Empty(bare.AwsInstanceSecurityGroups);
             Assert.Null(bare.AwsContainer);
+
+            // As hardwareawsinstance.aspx asks: the security groups with their permissions and IP ranges only.
+            AwsInstance groups = controller.GetAwsInstanceAndExtrasByAwsAssetId(501, true, false, false, false, false, false, false, false, true);
+            Assert.Equal("0.0.0.0/0", groups.AwsInstanceSecurityGroups.Single().AwsSecurityGroups.Single().AwsSecurityGroupPermissions.Single()
+                .AwsSecurityGroupPermissionIpRanges.Single().CidrIp);
+            Assert.Empty(groups.AwsVolumes);
+            Assert.Empty(groups.AwsNetworkInterfaces);
         }
 
         [Fact]

@@ -27,14 +27,14 @@ namespace GARTATRO.Controllers.Aws
         }
 
         /// <summary>
-        /// The asset's EC2 instance with the extras asked for: its interfaces, volumes and security
-        /// group links (with each group's permissions and their IP ranges), and its container (with
-        /// the container's subnets, their IPv6 blocks and its security groups). Null when the asset is
-        /// no AWS instance.
+        /// The asset's EC2 instance with the extras asked for: its security group links (each group with
+        /// its permissions and their IP ranges when includeSecurityGroupPermissions), interfaces and
+        /// volumes, and its container (with the container's subnets, their IPv6 blocks, its security
+        /// groups and its instances). Null when the asset is no AWS instance.
         /// </summary>
-        public AwsInstance GetAwsInstanceAndExtrasByAwsAssetId(int assetId, bool includeNetworkInterfaces, bool includeVolumes,
-            bool includeSecurityGroups, bool includeSecurityGroupPermissions, bool includeSecurityGroupPermissionIpRanges,
-            bool includeContainer, bool includeContainerSubnets, bool includeContainerSubnetIpv6CidrBlocks, bool includeContainerSecurityGroups)
+        public AwsInstance GetAwsInstanceAndExtrasByAwsAssetId(int assetId, bool includeSecurityGroups, bool includeNetworkInterfaces,
+            bool includeVolumes, bool includeContainer, bool includeContainerSubnets, bool includeContainerSubnetIpv6CidrBlocks,
+            bool includeContainerSecurityGroups, bool includeContainerInstances, bool includeSecurityGroupPermissions)
         {
             AwsInstance instance = _awsRepository.GetAwsInstanceByAssetId(assetId);
             if (instance == null)
@@ -43,12 +43,12 @@ namespace GARTATRO.Controllers.Aws
             }
 
             FillInstance(instance, includeNetworkInterfaces, includeVolumes, includeSecurityGroups, includeSecurityGroupPermissions,
-                includeSecurityGroupPermissionIpRanges);
+                includeSecurityGroupPermissions);
             if (includeContainer)
             {
-                instance.AwsContainer = GetAwsContainerByAwsContainerId(instance.AwsContainerId, false, includeContainerSubnets,
+                instance.AwsContainer = GetAwsContainerByAwsContainerId(instance.AwsContainerId, includeContainerInstances, includeContainerSubnets,
                     includeContainerSubnetIpv6CidrBlocks, includeContainerSecurityGroups, includeSecurityGroupPermissions,
-                    includeSecurityGroupPermissionIpRanges);
+                    includeSecurityGroupPermissions);
             }
 
             return instance;
