@@ -28,7 +28,8 @@ using GARTATRO.Models;
 using GARTATRO.Models.Citrix;
 using GARTATRO.WS.Exclude;
 using Newtonsoft.Json;
-using License = GARTATRO.WS.Exclude.License;
+using License = GARTATRO.License;
+using AssetType = Ralvorix.Service.Utilities.BaseClasses.AssetTypes;
 
 namespace GARTATRO.WS
 {
@@ -1296,7 +1297,7 @@ namespace GARTATRO.WS
 
                     var typeselect = int.Parse(c.Request["typeSelect"]);
                     DateTime startDate = DateTime.Now;
-                    DateTime.TryParseExact(c.Request["startdate"], User.Current().DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate);
+                    if (!DateTime.TryParseExact(c.Request["startdate"], User.Current().DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate)) startDate = DateTime.Now;
                     if (c.Request["assetOrUser"] == "-1")
                     {
                         foreach (var addRelation in addRelations)
