@@ -420,3 +420,37 @@ CREATE TABLE TsysDonotscan (AssetName TEXT COLLATE NOCASE, Comment TEXT COLLATE 
 CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
+-- Scanning targets in the cloud and the scanning credentials (issue 19; with the rest of issue 18): the
+-- AWS regions, Office 365, Azure and Intune targets with their weekly schedules, the credentials (their
+-- passwords encoded with the site's credential key) and their mappings to targets, the scan queue, the
+-- active scanning settings; one IP range per server, start and end.
+CREATE TABLE tsysScanSchedule (ScheduleId INTEGER PRIMARY KEY AUTOINCREMENT, Day1 BIT, Day2 BIT, Day3 BIT, Day4 BIT,
+  Day5 BIT, Day6 BIT, Day7 BIT, Day1Time DATETIME, Day2Time DATETIME, Day3Time DATETIME, Day4Time DATETIME,
+  Day5Time DATETIME, Day6Time DATETIME, Day7Time DATETIME, Recurring BIT DEFAULT 0, Waittime INTEGER DEFAULT 0, Minutes BIT DEFAULT 0);
+CREATE TABLE tsysAWSRegion (RegionId INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE, Icon TEXT COLLATE NOCASE);
+INSERT INTO tsysAWSRegion (RegionId, Name, Icon) VALUES (0, 'All regions', 'aws16.png'), (1, 'us-east-1', 'aws16.png'),
+  (2, 'us-west-2', 'aws16.png'), (3, 'eu-west-1', 'aws16.png'), (4, 'eu-central-1', 'aws16.png'), (5, 'ap-southeast-1', 'aws16.png');
+CREATE TABLE tsysAWSScanningRegion (ScanningRegionId INTEGER PRIMARY KEY AUTOINCREMENT, RegionId INTEGER,
+  Servername TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScheduleId INTEGER,
+  ScanNow BIT DEFAULT 0, Lastscanned DATETIME, ErrorText TEXT COLLATE NOCASE);
+CREATE TABLE tsysO365ScanningTarget (ScanningTargetId INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScheduleId INTEGER, ScanNow BIT DEFAULT 0, Lastscanned DATETIME,
+  ErrorText TEXT COLLATE NOCASE);
+CREATE TABLE tsysO365ScanningTargetCredential (ScanningTargetId INTEGER, CredId INTEGER, OrderNr INTEGER DEFAULT 1);
+CREATE TABLE tsysAzureScanningTarget (ScanningTargetId INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Name TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScheduleId INTEGER, ScanNow BIT DEFAULT 0,
+  Lastscanned DATETIME, ErrorText TEXT COLLATE NOCASE);
+CREATE TABLE tsysAzureScanningTargetFilter (ScanningTargetId INTEGER, FilterType INTEGER, Filter TEXT COLLATE NOCASE);
+CREATE TABLE tsysIntuneScanningTarget (Id INTEGER PRIMARY KEY AUTOINCREMENT, Servername TEXT COLLATE NOCASE,
+  Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScheduleId INTEGER, ScanNow BIT DEFAULT 0, Lastscanned DATETIME,
+  ErrorText TEXT COLLATE NOCASE);
+CREATE TABLE tsysCredentials (CredID INTEGER PRIMARY KEY AUTOINCREMENT, Credname TEXT COLLATE NOCASE,
+  Username TEXT COLLATE NOCASE, Password TEXT COLLATE NOCASE, Blank BIT DEFAULT 0, CredType INTEGER, KeyHash INTEGER,
+  IsGlobal BIT DEFAULT 0, ApplicationId TEXT COLLATE NOCASE);
+CREATE TABLE tsysCredentialMapping (MappingType INTEGER, TargetId TEXT COLLATE NOCASE, CredID INTEGER, OrderNr INTEGER DEFAULT 1);
+CREATE TABLE IF NOT EXISTS tsysscanqueue (QueueID INTEGER PRIMARY KEY AUTOINCREMENT, Scantarget TEXT COLLATE NOCASE, Type INTEGER,
+  Servername TEXT COLLATE NOCASE, Queued DATETIME DEFAULT (datetime('now','localtime')));
+ALTER TABLE tsysASServers ADD COLUMN ActiveScanningInterval INTEGER DEFAULT 60;
+ALTER TABLE tsysASServers ADD COLUMN ActiveScanningMinRescanTime INTEGER DEFAULT 24;
+ALTER TABLE tsysASServers ADD COLUMN ActiveScanningMaxRescanTime INTEGER DEFAULT 168;
+CREATE UNIQUE INDEX tsysIPScanRangesUnique ON tsysIPScanRanges (Servername, Ipstart, Ipend);

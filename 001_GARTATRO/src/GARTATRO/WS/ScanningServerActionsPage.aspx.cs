@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Web;
+using System.Web.UI;
+using GARTATRO.CF;
+using GARTATRO.Models;
+using GARTATRO.Models.AWS;
+using GARTATRO.Models.Azure;
+
+namespace GARTATRO.WS
+{
+    /// <summary>
+    /// Scanning/ScanningMethods/ScanningServerActions.aspx: runs the scanning configuration action that the
+    /// request names (the handlers write their own answers) and shows what ScanningServerActions.Load filled
+    /// for the add and edit forms of a scanning server's targets.
+    /// </summary>
+    public class ScanningServerActionsPage : Page
+    {
+        protected DataTable AssetTypes, AssetGroups, Reports, OUFilters, SiteFilters;
+        protected DataRow CurrentInformation, CurrentDomainController;
+        protected List<AwsRegion> AwsRegions;
+        protected bool ServerHasO365Target, ServerHasIntuneTarget, ServerHasAllAwsRegions;
+        protected AzureFilter ResourceGroupFilter;
+        protected ScanServer ScanServer;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            ScanningServerActions.Load(ref AssetTypes, ref AssetGroups, ref Reports, ref CurrentInformation, ref OUFilters, ref SiteFilters,
+                ref CurrentDomainController, ref AwsRegions, ref ServerHasO365Target, ref ServerHasIntuneTarget, ref ServerHasAllAwsRegions,
+                ref ResourceGroupFilter, ref ScanServer);
+        }
+
+        /// <summary>True when the action filled a form's data (the other actions answer with their own JSON or text).</summary>
+        protected bool ShowForm
+        {
+            get { return AssetTypes != null || AssetGroups != null || Reports != null || CurrentInformation != null || CurrentDomainController != null; }
+        }
+
+        protected static string H(object value)
+        {
+            return HttpUtility.HtmlEncode(Convert.ToString(value));
+        }
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>
+    /// The scanning server's actions through Scanning/ScanningMethods/ScanningServerActions.aspx, as the
+    /// administrator: targets added, scheduled, scanned now and deleted, exclusions, domain controllers,
+    /// the scan queue, scan times and the active scanning settings.
+    /// </summary>
+    public class ScanningServerActionsTests : IClassFixture<SiteFixture>
+    {
+        const string Page = "Scanning/ScanningMethods/ScanningServerActions.aspx";
+
+        readonly SiteFixture site;
+        readonly HttpClient admin;
+
+        public ScanningServerActionsTests(SiteFixture site)
+        {
+            this.site = site;
+            admin = site.Administrator();
+            site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'SCAN1' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'SCAN1')");
+        }
+
+        string Get(string query) => admin.GetStringAsync(site.BaseUrl + Page + "?" + query).Result;
+
+        /// <summary>Posts the action as the page's forms do (a postback) and returns the answer.</summary>
+        string Post(string action, Dictionary<string, string> fields)
+        {
+            var form = new Dictionary<string, string>(fields) { { "__EVENTTARGET", "" } };
+            return admin.PostAsync(site.BaseUrl + Page + "?action=" + action, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+
+        static string Chksm(string value)
+        {
+            long a = 1, b = 0;
+            foreach (byte c in Encoding.UTF8.GetBytes(value))
+            {
+                a = (a + c) % 65521;
+                b = (b + a) % 65521;
+            }
+            return (b * 65536 + a).ToString();
+        }
+
+        /// <summary>The schedule fields of the target forms: Monday and Wednesday at 08:30, the other days unticked.</summary>
+        static Dictionary<string, string> Schedule(params string[] fields)
+        {
+            var form = new Dictionary<string, string> { { "chMon", "on" }, { "chWed", "on" }, { "enabledcheck", "on" } };
+            foreach (var day in new[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" })
+                form["txt" + day] = day == "Mon" || day == "Wed" ? "8:30" : "12:00";
+            for (int i = 0; i < fields.Length; i += 2)
+                form[fields[i]] = fields[i + 1];
+            return form;
+        }
+
+        static Dictionary<string, string> IpRange(string start, string end, string chksm = null)
+        {
+            return Schedule("ScanningTarget", "3", "servername", "SCAN1", "txtIpstart", start, "txtIpend", end, "txtPingTimeout", "2",
+                "SSHPort", "22", "SIPPort", "5060", "description", "office", "txtRecurr", "",
+                "chksm", chksm ?? Chksm(start + end + "2" + "22" + "8:30" + "12:00" + "8:30" + "12:00" + "12:00" + "12:00" + "12:00" + "" + "5060"));
+        }
+
+        [Fact]
+        public void AnIpRangeIsAddedScheduledOnTwoWeekdaysScannedNowAndDeleted()
+        {
+            var added = JObject.Parse(Post("actaddscanningtarget", IpRange("10.1.0.1", "10.1.0.50")));
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Servername = 'SCAN1' AND Ipstart = '10.1.0.1' AND Ipend = '10.1.0.50' AND Day1 = 1 AND Day3 = 1 AND Day2 = 0 AND Day7 = 0 AND Day1time = '8:30'"));
+            int id = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.1.0.1' AND Ipend = '10.1.0.50'");
+
+            Get("action=scantargetnow&type=3&UniqueInfo=" + id + "&Servername=SCAN1");
+            Assert.Equal(1, Count("SELECT ScanNow FROM tsysIPScanRanges WHERE IprangeID = " + id));
+
+            Get("action=actDelScanTarget&TargetName=IP%20Range&UniqueInfo=10.1.0.1-10.1.0.50&servername=SCAN1");
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = " + id));
+        }
+
+        [Fact]
+        public void AnIpRangeTwiceOrWithABadChecksumIsRefused()
+        {
+            Assert.False((bool)JObject.Parse(Post("actaddscanningtarget", IpRange("10.2.0.1", "10.2.0.9")))["Error"]);
+            var twice = JObject.Parse(Post("actaddscanningtarget", IpRange("10.2.0.1", "10.2.0.9")));
+            Assert.True((bool)twice["Error"]);
+            Assert.StartsWith("This IP range already exists!", (string)twice["Emsg"]);
+
+            Post("actaddscanningtarget", IpRange("10.3.0.1", "10.3.0.9", Chksm("10.3.0.1")));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.3.0.1'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.2.0.1'"));
+        }
+
+        [Fact]
+        public void AnActiveDirectoryPathAndAWorkgroupBecomeTargets()
+        {
+            string path = "OU=PCs, DC=corp, DC=example";
+            var adPath = JObject.Parse(Post("actaddscanningtarget", Schedule("ScanningTarget", "8", "Servername", "SCAN1", "Adsi", path,
+                "DomNetbios", "CORP", "Description", "pcs", "chksm", Chksm(path + "CORP" + "8:30" + "12:00" + "8:30" + "12:00" + "12:00" + "12:00" + "12:00"))));
+            Assert.False((bool)adPath["Error"], (string)adPath["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAdsischedule WHERE Servername = 'SCAN1' AND Scantype = 2 AND Scantarget = 'OU=PCs,DC=corp,DC=example' AND Netbiosdomain = 'CORP' AND Day1 = 1"));
+
+            var workgroup = JObject.Parse(Post("actaddscanningtarget", new Dictionary<string, string>
+                { { "ScanningTarget", "2" }, { "Servername", "SCAN1" }, { "WorkgroupTxt", "LABGROUP" }, { "Description", "lab" }, { "enabledcheck", "on" } }));
+            Assert.False((bool)workgroup["Error"], (string)workgroup["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysASWorkgroups WHERE Servername = 'SCAN1' AND Workgroup = 'LABGROUP' AND Enabled = 1"));
+
+            string edit = Get("action=actEditScanTarget&type=2&UniqueInfo=LABGROUP&Servername=SCAN1");
+            Assert.Contains("<th>Description</th><td>lab</td>", edit);
+        }
+
+        [Fact]
+        public void AnIpAndAnAssetTypeAreExcluded()
+        {
+            Post("ipexcludeadd", new Dictionary<string, string> { { "servername", "SCAN1" }, { "IPaddress", "192.168.001.010" }, { "chksm", Chksm("192.168.001.010") } });
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPExclude WHERE Servername = 'SCAN1' AND IPaddress = '192.168.1.10'"));
+
+            site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename) SELECT 97, 'Scanner' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 97)");
+            var excluded = JObject.Parse(Post("addtypeexclusion", new Dictionary<string, string> { { "Servername", "SCAN1" }, { "excludedTypes", "97," } }));
+            Assert.Equal("Scanner", (string)excluded["AddedRows"][0][1]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAssetTypeExclude WHERE ServerName = 'SCAN1' AND AssetType = 97"));
+        }
+
+        [Fact]
+        public void APreferredDomainControllerIsAddedOncePerNetbiosName()
+        {
+            var form = new Dictionary<string, string> { { "id", "0" }, { "dns", "dc2.corp.example" }, { "netbios", "CORPDC" }, { "servername", "SCAN1" } };
+            Assert.False((bool)JObject.Parse(Post("AddPreferredDomainController", form))["Error"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysDomainControllers WHERE ServerName = 'SCAN1' AND DomainNetbios = 'CORPDC' AND DomainControllerDns = 'dc2.corp.example'"));
+
+            form["dns"] = "dc3.corp.example";
+            var again = JObject.Parse(Post("AddPreferredDomainController", form));
+            Assert.True((bool)again["Error"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysDomainControllers WHERE DomainNetbios = 'CORPDC'"));
+
+            int id = Count("SELECT DomainControllerID FROM tsysDomainControllers WHERE DomainNetbios = 'CORPDC'");
+            Assert.Contains("<p id=\"domaincontroller\">CORPDC: dc2.corp.example</p>", Get("action=EditPreferredDomainController&id=" + id));
+        }
+
+        [Fact]
+        public void TargetsArePutInTheScanQueue()
+        {
+            var queued = JObject.Parse(Get("action=addtoscanqueue&scanningserver=SCAN1&ping=1&scanningtext=" + Uri.EscapeDataString("10.9.0.1\n10.9.0.2;10.9.0.1")));
+            Assert.False((bool)queued["Error"]);
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Servername = 'SCAN1' AND Type = 1 AND Scantarget LIKE '10.9.0.%'"));
+        }
+
+        [Fact]
+        public void ScanTimesAreEstimatedFromTheServersThreads()
+        {
+            string time = Get("action=getscantime&ipstart=10.0.0.1&ipend=10.0.0.200&timeout=80&servername=SCAN1");
+            Assert.Equal("0 days 0 hours 33 minutes 20 second(s),#000,10.0.0.1-10.0.0.200", time);
+        }
+
+        [Fact]
+        public void TheActiveScanningIntervalIsSet()
+        {
+            Get("action=editASsettings&changed=interval&value=15&servername=SCAN1");
+            Assert.Equal(15, Count("SELECT ActiveScanningInterval FROM tsysASServers WHERE Servername = 'SCAN1'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = 'Altered ''Check interval''. (Active scanning)'"));
+        }
+    }
+}

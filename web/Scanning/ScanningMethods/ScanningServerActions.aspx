@@ -1,0 +1,52 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.ScanningServerActionsPage" %><%@ Import Namespace="System.Data" %><% if (ShowForm) { %><!DOCTYPE html>
+<html>
+<head><title>Scanning target</title>
+<script>
+function adler32(s) { var b = unescape(encodeURIComponent(s)), a = 1, c = 0; for (var i = 0; i < b.length; i++) { a = (a + b.charCodeAt(i)) % 65521; c = (c + a) % 65521; } return ((c * 65536) + a).toString(); }
+function sign(f) { var v = ''; ['txtIpstart','txtIpend','txtPingTimeout','SSHPort','txtMon','txtTue','txtWed','txtThu','txtFri','txtSat','txtSun','txtRecurr','SIPPort'].forEach(function (n) { v += f[n].value; }); f.chksm.value = adler32(v); }
+</script>
+</head>
+<body>
+  <h1>Scanning target of <span id="scanserver"><%= H(Request["Servername"]) %></span></h1>
+<% if (CurrentInformation != null) { %>
+  <table id="current"><% foreach (DataColumn c in CurrentInformation.Table.Columns) { %><tr><th><%= H(c.ColumnName) %></th><td><%= H(CurrentInformation[c]) %></td></tr><% } %></table>
+<% } %>
+<% if (ResourceGroupFilter != null) { %>
+  <p>Resource groups: <span id="resourcegroups"><%= H(string.Join(",", ResourceGroupFilter.Filters)) %></span></p>
+<% } %>
+<% if (OUFilters != null) { %>
+  <ul id="oufilters"><% foreach (DataRow r in OUFilters.Rows) { %><li><%= H(r["OU"]) %></li><% } %></ul>
+  <ul id="sitefilters"><% foreach (DataRow r in SiteFilters.Rows) { %><li><%= H(r["Sitename"]) %></li><% } %></ul>
+<% } %>
+<% if (CurrentDomainController != null) { %>
+  <p id="domaincontroller"><%= H(CurrentDomainController["DomainNetbios"]) %>: <%= H(CurrentDomainController["DomainControllerDns"]) %></p>
+<% } %>
+<% if (AssetTypes != null) { %>
+  <select id="assettypes" name="assetType"><% foreach (DataRow r in AssetTypes.Rows) { %><option value="<%= r["AssetType"] %>"><%= H(r["AssetTypename"]) %></option><% } %></select>
+<% } %>
+<% if (AssetGroups != null) { %>
+  <select id="assetgroups" name="assetGroupSelect"><% foreach (DataRow r in AssetGroups.Rows) { %><option value="<%= r["AssetGroupID"] %>"><%= H(r["AssetGroup"]) %></option><% } %></select>
+<% } %>
+<% if (Reports != null) { %>
+  <select id="reports" name="report"><% foreach (DataRow r in Reports.Rows) { %><option value="<%= H(r["Reportquery"]) %>"><%= H(r["ReportName"]) %></option><% } %></select>
+<% } %>
+<% if (AwsRegions != null) { %>
+  <select id="awsregions" name="awsregions" multiple="multiple"><% foreach (var r in AwsRegions) { %><option value="<%= r.RegionId %>"><%= H(r.Name) %></option><% } %></select>
+  <p>Office 365 target: <span id="hasoffice365"><%= ServerHasO365Target %></span>, Intune target: <span id="hasintune"><%= ServerHasIntuneTarget %></span>, every AWS region: <span id="hasallaws"><%= ServerHasAllAwsRegions %></span></p>
+<% } %>
+  <form method="post" onsubmit="sign(this)" action="ScanningServerActions.aspx?action=<%= Request["action"] == "actEditScanTarget" ? "actEditScanTarget" : "actaddscanningtarget" %>">
+    <input type="hidden" name="__EVENTTARGET" value="" />
+    <input type="hidden" name="servername" value="<%= H(Request["Servername"]) %>" />
+    <input type="hidden" name="UniqueInfo" value="<%= H(Request["UniqueInfo"]) %>" />
+    <input type="hidden" name="chksm" value="" />
+    Kind <input name="ScanningTarget" value="<%= H(Request["type"]) %>" />
+    Target <input name="Target" /> Start IP <input name="txtIpstart" /> End IP <input name="txtIpend" />
+    Ping time-out <input name="txtPingTimeout" value="2" /> SSH port <input name="SSHPort" value="22" /> SIP port <input name="SIPPort" value="5060" />
+    Description <input name="description" /> Enabled <input type="checkbox" name="enabledcheck" checked="checked" />
+    <% foreach (var d in new[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" }) { %><%= d %> <input type="checkbox" name="ch<%= d %>" /> <input name="txt<%= d %>" value="12:00" /><% } %>
+    Recurring <input type="checkbox" name="chRecurring" /> every <input name="txtRecurr" value="0" />
+    <select name="minhourip"><option>Minutes</option><option>Hours</option></select>
+    <input type="submit" value="Save" />
+  </form>
+</body>
+</html><% } %>
