@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>
+    /// The cloud scanning targets of a scanning server (AWS regions, Office 365, Azure, Intune) through
+    /// Scanning/ScanningMethods/ScanningServerActions.aspx, as the administrator; their credentials kept encoded.
+    /// </summary>
+    public class CloudScanningTests : IClassFixture<SiteFixture>
+    {
+        const string Page = "Scanning/ScanningMethods/ScanningServerActions.aspx";
+        const string Subscription = "0f8fad5b-d9cb-469f-a165-70867728950e";
+
+        readonly SiteFixture site;
+        readonly HttpClient admin;
+
+        public CloudScanningTests(SiteFixture site)
+        {
+            this.site = site;
+            admin = site.Administrator();
+            site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'CLOUD1' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'CLOUD1')");
+        }
+
+        string Get(string query) => admin.GetStringAsync(site.BaseUrl + Page + "?" + query).Result;
+
+        /// <summary>Adds a target of that kind as the add form posts it, scheduled on Mondays at 8:30; returns the answer.</summary>
+        JObject Add(string kind, params string[] fields)
+        {
+            var form = new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "ScanningTarget", kind }, { "servername", "CLOUD1" },
+                { "enabledcheck", "on" }, { "chMon", "on" }, { "txtRecurr", "" } };
+            foreach (var day in new[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" })
+                form["txt" + day] = day == "Mon" ? "8:30" : "12:00";
+            for (int i = 0; i < fields.Length; i += 2)
+                form[fields[i]] = fields[i + 1];
+            var answer = admin.PostAsync(site.BaseUrl + Page + "?action=actaddscanningtarget", new FormUrlEncodedContent(form)).Result;
+            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+
+        [Fact]
+        public void AnAzureSubscriptionIsAddedWithItsResourceGroupFilterScannedNowAndDisabled()
+        {
+            var added = Add("14", "Target", Subscription, "description", "prod", "ResourceGroupFilter", "rg-web,rg-db");
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            int id = Count("SELECT ScanningTargetId FROM tsysAzureScanningTarget WHERE Servername = 'CLOUD1' AND Name = '" + Subscription + "'");
+            Assert.Equal(1, Count("SELECT Day1 FROM tsysScanSchedule s INNER JOIN tsysAzureScanningTarget t ON t.ScheduleId = s.ScheduleId WHERE t.ScanningTargetId = " + id));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysAzureScanningTargetFilter WHERE FilterType = 2 AND ScanningTargetId = " + id));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAzureScanningTargetFilter WHERE FilterType = 1 AND Filter = '" + Subscription + "' AND ScanningTargetId = " + id));
+
+            string edit = Get("action=actEditScanTarget&type=14&UniqueInfo=" + id + "&Servername=CLOUD1");
+            Assert.Contains("<span id=\"resourcegroups\">rg-web,rg-db</span>", edit);
+            Assert.Contains("<th>Description</th><td>prod</td>", edit);
+
+            Get("action=scantargetnow&type=14&UniqueInfo=" + id + "&Servername=CLOUD1");
+            Assert.Equal(1, Count("SELECT ScanNow FROM tsysAzureScanningTarget WHERE ScanningTargetId = " + id));
+            Get("action=CHKactaddscanningtarget&TargetName=Azure&ScanServer=CLOUD1&Enabled=0&UniqueInfo=" + id);
+            Assert.Equal(0, Count("SELECT Enabled FROM tsysAzureScanningTarget WHERE ScanningTargetId = " + id));
+        }
+
+        [Fact]
+        public void AnAzureTargetWithoutASubscriptionIdIsRefused()
+        {
+            var refused = Add("14", "Target", "my-subscription", "description", "bad");
+            Assert.True((bool)refused["Error"]);
+            Assert.StartsWith("Subscription ID must be a GUID", (string)refused["Emsg"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysAzureScanningTarget WHERE Name = 'my-subscription'"));
+        }
+
+        [Fact]
+        public void AnIntuneTargetKeepsItsCredentialEncodedAndLosesItWhenDeleted()
+        {
+            var refused = Add("15", "username", "not-a-mail", "credname", "intune-bad", "password", "s3cret-Intune", "applicationId", Subscription);
+            Assert.Equal("Username must be an email address.", (string)refused["Emsg"]);
+
+            var added = Add("15", "username", "scan@corp.example", "credname", "intune-cred", "password", "s3cret-Intune", "applicationId", Subscription, "description", "devices");
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            int id = Count("SELECT Id FROM tsysIntuneScanningTarget WHERE Servername = 'CLOUD1' AND Description = 'devices'");
+            int credId = Count("SELECT CredID FROM tsysCredentials WHERE Credname = 'intune-cred' AND CredType = 13 AND Username = 'scan@corp.example' AND ApplicationId = '" + Subscription + "'");
+            Assert.NotEqual("s3cret-Intune", site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = " + credId));
+            Assert.NotEqual(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE KeyHash IS NOT NULL AND CredID = " + credId));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 15 AND TargetId = '" + id + "' AND CredID = " + credId));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE Credname = 'intune-bad'"));
+
+            Get("action=actDelScanTarget&TargetName=Intune&UniqueInfo=" + id);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIntuneScanningTarget WHERE Id = " + id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = " + credId));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE CredID = " + credId));
+        }
+
+        [Fact]
+        public void AnOffice365TargetIsQueuedWithItsOwnCredentialWhoseNameIsTakenOnce()
+        {
+            var added = Add("13", "credname", "o365-cred", "username", "admin@corp.example", "password", "s3cret-O365", "description", "tenant");
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            int id = Count("SELECT ScanningTargetId FROM tsysO365ScanningTarget WHERE Servername = 'CLOUD1' AND Description = 'tenant' AND ScanNow = 1");
+            int credId = Count("SELECT CredID FROM tsysCredentials WHERE Credname = 'o365-cred' AND CredType = 12");
+            Assert.NotEqual("s3cret-O365", site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = " + credId));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysO365ScanningTargetCredential WHERE ScanningTargetId = " + id + " AND CredId = " + credId));
+            Assert.Contains("<th>Credname</th><td>o365-cred</td>", Get("action=actEditScanTarget&type=13&UniqueInfo=" + id + "&Servername=CLOUD1"));
+
+            var twice = Add("13", "credname", "o365-cred", "username", "other@corp.example", "password", "x", "description", "second");
+            Assert.Equal("This credential name is already in use.", (string)twice["Emsg"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysO365ScanningTarget WHERE Description = 'second'"));
+        }
+
+        [Fact]
+        public void TwoAwsRegionsAreScannedAndLeaveTheAddFormsRegionList()
+        {
+            var added = Add("12", "awsregions", "1,3", "description", "two regions");
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion WHERE Servername = 'CLOUD1' AND RegionId IN (1, 3) AND Enabled = 1"));
+
+            string form = Get("action=actaddscanningtarget&Servername=CLOUD1");
+            Assert.Contains(">us-west-2</option>", form);
+            Assert.DoesNotContain(">us-east-1</option>", form);
+            Assert.DoesNotContain(">eu-west-1</option>", form);
+
+        }
+    }
+}
