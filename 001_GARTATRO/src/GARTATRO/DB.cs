@@ -87,6 +87,18 @@ namespace GARTATRO
             return Fill(commandText, startRecord, maxRecords, parameterValues);
         }
 
+        /// <summary>The query's result, kept in the site's cache under key for that many minutes.</summary>
+        public static DataTable GetDataFromCache(bool readUncommitted, int minutes, string key, string commandText)
+        {
+            var table = System.Web.HttpRuntime.Cache[key] as DataTable;
+            if (table == null)
+            {
+                table = ExecuteDataset(commandText, readUncommitted);
+                System.Web.HttpRuntime.Cache.Insert(key, table, null, DateTime.Now.AddMinutes(minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+            }
+            return table;
+        }
+
         private static DataTable Fill(string commandText, int startRecord, int maxRecords, IDbDataParameter[] parameterValues)
         {
             using (IDbConnection connection = NewDbConnection())

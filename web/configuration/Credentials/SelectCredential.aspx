@@ -1,12 +1,12 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="SelectCredential.aspx.cs" Inherits="Configuration_Credentials_SelectCredential" EnableViewState="false" EnableEventValidation="false" ResponseEncoding="utf-8" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Configuration_Credentials_SelectCredential" EnableViewState="false" EnableEventValidation="false" ResponseEncoding="utf-8" %>
 <%@ Import Namespace="System.Data" %>
-<%@ Import Namespace="LS" %>
-<%@ Import Namespace="LS.Enums" %>
+<%@ Import Namespace="GARTATRO" %>
+<%@ Import Namespace="GARTATRO.Enums" %>
 <%@ Import Namespace="GARTATRO.Controllers" %>
-<%@ Import Namespace="LS.Models.AWS" %>
-<%@ Import Namespace="LS.Models.Azure" %>
-<%@ Import Namespace="LS.Models.Intune" %>
-<%@ Import Namespace="LS.Models.Office365" %>
+<%@ Import Namespace="GARTATRO.Models.AWS" %>
+<%@ Import Namespace="GARTATRO.Models.Azure" %>
+<%@ Import Namespace="GARTATRO.Models.Intune" %>
+<%@ Import Namespace="GARTATRO.Models.Office365" %>
 <%
     Response.CacheControl = "no-cache";
     Response.AddHeader("Pragma", "no-cache");
@@ -29,7 +29,7 @@
  
         
     $(document).ready(function(e) {
-        var pathPrefix = '<%=LS.General.PathPrefix()%>';
+        var pathPrefix = '<%=GARTATRO.General.PathPrefix()%>';
         $(".clickable").popover({html:true, trigger:"hover", delay: { show: 100, hide: 500 }});
         $('.ui-dialog-buttonset').children().first().click(function () {
            
@@ -38,7 +38,7 @@
             if($(this).find(".ui-button-text").text() == "Change")
             {
                 if($(".selected").length > 0){
-                    $.post("<%=LS.General.PathPrefix()%>Scanning/Credentials/credentialsactions.aspx?action=addcred&to=<%=Server.HtmlEncode(Request["type"])%>&toid=<%=Server.HtmlEncode(Request["id"])%>", { selected: selectedrows }, function(data) {
+                    $.post("<%=GARTATRO.General.PathPrefix()%>Scanning/Credentials/credentialsactions.aspx?action=addcred&to=<%=Server.HtmlEncode(Request["type"])%>&toid=<%=Server.HtmlEncode(Request["id"])%>", { selected: selectedrows }, function(data) {
                        $("#DialogLoader").empty().append(data).dialog("close");
                    });
                 }  
@@ -144,12 +144,12 @@
                     <td colspan="2">
                         <span>Select type *: </span><br/>
                         <select id="type" name="type" class="selectp">
-                            <option value="aws" data-content="<img width='16' height='16' align='absbottom' src='<%=LS.General.PathPrefix()%>images/cloud_aws16.png'>&nbsp;<span>AWS Region</span>">AWS Region</option>
-                            <option value="azure" data-content="<img width='16' height='16' align='absbottom' src='<%=LS.General.PathPrefix()%>images/azure16.png'>&nbsp;<span>Azure</span>">Azure</option>
-                            <option value="ip" data-content="<img width='16' height='16' align='absbottom' src='<%=LS.General.PathPrefix()%>images/network.png'>&nbsp;<span>IP Address</span>">IP Address</option>
-                            <option value="ipr" data-content="<img width='16' height='16' align='absbottom' src='<%=LS.General.PathPrefix()%>images/network.gif'>&nbsp;<span>IP Range</span>">IP Range</option>
-                            <option value="windows" data-content="<img width='16' height='16' align='absbottom' src='<%=LS.General.PathPrefix()%>images/evsuccess.png'>&nbsp;<span>Windows Computer</span>">Windows Computer</option>
-                            <option value="dom" data-content="<img width='16' height='16' align='absbottom' src='<%=LS.General.PathPrefix()%>images/domain.gif'>&nbsp;<span>Workgroup or Domain</span>">Workgroup or Domain</option>
+                            <option value="aws" data-content="<img width='16' height='16' align='absbottom' src='<%=GARTATRO.General.PathPrefix()%>images/cloud_aws16.png'>&nbsp;<span>AWS Region</span>">AWS Region</option>
+                            <option value="azure" data-content="<img width='16' height='16' align='absbottom' src='<%=GARTATRO.General.PathPrefix()%>images/azure16.png'>&nbsp;<span>Azure</span>">Azure</option>
+                            <option value="ip" data-content="<img width='16' height='16' align='absbottom' src='<%=GARTATRO.General.PathPrefix()%>images/network.png'>&nbsp;<span>IP Address</span>">IP Address</option>
+                            <option value="ipr" data-content="<img width='16' height='16' align='absbottom' src='<%=GARTATRO.General.PathPrefix()%>images/network.gif'>&nbsp;<span>IP Range</span>">IP Range</option>
+                            <option value="windows" data-content="<img width='16' height='16' align='absbottom' src='<%=GARTATRO.General.PathPrefix()%>images/evsuccess.png'>&nbsp;<span>Windows Computer</span>">Windows Computer</option>
+                            <option value="dom" data-content="<img width='16' height='16' align='absbottom' src='<%=GARTATRO.General.PathPrefix()%>images/domain.gif'>&nbsp;<span>Workgroup or Domain</span>">Workgroup or Domain</option>
                         </select> 
                     </td>
                 </tr>
@@ -193,7 +193,7 @@
                               AwsRegion region = this.AwsRegions.Find(x => x.RegionId == scanningRegion.RegionId);
                               string text = region.Name + (ScanServers.Rows.Count > 1 ? " (" + scanningRegion.Servername + ")" : "");
                               %>
-                              <option value="<%:scanningRegion.ScanningRegionId%>" data-content="<img width='16' height='16' align='absbottom' src='<%=LS.General.PathPrefix()%>images/<%:region.Icon%>'>&nbsp;<span><%:text%></span>"><%:text%></option>    
+                              <option value="<%:scanningRegion.ScanningRegionId%>" data-content="<img width='16' height='16' align='absbottom' src='<%=GARTATRO.General.PathPrefix()%>images/<%:region.Icon%>'>&nbsp;<span><%:text%></span>"><%:text%></option>    
                           <%}%>
                       </select>
                   <%} else { %>
@@ -261,7 +261,7 @@
                                    credtype.Equals(CredentialType.Azure))
                                { %> notclickable <% } } %><%if (credtype.Equals(CredentialType.AWS)) { %> awscredential <%  if (AwsScanningRegions.Count == 0) { %> notclickable <%}} %><%if (credtype.Equals(CredentialType.Office365)) { %> office365credential <%  if (Office365ScanningTargets.Count == 0) { %> notclickable <%}} %><%if (credtype.Equals(CredentialType.Azure)) { %> azurecredential <%  if (AzureScanningTargets.Count == 0) { %> notclickable <%}} %><%if (credtype.Equals(CredentialType.Intune)) { %> intunecredential <%  if (IntuneScanningTargets.Count == 0) { %> notclickable <%}} %> 
                     ">
-                       <img alt="" src="<%= LS.General.PathPrefix()%>images/<%= CredentialTypeMethods.GetIcon((CredentialType)row["Credtype"]) %>" align="absbottom"/>&nbsp;
+                       <img alt="" src="<%= GARTATRO.General.PathPrefix()%>images/<%= CredentialTypeMethods.GetIcon((CredentialType)row["Credtype"]) %>" align="absbottom"/>&nbsp;
                        <span><%:row["Credname"]%></span>
                    
                        <%if(!licenseCache.HasAccessToFeatures()) {if (credtype.Equals(CredentialType.SNMPv1) ||
@@ -296,7 +296,7 @@
         </ul>
         <div id="nocredentialsyet" <%if(Result.Rows.Count != 0) {%>style="display: none;"<%} %>>
             <p>No Credentials available. Please add a new credential.</p>
-            <a href="<%=LS.General.PathPrefix()%>Scanning/Credentials/credentialsactions.aspx?action=addcred&to=<%=Server.HtmlEncode(Request["type"])%>&toid=<%=Server.HtmlEncode(Request["id"])%>&mtype=<%=Server.HtmlEncode(Request["mtype"])%>" class="btn loadnewcred"><img src="<%=LS.General.PathPrefix() %>images/plus.png" width="10" height="10" style="padding-top:2px"/>&nbsp;Add new credential</a>
+            <a href="<%=GARTATRO.General.PathPrefix()%>Scanning/Credentials/credentialsactions.aspx?action=addcred&to=<%=Server.HtmlEncode(Request["type"])%>&toid=<%=Server.HtmlEncode(Request["id"])%>&mtype=<%=Server.HtmlEncode(Request["mtype"])%>" class="btn loadnewcred"><img src="<%=GARTATRO.General.PathPrefix() %>images/plus.png" width="10" height="10" style="padding-top:2px"/>&nbsp;Add new credential</a>
         </div>
       </div>
   </div>  
