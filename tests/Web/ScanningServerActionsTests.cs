@@ -141,6 +141,17 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void TheScanningStatusShowsQueuedTargetsAndTheCloudTargetsErrors()
+        {
+            site.Scalar("INSERT INTO tsysASWorkgroups (Servername, Workgroup, Enabled, ScanNow) VALUES ('SCAN1', 'QUEUED', 1, 1)");
+            site.Scalar("INSERT INTO tsysAWSScanningRegion (RegionId, Servername, Enabled, ErrorText) VALUES (2, 'SCAN1', 1, 'Access denied')");
+            var status = JObject.Parse(Get("action=scanmethodsstatus&server=SCAN1"));
+            Assert.False((bool)status["Error"], (string)status["Emsg"]);
+            Assert.Contains(status["AddedRows"], r => (string)r[0] == "2" && (string)r[1] == "QUEUED" && ((string)r[2]).Contains("In scanning queue"));
+            Assert.Contains(status["AddedRows"], r => (string)r[0] == "12" && (string)r[4] == "Access denied" && ((string)r[2]).Contains("Scan now"));
+        }
+
+        [Fact]
         public void TargetsArePutInTheScanQueue()
         {
             var queued = JObject.Parse(Get("action=addtoscanqueue&scanningserver=SCAN1&ping=1&scanningtext=" + Uri.EscapeDataString("10.9.0.1\n10.9.0.2;10.9.0.1")));
