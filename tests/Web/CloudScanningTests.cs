@@ -56,6 +56,13 @@ namespace Tests.Web
             Assert.Contains("<span id=\"resourcegroups\">rg-web,rg-db</span>", edit);
             Assert.Contains("<th>Description</th><td>prod</td>", edit);
 
+            string options = admin.GetStringAsync(site.BaseUrl + "Scanning/ScanningMethods/ShowOptions.aspx?type=azure&targetId=" + id).Result;
+            Assert.Contains("<td>2</td><td>rg-web</td>", options);
+            Assert.Contains("<td>2</td><td>rg-db</td>", options);
+            string schedule = admin.GetStringAsync(site.BaseUrl + "Scanning/ScanningMethods/ShowSchedule.aspx?type=azure&targetId=" + id).Result;
+            Assert.Contains("<th>Day1</th><td>True</td>", schedule);
+            Assert.Contains("<th>Day2</th><td>False</td>", schedule);
+
             Get("action=scantargetnow&type=14&UniqueInfo=" + id + "&Servername=CLOUD1");
             Assert.Equal(1, Count("SELECT ScanNow FROM tsysAzureScanningTarget WHERE ScanningTargetId = " + id));
             Get("action=CHKactaddscanningtarget&TargetName=Azure&ScanServer=CLOUD1&Enabled=0&UniqueInfo=" + id);
