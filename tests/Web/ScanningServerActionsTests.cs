@@ -152,11 +152,39 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void AScanningServerIsDeletedWithItsMappingsButNotTheHelpdeskMailServer()
+        {
+            site.Scalar("INSERT INTO tsysASServers (Servername, mailserver) VALUES ('MAILSRV', 1)");
+            var refused = JObject.Parse(Get("action=delserver&server=MAILSRV&UniqueInfo=MAILSRV"));
+            Assert.StartsWith("Cannot remove the helpdesk mailserver.", (string)refused["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysASServers WHERE Servername = 'MAILSRV'"));
+
+            site.Scalar("INSERT INTO tsysASServers (Servername) VALUES ('GONE')");
+            site.Scalar("INSERT INTO tsysIPScanRanges (Servername, Ipstart, Ipend) VALUES ('GONE', '10.8.0.1', '10.8.0.9')");
+            int rangeId = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.8.0.1'");
+            site.Scalar("INSERT INTO tsysCredentials (Credname, CredType) VALUES ('gone-cred', 1)");
+            site.Scalar("INSERT INTO tsysCredentialMapping (MappingType, TargetId, CredID) SELECT 3, '" + rangeId + "', CredID FROM tsysCredentials WHERE Credname = 'gone-cred'");
+            Assert.False((bool)JObject.Parse(Get("action=delserver&server=GONE"))["Error"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysASServers WHERE Servername = 'GONE'"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE TargetId = '" + rangeId + "'"));
+        }
+
+        [Fact]
         public void TargetsArePutInTheScanQueue()
         {
             var queued = JObject.Parse(Get("action=addtoscanqueue&scanningserver=SCAN1&ping=1&scanningtext=" + Uri.EscapeDataString("10.9.0.1\n10.9.0.2;10.9.0.1")));
             Assert.False((bool)queued["Error"]);
             Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Servername = 'SCAN1' AND Type = 1 AND Scantarget LIKE '10.9.0.%'"));
+        }
+
+        [Fact]
+        public void BatchScanningWarnsOfARangeThatTakesTooLong()
+        {
+            var small = JObject.Parse(Get("action=batchscanning&scanningserver=SCAN1&scanningtext=" + Uri.EscapeDataString("10.4.0.1-10.4.0.20")));
+            Assert.Equal("", (string)small["Emsg"]);
+            var large = JObject.Parse(Get("action=batchscanning&scanningserver=SCAN1&scanningtext=" + Uri.EscapeDataString("10.4.0.1-10.4.0.20\n10.0.0.1-10.200.0.1")));
+            Assert.StartsWith("10.0.0.1-10.200.0.1: The estimated time frame to scan this ip range is: ", (string)large["Emsg"]);
+            Assert.True(Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = 'Batch scanned targets. (Batch scanning)'") > 0);
         }
 
         [Fact]
