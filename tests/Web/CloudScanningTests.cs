@@ -28,15 +28,22 @@ namespace Tests.Web
         string Get(string query) => admin.GetStringAsync(site.BaseUrl + Page + "?" + query).Result;
 
         /// <summary>Adds a target of that kind as the add form posts it, scheduled on Mondays at 8:30; returns the answer.</summary>
-        JObject Add(string kind, params string[] fields)
+        JObject Add(string kind, params string[] fields) => Save("actaddscanningtarget", kind, fields);
+
+        JObject Save(string action, string kind, params string[] fields)
         {
             var form = new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "ScanningTarget", kind }, { "servername", "CLOUD1" },
                 { "enabledcheck", "on" }, { "chMon", "on" }, { "txtRecurr", "" } };
             foreach (var day in new[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" })
                 form["txt" + day] = day == "Mon" ? "8:30" : "12:00";
             for (int i = 0; i < fields.Length; i += 2)
-                form[fields[i]] = fields[i + 1];
-            var answer = admin.PostAsync(site.BaseUrl + Page + "?action=actaddscanningtarget", new FormUrlEncodedContent(form)).Result;
+            {
+                if (fields[i + 1] == null)
+                    form.Remove(fields[i]);
+                else
+                    form[fields[i]] = fields[i + 1];
+            }
+            var answer = admin.PostAsync(site.BaseUrl + Page + "?action=" + action, new FormUrlEncodedContent(form)).Result;
             return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
         }
 
@@ -116,7 +123,7 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void TwoAwsRegionsAreScannedAndLeaveTheAddFormsRegionList()
+        public void TwoAwsRegionsAreScannedLeaveTheAddFormsListAndOneIsMovedAndRescheduled()
         {
             var added = Add("12", "awsregions", "1,3", "description", "two regions");
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
@@ -126,6 +133,14 @@ namespace Tests.Web
             Assert.Contains(">us-west-2</option>", form);
             Assert.DoesNotContain(">us-east-1</option>", form);
             Assert.DoesNotContain(">eu-west-1</option>", form);
+
+            int scanningRegionId = Count("SELECT ScanningRegionId FROM tsysAWSScanningRegion WHERE Servername = 'CLOUD1' AND RegionId = 3");
+            var edited = Save("actEditScanTarget", "12", "UniqueInfo", scanningRegionId.ToString(), "awsregions", "4", "description", "frankfurt",
+                "enabled", "on", "chMon", null, "chTue", "on");
+            Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
+            Assert.Equal("eu-central-1", (string)edited["AddedRows"][0][0]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion r INNER JOIN tsysScanSchedule s ON s.ScheduleId = r.ScheduleId WHERE r.ScanningRegionId = "
+                + scanningRegionId + " AND r.RegionId = 4 AND r.Description = 'frankfurt' AND s.Day1 = 0 AND s.Day2 = 1"));
 
         }
     }
