@@ -94,6 +94,31 @@ namespace Tests.Web
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.2.0.1'"));
         }
 
+        JObject Import(string csv)
+        {
+            var form = new MultipartFormDataContent
+            {
+                { new StringContent(""), "__EVENTTARGET" }, { new StringContent("SCAN1"), "servername" },
+                { new ByteArrayContent(Encoding.UTF8.GetBytes(csv)), "FileUpload", "ranges.csv" }
+            };
+            var answer = admin.PostAsync(site.BaseUrl + Page + "?action=loadimportranges", form).Result;
+            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void IpRangesAreImportedFromAFileAndAFileWithAKnownRangeAddsNone()
+        {
+            const string Header = "Start IP,End IP,Description,Timeout,Do not ping,Save pinged,Ignore,OS ping,No SSH,SSH port,SIP port\n";
+            var imported = Import(Header + "10.6.0.1,10.6.0.30,imported,2,0,0,0,0,0,22,5060\n");
+            Assert.False((bool)imported["Error"], (string)imported["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Servername = 'SCAN1' AND Ipstart = '10.6.0.1' AND Ipend = '10.6.0.30' AND Description = 'imported'"));
+
+            var refused = Import(Header + "10.6.1.1,10.6.1.9,new,2,0,0,0,0,0,22,5060\n10.6.0.1,10.6.0.30,again,2,0,0,0,0,0,22,5060\n");
+            Assert.True((bool)refused["Error"]);
+            Assert.Contains("This IP range already exists.", (string)refused["Emsg"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.6.1.1'"));
+        }
+
         [Fact]
         public void AnActiveDirectoryPathAndAWorkgroupBecomeTargets()
         {

@@ -48,5 +48,10 @@ function sign(f) { var v = ''; ['txtIpstart','txtIpend','txtPingTimeout','SSHPor
     <select name="minhourip"><option>Minutes</option><option>Hours</option></select>
     <input type="submit" value="Save" />
   </form>
+  <form id="upload" runat="server" enctype="multipart/form-data" action="ScanningServerActions.aspx?action=loadimportranges">
+    <input type="hidden" name="servername" value="<%= H(Request["Servername"]) %>" />
+    IP ranges (.csv) <asp:FileUpload ID="FileUpload" runat="server" /> Targets (.txt, .csv) <asp:FileUpload ID="FileText" runat="server" />
+    <input type="submit" value="Import" />
+  </form>
 </body>
 </html><% } %>
