@@ -55,7 +55,12 @@ namespace Tests.Web
             foreach (var day in new[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" })
                 form["txt" + day] = day == "Mon" || day == "Wed" ? "8:30" : "12:00";
             for (int i = 0; i < fields.Length; i += 2)
-                form[fields[i]] = fields[i + 1];
+            {
+                if (fields[i + 1] == null)
+                    form.Remove(fields[i]);
+                else
+                    form[fields[i]] = fields[i + 1];
+            }
             return form;
         }
 
@@ -67,7 +72,7 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void AnIpRangeIsAddedScheduledOnTwoWeekdaysScannedNowAndDeleted()
+        public void AnIpRangeIsAddedScheduledOnTwoWeekdaysScannedNowEditedAndDeleted()
         {
             var added = JObject.Parse(Post("actaddscanningtarget", IpRange("10.1.0.1", "10.1.0.50")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
@@ -77,7 +82,13 @@ namespace Tests.Web
             Get("action=scantargetnow&type=3&UniqueInfo=" + id + "&Servername=SCAN1");
             Assert.Equal(1, Count("SELECT ScanNow FROM tsysIPScanRanges WHERE IprangeID = " + id));
 
-            Get("action=actDelScanTarget&TargetName=IP%20Range&UniqueInfo=10.1.0.1-10.1.0.50&servername=SCAN1");
+            var edited = JObject.Parse(Post("actEditScanTarget", Schedule("ScanningTarget", "3", "servername", "SCAN1", "UniqueInfo", "10.1.0.1-10.1.0.50",
+                "Ipstart", "10.1.0.1", "Ipend", "10.1.0.60", "PingTimeout", "3", "SSHport", "22", "SIPport", "5060", "Description", "office",
+                "Enabled", "on", "chMon", null, "chWed", null, "chFri", "on", "txtRecurr", "")));
+            Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = " + id + " AND Ipend = '10.1.0.60' AND PingTimeout = 3 AND Day1 = 0 AND Day3 = 0 AND Day5 = 1"));
+
+            Get("action=actDelScanTarget&TargetName=IP%20Range&UniqueInfo=10.1.0.1-10.1.0.60&servername=SCAN1");
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = " + id));
         }
 
