@@ -100,6 +100,8 @@ namespace Tests.Web
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 15 AND TargetId = '" + id + "' AND CredID = " + credId));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE Credname = 'intune-bad'"));
 
+            Assert.Contains("<th>Day1</th><td>True</td>", admin.GetStringAsync(site.BaseUrl + "Scanning/ScanningMethods/ShowSchedule.aspx?type=intune&targetId=" + id).Result);
+
             Get("action=actDelScanTarget&TargetName=Intune&UniqueInfo=" + id);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIntuneScanningTarget WHERE Id = " + id));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = " + credId));
