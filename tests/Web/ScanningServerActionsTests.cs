@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>
+    /// The scanning server's actions through Scanning/ScanningMethods/ScanningServerActions.aspx, as the
+    /// administrator: targets added, scheduled, scanned now and deleted, exclusions, domain controllers,
+    /// the scan queue, scan times and the active scanning settings.
+    /// </summary>
+    public class ScanningServerActionsTests : IClassFixture<SiteFixture>
+    {
+        const string Page = "Scanning/ScanningMethods/ScanningServerActions.aspx";
+
+        readonly SiteFixture site;
+        readonly HttpClient admin;
+
+        public ScanningServerActionsTests(SiteFixture site)
+        {
+            this.site = site;
+            admin = site.Administrator();
+            site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'SCAN1' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'SCAN1')");
+        }
+
+        string Get(string query) => admin.GetStringAsync(site.BaseUrl + Page + "?" + query).Result;
+
+        /// <summary>Posts the action as the page's forms do (a postback) and returns the answer.</summary>
+        string Post(string action, Dictionary<string, string> fields)
+        {
+            var form = new Dictionary<string, string>(fields) { { "__EVENTTARGET", "" } };
+            return admin.PostAsync(site.BaseUrl + Page + "?action=" + action, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+
+        static string Chksm(string value)
+        {
+            long a = 1, b = 0;
+            foreach (byte c in Encoding.UTF8.GetBytes(value))
+            {
+                a = (a + c) % 65521;
+                b = (b + a) % 65521;
+            }
+            return (b * 65536 + a).ToString();
+        }
+
+        /// <summary>The schedule fields of the target forms: Monday and Wednesday at 08:30, the other days unticked.</summary>
+        static Dictionary<string, string> Schedule(params string[] fields)
+        {
+            var form = new Dictionary<string, string> { { "chMon", "on" }, { "chWed", "on" }, { "enabledcheck", "on" } };
+            foreach (var day in new[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" })
+                form["txt" + day] = day == "Mon" || day == "Wed" ? "8:30" : "12:00";
+            for (int i = 0; i < fields.Length; i += 2)
+            {
+                if (fields[i + 1] == null)
+                    form.Remove(fields[i]);
+                else
+                    form[fields[i]] = fields[i + 1];
+            }
+            return form;
+        }
+
+        static Dictionary<string, string> IpRange(string start, string end, string chksm = null)
+        {
+            return Schedule("ScanningTarget", "3", "servername", "SCAN1", "txtIpstart", start, "txtIpend", end, "txtPingTimeout", "2",
+                "SSHPort", "22", "SIPPort", "5060", "description", "office", "txtRecurr", "",
+                "chksm", chksm ?? Chksm(start + end + "2" + "22" + "8:30" + "12:00" + "8:30" + "12:00" + "12:00" + "12:00" + "12:00" + "" + "5060"));
+        }
+
+        [Fact]
+        public void AnIpRangeIsAddedScheduledOnTwoWeekdaysScannedNowEditedAndDeleted()
+        {
+            var added = JObject.Parse(Post("actaddscanningtarget", IpRange("10.1.0.1", "10.1.0.50")));
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Servername = 'SCAN1' AND Ipstart = '10.1.0.1' AND Ipend = '10.1.0.50' AND Day1 = 1 AND Day3 = 1 AND Day2 = 0 AND Day7 = 0 AND Day1time = '8:30'"));
+            int id = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.1.0.1' AND Ipend = '10.1.0.50'");
+
+            Get("action=scantargetnow&type=3&UniqueInfo=" + id + "&Servername=SCAN1");
+            Assert.Equal(1, Count("SELECT ScanNow FROM tsysIPScanRanges WHERE IprangeID = " + id));
+
+            var edited = JObject.Parse(Post("actEditScanTarget", Schedule("ScanningTarget", "3", "servername", "SCAN1", "UniqueInfo", "10.1.0.1-10.1.0.50",
+                "Ipstart", "10.1.0.1", "Ipend", "10.1.0.60", "PingTimeout", "3", "SSHport", "22", "SIPport", "5060", "Description", "office",
+                "Enabled", "on", "chMon", null, "chWed", null, "chFri", "on", "txtRecurr", "")));
+            Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = " + id + " AND Ipend = '10.1.0.60' AND PingTimeout = 3 AND Day1 = 0 AND Day3 = 0 AND Day5 = 1"));
+
+            Get("action=actDelScanTarget&TargetName=IP%20Range&UniqueInfo=10.1.0.1-10.1.0.60&servername=SCAN1");
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = " + id));
+        }
+
+        [Fact]
+        public void AnIpRangeTwiceOrWithABadChecksumIsRefused()
+        {
+            Assert.False((bool)JObject.Parse(Post("actaddscanningtarget", IpRange("10.2.0.1", "10.2.0.9")))["Error"]);
+            var twice = JObject.Parse(Post("actaddscanningtarget", IpRange("10.2.0.1", "10.2.0.9")));
+            Assert.True((bool)twice["Error"]);
+            Assert.StartsWith("This IP range already exists!", (string)twice["Emsg"]);
+
+            Post("actaddscanningtarget", IpRange("10.3.0.1", "10.3.0.9", Chksm("10.3.0.1")));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.3.0.1'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.2.0.1'"));
+        }
+
+        JObject Import(string csv)
+        {
+            var form = new MultipartFormDataContent
+            {
+                { new StringContent(""), "__EVENTTARGET" }, { new StringContent("SCAN1"), "servername" },
+                { new ByteArrayContent(Encoding.UTF8.GetBytes(csv)), "FileUpload", "ranges.csv" }
+            };
+            var answer = admin.PostAsync(site.BaseUrl + Page + "?action=loadimportranges", form).Result;
+            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void IpRangesAreImportedFromAFileAndAFileWithAKnownRangeAddsNone()
+        {
+            const string Header = "Start IP,End IP,Description,Timeout,Do not ping,Save pinged,Ignore,OS ping,No SSH,SSH port,SIP port\n";
+            var imported = Import(Header + "10.6.0.1,10.6.0.30,imported,2,0,0,0,0,0,22,5060\n");
+            Assert.False((bool)imported["Error"], (string)imported["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Servername = 'SCAN1' AND Ipstart = '10.6.0.1' AND Ipend = '10.6.0.30' AND Description = 'imported'"));
+
+            var refused = Import(Header + "10.6.1.1,10.6.1.9,new,2,0,0,0,0,0,22,5060\n10.6.0.1,10.6.0.30,again,2,0,0,0,0,0,22,5060\n");
+            Assert.True((bool)refused["Error"]);
+            Assert.Contains("This IP range already exists.", (string)refused["Emsg"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.6.1.1'"));
+        }
+
+        [Fact]
+        public void AnActiveDirectoryPathAndAWorkgroupBecomeTargets()
+        {
+            string path = "OU=PCs, DC=corp, DC=example";
+            var adPath = JObject.Parse(Post("actaddscanningtarget", Schedule("ScanningTarget", "8", "Servername", "SCAN1", "Adsi", path,
+                "DomNetbios", "CORP", "Description", "pcs", "chksm", Chksm(path + "CORP" + "8:30" + "12:00" + "8:30" + "12:00" + "12:00" + "12:00" + "12:00"))));
+            Assert.False((bool)adPath["Error"], (string)adPath["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAdsischedule WHERE Servername = 'SCAN1' AND Scantype = 2 AND Scantarget = 'OU=PCs,DC=corp,DC=example' AND Netbiosdomain = 'CORP' AND Day1 = 1"));
+
+            var workgroup = JObject.Parse(Post("actaddscanningtarget", new Dictionary<string, string>
+                { { "ScanningTarget", "2" }, { "Servername", "SCAN1" }, { "WorkgroupTxt", "LABGROUP" }, { "Description", "lab" }, { "enabledcheck", "on" } }));
+            Assert.False((bool)workgroup["Error"], (string)workgroup["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysASWorkgroups WHERE Servername = 'SCAN1' AND Workgroup = 'LABGROUP' AND Enabled = 1"));
+
+            string edit = Get("action=actEditScanTarget&type=2&UniqueInfo=LABGROUP&Servername=SCAN1");
+            Assert.Contains("<th>Description</th><td>lab</td>", edit);
+        }
+
+        [Fact]
+        public void AnIpAndAnAssetTypeAreExcluded()
+        {
+            Post("ipexcludeadd", new Dictionary<string, string> { { "servername", "SCAN1" }, { "IPaddress", "192.168.001.010" }, { "chksm", Chksm("192.168.001.010") } });
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPExclude WHERE Servername = 'SCAN1' AND IPaddress = '192.168.1.10'"));
+
+            site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename) SELECT 97, 'Scanner' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 97)");
+            var excluded = JObject.Parse(Post("addtypeexclusion", new Dictionary<string, string> { { "Servername", "SCAN1" }, { "excludedTypes", "97," } }));
+            Assert.Equal("Scanner", (string)excluded["AddedRows"][0][1]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAssetTypeExclude WHERE ServerName = 'SCAN1' AND AssetType = 97"));
+        }
+
+        [Fact]
+        public void APreferredDomainControllerIsAddedOncePerNetbiosName()
+        {
+            var form = new Dictionary<string, string> { { "id", "0" }, { "dns", "dc2.corp.example" }, { "netbios", "CORPDC" }, { "servername", "SCAN1" } };
+            Assert.False((bool)JObject.Parse(Post("AddPreferredDomainController", form))["Error"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysDomainControllers WHERE ServerName = 'SCAN1' AND DomainNetbios = 'CORPDC' AND DomainControllerDns = 'dc2.corp.example'"));
+
+            form["dns"] = "dc3.corp.example";
+            var again = JObject.Parse(Post("AddPreferredDomainController", form));
+            Assert.True((bool)again["Error"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysDomainControllers WHERE DomainNetbios = 'CORPDC'"));
+
+            int id = Count("SELECT DomainControllerID FROM tsysDomainControllers WHERE DomainNetbios = 'CORPDC'");
+            Assert.Contains("<p id=\"domaincontroller\">CORPDC: dc2.corp.example</p>", Get("action=EditPreferredDomainController&id=" + id));
+        }
+
+        [Fact]
+        public void TheScanningStatusShowsQueuedTargetsAndTheCloudTargetsErrors()
+        {
+            site.Scalar("INSERT INTO tsysASWorkgroups (Servername, Workgroup, Enabled, ScanNow) VALUES ('SCAN1', 'QUEUED', 1, 1)");
+            site.Scalar("INSERT INTO tsysAWSScanningRegion (RegionId, Servername, Enabled, ErrorText) VALUES (2, 'SCAN1', 1, 'Access denied')");
+            var status = JObject.Parse(Get("action=scanmethodsstatus&server=SCAN1"));
+            Assert.False((bool)status["Error"], (string)status["Emsg"]);
+            Assert.Contains(status["AddedRows"], r => (string)r[0] == "2" && (string)r[1] == "QUEUED" && ((string)r[2]).Contains("In scanning queue"));
+            Assert.Contains(status["AddedRows"], r => (string)r[0] == "12" && (string)r[4] == "Access denied" && ((string)r[2]).Contains("Scan now"));
+        }
+
+        [Fact]
+        public void AScanningServerIsDeletedWithItsMappingsButNotTheHelpdeskMailServer()
+        {
+            site.Scalar("INSERT INTO tsysASServers (Servername, mailserver) VALUES ('MAILSRV', 1)");
+            var refused = JObject.Parse(Get("action=delserver&server=MAILSRV&UniqueInfo=MAILSRV"));
+            Assert.StartsWith("Cannot remove the helpdesk mailserver.", (string)refused["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysASServers WHERE Servername = 'MAILSRV'"));
+
+            site.Scalar("INSERT INTO tsysASServers (Servername) VALUES ('GONE')");
+            site.Scalar("INSERT INTO tsysIPScanRanges (Servername, Ipstart, Ipend) VALUES ('GONE', '10.8.0.1', '10.8.0.9')");
+            int rangeId = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.8.0.1'");
+            site.Scalar("INSERT INTO tsysCredentials (Credname, CredType) VALUES ('gone-cred', 1)");
+            site.Scalar("INSERT INTO tsysCredentialMapping (MappingType, TargetId, CredID) SELECT 3, '" + rangeId + "', CredID FROM tsysCredentials WHERE Credname = 'gone-cred'");
+            Assert.False((bool)JObject.Parse(Get("action=delserver&server=GONE"))["Error"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysASServers WHERE Servername = 'GONE'"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE TargetId = '" + rangeId + "'"));
+        }
+
+        [Fact]
+        public void TargetsArePutInTheScanQueue()
+        {
+            var queued = JObject.Parse(Get("action=addtoscanqueue&scanningserver=SCAN1&ping=1&scanningtext=" + Uri.EscapeDataString("10.9.0.1\n10.9.0.2;10.9.0.1")));
+            Assert.False((bool)queued["Error"]);
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Servername = 'SCAN1' AND Type = 1 AND Scantarget LIKE '10.9.0.%'"));
+        }
+
+        [Fact]
+        public void BatchScanningWarnsOfARangeThatTakesTooLong()
+        {
+            var small = JObject.Parse(Get("action=batchscanning&scanningserver=SCAN1&scanningtext=" + Uri.EscapeDataString("10.4.0.1-10.4.0.20")));
+            Assert.Equal("", (string)small["Emsg"]);
+            var large = JObject.Parse(Get("action=batchscanning&scanningserver=SCAN1&scanningtext=" + Uri.EscapeDataString("10.4.0.1-10.4.0.20\n10.0.0.1-10.200.0.1")));
+            Assert.StartsWith("10.0.0.1-10.200.0.1: The estimated time frame to scan this ip range is: ", (string)large["Emsg"]);
+            Assert.True(Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = 'Batch scanned targets. (Batch scanning)'") > 0);
+        }
+
+        [Fact]
+        public void ScanTimesAreEstimatedFromTheServersThreads()
+        {
+            string time = Get("action=getscantime&ipstart=10.0.0.1&ipend=10.0.0.200&timeout=80&servername=SCAN1");
+            Assert.Equal("0 days 0 hours 33 minutes 20 second(s),#000,10.0.0.1-10.0.0.200", time);
+        }
+
+        [Fact]
+        public void TheActiveScanningIntervalIsSet()
+        {
+            Get("action=editASsettings&changed=interval&value=15&servername=SCAN1");
+            Assert.Equal(15, Count("SELECT ActiveScanningInterval FROM tsysASServers WHERE Servername = 'SCAN1'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = 'Altered ''Check interval''. (Active scanning)'"));
+        }
+    }
+}
