@@ -36,7 +36,7 @@ namespace Tests.Web
         int AddAsset(string name, string domain = "LAB")
         {
             site.Scalar("INSERT INTO tblAssets (Assettype, AssetUnique, AssetName, Domain, LocationID, IPAddress, Mac, Scanserver) VALUES (-1, '" +
-                domain + "\\" + name + "\\1', '" + name + "', '" + domain + "', 1, '127.0.0.1', '00:11:22:33:44:55', 'SCANNER')");
+                domain + "\\" + name + "\\1', '" + name + "', '" + domain + "', -1, '127.0.0.1', '00:11:22:33:44:55', 'SCANNER')");
             int id = Count("SELECT MAX(AssetID) FROM tblAssets");
             site.Scalar("INSERT INTO tblAssetCustom (AssetID, State, Lastchanged) VALUES (" + id + ", 1, datetime('now'))");
             return id;

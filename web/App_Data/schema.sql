@@ -568,7 +568,7 @@ CREATE TABLE tblAssetGroupLink (AssetID INTEGER, AssetGroupID INTEGER);
 CREATE TABLE tsysAssetGroupFilter (FilterID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroupID INTEGER,
   Compare INTEGER, Operator INTEGER, CompareValue TEXT COLLATE NOCASE, VersionCompareValue TEXT COLLATE NOCASE);
 ALTER TABLE tblAssets ADD COLUMN IPNumeric BIGINT;
-ALTER TABLE tblAssets ADD COLUMN LocationID INTEGER;
+ALTER TABLE tblAssets ADD COLUMN LocationID INTEGER DEFAULT -1;
 CREATE TABLE tbldomainroles (Domainrole INTEGER PRIMARY KEY, Domainrolename TEXT COLLATE NOCASE);
 CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLATE NOCASE, SortOrder INTEGER);
 CREATE TABLE tsysChassisTypes (ChassisType INTEGER PRIMARY KEY, Chassisname TEXT COLLATE NOCASE);
@@ -764,7 +764,7 @@ ALTER TABLE tsysPackageLogs ADD COLUMN AssetID INTEGER;
 INSERT OR IGNORE INTO tsysAssetRelationTypes VALUES (14, 'Location', 'Location of', 1, 'location10.png', 'location16.png');
 INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
   VALUES (0, 'Unknown', 'unknown10.png', 'unknown16.png', 'unknown48.png'), (66, 'Location', 'location10.png', 'location16.png', 'location48.png');
-INSERT OR IGNORE INTO tsysIPLocations (LocationID, StartIP, EndIP, IPLocation) VALUES (1, 0, 0, 'Default location');
+INSERT OR IGNORE INTO tsysIPLocations (LocationID, StartIP, EndIP, IPLocation) VALUES (-1, 0, 0, 'Default location');
 CREATE TABLE tblAssetComments (CommentID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, Comment TEXT COLLATE NOCASE,
   AddedBy TEXT COLLATE NOCASE, Added DATETIME DEFAULT (datetime('now','localtime')));
 CREATE TABLE tblAssetDocs (DocID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, Docname TEXT COLLATE NOCASE,
