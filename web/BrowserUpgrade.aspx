@@ -2,5 +2,5 @@
 <!DOCTYPE html>
 <html>
 <head><title>Browser upgrade</title></head>
-<body><h1>Please upgrade your browser</h1><p>This browser is too old for the web console. Use a current browser.</p></body>
+<body><p>This browser is too old for the web console. Please upgrade it to a current version.</p></body>
 </html>

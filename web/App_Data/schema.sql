@@ -116,7 +116,7 @@ CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLA
 CREATE TABLE IF NOT EXISTS tblSoftwareUni (SoftID INTEGER PRIMARY KEY AUTOINCREMENT, SoftwareName TEXT COLLATE NOCASE);
 CREATE TABLE IF NOT EXISTS tblSoftware (SoftID INTEGER, SoftwareVersion TEXT COLLATE NOCASE, MSI BIT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP TEXT COLLATE NOCASE,
-  EndIP TEXT COLLATE NOCASE, IPLocation TEXT COLLATE NOCASE, Realstart BIGINT, Realend BIGINT,
+  EndIP TEXT COLLATE NOCASE, IPLocation TEXT COLLATE NOCASE, Realstart TEXT COLLATE NOCASE, Realend TEXT COLLATE NOCASE,
   PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
   ShareKeyHash INTEGER);
 CREATE TABLE IF NOT EXISTS tsysAlertSchedule (ScheduleID INTEGER);
@@ -286,6 +286,46 @@ CREATE TABLE htblnews (newsid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, d
 CREATE TABLE htblreports (reportid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
   query TEXT COLLATE NOCASE);
 
+-- The help desk's look (its text fields and background choice), agent licence keys, custom widgets.
+ALTER TABLE htbllook ADD COLUMN name TEXT COLLATE NOCASE DEFAULT 'Helpdesk';
+ALTER TABLE htbllook ADD COLUMN colorbg TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN colorgradient1 TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN colorgradient2 TEXT COLLATE NOCASE DEFAULT '#e5e5e5';
+ALTER TABLE htbllook ADD COLUMN colortext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN font TEXT COLLATE NOCASE DEFAULT 'Segoe UI';
+ALTER TABLE htbllook ADD COLUMN selectedtabcolor TEXT COLLATE NOCASE DEFAULT '#ffffff';
+ALTER TABLE htbllook ADD COLUMN selectedtabtext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN tabcolor TEXT COLLATE NOCASE DEFAULT '#e5e5e5';
+ALTER TABLE htbllook ADD COLUMN tabtext TEXT COLLATE NOCASE DEFAULT '#000000';
+ALTER TABLE htbllook ADD COLUMN singlebg BIT DEFAULT 0;
+CREATE TABLE htblagentlicenses (licenseid INTEGER PRIMARY KEY AUTOINCREMENT, "key" TEXT COLLATE NOCASE);
+ALTER TABLE tsysWebControls ADD COLUMN Isdefault BIT DEFAULT 0;
+ALTER TABLE tsysWebControls ADD COLUMN NoHelpdesk BIT DEFAULT 0;
+INSERT INTO tsysWebControls (ControlID, ControlName, Path, Icon) VALUES
+  (40, 'Tickets solved', '/configuration/Widgets/TicketSolvedWidget.aspx', '/WidgetsCustom/images/widget.png');
+-- Each item's texts in the other languages (HdConfigActions), the knowledge base's articles and category names.
+CREATE TABLE IF NOT EXISTS htblknowledgebase (kbid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  message TEXT COLLATE NOCASE, altered DATETIME, alteredby INTEGER);
+ALTER TABLE htblknowledgebasecategories ADD COLUMN name TEXT COLLATE NOCASE;
+CREATE TABLE htbltickettypesLang (tickettypeid INTEGER, language INTEGER, typename TEXT COLLATE NOCASE);
+CREATE TABLE htblticketstatesLang (ticketstateid INTEGER, language INTEGER, statename TEXT COLLATE NOCASE);
+CREATE TABLE htblprioritiesLang (priority INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblcustomfieldsLang (fieldid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, labeltext TEXT COLLATE NOCASE);
+CREATE TABLE htblscheduletypesLang (typeid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblspecialrulesLang (ruleid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htblteamsLang (teamid INTEGER, language INTEGER, teamname TEXT COLLATE NOCASE);
+CREATE TABLE htblknowledgebasecategoriesLang (categoryid INTEGER, language INTEGER, name TEXT COLLATE NOCASE);
+CREATE TABLE htbltemplatesLang (templateid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblknowledgebaseLang (kbid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, message TEXT COLLATE NOCASE);
+CREATE TABLE htblemailaccountsLang (accountid INTEGER, language INTEGER, displayname TEXT COLLATE NOCASE);
+CREATE TABLE htblemailtemplatesLang (templateid INTEGER, language INTEGER, name TEXT COLLATE NOCASE,
+  subject TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblnewsLang (newsid INTEGER, language INTEGER, description TEXT COLLATE NOCASE, text TEXT COLLATE NOCASE);
+CREATE TABLE htblreportsLang (reportid INTEGER, language INTEGER, title TEXT COLLATE NOCASE);
+CREATE TABLE htblshortcutsLang (keyid INTEGER, language INTEGER, effect TEXT COLLATE NOCASE);
+CREATE TABLE htblsourceLang (sourceid INTEGER, language INTEGER, name TEXT COLLATE NOCASE, description TEXT COLLATE NOCASE);
+CREATE TABLE htblautomaticcloseLang (autocloseid INTEGER, language INTEGER, message1 TEXT COLLATE NOCASE,
+  message2 TEXT COLLATE NOCASE);
 -- The configuration log that every configuration change writes (LoggingController.InsertLogItem).
 CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLLATE NOCASE,
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
@@ -331,6 +371,74 @@ UPDATE htblteams SET teamname = team;
 ALTER TABLE tsysRoles ADD COLUMN name TEXT COLLATE NOCASE;
 UPDATE tsysRoles SET name = Rolename;
 CREATE TABLE tsysRoleMembers (MemberID INTEGER PRIMARY KEY AUTOINCREMENT, RoleID INTEGER, Member TEXT COLLATE NOCASE);
+ALTER TABLE htblusers ADD COLUMN department TEXT COLLATE NOCASE;
+ALTER TABLE htblusers ADD COLUMN info TEXT COLLATE NOCASE;
+CREATE TABLE htblemailverification (userid INTEGER, email TEXT COLLATE NOCASE);
+CREATE TABLE tsysuseractions (Action TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE UNIQUE,
+  Icon TEXT COLLATE NOCASE, Sortorder INTEGER, Advanced BIT DEFAULT 0, Confirmation BIT DEFAULT 0, Enabled BIT DEFAULT 1);
+CREATE TABLE tsysadmins (ID INTEGER PRIMARY KEY AUTOINCREMENT, Domain TEXT COLLATE NOCASE, AdminName TEXT COLLATE NOCASE);
+CREATE TABLE tsysWebRoles (AuthID INTEGER PRIMARY KEY AUTOINCREMENT, AuthName TEXT COLLATE NOCASE, AuthMembers TEXT COLLATE NOCASE);
+ALTER TABLE tsysconfig ADD COLUMN adminlogin BIT DEFAULT 1;
+CREATE TABLE TsysCustomLayout (loginlogo TEXT COLLATE NOCASE DEFAULT '', loginheaderheight INTEGER DEFAULT 40,
+  loginheaderimg TEXT COLLATE NOCASE DEFAULT '', loginheadercolor TEXT COLLATE NOCASE DEFAULT '#ffffff',
+  loginfootertext TEXT COLLATE NOCASE DEFAULT '', loginfootertextcolor TEXT COLLATE NOCASE DEFAULT '#000000',
+  loginfooterheight INTEGER DEFAULT 40, loginfooterimg TEXT COLLATE NOCASE DEFAULT '',
+  loginfootercolor TEXT COLLATE NOCASE DEFAULT '#ffffff', loginmessage TEXT COLLATE NOCASE DEFAULT '',
+  loginmessagecolor TEXT COLLATE NOCASE DEFAULT '#000000', loginmessageposition INTEGER DEFAULT 1,
+  showloginmessage BIT DEFAULT 0, showloginheader BIT DEFAULT 0, showloginfooter BIT DEFAULT 0);
+INSERT INTO TsysCustomLayout DEFAULT VALUES;
+-- Help desk setup (issue 14): SLAs with their targets, schedule types and events.
+ALTER TABLE htblsla ADD COLUMN initial DATETIME;
+ALTER TABLE htblsla ADD COLUMN resolved DATETIME;
+ALTER TABLE htblsla ADD COLUMN sortorder INTEGER;
+ALTER TABLE htblsla ADD COLUMN hours INTEGER DEFAULT 0;
+ALTER TABLE htblsla ADD COLUMN enabled BIT DEFAULT 1;
+CREATE TABLE htblslausers (slaid INTEGER, userid INTEGER);
+CREATE TABLE htblslacompanies (slaid INTEGER, company TEXT COLLATE NOCASE);
+CREATE TABLE htblsladepartments (slaid INTEGER, department TEXT COLLATE NOCASE);
+CREATE TABLE htblscheduletypes (typeid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
+  color TEXT COLLATE NOCASE, agentavailable BIT DEFAULT 1, "default" BIT DEFAULT 0);
+INSERT INTO htblscheduletypes (name, color, agentavailable, "default") VALUES ('Appointment', '#4a90d9', 0, 1);
+CREATE TABLE htblschedule (scheduleid INTEGER PRIMARY KEY AUTOINCREMENT, typeid INTEGER, title TEXT COLLATE NOCASE,
+  ticketid INTEGER);
+CREATE TABLE htblscheduleagents (scheduleid INTEGER, agentid INTEGER);
+ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblADusers ADD COLUMN Department TEXT COLLATE NOCASE;
+-- Deadlines, exclusions from automatic assignment (issue 15's placeholder lacks its key), relations
+-- shown to users (their types, tsysAssetRelationTypes, are the assets'), settings, and what making an agent and moving a user's data touch.
+CREATE TABLE htbldeadlines (deadlineid INTEGER PRIMARY KEY AUTOINCREMENT, image TEXT COLLATE NOCASE, time INTEGER,
+  description TEXT COLLATE NOCASE);
+DROP TABLE IF EXISTS htblassignexclusions;
+CREATE TABLE htblassignexclusions (assignexclusionid INTEGER PRIMARY KEY AUTOINCREMENT, type INTEGER, typeid INTEGER,
+  agentid INTEGER);
+CREATE TABLE htblshownclientrelations (RelationTypeID INTEGER);
+ALTER TABLE htblsetup ADD COLUMN ticketshover INTEGER DEFAULT 0;
+ALTER TABLE htblsetup ADD COLUMN attfolderpass TEXT COLLATE NOCASE;
+ALTER TABLE htblsetup ADD COLUMN attfolderkeyhash TEXT COLLATE NOCASE;
+ALTER TABLE htblemailsetup ADD COLUMN interfacelinks BIT DEFAULT 0;
+ALTER TABLE htblemailsetup ADD COLUMN interfacelinkhostname TEXT COLLATE NOCASE DEFAULT '';
+ALTER TABLE htblemailsetup ADD COLUMN allowkblinks BIT DEFAULT 0;
+CREATE TABLE IF NOT EXISTS htblcustomticketfilters (filterid INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT COLLATE NOCASE,
+  userid INTEGER, assigned BIT DEFAULT 0, unassigned BIT DEFAULT 0, slaovertime BIT DEFAULT 0, related BIT DEFAULT 0);
+CREATE TABLE IF NOT EXISTS htbloldticketdata (ticketid INTEGER, userid INTEGER);
+ALTER TABLE htblusers ADD COLUMN nameLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN emailLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN descriptionLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN addressLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN telephoneLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN mobileLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN faxLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN companyLock BIT DEFAULT 0;
+ALTER TABLE htblusers ADD COLUMN departmentLock BIT DEFAULT 0;
+-- A deleted user takes its agent along, and a deleted agent its team rows and settings, as the code
+-- deletes only the user's row (or, making an agent a user again, only the agent's).
+CREATE TRIGGER htblusers_delete AFTER DELETE ON htblusers BEGIN
+  DELETE FROM htblagents WHERE userid = OLD.userid;
+END;
+CREATE TRIGGER htblagents_delete AFTER DELETE ON htblagents BEGIN
+  DELETE FROM htblagentteam WHERE agentid = OLD.agentid;
+  DELETE FROM htblagentconfig WHERE agentid = OLD.agentid;
+END;
 
 -- Scanning configuration (issue 18): the scanning servers' settings (database server page), the update
 -- check, the scanning methods page's filters and domain controllers, and the scanning targets of every
@@ -421,7 +529,8 @@ CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NO
 CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
 
--- Product keys, relation types, asset types and SNMP mapping, asset page options (issue 21).
+-- Product keys, relation types, asset types and SNMP mapping, asset page options, asset groups and
+-- IP locations, licences (issue 21).
 CREATE TABLE TsysSerials (Product TEXT COLLATE NOCASE PRIMARY KEY, Regkey TEXT COLLATE NOCASE,
   Value TEXT COLLATE NOCASE, SerialID INTEGER, Enabled BIT DEFAULT 1, Variations BIT DEFAULT 0);
 CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE,
@@ -430,7 +539,6 @@ CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TE
 INSERT INTO tsysAssetRelationTypes VALUES (1, 'Connected to', 'Connected to', 1, 'connected10.png', 'connected16.png');
 CREATE TABLE tblAssetRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
 CREATE TABLE tblAssetUserRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
-CREATE TABLE IF NOT EXISTS tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypeIcon10 TEXT COLLATE NOCASE);
 ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon48 TEXT COLLATE NOCASE;
 INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
   VALUES (-1, 'Windows', 'windows10.png', 'windows16.png', 'windows48.png');
@@ -458,15 +566,101 @@ INSERT OR IGNORE INTO tblAssetGroups (AssetGroupID, AssetGroup, Builtin, Dynamic
 CREATE TABLE tblAssetGroupLink (AssetID INTEGER, AssetGroupID INTEGER);
 CREATE TABLE tsysAssetGroupFilter (FilterID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroupID INTEGER,
   Compare INTEGER, Operator INTEGER, CompareValue TEXT COLLATE NOCASE, VersionCompareValue TEXT COLLATE NOCASE);
-CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP BIGINT,
-  EndIP BIGINT, IPLocation TEXT COLLATE NOCASE, Realstart TEXT COLLATE NOCASE, Realend TEXT COLLATE NOCASE,
-  PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
-  ShareKeyHash INTEGER);
 ALTER TABLE tblAssets ADD COLUMN IPNumeric BIGINT;
 ALTER TABLE tblAssets ADD COLUMN LocationID INTEGER;
 CREATE TABLE tbldomainroles (Domainrole INTEGER PRIMARY KEY, Domainrolename TEXT COLLATE NOCASE);
 CREATE TABLE IF NOT EXISTS tsysOS (OSCode TEXT COLLATE NOCASE, OSName TEXT COLLATE NOCASE, SortOrder INTEGER);
 CREATE TABLE tsysChassisTypes (ChassisType INTEGER PRIMARY KEY, Chassisname TEXT COLLATE NOCASE);
+CREATE TABLE tsyslicensetype (LicenseType INTEGER PRIMARY KEY, LicenseTypename TEXT COLLATE NOCASE);
+CREATE TABLE tblLicenses (LicenseidID INTEGER PRIMARY KEY AUTOINCREMENT, softwareName TEXT COLLATE NOCASE UNIQUE,
+  Priceperlicense DECIMAL DEFAULT 0, LicenseType INTEGER, LicenseTypeComments TEXT COLLATE NOCASE,
+  Comments TEXT COLLATE NOCASE, LicenseContact TEXT COLLATE NOCASE, LicenseContract TEXT COLLATE NOCASE,
+  LicenseOwner TEXT COLLATE NOCASE, LicenseExpiration DATETIME);
+CREATE TABLE tblSublicenses (LicensesubID INTEGER PRIMARY KEY AUTOINCREMENT, LicenseidID INTEGER,
+  softwareName TEXT COLLATE NOCASE, softwareVersion TEXT COLLATE NOCASE, UNIQUE (softwareName, softwareVersion));
+CREATE TABLE tblSublicensesOrders (LicensesuborderID INTEGER PRIMARY KEY AUTOINCREMENT, LicenseidID INTEGER,
+  Comments TEXT COLLATE NOCASE, Licensekey TEXT COLLATE NOCASE, Ordernumber TEXT COLLATE NOCASE,
+  Priceperlicense DECIMAL, Nrlicenses INTEGER, Orderdate DATETIME);
+CREATE TABLE tblSublicenseDocs (LicenseidID INTEGER, Docname TEXT COLLATE NOCASE, Doclink TEXT COLLATE NOCASE,
+  Comments TEXT COLLATE NOCASE);
+CREATE TABLE tblOsLicenses (OSLicenseidID INTEGER PRIMARY KEY AUTOINCREMENT, OS TEXT COLLATE NOCASE UNIQUE,
+  Priceperlicense DECIMAL DEFAULT 0, Comments TEXT COLLATE NOCASE, LicenseContact TEXT COLLATE NOCASE,
+  LicenseOwner TEXT COLLATE NOCASE);
+CREATE TABLE tblOssubLicenses (OSLicensesubid INTEGER PRIMARY KEY AUTOINCREMENT, OSLicenseidID INTEGER,
+  OS TEXT COLLATE NOCASE UNIQUE);
+CREATE TABLE tblOSSublicensesOrders (OSLicensesuborderid INTEGER PRIMARY KEY AUTOINCREMENT, OSLicenseidID INTEGER,
+  Comments TEXT COLLATE NOCASE, Licensekey TEXT COLLATE NOCASE, Ordernumber TEXT COLLATE NOCASE,
+  Priceperlicense DECIMAL, Nrlicenses INTEGER, Orderdate DATETIME);
+CREATE TABLE tblOSSublicenseDocs (OSLicenseidID INTEGER, Docname TEXT COLLATE NOCASE, Doclink TEXT COLLATE NOCASE,
+  Comments TEXT COLLATE NOCASE);
+CREATE TABLE tsysSqlLicenseTypes (LicenseType INTEGER PRIMARY KEY, LicenseTypename TEXT COLLATE NOCASE);
+CREATE TABLE tblSqlLicenses (LicenseID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE,
+  LicenseType INTEGER, LicenseTypeComments TEXT COLLATE NOCASE, PricePerServer DECIMAL, NrOfTerms INTEGER,
+  PricePerTerm DECIMAL, SharedCAL BIT DEFAULT 0, Comments TEXT COLLATE NOCASE, LicenseContact TEXT COLLATE NOCASE,
+  LicenseOwner TEXT COLLATE NOCASE, LicenseExpiration DATETIME);
+CREATE TABLE tblSqlLicensesOrders (Licenseorderid INTEGER PRIMARY KEY AUTOINCREMENT, LicenseID INTEGER,
+  Comments TEXT COLLATE NOCASE, Ordernumber TEXT COLLATE NOCASE, Priceperlicense DECIMAL, Nrlicenses INTEGER,
+  Orderdate DATETIME);
+CREATE TABLE tblSqlLicensesServerOrders (Licenseorderid INTEGER PRIMARY KEY AUTOINCREMENT, LicenseID INTEGER,
+  Comments TEXT COLLATE NOCASE, Ordernumber TEXT COLLATE NOCASE, Priceperlicense DECIMAL, Nrlicenses INTEGER,
+  Orderdate DATETIME);
+CREATE TABLE tblSqlLicenseDocs (LicenseID INTEGER, Docname TEXT COLLATE NOCASE, Doclink TEXT COLLATE NOCASE,
+  Comments TEXT COLLATE NOCASE);
+CREATE TABLE tblSqlSubServers (SubServerID INTEGER PRIMARY KEY AUTOINCREMENT, LicenseID INTEGER,
+  Name TEXT COLLATE NOCASE, AssetName TEXT COLLATE NOCASE);
+CREATE TABLE tblSqlServers (AssetID INTEGER, displayVersion TEXT COLLATE NOCASE, skuName TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblSoftwareUni (SoftID INTEGER PRIMARY KEY AUTOINCREMENT, SoftwareName TEXT COLLATE NOCASE);
+ALTER TABLE tblSoftwareUni ADD COLUMN SoftwarePublisher TEXT COLLATE NOCASE;
+CREATE TABLE IF NOT EXISTS tblSoftware (SoftID INTEGER, SoftwareVersion TEXT COLLATE NOCASE, MSI BIT DEFAULT 0);
+ALTER TABLE tblSoftware ADD COLUMN AssetID INTEGER;
+
+-- Agent assets (issue 26): the assets that report through the agent (Echo.GetAllAssets), their
+-- agent groups, and the asset and operating system columns the list shows.
+CREATE TABLE IF NOT EXISTS tblDalteLorGroup (DalteLorGroupID UNIQUEIDENTIFIER PRIMARY KEY, Name TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblDalteLorAsset (DalteLorAssetID UNIQUEIDENTIFIER PRIMARY KEY, AssetID INTEGER,
+  DalteLorGroupID UNIQUEIDENTIFIER, Status INTEGER, ComputerUnique TEXT COLLATE NOCASE, PartofDomain BIT);
+CREATE TABLE IF NOT EXISTS tblOperatingsystem (AssetID INTEGER, Caption TEXT COLLATE NOCASE);
+ALTER TABLE tblAssets ADD COLUMN Domain TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN Username TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN SP INTEGER;
+ALTER TABLE tblAssets ADD COLUMN Description TEXT COLLATE NOCASE;
+ALTER TABLE tblAssets ADD COLUMN LastDalteLor DATETIME;
+
+-- Performance scanning targets, the first-run wizard, the upgrade page and the custom actions help page.
+CREATE TABLE tblPerformanceTargets (TargetID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE,
+  TargetGroupType INTEGER, Interval INTEGER, AssetGroupID INTEGER, ReportQuery TEXT COLLATE NOCASE,
+  Enabled BIT DEFAULT 1, Lastscanned DATETIME, Errortext TEXT COLLATE NOCASE);
+CREATE TABLE tblPerformanceTargetAssets (TargetID INTEGER, AssetID INTEGER);
+ALTER TABLE tsysconfig ADD COLUMN ServerCurrentlyUpdating TEXT COLLATE NOCASE;
+INSERT INTO tsysPermissions (Name) VALUES ('System_configuration');
+INSERT INTO tsysRolePermissions SELECT 1, PermissionID FROM tsysPermissions WHERE Name = 'System_configuration';
+-- The first-run wizard: the scanning server's setup facts and the network interfaces its setup found (written by
+-- the setup), the global credentials it fills (one row per type, GlobalKey = 1), the update check's time.
+ALTER TABLE tsysASServers ADD COLUMN DNSName TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN DomainName TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN IsDomain BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN Currentuser TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN startIP TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN endIP TEXT COLLATE NOCASE;
+ALTER TABLE tsysASServers ADD COLUMN is64bit BIT DEFAULT 1;
+ALTER TABLE tsysASServers ADD COLUMN activescanning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN workgroupscanning BIT DEFAULT 0;
+ALTER TABLE tsysASServers ADD COLUMN IPscannow BIT DEFAULT 0;
+ALTER TABLE tsysconfig ADD COLUMN LastUpdateCheck DATETIME;
+CREATE TABLE tsysInitialNetworkInterfaces (InterfaceID INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT COLLATE NOCASE,
+  Ipstart TEXT COLLATE NOCASE, Ipend TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysCredentials (CredID INTEGER PRIMARY KEY AUTOINCREMENT, Credname TEXT COLLATE NOCASE,
+  Username TEXT COLLATE NOCASE, Password TEXT COLLATE NOCASE, Blank BIT DEFAULT 0, CredType INTEGER,
+  IsGlobal BIT DEFAULT 0, KeyHash INTEGER, ApplicationId TEXT COLLATE NOCASE, GlobalKey INTEGER,
+  AzureApplicationID TEXT COLLATE NOCASE);
+INSERT INTO tsysCredentials (Credname, Username, Password, CredType, IsGlobal, GlobalKey)
+  SELECT 'Global ' || t.n, '', '', t.n, 1, 1 FROM (SELECT 1 AS n UNION SELECT 2 UNION SELECT 3 UNION SELECT 4
+  UNION SELECT 7 UNION SELECT 8 UNION SELECT 10 UNION SELECT 11) t
+  WHERE NOT EXISTS (SELECT 1 FROM tsysCredentials c WHERE c.GlobalKey = 1 AND c.CredType = t.n);
+CREATE TABLE IF NOT EXISTS tsysAWSRegion (RegionId INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE, Icon TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysAWSScanningRegion (ScanningRegionId INTEGER PRIMARY KEY AUTOINCREMENT, RegionId INTEGER,
+  Servername TEXT COLLATE NOCASE, Description TEXT COLLATE NOCASE, Enabled BIT DEFAULT 1, ScheduleId INTEGER,
+  ScanNow BIT DEFAULT 0);
 
 -- Assets (issue 22): the asset list and search, the asset page and its menu, editing, comments,
 -- documents, relations, groups, locations, maps, rescans, Wake-on-LAN, QR codes, mass edit, delete;
@@ -474,17 +668,12 @@ CREATE TABLE tsysChassisTypes (ChassisType INTEGER PRIMARY KEY, Chassisname TEXT
 ALTER TABLE tblAssets ADD COLUMN ManualMAC BIT DEFAULT 0;
 ALTER TABLE tblAssets ADD COLUMN OScode TEXT COLLATE NOCASE;
 ALTER TABLE tblAssets ADD COLUMN FQDN TEXT COLLATE NOCASE;
-ALTER TABLE tblAssets ADD COLUMN Description TEXT COLLATE NOCASE;
 ALTER TABLE tblAssets ADD COLUMN Uptime INTEGER;
-ALTER TABLE tblAssets ADD COLUMN SP INTEGER;
 ALTER TABLE tblAssets ADD COLUMN Memory INTEGER;
 ALTER TABLE tblAssets ADD COLUMN Processor TEXT COLLATE NOCASE;
 ALTER TABLE tblAssets ADD COLUMN NrProcessors INTEGER;
-ALTER TABLE tblAssets ADD COLUMN Domain TEXT COLLATE NOCASE;
 ALTER TABLE tblAssets ADD COLUMN Firstseen DATETIME;
-ALTER TABLE tblAssets ADD COLUMN LastDalteLor DATETIME;
 ALTER TABLE tblAssets ADD COLUMN Userdomain TEXT COLLATE NOCASE;
-ALTER TABLE tblAssets ADD COLUMN Username TEXT COLLATE NOCASE;
 ALTER TABLE tblAssets ADD COLUMN BuildNumber TEXT COLLATE NOCASE;
 ALTER TABLE tblAssets ADD COLUMN Scanserver TEXT COLLATE NOCASE;
 ALTER TABLE tblAssets ADD COLUMN Mac TEXT COLLATE NOCASE;
@@ -575,11 +764,10 @@ ALTER TABLE tblAssetUserRelations ADD COLUMN StartDate DATETIME;
 ALTER TABLE tblAssetUserRelations ADD COLUMN EndDate DATETIME;
 ALTER TABLE tsysPackageLogs ADD COLUMN PackageID INTEGER;
 ALTER TABLE tsysPackageLogs ADD COLUMN AssetID INTEGER;
-ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
 INSERT OR IGNORE INTO tsysAssetRelationTypes VALUES (14, 'Location', 'Location of', 1, 'location10.png', 'location16.png');
 INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
   VALUES (0, 'Unknown', 'unknown10.png', 'unknown16.png', 'unknown48.png'), (66, 'Location', 'location10.png', 'location16.png', 'location48.png');
-INSERT OR IGNORE INTO tsysIPLocations (LocationID, StartIP, EndIP, IPLocation) VALUES (1, 0, 0, 'Default location');
+INSERT OR IGNORE INTO tsysIPLocations (LocationID, IPLocation) VALUES (-1, 'Default location');
 CREATE TABLE tblAssetComments (CommentID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, Comment TEXT COLLATE NOCASE,
   AddedBy TEXT COLLATE NOCASE, Added DATETIME DEFAULT (datetime('now','localtime')));
 CREATE TABLE tblAssetDocs (DocID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, Docname TEXT COLLATE NOCASE,
@@ -589,12 +777,10 @@ CREATE TABLE tsysscanqueue (QueueID INTEGER PRIMARY KEY AUTOINCREMENT, Scantarge
 CREATE TABLE tsysWarrantyQueue (AssetID INTEGER);
 CREATE TABLE tblAssetMergeLinks (OldAssetID INTEGER, NewAssetID INTEGER);
 CREATE TABLE tblAssetMacAddress (MacID INTEGER PRIMARY KEY AUTOINCREMENT, AssetID INTEGER, Mac TEXT COLLATE NOCASE);
-CREATE TABLE IF NOT EXISTS tblDalteLorAsset (DalteLorAssetID TEXT COLLATE NOCASE PRIMARY KEY, AssetID INTEGER, HostType INTEGER,
-  Status INTEGER, LastChanged DATETIME);
+ALTER TABLE tblDalteLorAsset ADD COLUMN HostType INTEGER;
 CREATE TABLE tblADComputers (AssetID INTEGER, OU TEXT COLLATE NOCASE);
 CREATE TABLE tblLinuxSystem (AssetID INTEGER, OSRelease TEXT COLLATE NOCASE);
 CREATE TABLE tblMacOSInfo (AssetID INTEGER, SystemVersion TEXT COLLATE NOCASE);
-CREATE TABLE tblOperatingsystem (AssetID INTEGER, Caption TEXT COLLATE NOCASE);
 CREATE TABLE tblComputersystem (AssetID INTEGER, SystemType TEXT COLLATE NOCASE);
 CREATE TABLE tsysvendorlogos (Vendor TEXT COLLATE NOCASE, logo TEXT COLLATE NOCASE);
 CREATE TABLE tsysHostType (HostTypeId INTEGER PRIMARY KEY, HostTypeIcon TEXT COLLATE NOCASE);

@@ -47,6 +47,9 @@ namespace GARTATRO.Models
         public string TicketsSort { get; set; }
         public string DateFormat { get; set; } = "M/d/yyyy";
         public string DateTimeFormat => DateFormat + " HH:mm";
+        /// <summary>This installation's id, as its setup stored it (Tracker's key, value "Inno Setup CodeFile: AssetState"); empty when none.</summary>
+        public string AssetState => Controllers.RegistryController.Read32BitStringFromRegistry(Microsoft.Win32.RegistryHive.LocalMachine,
+            @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Ralvorix_is1", "Inno Setup CodeFile: AssetState") ?? "";
         public Hashtable SessionObjects { get; } = new Hashtable { { "firstrun", "" } };
         public JsHelpdeskCache Cache { get; }
         /// <summary>The account's Windows groups (DOMAIN\Group), as the sign-in check gives them.</summary>
@@ -152,6 +155,28 @@ namespace GARTATRO.Models
                 }
             }
             _rights = granted;
+        }
+
+        /// <summary>
+        /// Gives a dashboard page a help desk tab (tsysWebTabs.Helpdesk) when it has none: the page
+        /// pageid, or with -1 the page of the help desk user userid.
+        /// </summary>
+        public static void SetHelpdeskTab(int pageid, int userid)
+        {
+            if (pageid == -1)
+            {
+                object page = DB.ExecuteScalar("SELECT tsysWebUsers.PageID FROM tsysWebUsers INNER JOIN htblusers ON tsysWebUsers.Username = htblusers.userdomain + '\\' + htblusers.username WHERE htblusers.userid = @userid",
+                    DB.NewDBParameter("@userid", userid));
+                if (page == null || page == DBNull.Value)
+                    return;
+                pageid = Convert.ToInt32(page);
+            }
+            if (DB.ExecuteDataset("SELECT TabID FROM tsysWebTabs WHERE PageID = @pageid AND Helpdesk = 1", DB.NewDBParameter("@pageid", pageid)).Rows.Count > 0)
+                return;
+            object sortorder = DB.ExecuteScalar("SELECT MAX(Sortorder) FROM tsysWebTabs WHERE PageID = @pageid", DB.NewDBParameter("@pageid", pageid));
+            DB.ExecuteNonQuery("INSERT INTO tsysWebTabs (TabName, PageID, TemplateID, Sortorder, GlobalTabs, Helpdesk) VALUES (@name, @pageid, 2, @sortorder, 0, 1)",
+                DB.NewDBParameter("@name", "Helpdesk"), DB.NewDBParameter("@pageid", pageid),
+                DB.NewDBParameter("@sortorder", sortorder == null || sortorder == DBNull.Value ? 1 : Convert.ToInt32(sortorder) + 1));
         }
 
         /// <summary>An agent is a user with an active agent row.</summary>
