@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using GARTATRO.DAL;
 using GARTATRO.Models.AWS;
 
@@ -59,6 +60,22 @@ namespace GARTATRO.Controllers.Aws
             }
 
             return container;
+        }
+
+        public List<AwsNetworkInterface> GetAwsNetworkInterfacesByAwsInstanceId(int awsInstanceId)
+        {
+            return _awsRepository.GetNetworkInterfaces(awsInstanceId);
+        }
+
+        public List<AwsVolume> GetAwsVolumesByAwsInstanceId(int awsInstanceId)
+        {
+            return _awsRepository.GetVolumes(awsInstanceId);
+        }
+
+        /// <summary>The instance's security group links, each with its group.</summary>
+        public List<AwsInstanceSecurityGroup> GetAwsInstanceSecurityGroupsByAwsInstanceId(int awsInstanceId)
+        {
+            return _awsRepository.GetInstanceSecurityGroups(awsInstanceId);
         }
 
         /// <summary>
