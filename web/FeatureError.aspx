@@ -1,2 +1,2 @@
-<%@ Page Language="C#" EnableViewState="false" %>
-<p class="featureerror" data-feature="<%: Request["feature"] %>">This feature is not available under the current licence.</p>
+<%@ Page Language="C#" %>
+<div class="featureerror">This feature is not included in your licence (feature <%= HttpUtility.HtmlEncode(Request["feature"]) %>).</div>

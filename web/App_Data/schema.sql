@@ -539,6 +539,7 @@ CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TE
 INSERT INTO tsysAssetRelationTypes VALUES (1, 'Connected to', 'Connected to', 1, 'connected10.png', 'connected16.png');
 CREATE TABLE tblAssetRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
 CREATE TABLE tblAssetUserRelations (RelationID INTEGER PRIMARY KEY AUTOINCREMENT, Type INTEGER);
+CREATE TABLE IF NOT EXISTS tsysAssetTypes (AssetType INTEGER PRIMARY KEY, AssetTypeIcon10 TEXT COLLATE NOCASE);
 ALTER TABLE tsysAssetTypes ADD COLUMN AssetTypeIcon48 TEXT COLLATE NOCASE;
 INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
   VALUES (-1, 'Windows', 'windows10.png', 'windows16.png', 'windows48.png');
@@ -566,6 +567,10 @@ INSERT OR IGNORE INTO tblAssetGroups (AssetGroupID, AssetGroup, Builtin, Dynamic
 CREATE TABLE tblAssetGroupLink (AssetID INTEGER, AssetGroupID INTEGER);
 CREATE TABLE tsysAssetGroupFilter (FilterID INTEGER PRIMARY KEY AUTOINCREMENT, AssetGroupID INTEGER,
   Compare INTEGER, Operator INTEGER, CompareValue TEXT COLLATE NOCASE, VersionCompareValue TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tsysIPLocations (LocationID INTEGER PRIMARY KEY AUTOINCREMENT, StartIP BIGINT,
+  EndIP BIGINT, IPLocation TEXT COLLATE NOCASE, Realstart TEXT COLLATE NOCASE, Realend TEXT COLLATE NOCASE,
+  PackageShare TEXT COLLATE NOCASE, ShareUsername TEXT COLLATE NOCASE, SharePassword TEXT COLLATE NOCASE,
+  ShareKeyHash INTEGER);
 ALTER TABLE tblAssets ADD COLUMN IPNumeric BIGINT;
 ALTER TABLE tblAssets ADD COLUMN LocationID INTEGER;
 CREATE TABLE tbldomainroles (Domainrole INTEGER PRIMARY KEY, Domainrolename TEXT COLLATE NOCASE);
@@ -781,6 +786,7 @@ ALTER TABLE tblDalteLorAsset ADD COLUMN HostType INTEGER;
 CREATE TABLE tblADComputers (AssetID INTEGER, OU TEXT COLLATE NOCASE);
 CREATE TABLE tblLinuxSystem (AssetID INTEGER, OSRelease TEXT COLLATE NOCASE);
 CREATE TABLE tblMacOSInfo (AssetID INTEGER, SystemVersion TEXT COLLATE NOCASE);
+CREATE TABLE IF NOT EXISTS tblOperatingsystem (AssetID INTEGER, Caption TEXT COLLATE NOCASE);
 CREATE TABLE tblComputersystem (AssetID INTEGER, SystemType TEXT COLLATE NOCASE);
 CREATE TABLE tsysvendorlogos (Vendor TEXT COLLATE NOCASE, logo TEXT COLLATE NOCASE);
 CREATE TABLE tsysHostType (HostTypeId INTEGER PRIMARY KEY, HostTypeIcon TEXT COLLATE NOCASE);
@@ -865,3 +871,64 @@ CREATE TABLE tblLinuxNetworkDetection (AssetID INTEGER, Name TEXT COLLATE NOCASE
 CREATE TABLE tblMacNetwork (AssetID INTEGER, Name TEXT COLLATE NOCASE, Ipv4 TEXT COLLATE NOCASE, Ipv4Mask TEXT COLLATE NOCASE,
   Mac TEXT COLLATE NOCASE, Gateway TEXT COLLATE NOCASE);
 CREATE TABLE tblSNMPIfTypes (IfType INTEGER PRIMARY KEY, IfTypename TEXT COLLATE NOCASE);
+
+-- AWS asset sections (issue 23): an EC2 instance's interfaces, volumes and security groups (with their
+-- permissions and IP ranges), a VPC's subnets (with their IPv6 blocks), security groups and instances.
+ALTER TABLE tblAWSInstance ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN InstanceId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN Region TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN AvailabilityZone TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN AwsHost TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN State TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN InstanceType TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN ImageId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN Platform TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN Architecture TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSInstance ADD COLUMN CoreCount INTEGER;
+ALTER TABLE tblAWSInstance ADD COLUMN LastSeen DATETIME;
+ALTER TABLE tblAWSInstance ADD COLUMN LastTried DATETIME;
+ALTER TABLE tblAWSInstance ADD COLUMN LastChanged DATETIME;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN NetworkInterfaceId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN PrivateDnsName TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN PrivateIpAddress TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN SubnetId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN MacAddress TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN OwnerId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN Status TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN SourceDestCheck BIT DEFAULT 0;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN DeleteOnTermination BIT DEFAULT 0;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN AttachTime DATETIME;
+ALTER TABLE tblAWSNetworkInterface ADD COLUMN LastChanged DATETIME;
+ALTER TABLE tblAWSVolume ADD COLUMN VolumeId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSVolume ADD COLUMN Size BIGINT;
+ALTER TABLE tblAWSVolume ADD COLUMN VolumeType TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSVolume ADD COLUMN Encrypted BIT DEFAULT 0;
+ALTER TABLE tblAWSVolume ADD COLUMN LastChanged DATETIME;
+ALTER TABLE tblAWSSecurityGroup ADD COLUMN GroupId TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSSecurityGroup ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblAWSSecurityGroup ADD COLUMN LastChanged DATETIME;
+CREATE TABLE tblAWSSecurityGroupPermission (AwsSecurityGroupPermissionId INTEGER PRIMARY KEY AUTOINCREMENT,
+  AwsSecurityGroupId INTEGER, FromPort INTEGER, ToPort INTEGER, IpProtocol TEXT COLLATE NOCASE, LastChanged DATETIME);
+CREATE TABLE tblAWSSecurityGroupPermissionIpRange (AwsSecurityGroupPermissionId INTEGER, CidrIp TEXT COLLATE NOCASE,
+  Decription TEXT COLLATE NOCASE, LastChanged DATETIME);
+CREATE TABLE tblAWSSubnet (AwsSubnetId INTEGER PRIMARY KEY AUTOINCREMENT, AwsContainerId INTEGER, SubnetId TEXT COLLATE NOCASE,
+  AvailabilityZone TEXT COLLATE NOCASE, AvailableIpAddressCount INTEGER, CidrBlock TEXT COLLATE NOCASE,
+  DefaultForAz BIT DEFAULT 0, MapPublicIpOnLaunch BIT DEFAULT 0, State TEXT COLLATE NOCASE, LastChanged DATETIME);
+CREATE TABLE tblAWSSubnetIpv6CidrBlock (AwsSubnetId INTEGER, Ipv6CidrBlock TEXT COLLATE NOCASE, State TEXT COLLATE NOCASE,
+  LastChanged DATETIME);
+
+-- The Azure overview widget (issue 23): each resource group's virtual machines (with their network interfaces,
+-- data disks and extensions), networks and subnets, disks, network security groups and rules; a widget's
+-- settings kept with its place on a tab.
+ALTER TABLE tblAzureVirtualMachine ADD COLUMN Name TEXT COLLATE NOCASE;
+ALTER TABLE tblAzureNetworkInterface ADD COLUMN Name TEXT COLLATE NOCASE;
+CREATE TABLE tblAzureExtension (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureVirtualMachineId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureDisk (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureResourceGroupId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureVirtualMachineDataDisk (AzureVirtualMachineId INTEGER, AzureDiskId INTEGER);
+CREATE TABLE tblAzureNetwork (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureResourceGroupId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureSubnet (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureNetworkId INTEGER, Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureNetworkSecurityGroup (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureResourceGroupId INTEGER,
+  Name TEXT COLLATE NOCASE);
+CREATE TABLE tblAzureSecurityRule (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureNetworkSecurityGroupId INTEGER,
+  Name TEXT COLLATE NOCASE);
+ALTER TABLE tsysWebTabControls ADD COLUMN Settings TEXT COLLATE NOCASE;

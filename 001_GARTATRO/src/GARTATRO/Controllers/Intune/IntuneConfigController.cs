@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data;
 using GARTATRO.DAL;
 using GARTATRO.Enums;
+using System.Linq;
 using GARTATRO.Models.Intune;
 
 namespace GARTATRO.Controllers.Intune

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace GARTATRO.Models.AWS
 {
-    /// <summary>An EC2 instance's link to its security groups (tblAWSInstanceSecurityGroup).</summary>
+    /// <summary>The link of an AWS EC2 instance to a security group of its container (tblAWSInstanceSecurityGroup).</summary>
     public class AwsInstanceSecurityGroup
     {
         public int AwsInstanceId { get; set; }
