@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" MasterPageFile="~/asset.master" Inherits="asset" %>
 <%@ Import Namespace="System.Data" %>
-<asp:Content ContentPlaceHolderID="Main" runat="server">
+<asp:Content ContentPlaceHolderID="assetdetail" runat="server">
 <% if (Master.dsAsset.Rows.Count > 0) { DataRow a = Master.dsAsset.Rows[0]; %>
 <h1 id="assetname"><%= HttpUtility.HtmlEncode(a["AssetName"]) %></h1>
 <table id="summary">

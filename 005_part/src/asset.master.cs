@@ -20,6 +20,8 @@ namespace ASP
     public class asset_master : GARTATRO.AppMaster
     {
         public ContentPlaceHolder assethead;
+        /// <summary>The site's licence, whose feature rule the asset pages' sections follow.</summary>
+        public GARTATRO.License license;
         public string actionpath = "";
         public DataTable dsActiveDirectory = new DataTable();
         public DataTable dsAdvanced = new DataTable();
@@ -108,6 +110,7 @@ namespace ASP
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            license = (GARTATRO.License)GARTATRO.Controllers.CacheController.GetFromCache(GARTATRO.Enums.CacheItem.License);
             GARTATRO.WS.AssetMaster.Init(sender, e, ref actionpath, ref dsActiveDirectory, ref dsAdvanced, ref dsAsset, ref dsAssetVendor, ref dsBasic, out dsCustomNames, ref dsDiskspace, ref dsErrors, ref dsToners, ref dsWindowsNetwork, ref dsOnlyIpAndMac, ref dsSNMPInterfaces, ref dsVmwareNetwork, ref dsDoNotScan, ref hasErrors, ref editing, out newasset, out currentpage, ref assethead, ref dsSNMPInterfaces2, out assetimage, ref dsLinuxNetwork, ref dsAssetRelationsChildren, ref dsAssetRelationsParents, ref dsUserRelations, ref location, ref coordinates, ref IsVistaOrLater, ref relationoffset, ref combinedrelations, ref dsMacintoshNetwork, ref docsCount, ref commentCount, ref deploymentCount, ref dsDomainExclude, ref dsTypeExclude, ref tickets, ref unclosedtickets, ref createticket, ref vproenabled, ref vprourl, ref vproversion, ref dsIPExclude, ref licensedAssets, ref memoryname, ref dsSound, ref dsMotherboard, ref dsGraphics, ref dsOptical, ref oidKeys, ref dsPool, ref dsHost, ref dsGuest, ref dsCitrixPhysicalInterface, ref dsCitrixVirtualInterface, ref dsCitrixNetwork, ref dsCitrixDefaultStorage, ref dsCitrixCrashDumpStorage, ref dsCitrixSuspendImageStorage, ref dsCitrixStorage, ref dsCitrixVirtualBlockDevice, ref citrixAppliances, ref dsGuestNetwork, ref dsGuestSnapshot, ref menuItems, ref vmwareHost, ref vmwareHostCluster, ref vmwareDataCenter, ref vmwareGuests, ref vmwareDatastores, ref vmwareProductInfo, ref vmwareDatacenters, ref vmwareHostClusters, ref vmwareDatastoreClusters, ref vmwareHosts, ref powershellDefinitions, ref resourceGroup, ref azureVirtualMachine, ref dsAwsInstance, ref dsAwsNetworkInterfaces, ref dsAwsVolumes, ref dsAwsSecurityGroups, ref dsAwsContainer, ref intuneDevice, ref exchangeServerData);
         }
     }
