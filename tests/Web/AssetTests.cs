@@ -79,6 +79,8 @@ namespace Tests.Web
             var one = JObject.Parse(Get(list + "other"));
             Assert.Equal("1", (string)one["Emsg"]);
             Assert.Equal("OTHERBOX", (string)one["AddedRows"][0][2]);
+            // The search text is matched as typed: _ is no wildcard.
+            Assert.Equal("0", (string)JObject.Parse(Get(list + "LIST_C"))["Emsg"]);
         }
 
         /// <summary>Adler-32 of the text's UTF-8, in decimal: the checksum the asset forms send with the asset's key.</summary>

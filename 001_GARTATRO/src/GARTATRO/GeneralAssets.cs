@@ -21,10 +21,10 @@ namespace GARTATRO
             return (message ?? "").Replace("\r\n", "\n").Replace("\n", "<br />");
         }
 
-        /// <summary>A search box's text for a LIKE pattern: empty when the box was not sent, * as any text.</summary>
+        /// <summary>A search box's text inside a LIKE pattern, matched as typed: [, % and _ in brackets; empty when the box was not sent.</summary>
         public static string SearchReplace(string value)
         {
-            return (value ?? "").Replace("*", "%");
+            return (value ?? "").Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
         }
 
         /// <summary>The setting Actionpath (tsysconfig), the folder the asset page's actions run from; "" when not set.</summary>
