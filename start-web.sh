@@ -1,6 +1,6 @@
 #!/bin/bash
 # Starts the web console on 127.0.0.1: builds it if needed, creates the database from
-# web/App_Data/schema.sql when the file is missing, then runs fastcgi-mono-server4 behind nginx.
+# web/App_Data/schema.sql when the file is missing (with this machine as its scanning server), then runs fastcgi-mono-server4 behind nginx.
 # Settings (environment): PORT (8080), FCGI_PORT (PORT+1000), SITE_ROOT (web/), STATE_DIR (SITE_ROOT/../.run).
 set -euo pipefail
 root="$(cd "$(dirname "$0")" && pwd)"
@@ -16,6 +16,8 @@ export MONO_IOMAP=all
 db="$site/App_Data/ralvorix.sdf"
 if [ -f "$site/App_Data/schema.sql" ] && [ ! -f "$db" ]; then
   sqlite3 "$db" < "$site/App_Data/schema.sql"
+  # This machine is the scanning server, as the scanning service's setup registers it.
+  sqlite3 "$db" "INSERT INTO tsysASServers (Servername) VALUES ('$(hostname)')"
 fi
 
 fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:"$fcgi_port" \
