@@ -80,6 +80,42 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void HardwarePageOpensFromTheAssetMenuAndShowsOnlyTheNetworkUnlicensed()
+        {
+            if (Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tblAssets WHERE AssetID = 501")) == 0)
+            {
+                site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon16) SELECT 78, 'AWS EC2 instance', 'aws_instance16.png' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 78)");
+                site.Scalar("INSERT INTO tblAssets (AssetID, Assettype, AssetUnique, AssetName, Domain, LocationID, Scanserver) VALUES (501, 78, 'AWS\\web\\1', 'web', 'AWS', -1, 'SCANNER')");
+                site.Scalar("INSERT INTO tblAssetCustom (AssetID, State, Lastchanged) VALUES (501, 1, datetime('now'))");
+                site.Scalar("UPDATE tblAWSNetworkInterface SET MacAddress = '0A:1B:2C:3D:4E:5F' WHERE NetworkInterfaceId = 'eni-1'");
+            }
+            const string Page = "hardwareawsinstance.aspx?AssetID=501&amp;maindet=awsinstance&amp;cfgname=aws&amp;subdet=";
+            Assert.Contains("href=\"/" + Page + "AwsInstance&amp;long=1\"", Get("asset.aspx?AssetID=501").Content.ReadAsStringAsync().Result);
+
+            var network = Get(WebUtility.HtmlDecode(Page) + "AWSNetwork&long=0");
+            string shown = network.Content.ReadAsStringAsync().Result;
+            Assert.Equal(HttpStatusCode.OK, network.StatusCode);
+            Assert.Contains("<strong>Network Interfaces</strong>", shown);
+            Assert.Contains(">10.0.0.5</td>", shown);
+            Assert.Contains(">0A:1B:2C:3D:4E:5F</td>", shown);
+            Assert.Equal(0, Notices(shown));
+
+            foreach (string section in new[] { "AWSInstance&long=1", "AWSVolumes&long=0", "AWSSecurityGroups&long=0" })
+            {
+                string refused = Get(WebUtility.HtmlDecode(Page) + section).Content.ReadAsStringAsync().Result;
+                Assert.Equal(1, Notices(refused));
+                Assert.DoesNotContain("running", refused);
+                Assert.DoesNotContain("vol-1", refused);
+                Assert.DoesNotContain("web-sg", refused);
+            }
+            Assert.Equal("i-0abc", site.Scalar("SELECT InstanceId FROM tblAWSInstance WHERE AssetId = 501"));
+
+            var unknown = Get("hardwareawsinstance.aspx?AssetID=99991&maindet=awsinstance&subdet=AWSNetwork&long=0");
+            Assert.Equal(HttpStatusCode.Found, unknown.StatusCode);
+            Assert.Equal("/AssetNotFound.aspx", unknown.Headers.Location.ToString());
+        }
+
+        [Fact]
         public void UnknownOrMalformedAssetIdsAreRefused()
         {
             Assert.Equal(HttpStatusCode.InternalServerError, Get(Sections + "Volumes.aspx?assetId=999").StatusCode);

@@ -969,3 +969,28 @@ ALTER TABLE tsysUserSchedule ADD COLUMN LastScanned DATETIME;
 ALTER TABLE tsysUserSchedule ADD COLUMN ErrorText TEXT COLLATE NOCASE;
 ALTER TABLE tsysLogSchedule ADD COLUMN LastScanned DATETIME;
 CREATE TABLE IF NOT EXISTS tblDalteLorRelayConfig (Servername TEXT COLLATE NOCASE, Enabled BIT DEFAULT 0);
+
+-- An AWS asset's hardware page (issue 23, hardwareawsinstance.aspx): its right (LimitedAccess) and the Web50hw
+-- objects it runs by its section's name, over the instance's stored rows.
+INSERT INTO tsysPermissions (Name) VALUES ('LimitedAccess');
+INSERT INTO tsysRolePermissions SELECT 1, PermissionID FROM tsysPermissions WHERE Name = 'LimitedAccess';
+INSERT INTO tsysDBObjects (DBobjName, query) VALUES
+  ('Web50hwawsinstance', 'SELECT InstanceId AS [Instance id], Name, State, InstanceType AS [Instance type], Region,
+    AvailabilityZone AS [Availability zone], Platform, Architecture, CoreCount AS [Core count], LastSeen AS [Last seen],
+    LastChanged AS [Last changed] FROM tblAWSInstance WHERE AssetId = @AssetID'),
+  ('Web50hwawsami', 'SELECT ImageId AS [AMI id], Platform, Architecture FROM tblAWSInstance
+    WHERE AssetId = @AssetID AND ImageId = @AWSAmiId'),
+  ('Web50hwawstags', 'SELECT ''Name'' AS [Key], Name AS [Value] FROM tblAWSInstance WHERE AssetId = @AssetID AND Name IS NOT NULL'),
+  ('Web50hwawshost', 'SELECT AwsHost AS [Host id], AvailabilityZone AS [Availability zone], Region FROM tblAWSInstance
+    WHERE AssetId = @AssetID AND AwsHost = @AWSHostId'),
+  ('Web50hwawsnetwork', 'SELECT n.PrivateIpAddress AS ipaddress, n.MacAddress AS [Mac Address], NULL AS switchassetid,
+    NULL AS switchassetname, NULL AS Portname, NULL AS ifIndex, n.NetworkInterfaceId AS IfDescription, NULL AS ifName,
+    NULL AS ifAlias, NULL AS LastSeen FROM tblAWSNetworkInterface n INNER JOIN tblAWSInstance i ON i.AwsInstanceId = n.AwsInstanceId
+    WHERE i.AssetId = @AssetID ORDER BY n.NetworkInterfaceId'),
+  ('Web50hwawsinterfaces', 'SELECT n.NetworkInterfaceId AS [Interface id], n.PrivateIpAddress AS [Private IP],
+    n.PrivateDnsName AS [Private DNS], n.SubnetId AS Subnet, n.MacAddress AS [Mac address], n.Status,
+    n.SourceDestCheck AS [Source-dest check], n.DeleteOnTermination AS [Delete on termination], n.AttachTime AS Attached,
+    n.LastChanged AS [Last changed] FROM tblAWSNetworkInterface n INNER JOIN tblAWSInstance i ON i.AwsInstanceId = n.AwsInstanceId
+    WHERE i.AssetId = @AssetID ORDER BY n.NetworkInterfaceId'),
+  ('Web50hwawsvolumes', 'SELECT v.VolumeId AS [Volume id], v.VolumeType AS Type, v.Size, v.Encrypted, v.LastChanged AS [Last changed]
+    FROM tblAWSVolume v INNER JOIN tblAWSInstance i ON i.AwsInstanceId = v.AwsInstanceId WHERE i.AssetId = @AssetID ORDER BY v.VolumeId');

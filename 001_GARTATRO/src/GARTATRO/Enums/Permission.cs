@@ -16,6 +16,7 @@ namespace GARTATRO.Enums
         EditConfiguration,
         EditData,
         EditReports,
+        LimitedAccess,
         PerformTicketActions,
         Rescan,
         Sysadmin,

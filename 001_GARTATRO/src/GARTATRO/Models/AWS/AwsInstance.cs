@@ -17,6 +17,10 @@ namespace GARTATRO.Models.AWS
         public string State { get; set; }
         public string InstanceType { get; set; }
         public string ImageId { get; set; }
+        /// <summary>The id of the instance's AMI (ami-…), as its ImageId holds it.</summary>
+        public string AwsAmiId => ImageId;
+        /// <summary>The id of the dedicated host the instance runs on (h-…), as its AwsHost holds it.</summary>
+        public string AwsHostId => AwsHost;
         public string Platform { get; set; }
         public string Architecture { get; set; }
         public int CoreCount { get; set; }

@@ -1,27 +1,27 @@
 <%@ Page Language="C#" MasterPageFile="~/asset.master" AutoEventWireup="false" ResponseEncoding="utf-8" EnableViewState="false" EnableEventValidation="false" %>
 <%@ MasterType VirtualPath="~/asset.master" %>
 <%@ Import Namespace="System.Data" %>
-<%@ Import Namespace="LS.Models.AWS" %>
+<%@ Import Namespace="GARTATRO.Models.AWS" %>
 
 <asp:Content ContentPlaceHolderID="assethead" runat="server"></asp:Content>
 <asp:Content ContentPlaceHolderID="assetdetail" runat="server">
-    <%  LS.User.Current().CheckRoleRedirect(LS.Enums.Permission.LimitedAccess);%>
+    <%  GARTATRO.User.Current().CheckRoleRedirect(GARTATRO.Enums.Permission.LimitedAccess);%>
     <%
         string dn = "";
         string mainDet = Request["maindet"];
         string subDet = Request["subdet"];
 
-        GARTATRO.Controllers.Aws.AwsController c = new GARTATRO.Controllers.Aws.AwsController(new LS.DAL.AwsRepository());
-        LS.Models.AWS.AwsInstance instance = c.GetAwsInstanceAndExtrasByAwsAssetId(Convert.ToInt32(Request["assetid"]), true, false, false, false, false, false, false, false, true);
+        GARTATRO.Controllers.Aws.AwsController c = new GARTATRO.Controllers.Aws.AwsController(new GARTATRO.DAL.AwsRepository());
+        GARTATRO.Models.AWS.AwsInstance instance = c.GetAwsInstanceAndExtrasByAwsAssetId(Convert.ToInt32(Request["assetid"]), true, false, false, false, false, false, false, false, true);
 
         string[] allowedSubDets = { "awsinstance", "awsami", "awstags", "awshost", "awsnetwork", "awsinterfaces", "awsvolumes" };
         System.Data.DataTable dt = null;
         if (subDet.ToLower() != "awssecuritygroups" && Array.IndexOf(allowedSubDets, subDet.ToLower()) >= 0)
         {
-            dt = LS.DB.ExecuteObject("Web50hw" + subDet, true, LS.DB.NewDBParameter("@AssetID", Request["assetid"]),
-                                                               LS.DB.NewDBParameter("@AWSAmiId", instance.AwsAmiId),
-                                                               LS.DB.NewDBParameter("@AWSInstanceId", instance.AwsInstanceId),
-                                                                LS.DB.NewDBParameter("@AWSHostId", instance.AwsHostId));
+            dt = GARTATRO.DB.ExecuteObject("Web50hw" + subDet, true, GARTATRO.DB.NewDBParameter("@AssetID", Request["assetid"]),
+                                                               GARTATRO.DB.NewDBParameter("@AWSAmiId", instance.AwsAmiId),
+                                                               GARTATRO.DB.NewDBParameter("@AWSInstanceId", instance.AwsInstanceId),
+                                                                GARTATRO.DB.NewDBParameter("@AWSHostId", instance.AwsHostId));
         }
 
         string fileName = subDet;
@@ -35,41 +35,41 @@
                     <tr>
                         <td valign="middle" class="bolletje" width="16">
                             <span style="height: 14px; width: 14px; vertical-align: middle; display: inline-block;">
-                                <img src="<% =LS.General.PathPrefix()%>images/aws_instance16.png" width="16" height="16" hspace="2" align="absbottom" /></span><a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSInstance&amp;long=1" class="<% =LS.General.getSubclass("AWSInstance")%>">Instance</a>
+                                <img src="<% =GARTATRO.General.PathPrefix()%>images/aws_instance16.png" width="16" height="16" hspace="2" align="absbottom" /></span><a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSInstance&amp;long=1" class="<% =GARTATRO.General.getSubclass("AWSInstance")%>">Instance</a>
                         </td>
                         <td valign="middle" class="bolletje" width="16">
-                            <img src="<% =LS.General.PathPrefix()%>images/aws_ami16.png" width="16" height="16" hspace="2" align="absbottom" />
-                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSAMI&amp;long=1" class="<% =LS.General.getSubclass("AWSAMI")%>">AMI
+                            <img src="<% =GARTATRO.General.PathPrefix()%>images/aws_ami16.png" width="16" height="16" hspace="2" align="absbottom" />
+                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSAMI&amp;long=1" class="<% =GARTATRO.General.getSubclass("AWSAMI")%>">AMI
                             </a>
                         </td>
                         <td>
-                            <img src="<% =LS.General.PathPrefix()%>images/aws_tags16.png" width="16" height="16" hspace="2" align="absbottom" />
-                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSTags&amp;long=0" class="<% =LS.General.getSubclass("AWSTags")%>">Tags
+                            <img src="<% =GARTATRO.General.PathPrefix()%>images/aws_tags16.png" width="16" height="16" hspace="2" align="absbottom" />
+                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSTags&amp;long=0" class="<% =GARTATRO.General.getSubclass("AWSTags")%>">Tags
                             </a>
                         </td>
                         <td>
-                            <img src="<% =LS.General.PathPrefix()%>images/Host1_16.png" width="16" height="16" hspace="2" align="absbottom" />
-                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSHost&amp;long=1" class="<% =LS.General.getSubclass("AwsHost")%>">Host
+                            <img src="<% =GARTATRO.General.PathPrefix()%>images/Host1_16.png" width="16" height="16" hspace="2" align="absbottom" />
+                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSHost&amp;long=1" class="<% =GARTATRO.General.getSubclass("AwsHost")%>">Host
                             </a>
                         </td>
                         <td>
-                            <img src="<% =LS.General.PathPrefix()%>images/hardware.gif" width="16" height="16" hspace="2" align="absbottom" />
-                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSNetwork&amp;long=0" class="<% =LS.General.getSubclass("AWSNetwork")%>">Network
+                            <img src="<% =GARTATRO.General.PathPrefix()%>images/hardware.gif" width="16" height="16" hspace="2" align="absbottom" />
+                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSNetwork&amp;long=0" class="<% =GARTATRO.General.getSubclass("AWSNetwork")%>">Network
                             </a>
                         </td>
                         <td>
-                            <img src="<% =LS.General.PathPrefix()%>images/awsinterfaces.gif" width="16" height="16" hspace="2" align="absbottom" />
-                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSInterfaces&amp;long=0" class="<% =LS.General.getSubclass("AWSInterfaces")%>">Interfaces
+                            <img src="<% =GARTATRO.General.PathPrefix()%>images/awsinterfaces.gif" width="16" height="16" hspace="2" align="absbottom" />
+                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSInterfaces&amp;long=0" class="<% =GARTATRO.General.getSubclass("AWSInterfaces")%>">Interfaces
                             </a>
                         </td>
                         <td>
-                            <img src="<% =LS.General.PathPrefix()%>images/awsvolumes.png" width="16" height="16" hspace="2" align="absbottom" />
-                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSVolumes&amp;long=0" class="<% =LS.General.getSubclass("AWSVolumes")%>">Volumes
+                            <img src="<% =GARTATRO.General.PathPrefix()%>images/awsvolumes.png" width="16" height="16" hspace="2" align="absbottom" />
+                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSVolumes&amp;long=0" class="<% =GARTATRO.General.getSubclass("AWSVolumes")%>">Volumes
                             </a>
                         </td>
                         <td>
-                            <img src="<% =LS.General.PathPrefix()%>images/awsSecurities.png" width="16" height="16" hspace="2" align="absbottom" />
-                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSSecurityGroups&amp;long=0" class="<% =LS.General.getSubclass("AWSSecurityGroups")%>">Security groups
+                            <img src="<% =GARTATRO.General.PathPrefix()%>images/awsSecurities.png" width="16" height="16" hspace="2" align="absbottom" />
+                            <a href="hardwareawsinstance.aspx?AssetID=<%=Server.UrlEncode(Request["assetid"])%>&amp;maindet=<%=Server.HtmlEncode(Request["maindet"])%>&amp;cfgname=aws&amp;subdet=AWSSecurityGroups&amp;long=0" class="<% =GARTATRO.General.getSubclass("AWSSecurityGroups")%>">Security groups
                             </a>
                         </td>
                     </tr>
@@ -80,7 +80,7 @@
         { %>
         <tr>
             <td>
-                <% Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)LS.Enums.Features.AwsAccount);%>
+                <% Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)GARTATRO.Enums.Features.AwsAccount);%>
             </td>
         </tr>
 
@@ -97,11 +97,11 @@
                         <tr>
                             <td valign="middle">
                                 <div>
-                                    <img src="<%=LS.General.PathPrefix()%>images/awsSecurities.png" alt="" width="16" height="16" hspace="1" align="absbottom" /><strong>Security groups</strong>
+                                    <img src="<%=GARTATRO.General.PathPrefix()%>images/awsSecurities.png" alt="" width="16" height="16" hspace="1" align="absbottom" /><strong>Security groups</strong>
                                     <% if (Master.license.HasAccessToFeatures())
                                         { %>
                                     <a data-expanded="0" class="toggleAllBtn showdetails" style="margin-left: 3px;">
-                                        <img src="<% =LS.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" />&nbsp;
+                                        <img src="<% =GARTATRO.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" />&nbsp;
                                     <span>Show all</span>
                                     </a>
                                     <%} %>
@@ -119,7 +119,7 @@
                 <table width="100%" border="0" cellpadding="2" cellspacing="0">
                     <tr>
                         <td>
-                            <% Server.Execute(LS.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)LS.Enums.Features.AwsAccount);%>
+                            <% Server.Execute(GARTATRO.General.PathPrefix() + "FeatureError.aspx?assetpage=1&feature=" + (int)GARTATRO.Enums.Features.AwsAccount);%>
                         </td>
                     </tr>
                 </table>
@@ -139,17 +139,17 @@
                             <td class="lef">
                                 <% if (securityGroup.AwsSecurityGroupPermissions.Count > 0)
                                     {%>
-                                <img src="<% =LS.General.PathPrefix()%>images/expand.gif" alt="" width="9" height="9" class="toggleBtn" data-expanded="0" />
+                                <img src="<% =GARTATRO.General.PathPrefix()%>images/expand.gif" alt="" width="9" height="9" class="toggleBtn" data-expanded="0" />
                                 <% }%>
                             </td>
                             <td width="20" align="center" class="stippel">
-                                <img src="<% =LS.General.PathPrefix()%>images/Security.png" alt="" width="16" height="16" />
+                                <img src="<% =GARTATRO.General.PathPrefix()%>images/Security.png" alt="" width="16" height="16" />
                             </td>
                             <td class="lef" style="white-space: nowrap">
-                                <a href="<% =LS.General.PathPrefix()%>Report/report.aspx?det=web50getassetsbyawssecuritygroupid&title=All%20assets%20with%20security%20group <%=Server.HtmlEncode(securityGroup.GroupId)%>&@AWSSecurityGroupId=<%=HttpUtility.HtmlEncode(securityGroup.AwsSecurityGroupId)%>"><%=Server.HtmlEncode(securityGroup.GroupId)%></a>
+                                <a href="<% =GARTATRO.General.PathPrefix()%>Report/report.aspx?det=web50getassetsbyawssecuritygroupid&title=All%20assets%20with%20security%20group <%=Server.HtmlEncode(securityGroup.GroupId)%>&@AWSSecurityGroupId=<%=HttpUtility.HtmlEncode(securityGroup.AwsSecurityGroupId)%>"><%=Server.HtmlEncode(securityGroup.GroupId)%></a>
                             </td>
                             <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(securityGroup.Name)%></td>
-                            <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(securityGroup.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss"))%></td>
+                            <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(securityGroup.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss"))%></td>
                             <td class="lef" style="white-space: nowrap">&nbsp;</td>
                         </tr>
                         <% // List permissions per security group.
@@ -163,11 +163,11 @@
                                         <tr>
                                             <td valign="middle">
                                                 <div>
-                                                    <img src="<%=LS.General.PathPrefix()%>images/awsSecurityGroupPermissions.png" alt="" width="16" height="16" hspace="1" align="absbottom" class="titleIcon" /><strong>Permissions</strong>
+                                                    <img src="<%=GARTATRO.General.PathPrefix()%>images/awsSecurityGroupPermissions.png" alt="" width="16" height="16" hspace="1" align="absbottom" class="titleIcon" /><strong>Permissions</strong>
                                                     <% if (Master.license.HasAccessToFeatures())
                                                         { %>
                                                     <a data-expanded="0" class="toggleAllBtn showdetails" style="margin-left: 3px;">
-                                                        <img src="<% =LS.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" />&nbsp;
+                                                        <img src="<% =GARTATRO.General.PathPrefix() %>images/expand.gif" alt="" width="9" height="9" />&nbsp;
                                                         <span>Show all</span>
                                                     </a>
                                                     <%} %>
@@ -199,15 +199,15 @@
                                             <td class="lef">
                                                 <% if (permission.AwsSecurityGroupPermissionIpRanges.Count > 0)
                                                     {%>
-                                                <img src="<% =LS.General.PathPrefix()%>images/expand.gif" alt="" width="9" height="9" class="toggleBtn" data-expanded="0" />
+                                                <img src="<% =GARTATRO.General.PathPrefix()%>images/expand.gif" alt="" width="9" height="9" class="toggleBtn" data-expanded="0" />
                                                 <% }%>
                                             </td>
                                             <td class="lef">
-                                                <img src="<% =LS.General.PathPrefix()%>images/shield.png" alt="" width="16" height="16" /></td>
+                                                <img src="<% =GARTATRO.General.PathPrefix()%>images/shield.png" alt="" width="16" height="16" /></td>
                                             <td class="lef" style="white-space: nowrap"><%=HttpUtility.HtmlEncode(permission.FromPort) %></td>
                                             <td class="lef" style="white-space: nowrap"><%=HttpUtility.HtmlEncode(permission.ToPort) %></td>
                                             <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(permission.IpProtocol)%></td>
-                                            <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(permission.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss")) %></td>
+                                            <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(permission.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss")) %></td>
                                             <td valign="middle" class="lef" width="100%">&nbsp;</td>
                                         </tr>
                                         <% if (permission.AwsSecurityGroupPermissionIpRanges.Count > 0)
@@ -219,7 +219,7 @@
                                                     <tr>
                                                         <td valign="middle">
                                                             <div>
-                                                                <img src="<%=LS.General.PathPrefix()%>images/ip.png" alt="" width="16" height="16" hspace="1" align="absbottom" class="titleIcon" /><strong>IP Ranges</strong>
+                                                                <img src="<%=GARTATRO.General.PathPrefix()%>images/ip.png" alt="" width="16" height="16" hspace="1" align="absbottom" class="titleIcon" /><strong>IP Ranges</strong>
                                                             </div>
                                                         </td>
                                                     </tr>
@@ -239,11 +239,11 @@
                                                     <tr class="<% if (ipRangeNo % 2 == 0)
                                                     {%>ne<% }%>">
                                                         <td class="lef">
-                                                            <img src="<% =LS.General.PathPrefix()%>images/ip.png" alt="" width="16" height="16" />
+                                                            <img src="<% =GARTATRO.General.PathPrefix()%>images/ip.png" alt="" width="16" height="16" />
                                                         </td>
                                                         <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(ipRange.CidrIp)%></td>
                                                         <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(ipRange.Decription)%></td>
-                                                        <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(ipRange.LastChanged.ToString(LS.User.Current().DateFormat + " HH:mm:ss"))%></td>
+                                                        <td class="lef" style="white-space: nowrap"><%=Server.HtmlEncode(ipRange.LastChanged.ToString(GARTATRO.User.Current().DateFormat + " HH:mm:ss"))%></td>
                                                         <td valign="middle" class="lef" width="100%">&nbsp;</td>
                                                     </tr>
                                                     <% ipRangeNo++;
@@ -313,7 +313,7 @@
                                     fileName = "host1_16";
                                     break;
                             } %>
-                            <img src="<% =LS.General.PathPrefix()%>images/<%=Server.HtmlEncode(fileName)%>.png" align="absbottom" />&nbsp;<%=Server.HtmlEncode(subDet) %>
+                            <img src="<% =GARTATRO.General.PathPrefix()%>images/<%=Server.HtmlEncode(fileName)%>.png" align="absbottom" />&nbsp;<%=Server.HtmlEncode(subDet) %>
                             <% if (dt.Rows.Count > 1)
                                 { %>
                             <%= rowNo %>
@@ -325,7 +325,7 @@
                     <%i = 1;
                         foreach (DataColumn col in dt.Columns)
                         {
-                            if (LS.Strings.LCase(col.Caption) != "notscanned")
+                            if (GARTATRO.Strings.LCase(col.Caption) != "notscanned")
                             {%>
                 </tr>
                 <% if (row1[col.Caption].ToString() != "")
@@ -379,15 +379,15 @@
                 { %>class="ne"
                             <%               } %>>
                 <td width="20" align="center" class="stippel">
-                    <img src="<% =LS.General.PathPrefix()%>images/hardware.gif" alt="" width="16" height="16" /></td>
+                    <img src="<% =GARTATRO.General.PathPrefix()%>images/hardware.gif" alt="" width="16" height="16" /></td>
                 <td class="lef" style="white-space: nowrap"><%=HttpUtility.HtmlEncode(row1["ipaddress"])%></td>
                 <td class="lef" style="white-space: nowrap"><%=HttpUtility.HtmlEncode(row1["Mac Address"])%></td>
                 <td class="lef" style="white-space: nowrap">
                     <% if (row1["switchassetid"].ToString() != "")
                         {%>
-                    <img src="<% =LS.General.PathPrefix() %>images/switch16.png" width="16" height="16" align="absbottom" />
-                    <a class="popup" rel="<%=HttpUtility.HtmlEncode(row1["switchassetid"])%>" href="<% =LS.General.PathPrefix() %>asset.aspx?assetid=<%=HttpUtility.HtmlEncode(row1["switchassetid"])%>"><%=HttpUtility.HtmlEncode(row1["switchassetname"])%></a>
-                    <img src="<% =LS.General.PathPrefix() %>images/ethernet-connected.png" height="12" align="textbottom" />
+                    <img src="<% =GARTATRO.General.PathPrefix() %>images/switch16.png" width="16" height="16" align="absbottom" />
+                    <a class="popup" rel="<%=HttpUtility.HtmlEncode(row1["switchassetid"])%>" href="<% =GARTATRO.General.PathPrefix() %>asset.aspx?assetid=<%=HttpUtility.HtmlEncode(row1["switchassetid"])%>"><%=HttpUtility.HtmlEncode(row1["switchassetname"])%></a>
+                    <img src="<% =GARTATRO.General.PathPrefix() %>images/ethernet-connected.png" height="12" align="textbottom" />
 
                     <% if (string.IsNullOrEmpty(row1["IfDescription"].ToString()) && !string.IsNullOrEmpty(row1["Portname"].ToString()))
                         {%>
@@ -410,7 +410,7 @@
                 <td class="lef" style="white-space: nowrap;">
                     <% if (row1["LastSeen"].ToString() != "")
                         {%>
-                    <span><%=((DateTime)row1["LastSeen"]).ToString(LS.User.Current().DateTimeFormat) %></span>
+                    <span><%=((DateTime)row1["LastSeen"]).ToString(GARTATRO.User.Current().DateTimeFormat) %></span>
                     <%} %>
                 </td>
                 <td class="lef" style="white-space: nowrap">&nbsp;</td>
@@ -447,7 +447,7 @@
         </tr>
         <% foreach (DataRow row1 in dt.Rows)
             {
-                if (LS.Strings.LCase(dn) != "notscanned")
+                if (GARTATRO.Strings.LCase(dn) != "notscanned")
                 { %>
         <tr <% if ((i % 2) == 0)
             { %>class="ne"
@@ -472,7 +472,7 @@
                             break;
 
                     }%>
-                <img src="<% =LS.General.PathPrefix()%>images/<%=Server.HtmlEncode(fileName)%>" width="16" height="16" />
+                <img src="<% =GARTATRO.General.PathPrefix()%>images/<%=Server.HtmlEncode(fileName)%>" width="16" height="16" />
                 <% int colCounter = 0;%>
             </td>
             <%   foreach (DataColumn col in dt.Columns)
@@ -505,11 +505,11 @@
                         break;
                     case "attached":
                     case "last changed":
-                        %><%=((DateTime)row1[col.Caption]).ToString(LS.User.Current().DateTimeFormat) %>
+                        %><%=((DateTime)row1[col.Caption]).ToString(GARTATRO.User.Current().DateTimeFormat) %>
                 <%
                         break;
                     case "size":
-                        %><%=LS.General.FormatMemory(Server.HtmlEncode(row1[col.Caption].ToString()), false) %>
+                        %><%=GARTATRO.General.FormatMemory(Server.HtmlEncode(row1[col.Caption].ToString()), false) %>
                 <%
                         break;
                     default:
