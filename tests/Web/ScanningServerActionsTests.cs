@@ -214,6 +214,20 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void WarrantyRescansQueueActiveAssetsAndThoseWhoseLookupNeverSucceeded()
+        {
+            site.Scalar("INSERT INTO tblAssets (AssetName) VALUES ('WARRANTY1')");
+            int asset = Count("SELECT AssetID FROM tblAssets WHERE AssetName = 'WARRANTY1'");
+            site.Scalar("INSERT INTO tblAssetCustom (AssetID, State) VALUES (" + asset + ", 1)");
+            site.Scalar("INSERT INTO tblWarranty (AssetId) VALUES (" + asset + ")");
+
+            Get("action=rescanfailedwarranties");
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysWarrantyQueue WHERE AssetID = " + asset));
+            Get("action=rescanallwarranties");
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysWarrantyQueue WHERE AssetID = " + asset + " AND Queued IS NOT NULL"));
+        }
+
+        [Fact]
         public void BatchScanningWarnsOfARangeThatTakesTooLong()
         {
             var small = JObject.Parse(Get("action=batchscanning&scanningserver=SCAN1&scanningtext=" + Uri.EscapeDataString("10.4.0.1-10.4.0.20")));
