@@ -30,7 +30,7 @@ namespace GARTATRO.WS
         {
             GARTATRO.User.Current().CheckRoleRedirect(Permission.EditConfiguration);
 
-            Show(tblemailaccounts, DB.ExecuteDataset(@"SELECT accountid, displayname, address, [default], noincoming, incomingmailserver, serverport,
+            Grid.Show(tblemailaccounts, DB.ExecuteDataset(@"SELECT accountid, displayname, address, [default], noincoming, incomingmailserver, serverport,
                 inboxfolders, archivefolder, trashfolder, nooutgoing, SMTPserver, SMTPport FROM htblemailaccounts ORDER BY displayname"));
 
             var status = new DataTable();
@@ -38,10 +38,10 @@ namespace GARTATRO.WS
                 status.Columns.Add(column);
             foreach (string[] row in HelpdeskEmailActions.TestEmailAccounts(true).AddedRows)
                 status.Rows.Add(row.Cast<object>().ToArray());
-            Show(tblaccountstatus, status);
+            Grid.Show(tblaccountstatus, status);
 
-            Show(tblemailsetup, DB.ExecuteDataset("SELECT * FROM htblemailsetup"));
-            Show(tblemailfilters, DB.ExecuteDataset("SELECT * FROM htblemailfilters ORDER BY type, filterid"));
+            Grid.Show(tblemailsetup, DB.ExecuteDataset("SELECT * FROM htblemailsetup"));
+            Grid.Show(tblemailfilters, DB.ExecuteDataset("SELECT * FROM htblemailfilters ORDER BY type, filterid"));
 
             var templates = new DataTable();
             foreach (string column in new[] { "templateid", "name", "replytype", "states", "types", "priorities", "addnotehistory", "enabled" })
@@ -49,17 +49,11 @@ namespace GARTATRO.WS
             foreach (var template in EmailTemplateController.GetCachedEmailTemplates().Values.Where(t => t.Outgoing).OrderBy(t => t.Name))
                 templates.Rows.Add(template.TemplateID, template.Name, template.ReplyType.GetDescription(), template.PrintTicketStates(),
                     template.PrintTicketTypes(), template.PrintPriorities(), template.AddNoteHistory, template.Enabled);
-            Show(tbltemplates, templates);
+            Grid.Show(tbltemplates, templates);
 
-            Show(tbldispatching, DB.ExecuteDataset("SELECT ruleid, name, description, enabled, stopdispatching FROM htblspecialrules ORDER BY sortorder"));
-            Show(tblautomaticclose, DB.ExecuteDataset(@"SELECT autocloseid, name, time1, day1, time2, day2, time3, day3, mail1, mail2
+            Grid.Show(tbldispatching, DB.ExecuteDataset("SELECT ruleid, name, description, enabled, stopdispatching FROM htblspecialrules ORDER BY sortorder"));
+            Grid.Show(tblautomaticclose, DB.ExecuteDataset(@"SELECT autocloseid, name, time1, day1, time2, day2, time3, day3, mail1, mail2
                 FROM htblautomaticclose ORDER BY name"));
-        }
-
-        private static void Show(GridView grid, DataTable rows)
-        {
-            grid.DataSource = rows;
-            grid.DataBind();
         }
     }
 }

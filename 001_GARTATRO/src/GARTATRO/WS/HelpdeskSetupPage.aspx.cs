@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using GARTATRO.Enums;
@@ -25,19 +24,13 @@ namespace GARTATRO.WS
             General.CheckWebsiteAccess();
             GARTATRO.User.Current().CheckRoleRedirect(Permission.EditConfiguration);
 
-            Show(tblslas, DB.ExecuteDataset("SELECT slaid, name, initial, resolved, hours, enabled, sortorder FROM htblsla ORDER BY sortorder"));
-            Show(tblscheduletypes, DB.ExecuteDataset("SELECT typeid, name, color, agentavailable, [default] FROM htblscheduletypes ORDER BY name"));
-            Show(tblbusinesshours, DB.ExecuteDataset("SELECT * FROM htblbusinesshours"));
-            Show(tbldeadlines, DB.ExecuteDataset("SELECT deadlineid, image, [time], description FROM htbldeadlines ORDER BY [time]"));
-            Show(tblexclusions, DB.ExecuteDataset("SELECT assignexclusionid, type, typeid FROM htblassignexclusions ORDER BY type, typeid"));
-            Show(tblshortcuts, DB.ExecuteDataset("SELECT keyid, code, [key], effect FROM htblshortcuts ORDER BY keyid"));
-            Show(tblsetup, DB.ExecuteDataset("SELECT * FROM htblsetup"));
-        }
-
-        private static void Show(GridView grid, DataTable rows)
-        {
-            grid.DataSource = rows;
-            grid.DataBind();
+            Grid.Show(tblslas, DB.ExecuteDataset("SELECT slaid, name, initial, resolved, hours, enabled, sortorder FROM htblsla ORDER BY sortorder"));
+            Grid.Show(tblscheduletypes, DB.ExecuteDataset("SELECT typeid, name, color, agentavailable, [default] FROM htblscheduletypes ORDER BY name"));
+            Grid.Show(tblbusinesshours, DB.ExecuteDataset("SELECT * FROM htblbusinesshours"));
+            Grid.Show(tbldeadlines, DB.ExecuteDataset("SELECT deadlineid, image, [time], description FROM htbldeadlines ORDER BY [time]"));
+            Grid.Show(tblexclusions, DB.ExecuteDataset("SELECT assignexclusionid, type, typeid FROM htblassignexclusions ORDER BY type, typeid"));
+            Grid.Show(tblshortcuts, DB.ExecuteDataset("SELECT keyid, code, [key], effect FROM htblshortcuts ORDER BY keyid"));
+            Grid.Show(tblsetup, DB.ExecuteDataset("SELECT * FROM htblsetup"));
         }
     }
 }

@@ -26,20 +26,14 @@ namespace GARTATRO.WS
             General.CheckWebsiteAccess();
             GARTATRO.User.Current().CheckRoleRedirect(Permission.EditConfiguration);
 
-            Show(tblusers, DB.ExecuteDataset("SELECT userid, name, email, userdomain, username, roleid, company, department FROM htblusers ORDER BY name"));
-            Show(tblemailverification, DB.ExecuteDataset("SELECT userid, email FROM htblemailverification ORDER BY userid"));
-            Show(tblagents, DB.ExecuteDataset("SELECT htblagents.agentid, htblagents.userid, htblusers.name, htblagents.active FROM htblagents INNER JOIN htblusers ON htblusers.userid = htblagents.userid ORDER BY htblusers.name"));
-            Show(tblteams, DB.ExecuteDataset("SELECT teamid, teamname, color FROM htblteams ORDER BY teamname"));
-            Show(tblagentteam, DB.ExecuteDataset("SELECT htblagentteam.teamid, htblagentteam.agentid, htblagentteam.webroleid FROM htblagentteam ORDER BY teamid, agentid"));
-            Show(tblpermissions, DB.ExecuteDataset("SELECT roleid, name FROM tsysRoles ORDER BY name"));
+            Grid.Show(tblusers, DB.ExecuteDataset("SELECT userid, name, email, userdomain, username, roleid, company, department FROM htblusers ORDER BY name"));
+            Grid.Show(tblemailverification, DB.ExecuteDataset("SELECT userid, email FROM htblemailverification ORDER BY userid"));
+            Grid.Show(tblagents, DB.ExecuteDataset("SELECT htblagents.agentid, htblagents.userid, htblusers.name, htblagents.active FROM htblagents INNER JOIN htblusers ON htblusers.userid = htblagents.userid ORDER BY htblusers.name"));
+            Grid.Show(tblteams, DB.ExecuteDataset("SELECT teamid, teamname, color FROM htblteams ORDER BY teamname"));
+            Grid.Show(tblagentteam, DB.ExecuteDataset("SELECT htblagentteam.teamid, htblagentteam.agentid, htblagentteam.webroleid FROM htblagentteam ORDER BY teamid, agentid"));
+            Grid.Show(tblpermissions, DB.ExecuteDataset("SELECT roleid, name FROM tsysRoles ORDER BY name"));
             Permissions = DB.ExecuteDataset("SELECT PermissionID, Name FROM tsysPermissions ORDER BY Name");
-            Show(tblrolemembers, DB.ExecuteDataset("SELECT RoleID, Member FROM tsysRoleMembers ORDER BY RoleID, Member"));
-        }
-
-        private static void Show(GridView grid, DataTable rows)
-        {
-            grid.DataSource = rows;
-            grid.DataBind();
+            Grid.Show(tblrolemembers, DB.ExecuteDataset("SELECT RoleID, Member FROM tsysRoleMembers ORDER BY RoleID, Member"));
         }
     }
 }

@@ -34,23 +34,17 @@ namespace GARTATRO.WS
             List<object> returnList = null;
             TicketContentActions.Load(sender, e, ref icons, ref customFields, ref customFieldTypes, ref returnList);
 
-            Show(tbltickettypes, DB.ExecuteDataset("SELECT * FROM htbltickettypes ORDER BY typename"));
-            Show(tblticketstates, DB.ExecuteDataset("SELECT * FROM htblticketstates ORDER BY sortorder"));
-            Show(tblpriorities, DB.ExecuteDataset("SELECT * FROM htblpriorities ORDER BY sortorder"));
-            Show(tblticketsources, DB.ExecuteDataset("SELECT * FROM htblsource ORDER BY name"));
-            Show(tblcustomfields, customFields ?? HDCustomFieldController.LoadCustomFieldsWithLinkCount());
-            Show(tblcustomfieldvalues, DB.ExecuteDataset("SELECT * FROM htblcustomfieldvalues ORDER BY fieldid, fieldvalueid"));
-            Show(tblcustomfieldtypes, customFieldTypes ?? HDCustomFieldController.LoadCustomFieldTypes());
-            Show(tbltemplatecategories, DB.ExecuteDataset("SELECT * FROM htbltemplatecategories ORDER BY name"));
-            Show(tbltemplates, DB.ExecuteDataset("SELECT templateid, name, categoryid FROM htbltemplates ORDER BY name"));
+            Grid.Show(tbltickettypes, DB.ExecuteDataset("SELECT * FROM htbltickettypes ORDER BY typename"));
+            Grid.Show(tblticketstates, DB.ExecuteDataset("SELECT * FROM htblticketstates ORDER BY sortorder"));
+            Grid.Show(tblpriorities, DB.ExecuteDataset("SELECT * FROM htblpriorities ORDER BY sortorder"));
+            Grid.Show(tblticketsources, DB.ExecuteDataset("SELECT * FROM htblsource ORDER BY name"));
+            Grid.Show(tblcustomfields, customFields ?? HDCustomFieldController.LoadCustomFieldsWithLinkCount());
+            Grid.Show(tblcustomfieldvalues, DB.ExecuteDataset("SELECT * FROM htblcustomfieldvalues ORDER BY fieldid, fieldvalueid"));
+            Grid.Show(tblcustomfieldtypes, customFieldTypes ?? HDCustomFieldController.LoadCustomFieldTypes());
+            Grid.Show(tbltemplatecategories, DB.ExecuteDataset("SELECT * FROM htbltemplatecategories ORDER BY name"));
+            Grid.Show(tbltemplates, DB.ExecuteDataset("SELECT templateid, name, categoryid FROM htbltemplates ORDER BY name"));
             Icons.DataSource = icons;
             Icons.DataBind();
-        }
-
-        private static void Show(GridView grid, DataTable rows)
-        {
-            grid.DataSource = rows;
-            grid.DataBind();
         }
     }
 }

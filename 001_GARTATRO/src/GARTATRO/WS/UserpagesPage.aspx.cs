@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using GARTATRO.Enums;
@@ -20,14 +19,8 @@ namespace GARTATRO.WS
             General.CheckWebsiteAccess();
             GARTATRO.User.Current().CheckRoleRedirect(Permission.EditConfiguration);
 
-            Show(tbluseractions, DB.ExecuteDataset("SELECT Description, Action, Icon, Sortorder, Enabled, Confirmation, Advanced FROM tsysuseractions ORDER BY Sortorder"));
-            Show(tbladmins, DB.ExecuteDataset("SELECT ID, Domain, AdminName FROM tsysadmins ORDER BY Domain, AdminName"));
-        }
-
-        private static void Show(GridView grid, DataTable rows)
-        {
-            grid.DataSource = rows;
-            grid.DataBind();
+            Grid.Show(tbluseractions, DB.ExecuteDataset("SELECT Description, Action, Icon, Sortorder, Enabled, Confirmation, Advanced FROM tsysuseractions ORDER BY Sortorder"));
+            Grid.Show(tbladmins, DB.ExecuteDataset("SELECT ID, Domain, AdminName FROM tsysadmins ORDER BY Domain, AdminName"));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using GARTATRO.Enums;
@@ -21,15 +20,9 @@ namespace GARTATRO.WS
             General.CheckWebsiteAccess();
             GARTATRO.User.Current().CheckRoleRedirect(Permission.EditConfiguration);
 
-            Show(tblconfig, DB.ExecuteDataset("SELECT WebsiteAccess, showbanner, banner, ForceHttps, adminlogin FROM tsysconfig"));
-            Show(tblwebroles, DB.ExecuteDataset("SELECT AuthID, AuthName, AuthMembers FROM tsysWebRoles ORDER BY AuthID"));
-            Show(tbllayout, DB.ExecuteDataset("SELECT * FROM TsysCustomLayout"));
-        }
-
-        private static void Show(GridView grid, DataTable rows)
-        {
-            grid.DataSource = rows;
-            grid.DataBind();
+            Grid.Show(tblconfig, DB.ExecuteDataset("SELECT WebsiteAccess, showbanner, banner, ForceHttps, adminlogin FROM tsysconfig"));
+            Grid.Show(tblwebroles, DB.ExecuteDataset("SELECT AuthID, AuthName, AuthMembers FROM tsysWebRoles ORDER BY AuthID"));
+            Grid.Show(tbllayout, DB.ExecuteDataset("SELECT * FROM TsysCustomLayout"));
         }
     }
 }
