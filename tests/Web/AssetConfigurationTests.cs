@@ -25,13 +25,7 @@ namespace Tests.Web
         /// <summary>The pages' checksum of the posted values: Adler-32 of their UTF-8, in decimal.</summary>
         internal static string Checksum(params string[] values)
         {
-            long a = 1, b = 0;
-            foreach (byte c in Encoding.UTF8.GetBytes(string.Concat(values)))
-            {
-                a = (a + c) % 65521;
-                b = (b + a) % 65521;
-            }
-            return (b * 65536 + a).ToString();
+            return Forms.Checksum(string.Concat(values));
         }
 
         /// <summary>Posts a form of the page as its postback (the handlers act on a postback only).</summary>

@@ -83,20 +83,12 @@ namespace Tests.Web
             Assert.Equal("0", (string)JObject.Parse(Get(list + "LIST_C"))["Emsg"]);
         }
 
-        /// <summary>Adler-32 of the text's UTF-8, in decimal: the checksum the asset forms send with the asset's key.</summary>
-        static string Checksum(string text)
-        {
-            uint a = 1, b = 0;
-            foreach (byte x in Encoding.UTF8.GetBytes(text)) { a = (a + x) % 65521; b = (b + a) % 65521; }
-            return (b * 65536 + a).ToString();
-        }
-
         [Fact]
         public void AnAssetIsAddedAndEditedThroughItsForm()
         {
             var added = PostBack("editasset.aspx?new=1", "AssetName", "FORMPC", "Assettype", "-1", "domain", "LAB", "IPAddress", "10.0.0.5",
                 "macaddress", "", "description", "made", "scanserver", "", "state", "1", "manufacturer", "Acme", "model", "M1", "serial", "S1",
-                "location", "Hall", "contact", "Ann", "assetgroups", "1", "chksm", Checksum("LAB\\FORMPC\\1"));
+                "location", "Hall", "contact", "Ann", "assetgroups", "1", "chksm", Forms.Checksum("LAB\\FORMPC\\1"));
             int asset = Count("SELECT AssetID FROM tblAssets WHERE AssetUnique = 'LAB\\FORMPC\\1'");
             Assert.Equal("/asset.aspx?AssetID=" + asset, added.Headers.Location.ToString());
             Assert.Equal("10000000005", site.Scalar("SELECT IPNumeric FROM tblAssets WHERE AssetID = " + asset).ToString());
@@ -107,7 +99,7 @@ namespace Tests.Web
             Assert.Contains("value=\"FORMPC\"", Get(form));
             string[] edit = { "assetid", asset.ToString(), "AssetName", "FORMPC", "Assettype", "-1", "domain", "LAB", "IPAddress", "10.0.0.6", "macaddress", "",
                 "description", "changed", "scanserver", "", "state", "1", "manufacturer", "Acme", "model", "M2", "serial", "S1", "location", "Hall",
-                "contact", "Ann", "chksm", Checksum("LAB\\FORMPC\\1") };
+                "contact", "Ann", "chksm", Forms.Checksum("LAB\\FORMPC\\1") };
             Assert.Equal("/" + form, PostBack(form, edit).Headers.Location.ToString());
             Assert.Equal("changed 10.0.0.6", site.Scalar("SELECT Description || ' ' || IPAddress FROM tblAssets WHERE AssetID = " + asset));
             Assert.Equal("M2", site.Scalar("SELECT Model FROM tblAssetCustom WHERE AssetID = " + asset));
@@ -118,7 +110,7 @@ namespace Tests.Web
             Assert.Contains("Invalid checksum", PostText(form, edit));
             Assert.Equal("changed", site.Scalar("SELECT Description FROM tblAssets WHERE AssetID = " + asset));
             Assert.Contains("AssetUnique already exists", PostText("editasset.aspx?new=1", "AssetName", "FORMPC", "Assettype", "-1", "domain", "LAB",
-                "IPAddress", "", "macaddress", "", "chksm", Checksum("LAB\\FORMPC\\1")));
+                "IPAddress", "", "macaddress", "", "chksm", Forms.Checksum("LAB\\FORMPC\\1")));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetName = 'FORMPC'"));
         }
 

@@ -22,17 +22,6 @@ namespace Tests.Web
             site.Administrator().Dispose();
         }
 
-        static string Adler32(string text)
-        {
-            uint a = 1, b = 0;
-            foreach (byte c in Encoding.UTF8.GetBytes(text))
-            {
-                a = (a + c) % 65521;
-                b = (b + a) % 65521;
-            }
-            return (b * 65536 + a).ToString();
-        }
-
         string Get(HttpClient client, string url)
         {
             var answer = client.GetAsync(site.BaseUrl + url).Result;
@@ -174,8 +163,8 @@ namespace Tests.Web
             {
                 const string main = "configuration/MainPage/MainPageActions.aspx";
                 Post(admin, main, "action", "addnews", "description", "Outage", "addnewstext", "<b>down</b><script>x()</script>",
-                    "type", "1", "enabled", "on", "chksm", Adler32("Outage"));
-                Post(admin, main, "action", "addnews", "description", "Upgrade", "addnewstext", "soon", "type", "4", "chksm", Adler32("Upgrade"));
+                    "type", "1", "enabled", "on", "chksm", Forms.Checksum("Outage"));
+                Post(admin, main, "action", "addnews", "description", "Upgrade", "addnewstext", "soon", "type", "4", "chksm", Forms.Checksum("Upgrade"));
                 Assert.Contains("\"Error\":false,\"Emsg\":\"\",\"ErrorType\":null,\"Action\":null,\"AddedRows\":[]",
                     Post(admin, main, "action", "addnews", "description", "Forged", "addnewstext", "x", "type", "4", "chksm", "1"));
                 string outage = Scalar("SELECT newsid FROM htblnews WHERE description = 'Outage'");
@@ -204,7 +193,7 @@ namespace Tests.Web
             using (var admin = site.Administrator())
             {
                 Post(admin, "configuration/MainPage/MainPageActions.aspx", "action", "addnews", "description", "Maintenance",
-                    "addnewstext", "tonight", "type", "4", "chksm", Adler32("Maintenance"));
+                    "addnewstext", "tonight", "type", "4", "chksm", Forms.Checksum("Maintenance"));
                 string id = Scalar("SELECT newsid FROM htblnews WHERE description = 'Maintenance'");
                 string texts = "configuration/HdConfig/HdConfigActions.aspx?type=news&id=" + id;
                 Assert.Contains("<textarea name=\"lang1\">Maintenance</textarea></td><td><textarea name=\"lang1x\">tonight</textarea>", Get(admin, texts));
@@ -251,7 +240,7 @@ namespace Tests.Web
             {
                 const string main = "configuration/MainPage/MainPageActions.aspx";
                 Assert.Contains("\"AddedRows\":[]", Post(admin, main, "action", "addreport", "reporttitle", "Forged", "text", "SELECT 1", "chksm", "1"));
-                Post(admin, main, "action", "addreport", "reporttitle", "Open tickets", "text", "SELECT 1", "chksm", Adler32("Open tickets"));
+                Post(admin, main, "action", "addreport", "reporttitle", "Open tickets", "text", "SELECT 1", "chksm", Forms.Checksum("Open tickets"));
                 string id = Scalar("SELECT reportid FROM htblreports WHERE title = 'Open tickets'");
                 Assert.Equal("1", Scalar("SELECT COUNT(*) FROM htblreports"));
 
@@ -272,11 +261,11 @@ namespace Tests.Web
             {
                 const string widgets = "configuration/Widgets/WidgetActions.aspx";
                 Assert.Contains("<li>widget.png</li>", Get(admin, widgets + "?action=addWidget"));
-                Assert.Contains("\"AddedRows\":[]", Post(admin, widgets, "action", "addWidget", "controlname", "", "pagename", "w.aspx", "chksm", Adler32("w.aspx")));
+                Assert.Contains("\"AddedRows\":[]", Post(admin, widgets, "action", "addWidget", "controlname", "", "pagename", "w.aspx", "chksm", Forms.Checksum("w.aspx")));
                 Assert.Contains("\"AddedRows\":[]", Post(admin, widgets, "action", "addWidget", "controlname", "Forged", "pagename", "w.aspx", "chksm", "1"));
 
                 string added = Post(admin, widgets, "action", "addWidget", "controlname", "Queue", "pagename", "queue.aspx",
-                    "icon", "widget.png", "Canedit", "on", "chksm", Adler32("Queuequeue.aspx"));
+                    "icon", "widget.png", "Canedit", "on", "chksm", Forms.Checksum("Queuequeue.aspx"));
                 Assert.Contains("\"1000\"]", added);
                 Assert.Equal("/WidgetsCustom/queue.aspx", Scalar("SELECT Path FROM tsysWebControls WHERE ControlID = 1000"));
                 Assert.Equal("1", Scalar("SELECT COUNT(*) FROM tsysWebControls WHERE ControlName IN ('Queue', 'Forged', '')"));

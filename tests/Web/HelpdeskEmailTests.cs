@@ -42,17 +42,6 @@ namespace Tests.Web
 
         string Page() => admin.GetStringAsync(site.BaseUrl + "configuration/HelpdeskEmail/Default.aspx").Result;
 
-        static string Checksum(string value)
-        {
-            uint a = 1, b = 0;
-            foreach (byte c in Encoding.UTF8.GetBytes(value))
-            {
-                a = (a + c) % 65521;
-                b = (b + a) % 65521;
-            }
-            return ((b << 16) | a).ToString();
-        }
-
         string[] Test(string password, string archive) => new[] { "action", "testemailaccount", "encoded", "0", "mailserver", "127.0.0.1", "serverport", "143",
             "ssl", "0", "username", "mailtest", "password", password, "inboxfolders", "INBOX", "archivefolder", archive, "trashfolder", "Ignored",
             "SMTPserver", "127.0.0.1", "SMTPport", "587" };
@@ -103,7 +92,7 @@ namespace Tests.Web
             Assert.Equal("Incident", Row(Act("action", "typesnotinstate", "stateid", "2", "art", "1"), 1));
 
             var changed = Act("action", "changetemplatetext", "id", id.ToString(), "name", "Welcome back", "autoreplyoptions", "2", "showntypes", "1",
-                "shownstates", "1,2", "shownpriorities", "3", "templatetext", "Hi", "chksm", Checksum("Welcome back"));
+                "shownstates", "1,2", "shownpriorities", "3", "templatetext", "Hi", "chksm", Forms.Checksum("Welcome back"));
             Assert.Equal(new[] { "Welcome back", "New note", "Closed, Open", "Incident", "High", "0", "0" }, changed["AddedRows"][0].Select(x => (string)x));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplates WHERE name = 'Welcome back' AND replytype = 2 AND text = 'Hi' AND enabled = 0"));
             Assert.Equal(2, Count("SELECT COUNT(*) FROM htblemailtemplatesticketstates WHERE templateid = " + id));
@@ -119,7 +108,7 @@ namespace Tests.Web
         {
             var added = Act("action", "addrule", "name", "Escalate", "description", "Urgent mail", "nrofconditions", "1", "nrofactions", "1",
                 "conditiontype1", "1", "conditioncondition1", "1", "conditiontext1", "urgent", "actiontype1", "3", "actionaction1", "3",
-                "stopdispatching", "on", "chksm", Checksum("Escalateurgent"));
+                "stopdispatching", "on", "chksm", Forms.Checksum("Escalateurgent"));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int id = int.Parse(Row(added, 0));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM htblspecialrules WHERE name = 'Escalate' AND stopdispatching = 1 AND enabled = 1 AND sortorder = 1"));
@@ -165,13 +154,13 @@ namespace Tests.Web
             Assert.Equal(0, Count("SELECT COUNT(*) FROM htblemailtemplates WHERE name = ''"));
 
             Assert.Empty(Act("action", "addrule", "name", "Forged", "description", "", "nrofconditions", "1", "nrofactions", "0",
-                "conditiontype1", "1", "conditioncondition1", "1", "conditiontext1", "x", "chksm", Checksum("Forged"))["AddedRows"]);
+                "conditiontype1", "1", "conditioncondition1", "1", "conditiontext1", "x", "chksm", Forms.Checksum("Forged"))["AddedRows"]);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM htblspecialrules WHERE name = 'Forged'"));
 
             var template = Act("action", "addtemplate", "name", "Kept", "autoreplyoptions", "1", "showntypes", "1", "shownstates", "2",
                 "shownpriorities", "1", "templatetext", "x");
             Act("action", "changetemplatetext", "id", Row(template, 0), "name", "Forged", "autoreplyoptions", "1", "showntypes", "1",
-                "shownstates", "2", "shownpriorities", "1", "templatetext", "y", "chksm", Checksum("Kept"));
+                "shownstates", "2", "shownpriorities", "1", "templatetext", "y", "chksm", Forms.Checksum("Kept"));
             Assert.Equal("Kept", site.Scalar("SELECT name FROM htblemailtemplates WHERE templateid = " + Row(template, 0)));
 
             site.AddAccount("LAB\\carol", "carol-pw");

@@ -37,17 +37,6 @@ namespace Tests.Web
 
         int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
 
-        static string Chksm(string value)
-        {
-            long a = 1, b = 0;
-            foreach (byte c in Encoding.UTF8.GetBytes(value))
-            {
-                a = (a + c) % 65521;
-                b = (b + a) % 65521;
-            }
-            return (b * 65536 + a).ToString();
-        }
-
         /// <summary>The schedule fields of the target forms: Monday and Wednesday at 08:30, the other days unticked.</summary>
         static Dictionary<string, string> Schedule(params string[] fields)
         {
@@ -68,7 +57,7 @@ namespace Tests.Web
         {
             return Schedule("ScanningTarget", "3", "servername", "SCAN1", "txtIpstart", start, "txtIpend", end, "txtPingTimeout", "2",
                 "SSHPort", "22", "SIPPort", "5060", "description", "office", "txtRecurr", "",
-                "chksm", chksm ?? Chksm(start + end + "2" + "22" + "8:30" + "12:00" + "8:30" + "12:00" + "12:00" + "12:00" + "12:00" + "" + "5060"));
+                "chksm", chksm ?? Forms.Checksum(start + end + "2" + "22" + "8:30" + "12:00" + "8:30" + "12:00" + "12:00" + "12:00" + "12:00" + "" + "5060"));
         }
 
         [Fact]
@@ -100,7 +89,7 @@ namespace Tests.Web
             Assert.True((bool)twice["Error"]);
             Assert.StartsWith("This IP range already exists!", (string)twice["Emsg"]);
 
-            Post("actaddscanningtarget", IpRange("10.3.0.1", "10.3.0.9", Chksm("10.3.0.1")));
+            Post("actaddscanningtarget", IpRange("10.3.0.1", "10.3.0.9", Forms.Checksum("10.3.0.1")));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.3.0.1'"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.2.0.1'"));
         }
@@ -135,7 +124,7 @@ namespace Tests.Web
         {
             string path = "OU=PCs, DC=corp, DC=example";
             var adPath = JObject.Parse(Post("actaddscanningtarget", Schedule("ScanningTarget", "8", "Servername", "SCAN1", "Adsi", path,
-                "DomNetbios", "CORP", "Description", "pcs", "chksm", Chksm(path + "CORP" + "8:30" + "12:00" + "8:30" + "12:00" + "12:00" + "12:00" + "12:00"))));
+                "DomNetbios", "CORP", "Description", "pcs", "chksm", Forms.Checksum(path + "CORP" + "8:30" + "12:00" + "8:30" + "12:00" + "12:00" + "12:00" + "12:00"))));
             Assert.False((bool)adPath["Error"], (string)adPath["Emsg"]);
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAdsischedule WHERE Servername = 'SCAN1' AND Scantype = 2 AND Scantarget = 'OU=PCs,DC=corp,DC=example' AND Netbiosdomain = 'CORP' AND Day1 = 1"));
 
@@ -151,7 +140,7 @@ namespace Tests.Web
         [Fact]
         public void AnIpAndAnAssetTypeAreExcluded()
         {
-            Post("ipexcludeadd", new Dictionary<string, string> { { "servername", "SCAN1" }, { "IPaddress", "192.168.001.010" }, { "chksm", Chksm("192.168.001.010") } });
+            Post("ipexcludeadd", new Dictionary<string, string> { { "servername", "SCAN1" }, { "IPaddress", "192.168.001.010" }, { "chksm", Forms.Checksum("192.168.001.010") } });
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPExclude WHERE Servername = 'SCAN1' AND IPaddress = '192.168.1.10'"));
 
             site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename) SELECT 97, 'Scanner' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 97)");

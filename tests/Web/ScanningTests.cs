@@ -59,17 +59,6 @@ namespace Tests.Web
             return answer.Content.ReadAsStringAsync().Result;
         }
 
-        static string Adler32(string value)
-        {
-            uint a = 1, b = 0;
-            foreach (byte c in Encoding.UTF8.GetBytes(value))
-            {
-                a = (a + c) % 65521;
-                b = (b + a) % 65521;
-            }
-            return ((b << 16) | a).ToString();
-        }
-
         [Fact]
         public void TheDatabaseServerPageListsTheServersAndSavesTheChosenServersSettings()
         {
@@ -82,7 +71,7 @@ namespace Tests.Web
             string saved = PostBack(DatabaseServer + "?Server=SCAN2", new Dictionary<string, string>
             {
                 { Field + "DELHISTDAYS", "45" }, { Field + "Listenport", "9600" }, { Field + "DELHIST", "on" },
-                { Field + "chkscanevfailure", null }, { "chksm", Adler32("SCAN2") }
+                { Field + "chkscanevfailure", null }, { "chksm", Forms.Checksum("SCAN2") }
             });
             Assert.Contains("value=\"45\"", saved);
             Assert.Equal(45, Count("SELECT DELHISTDAYS FROM tsysASServers WHERE Servername = 'SCAN2'"));
@@ -98,7 +87,7 @@ namespace Tests.Web
         {
             PostBack(DatabaseServer + "?Server=SCAN1", new Dictionary<string, string>
             {
-                { Field + "DELEVENTDAYS", "5" }, { "chksm", Adler32("SCAN1") + "1" }
+                { Field + "DELEVENTDAYS", "5" }, { "chksm", Forms.Checksum("SCAN1") + "1" }
             });
             Assert.Equal(60, Count("SELECT DELEVENTDAYS FROM tsysASServers WHERE Servername = 'SCAN1'"));
         }

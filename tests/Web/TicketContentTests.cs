@@ -34,29 +34,18 @@ namespace Tests.Web
             return answer.Content.ReadAsStringAsync().Result;
         }
 
-        static string Chksm(string value)
-        {
-            long a = 1, b = 0;
-            foreach (byte c in Encoding.UTF8.GetBytes(value))
-            {
-                a = (a + c) % 65521;
-                b = (b + a) % 65521;
-            }
-            return (b * 65536 + a).ToString();
-        }
-
         int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
 
         [Fact]
         public void TicketTypeIsAddedGivenACustomFieldAndDeleted()
         {
             var added = JObject.Parse(Post("addtickettype", "typename", "Change", "icon", "incident.png", "defagent", "0",
-                "defnotetype", "1", "defteam", "1", "initialdescription", "0", "extraticketoptions", "0", "chksm", Chksm("Change")));
+                "defnotetype", "1", "defteam", "1", "initialdescription", "0", "extraticketoptions", "0", "chksm", Forms.Checksum("Change")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int typeid = Count("SELECT tickettypeid FROM htbltickettypes WHERE typename = 'Change'");
             Assert.Equal(1, Count("SELECT COUNT(*) FROM htbltickettypeteams WHERE teamid = 1 AND tickettypeid = " + typeid));
 
-            Post("addcustomfield", "name", "Site", "labeltext", "Site", "type", "1", "nroffields", "0", "chksm", Chksm("Site"));
+            Post("addcustomfield", "name", "Site", "labeltext", "Site", "type", "1", "nroffields", "0", "chksm", Forms.Checksum("Site"));
             int fieldid = Count("SELECT fieldid FROM htblcustomfields WHERE name = 'Site'");
             string fields = "{\"0\":{\"id\":" + fieldid + ",\"order\":0,\"agentsOnly\":false,\"required\":true,\"requiredOnClosing\":false," +
                 "\"linked\":false,\"collapsed\":false,\"selected\":true,\"parentvalueid\":null}}";
@@ -76,7 +65,7 @@ namespace Tests.Web
         public void StateIsAddedAndMovedUp()
         {
             var added = JObject.Parse(Post("addticketstate", "statename", "Waiting", "description", "On the user", "color", "#ffcc00",
-                "chksm", Chksm("WaitingOn the user")));
+                "chksm", Forms.Checksum("WaitingOn the user")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int stateid = Count("SELECT ticketstateid FROM htblticketstates WHERE statename = 'Waiting'");
             Assert.Equal(3, Count("SELECT sortorder FROM htblticketstates WHERE ticketstateid = " + stateid));
@@ -90,7 +79,7 @@ namespace Tests.Web
         [Fact]
         public void PriorityIsMadeDefaultAndTheDefaultIsNotDeleted()
         {
-            var added = JObject.Parse(Post("addpriority", "priority", "Urgent", "color", "#ff0000", "chksm", Chksm("Urgent")));
+            var added = JObject.Parse(Post("addpriority", "priority", "Urgent", "color", "#ff0000", "chksm", Forms.Checksum("Urgent")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int priority = Count("SELECT priority FROM htblpriorities WHERE name = 'Urgent'");
 
@@ -127,7 +116,7 @@ namespace Tests.Web
         public void CustomFieldGetsTwoValuesAndOneIsRemoved()
         {
             var added = JObject.Parse(Post("addcustomfield", "name", "Floor", "labeltext", "Floor", "type", "4", "nroffields", "2",
-                "val1", "Ground", "val2", "First", "color21", "#00ff00", "color22", "#0000ff", "chksm", Chksm("FloorGroundFirst")));
+                "val1", "Ground", "val2", "First", "color21", "#00ff00", "color22", "#0000ff", "chksm", Forms.Checksum("FloorGroundFirst")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int fieldid = Count("SELECT fieldid FROM htblcustomfields WHERE name = 'Floor'");
             Assert.Equal(3, Count("SELECT COUNT(*) FROM htblcustomfieldvalues WHERE fieldid = " + fieldid + " AND value IN ('Filled In', 'Ground', 'First')"));
@@ -145,7 +134,7 @@ namespace Tests.Web
             int categoryid = Count("SELECT categoryid FROM htbltemplatecategories WHERE name = 'Network'");
 
             var added = JObject.Parse(Post("addtemplate", "name", "Reboot", "cid", categoryid.ToString(), "templatetext", "Please reboot.",
-                "inlineattachments", "0", "chksm", Chksm("Reboot")));
+                "inlineattachments", "0", "chksm", Forms.Checksum("Reboot")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             Assert.Equal("Please reboot.", site.Scalar("SELECT text FROM htbltemplates WHERE name = 'Reboot' AND categoryid = " + categoryid));
         }
@@ -154,8 +143,8 @@ namespace Tests.Web
         public void EmptyNamesBadChecksumsAndContentInUseAreRefused()
         {
             Post("addtickettype", "typename", "", "icon", "incident.png", "defagent", "0", "defnotetype", "1", "defteam", "1",
-                "initialdescription", "0", "extraticketoptions", "0", "chksm", Chksm(""));
-            Post("addpriority", "priority", "Forged", "color", "#000000", "chksm", Chksm("Forged") + "1");
+                "initialdescription", "0", "extraticketoptions", "0", "chksm", Forms.Checksum(""));
+            Post("addpriority", "priority", "Forged", "color", "#000000", "chksm", Forms.Checksum("Forged") + "1");
             Post("addticketstate", "statename", "Forged", "description", "", "color", "#000000", "chksm", "0");
             Assert.Equal(1, Count("SELECT COUNT(*) FROM htbltickettypes"));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM htblpriorities WHERE name = 'Forged'"));
