@@ -41,14 +41,16 @@ namespace Tests.Web
                     BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(password))).Replace("-", "") + (groups == null ? "" : ":" + groups) + "\n");
         }
 
-        public object Scalar(string sql)
+        /// <summary>The first value of a query on the site's database, its values given as @p0, @p1, … in order.</summary>
+        public object Scalar(string sql, params object[] values)
         {
             using (var conn = new SqlCeConnection("Data Source=" + Path.Combine(Site, "App_Data", "ralvorix.sdf")))
             {
                 conn.Open();
-                using (var cmd = conn.CreateCommand())
+                using (var cmd = new SqlCeCommand(sql, conn))
                 {
-                    cmd.CommandText = sql;
+                    for (int i = 0; i < values.Length; i++)
+                        cmd.Parameters.AddWithValue("@p" + i, values[i]);
                     return cmd.ExecuteScalar();
                 }
             }
@@ -68,8 +70,8 @@ namespace Tests.Web
         }
 
         /// <summary>
-        /// A new client signed in as the site's first user, made administrator under the agent trial (the licence
-        /// is read at start, so the first call restarts the site with the trial on).
+        /// A new client signed in as the built-in admin (..\Unauthenticated, the new database's administrator),
+        /// whose line the first call adds to the accounts file, as the README says.
         /// </summary>
         public HttpClient Administrator()
         {
@@ -77,16 +79,13 @@ namespace Tests.Web
             {
                 if (!adminMade)
                 {
-                    Stop();
-                    Scalar("UPDATE tsysconfig SET AgentsTrialMode = 1");
-                    AddAccount("LAB\\admin", "admin-pw", "LAB\\Admins");
-                    Start();
+                    AddAccount("..\\Unauthenticated", "admin-pw");
                     adminMade = true;
                 }
             }
             var client = NewClient();
-            if (SignIn(client, "LAB", "admin", "admin-pw").StatusCode != HttpStatusCode.Found)
-                throw new InvalidOperationException("The administrator's sign-in was refused.");
+            if (SignIn(client, "..", "Unauthenticated", "admin-pw").StatusCode != HttpStatusCode.Found)
+                throw new InvalidOperationException("The built-in admin's sign-in was refused.");
             return client;
         }
 

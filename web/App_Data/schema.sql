@@ -54,6 +54,8 @@ CREATE TABLE htblusers (userid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLL
   description TEXT COLLATE NOCASE, address TEXT COLLATE NOCASE, telephone TEXT COLLATE NOCASE,
   mobile TEXT COLLATE NOCASE, fax TEXT COLLATE NOCASE, company TEXT COLLATE NOCASE,
   ticketssort TEXT COLLATE NOCASE);
+-- The built-in admin (its session is ..\Unauthenticated): the administrator that needs no licence.
+INSERT INTO htblusers (name, username, userdomain, roleid) VALUES ('Unauthenticated', 'Unauthenticated', '..', 1);
 CREATE TABLE htblagents (agentid INTEGER PRIMARY KEY AUTOINCREMENT, userid INTEGER, active BIT DEFAULT 1);
 CREATE TABLE htblteams (teamid INTEGER PRIMARY KEY AUTOINCREMENT, team TEXT COLLATE NOCASE);
 INSERT INTO htblteams (team) VALUES ('Helpdesk');

@@ -78,6 +78,12 @@ namespace GARTATRO.Models
             {
                 throw new CustomException(BadCredentials);
             }
+            // The built-in admin signs in only while tsysconfig.adminlogin allows it.
+            if (domain == ".." && string.Equals(username, "Unauthenticated", StringComparison.OrdinalIgnoreCase)
+                && !Convert.ToBoolean(DB.ExecuteScalar("SELECT TOP 1 adminlogin FROM tsysconfig")))
+            {
+                throw new CustomException(BadCredentials);
+            }
             WindowsGroups = CredentialCheck.GetGroups(domain, username);
             SetAccount(domain, username, true);
         }
@@ -143,9 +149,10 @@ namespace GARTATRO.Models
             }
 
             // The rights are swapped in whole: the session's refresh thread rereads them while requests check them.
+            // A session that has not signed in has none, though its user (..\Unauthenticated) is the built-in admin's.
             var granted = new HashSet<Permission>();
             using (DataTable rights = DB.ExecuteDataset("SELECT tsysPermissions.Name FROM tsysPermissions INNER JOIN tsysRolePermissions ON tsysRolePermissions.PermissionID = tsysPermissions.PermissionID WHERE tsysRolePermissions.RoleID = @roleid",
-                DB.NewDBParameter("@roleid", RoleID)))
+                DB.NewDBParameter("@roleid", IsAuthenticated ? RoleID : 0)))
             {
                 foreach (DataRow right in rights.Rows)
                 {

@@ -2037,8 +2037,7 @@ namespace Ralvorix.Scanning.Linux
 
             // The "contains" checks only apply to outputs shorter than 2000 characters, so long
             // real output that happens to contain such words is kept.
-            if (stringValue.Length < 2000 && (stringValue.Contains("permission denied") || stringValue.Contains("not found") ||
-                                              stringValue.Contains("no such file or directory") || stringValue.Contains("cannot access") ||
+            if (stringValue.Length < 2000 && (stringValue.Contains("permission denied") ||
                                               stringValue.Contains("sorry, user") || stringValue.Contains("usage: ") ||
                                               stringValue.Contains("command failed") || stringValue.Contains("is not recognized as an internal or external command, operable program or batch file")
                                               || stringValue.Contains("the term '.*' is not recognized as a name of a cmdlet, function, script file, or executable program")
