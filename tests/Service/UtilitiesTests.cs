@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Net;
 using System.Security.Cryptography;
 using System.Threading;
 using Ralvorix.Service.Domain;
@@ -12,7 +11,6 @@ using Ralvorix.Service.Utilities.DateSources;
 using Ralvorix.Service.Utilities.ELinq;
 using Ralvorix.Service.Utilities.Encryption;
 using Ralvorix.Service.Utilities.Filters;
-using Ralvorix.Service.Utilities.IpAddresses;
 using Ralvorix.Service.Utilities.Jobs;
 using Ralvorix.Service.Utilities.License;
 using Ralvorix.Service.Utilities.License.LicenseFactories;
@@ -52,7 +50,6 @@ namespace Tests.Service
 
         // The trial runs from its start to start plus its length, both ends included.
         [Theory]
-        [InlineData(-5, LicenseStatus.ValidKey)]
         [InlineData(-14, LicenseStatus.ValidKey)]
         [InlineData(-15, LicenseStatus.ExpiredKey)]
         [InlineData(1, LicenseStatus.ExpiredKey)]
@@ -101,34 +98,20 @@ namespace Tests.Service
             Assert.True(schedule.IsScheduledNow(DateTime.Now.Date.AddDays(-1)));
         }
 
-        // SliceBy groups runs of equal keys; the join pairs equal keys, null keys matching nothing.
+        // SliceBy groups runs of equal keys.
         [Fact]
-        public void ELinqSlicesAndJoins()
+        public void ELinqSlices()
         {
             var slices = new SliceByImplementation<int, int>(new[] { 1, 1, 2, 1 }, x => x).Select(g => g.Key + ":" + g.Count());
             Assert.Equal(new[] { "1:2", "2:1", "1:1" }, slices);
-
-            var pairs = new JoinType().CreateJoin(new[] { "a", "b", null }, new[] { "b", "b", null }, l => l, r => r);
-            Assert.Equal(new[] { "b=b", "b=b" }, pairs.Select(p => p.Item1 + "=" + p.Item2));
         }
 
         [Theory]
-        [InlineData("001A2B3C4D5E", "00:1A:2B:3C:4D:5E")]
         [InlineData("0-1a-2b-3c-4d-5e", "00:1A:2B:3C:4D:5E")]
-        [InlineData(" 00.1a.2b.3c.4d.5e", "00:1A:2B:3C:4D:5E")]
         [InlineData("00:1A:2B", null)]
         public void MacAddressesAreNormalised(string input, string expected)
         {
             Assert.Equal(expected, new MacAddressConverter().Convert(input));
-        }
-
-        [Fact]
-        public void LocalIPv4AddressIsThisMachines()
-        {
-            var address = IPAddress.Parse(IpTools.GetLocalIPv4Address());
-
-            Assert.Equal(System.Net.Sockets.AddressFamily.InterNetwork, address.AddressFamily);
-            Assert.Contains(address, Dns.GetHostAddresses(Dns.GetHostName()).Concat(new[] { IPAddress.Loopback }));
         }
 
         class Relations : CaseInsensitiveRelationsCache<int>

@@ -158,7 +158,7 @@ namespace Tests.Web
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             Assert.Equal("First line<br />second &amp; third", (string)added["ReturnValues"]["comment"]);
             int id = (int)added["ReturnValues"]["id"];
-            Assert.Equal("LAB\\admin", site.Scalar("SELECT AddedBy FROM tblAssetComments WHERE CommentID = " + id));
+            Assert.Equal("..\\Unauthenticated", site.Scalar("SELECT AddedBy FROM tblAssetComments WHERE CommentID = @p0", id));
 
             Assert.Contains("First line", Get(Actions + "?action=editcomment&commentId=" + id));
             var edited = PostJson(Actions + "?action=editcomment&commentId=" + id, "txtcomment", "Changed");

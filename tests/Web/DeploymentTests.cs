@@ -164,7 +164,7 @@ namespace Tests.Web
 
             Assert.Equal(10, Count("SELECT s.WeekDays FROM tsysSchedule s JOIN tsysPackageSchedule ps ON ps.ScheduleID = s.ScheduleID WHERE ps.PackageScheduleID = " + config));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysPackageSchedule WHERE PackageScheduleID = " + config +
-                " AND PackageID = " + package + " AND AssetGroupID = 1 AND LinkType = 1 AND Enabled = 1 AND Visible = 1 AND RunMode = 2 AND Creator = 'admin'"));
+                " AND PackageID = " + package + " AND AssetGroupID = 1 AND LinkType = 1 AND Enabled = 1 AND Visible = 1 AND RunMode = 2 AND Creator = 'Unauthenticated'"));
             string list = Get(Schedules + "?action=loadconfigs");
             Assert.Matches("<td>" + config + "</td><td>Browser</td><td>Nightly " + package + "</td><td>Servers</td>", list);
 

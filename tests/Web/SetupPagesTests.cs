@@ -184,7 +184,7 @@ namespace Tests.Web
             Assert.DoesNotContain("Secr3t!", stored);
             Assert.NotEqual(DBNull.Value, site.Scalar("SELECT KeyHash FROM tsysCredentials WHERE GlobalKey = 1 AND CredType = 1"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.9.8.1' AND Ipend = '10.9.8.254' AND Enabled = 1"));
-            Assert.Equal("yyyy-MM-dd", site.Scalar("SELECT DateFormat FROM tsysWebUsers WHERE Username = 'LAB\\admin'"));
+            Assert.Equal("yyyy-MM-dd", site.Scalar("SELECT DateFormat FROM tsysWebUsers WHERE Username = '..\\Unauthenticated'"));
         }
     }
 }

@@ -71,7 +71,7 @@ namespace Tests.Web
 
         /// <summary>
         /// A new client signed in as the built-in admin (..\Unauthenticated, the new database's administrator),
-        /// whose line the first call adds to the accounts file, as the README says.
+        /// whose line the first call adds to the accounts file, as the README says (in the Windows group LAB\Admins).
         /// </summary>
         public HttpClient Administrator()
         {
@@ -79,7 +79,7 @@ namespace Tests.Web
             {
                 if (!adminMade)
                 {
-                    AddAccount("..\\Unauthenticated", "admin-pw");
+                    AddAccount("..\\Unauthenticated", "admin-pw", "LAB\\Admins");
                     adminMade = true;
                 }
             }

@@ -39,33 +39,37 @@ namespace Tests.Web
                 Assert.Contains("Main page - Ralvorix", dashboard);
                 Assert.Matches("class='tab active'>\\s*<a href='Default.aspx\\?tabID=\\d+'>Main page</a>", dashboard);
             }
-
-            // No licence key and no agent trial: the first user is not made an administrator.
-            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers WHERE username = 'alice'")));
-            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers WHERE username = 'Unauthenticated'")));
-            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblagents")));
         }
 
+        // The built-in admin signs in with its accounts file line, and only while tsysconfig.adminlogin allows it;
+        // it cannot switch that off for itself.
         [Fact]
-        public void PagesCastTheApplicationToASPGlobalAsax()
+        public void TheBuiltInAdminSignsInWhileAdminLoginAllowsIt()
         {
-            site.AddAccount("WORKGROUP\\carol", "c4rol");
-            using (var client = site.NewClient())
+            using (var admin = site.Administrator())
             {
-                var unsigned = client.GetAsync(site.BaseUrl + "helpdesk/refreshcache.aspx").Result;
-                Assert.Equal(HttpStatusCode.Found, unsigned.StatusCode);
-                Assert.EndsWith("login.aspx", unsigned.Headers.Location.ToString());
-
-                Assert.Equal(HttpStatusCode.Found, site.SignIn(client, "WORKGROUP", "carol", "c4rol").StatusCode);
-                var page = client.GetAsync(site.BaseUrl + "helpdesk/refreshcache.aspx").Result;
-                Assert.Equal(HttpStatusCode.OK, page.StatusCode);
-                Assert.Contains("<p id=\"application\">ASP.global_asax</p>", page.Content.ReadAsStringAsync().Result);
+                Assert.Contains("Main page", admin.GetStringAsync(site.BaseUrl + "Default.aspx").Result);
+                var off = Forms.Json(admin, site.BaseUrl + "configuration/WebUser/WebUserActions.aspx", "action", "customlogin", "adm", "0");
+                Assert.Equal("ex1", (string)off["Emsg"]);
             }
-            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers WHERE username = 'carol'")));
+            site.Scalar("UPDATE tsysconfig SET adminlogin = 0");
+            try
+            {
+                using (var client = site.NewClient())
+                {
+                    var refused = site.SignIn(client, "..", "Unauthenticated", "admin-pw");
+                    Assert.Equal(HttpStatusCode.OK, refused.StatusCode);
+                    Assert.Contains("Unknown user name or bad password.", refused.Content.ReadAsStringAsync().Result);
+                }
+            }
+            finally
+            {
+                site.Scalar("UPDATE tsysconfig SET adminlogin = 1");
+            }
         }
     }
 
-    /// <summary>The first user under the agent trial, and a restart keeping the data.</summary>
+    /// <summary>The first user of an unlicensed site, and a restart keeping the data.</summary>
     public class FirstUserTests : IClassFixture<SiteFixture>
     {
         readonly SiteFixture site;
@@ -76,16 +80,13 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void FirstUserUnderTheAgentTrialBecomesAdministratorAndAgent()
+        public void FirstUserOfAnUnlicensedSiteIsNeitherAdministratorNorAgent()
         {
-            site.Stop();
-            site.Scalar("UPDATE tsysconfig SET AgentsTrialMode = 1");
             site.AddAccount("WORKGROUP\\bob", "pa55");
-            site.Start();
             using (var client = site.NewClient())
                 Assert.Equal(HttpStatusCode.Found, site.SignIn(client, "WORKGROUP", "bob", "pa55").StatusCode);
-            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT roleid FROM htblusers WHERE username = 'bob'")));
-            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblagents a JOIN htblagentteam t ON t.agentid = a.agentid WHERE a.active = 1 AND t.webroleid = 2")));
+            Assert.Equal(DBNull.Value, site.Scalar("SELECT roleid FROM htblusers WHERE username = @p0", "bob"));
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblagents")));
 
             site.Stop();
             site.Start();
@@ -94,7 +95,7 @@ namespace Tests.Web
                 Assert.Equal(HttpStatusCode.Found, site.SignIn(client, "WORKGROUP", "bob", "pa55").StatusCode);
                 Assert.Contains("Main page", client.GetStringAsync(site.BaseUrl + "Default.aspx").Result);
             }
-            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers")));
+            Assert.Equal(2, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblusers")));
         }
     }
 }

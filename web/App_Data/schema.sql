@@ -169,7 +169,7 @@ CREATE TRIGGER tsysPackageScheduleAssets AFTER DELETE ON tsysPackageSchedule
   DELETE FROM tsysPackageExecution WHERE PackageScheduleID = OLD.PackageScheduleID; END;
 
 
--- Help desk ticket content (issue 15): ticket types, states, priorities, sources, custom fields,
+-- Help desk ticket content: ticket types, states, priorities, sources, custom fields,
 -- templates and their categories. Start-up caches the first eight.
 ALTER TABLE htblsetup ADD COLUMN defaulttickettype INTEGER DEFAULT 1;
 ALTER TABLE htblsetup ADD COLUMN defaultpriority INTEGER DEFAULT 2;
@@ -224,7 +224,7 @@ CREATE TABLE IF NOT EXISTS htblslasource (slaid INTEGER, sourceid INTEGER);
 CREATE TABLE IF NOT EXISTS htblcustomticketfilteritems (filterid INTEGER, type INTEGER, itemid INTEGER);
 CREATE TABLE IF NOT EXISTS htblassignexclusions (agentid INTEGER, typeid INTEGER, type INTEGER);
 
--- Help desk e-mail (issue 13): mailboxes and their aliases, e-mail settings and filters, e-mail
+-- Help desk e-mail: mailboxes and their aliases, e-mail settings and filters, e-mail
 -- templates with their attachments, dispatching rules, automatic closing rules.
 ALTER TABLE htblsetup ADD COLUMN firstrun BIT DEFAULT 0;
 ALTER TABLE htblsetup ADD COLUMN emailtickets BIT DEFAULT 0;
@@ -257,7 +257,7 @@ CREATE TABLE IF NOT EXISTS htblemailtemplatespriorities (templateid INTEGER, pri
 CREATE TABLE htblfiles (fileid INTEGER PRIMARY KEY AUTOINCREMENT, uid TEXT COLLATE NOCASE);
 CREATE TABLE htblemailtemplatesattachements (templateid INTEGER, fileid INTEGER, filename TEXT COLLATE NOCASE,
   contentid TEXT COLLATE NOCASE);
--- Issue 15's block may already hold htblspecialrules with its name only.
+-- htblspecialrules may already stand above with its name only.
 DROP TABLE IF EXISTS htblspecialrules;
 CREATE TABLE htblspecialrules (ruleid INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT COLLATE NOCASE,
   description TEXT COLLATE NOCASE, sortorder INTEGER, stopdispatching BIT DEFAULT 0, enabled BIT DEFAULT 1);
@@ -278,7 +278,7 @@ CREATE TABLE IF NOT EXISTS htblticket (ticketid INTEGER PRIMARY KEY AUTOINCREMEN
   ticketstateid INTEGER, priority INTEGER, sourceid INTEGER, autoclose INTEGER DEFAULT 0);
 CREATE TABLE IF NOT EXISTS htblnotes (noteid INTEGER PRIMARY KEY AUTOINCREMENT, ticketid INTEGER, date DATETIME);
 
--- Help desk configuration (issue 16): languages, main page news and reports.
+-- Help desk configuration: languages, main page news and reports.
 CREATE TABLE htbllanguages (languageid INTEGER PRIMARY KEY, code TEXT COLLATE NOCASE, name TEXT COLLATE NOCASE,
   enabled BIT DEFAULT 0, isdefault BIT DEFAULT 0);
 INSERT INTO htbllanguages VALUES (1, 'en', 'English', 1, 1), (2, 'nl', 'Nederlands', 0, 0),
@@ -333,10 +333,10 @@ CREATE TABLE IF NOT EXISTS tblConfigLog (actionid INTEGER, description TEXT COLL
   oldvalue TEXT COLLATE NOCASE, newvalue TEXT COLLATE NOCASE, userid INTEGER, date DATETIME,
   displayname TEXT COLLATE NOCASE);
 
--- Help desk tickets (issue 17): tickets with their notes, history, subscribers, teams and users,
+-- Help desk tickets: tickets with their notes, history, subscribers, teams and users,
 -- the help desk shortcuts and the first-run flag. A deleted ticket takes its rows along.
 ALTER TABLE tsysconfig ADD COLUMN Firstrun BIT DEFAULT 0;
--- htblticket and htblnotes come from issue 13's block (created if not there yet).
+-- htblticket and htblnotes come from the help desk e-mail block above (created if not there yet).
 ALTER TABLE htblticket ADD COLUMN subject TEXT COLLATE NOCASE;
 ALTER TABLE htblticket ADD COLUMN fromuserid INTEGER;
 ALTER TABLE htblticket ADD COLUMN agentid INTEGER;
@@ -365,7 +365,7 @@ CREATE TRIGGER htblticket_delete AFTER DELETE ON htblticket BEGIN
   DELETE FROM htblticketteam WHERE ticketid = OLD.ticketid;
 END;
 
--- Help desk users, teams and web users (issue 14): team names and colours, user roles and their
+-- Help desk users, teams and web users: team names and colours, user roles and their
 -- members, and the columns the users' and agents' jobs read and write.
 ALTER TABLE htblteams ADD COLUMN teamname TEXT COLLATE NOCASE;
 ALTER TABLE htblteams ADD COLUMN color TEXT COLLATE NOCASE;
@@ -389,7 +389,7 @@ CREATE TABLE TsysCustomLayout (loginlogo TEXT COLLATE NOCASE DEFAULT '', loginhe
   loginmessagecolor TEXT COLLATE NOCASE DEFAULT '#000000', loginmessageposition INTEGER DEFAULT 1,
   showloginmessage BIT DEFAULT 0, showloginheader BIT DEFAULT 0, showloginfooter BIT DEFAULT 0);
 INSERT INTO TsysCustomLayout DEFAULT VALUES;
--- Help desk setup (issue 14): SLAs with their targets, schedule types and events.
+-- Help desk setup: SLAs with their targets, schedule types and events.
 ALTER TABLE htblsla ADD COLUMN initial DATETIME;
 ALTER TABLE htblsla ADD COLUMN resolved DATETIME;
 ALTER TABLE htblsla ADD COLUMN sortorder INTEGER;
@@ -406,7 +406,7 @@ CREATE TABLE htblschedule (scheduleid INTEGER PRIMARY KEY AUTOINCREMENT, typeid 
 CREATE TABLE htblscheduleagents (scheduleid INTEGER, agentid INTEGER);
 ALTER TABLE tblADusers ADD COLUMN Name TEXT COLLATE NOCASE;
 ALTER TABLE tblADusers ADD COLUMN Department TEXT COLLATE NOCASE;
--- Deadlines, exclusions from automatic assignment (issue 15's placeholder lacks its key), relations
+-- Deadlines, exclusions from automatic assignment (the ticket content block's placeholder lacks its key), relations
 -- shown to users (their types, tsysAssetRelationTypes, are the assets'), settings, and what making an agent and moving a user's data touch.
 CREATE TABLE htbldeadlines (deadlineid INTEGER PRIMARY KEY AUTOINCREMENT, image TEXT COLLATE NOCASE, time INTEGER,
   description TEXT COLLATE NOCASE);
@@ -442,7 +442,7 @@ CREATE TRIGGER htblagents_delete AFTER DELETE ON htblagents BEGIN
   DELETE FROM htblagentconfig WHERE agentid = OLD.agentid;
 END;
 
--- Scanning configuration (issue 18): the scanning servers' settings (database server page), the update
+-- Scanning configuration: the scanning servers' settings (database server page), the update
 -- check, the scanning methods page's filters and domain controllers, and the scanning targets of every
 -- kind with their weekly schedules (Day1 is Monday; the times keep only their time of day).
 ALTER TABLE tsysconfig ADD COLUMN UpdateCheck BIT DEFAULT 1;
@@ -532,7 +532,7 @@ CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT 
 CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
 
 -- Product keys, relation types, asset types and SNMP mapping, asset page options, asset groups and
--- IP locations, licences (issue 21).
+-- IP locations, licences.
 CREATE TABLE TsysSerials (Product TEXT COLLATE NOCASE PRIMARY KEY, Regkey TEXT COLLATE NOCASE,
   Value TEXT COLLATE NOCASE, SerialID INTEGER, Enabled BIT DEFAULT 1, Variations BIT DEFAULT 0);
 CREATE TABLE tsysAssetRelationTypes (RelationTypeID INTEGER PRIMARY KEY, Name TEXT COLLATE NOCASE,
@@ -617,7 +617,7 @@ ALTER TABLE tblSoftwareUni ADD COLUMN SoftwarePublisher TEXT COLLATE NOCASE;
 CREATE TABLE IF NOT EXISTS tblSoftware (SoftID INTEGER, SoftwareVersion TEXT COLLATE NOCASE, MSI BIT DEFAULT 0);
 ALTER TABLE tblSoftware ADD COLUMN AssetID INTEGER;
 
--- Agent assets (issue 26): the assets that report through the agent (Echo.GetAllAssets), their
+-- Agent assets: the assets that report through the agent (Echo.GetAllAssets), their
 -- agent groups, and the asset and operating system columns the list shows.
 CREATE TABLE IF NOT EXISTS tblDalteLorGroup (DalteLorGroupID UNIQUEIDENTIFIER PRIMARY KEY, Name TEXT COLLATE NOCASE);
 CREATE TABLE IF NOT EXISTS tblDalteLorAsset (DalteLorAssetID UNIQUEIDENTIFIER PRIMARY KEY, AssetID INTEGER,
@@ -661,7 +661,7 @@ INSERT INTO tsysCredentials (Credname, Username, Password, CredType, IsGlobal, G
   UNION SELECT 7 UNION SELECT 8 UNION SELECT 10 UNION SELECT 11) t
   WHERE NOT EXISTS (SELECT 1 FROM tsysCredentials c WHERE c.GlobalKey = 1 AND c.CredType = t.n);
 
--- Assets (issue 22): the asset list and search, the asset page and its menu, editing, comments,
+-- Assets: the asset list and search, the asset page and its menu, editing, comments,
 -- documents, relations, groups, locations, maps, rescans, Wake-on-LAN, QR codes, mass edit, delete;
 -- the scanned VMware, Citrix, Exchange, Intune, PowerShell, AWS and Azure data the asset page reads.
 ALTER TABLE tblAssets ADD COLUMN ManualMAC BIT DEFAULT 0;
@@ -868,7 +868,7 @@ CREATE TABLE tblMacNetwork (AssetID INTEGER, Name TEXT COLLATE NOCASE, Ipv4 TEXT
   Mac TEXT COLLATE NOCASE, Gateway TEXT COLLATE NOCASE);
 CREATE TABLE tblSNMPIfTypes (IfType INTEGER PRIMARY KEY, IfTypename TEXT COLLATE NOCASE);
 
--- AWS asset sections (issue 23): an EC2 instance's interfaces, volumes and security groups (with their
+-- AWS asset sections: an EC2 instance's interfaces, volumes and security groups (with their
 -- permissions and IP ranges), a VPC's subnets (with their IPv6 blocks), security groups and instances.
 ALTER TABLE tblAWSInstance ADD COLUMN Name TEXT COLLATE NOCASE;
 ALTER TABLE tblAWSInstance ADD COLUMN InstanceId TEXT COLLATE NOCASE;
@@ -913,7 +913,7 @@ CREATE TABLE tblAWSSubnet (AwsSubnetId INTEGER PRIMARY KEY AUTOINCREMENT, AwsCon
 CREATE TABLE tblAWSSubnetIpv6CidrBlock (AwsSubnetId INTEGER, Ipv6CidrBlock TEXT COLLATE NOCASE, State TEXT COLLATE NOCASE,
   LastChanged DATETIME);
 
--- The Azure overview widget (issue 23): each resource group's virtual machines (with their network interfaces,
+-- The Azure overview widget: each resource group's virtual machines (with their network interfaces,
 -- data disks and extensions), networks and subnets, disks, network security groups and rules; a widget's
 -- settings kept with its place on a tab.
 ALTER TABLE tblAzureVirtualMachine ADD COLUMN Name TEXT COLLATE NOCASE;
@@ -929,7 +929,7 @@ CREATE TABLE tblAzureSecurityRule (Id INTEGER PRIMARY KEY AUTOINCREMENT, AzureNe
   Name TEXT COLLATE NOCASE);
 ALTER TABLE tsysWebTabControls ADD COLUMN Settings TEXT COLLATE NOCASE;
 
--- Scanning targets in the cloud and the scanning credentials (issue 19; with the rest of issue 18): the
+-- Scanning targets in the cloud and the scanning credentials (with the rest of the scanning configuration): the
 -- AWS regions, Office 365, Azure and Intune targets with their weekly schedules, the credentials (their
 -- passwords encoded with the site's credential key) and their mappings to targets, the scan queue, the
 -- active scanning settings; one IP range per server, start and end.
@@ -973,7 +973,7 @@ ALTER TABLE tsysUserSchedule ADD COLUMN ErrorText TEXT COLLATE NOCASE;
 ALTER TABLE tsysLogSchedule ADD COLUMN LastScanned DATETIME;
 CREATE TABLE IF NOT EXISTS tblDalteLorRelayConfig (Servername TEXT COLLATE NOCASE, Enabled BIT DEFAULT 0);
 
--- An AWS asset's hardware page (issue 23, hardwareawsinstance.aspx): its right (LimitedAccess) and the Web50hw
+-- An AWS asset's hardware page (hardwareawsinstance.aspx): its right (LimitedAccess) and the Web50hw
 -- objects it runs by its section's name, over the instance's stored rows.
 INSERT INTO tsysPermissions (Name) VALUES ('LimitedAccess');
 INSERT INTO tsysRolePermissions SELECT 1, PermissionID FROM tsysPermissions WHERE Name = 'LimitedAccess';

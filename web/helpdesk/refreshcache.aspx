@@ -9,5 +9,5 @@
 <!DOCTYPE html>
 <html>
 <head><title>Refresh cache</title></head>
-<body><p id="application"><%= ApplicationInstance.GetType().FullName %></p></body>
+<body></body>
 </html>
