@@ -15,11 +15,9 @@ namespace Tests.Web
     {
         readonly SiteFixture site;
 
-        /// <summary>The session in which the first user is made administrator does not hold the rights yet: the tests sign in after it.</summary>
         public HelpdeskConfigTests(SiteFixture site)
         {
             this.site = site;
-            site.Administrator().Dispose();
         }
 
         string Get(HttpClient client, string url)
@@ -143,7 +141,7 @@ namespace Tests.Web
             using (var admin = site.Administrator())
                 Post(admin, "configuration/Translation/TranslationActions.aspx", "action", "tblTranslations", "selectedLanguageCode", "nl",
                     "key", text, "value", "Een kortere titel graag (hoogstens 100 tekens)");
-            site.Scalar("UPDATE htblusers SET language = 2 WHERE username = 'admin'");
+            site.Scalar("UPDATE htblusers SET language = 2 WHERE userid = 1");
             try
             {
                 using (var admin = site.Administrator())
@@ -152,7 +150,7 @@ namespace Tests.Web
             }
             finally
             {
-                site.Scalar("UPDATE htblusers SET language = 1 WHERE username = 'admin'");
+                site.Scalar("UPDATE htblusers SET language = 1 WHERE userid = 1");
             }
         }
 
@@ -283,7 +281,7 @@ namespace Tests.Web
             using (var admin = site.Administrator())
             {
                 Get(admin, "Default.aspx");
-                string tab = Scalar("SELECT TabID FROM tsysWebTabs t JOIN tsysWebUsers u ON u.PageID = t.PageID WHERE u.Username = 'LAB\\admin'");
+                string tab = Convert.ToString(site.Scalar("SELECT TabID FROM tsysWebTabs t JOIN tsysWebUsers u ON u.PageID = t.PageID WHERE u.Username = @p0", "..\\Unauthenticated"));
 
                 string form = Get(admin, "EditTab.aspx?tabID=" + tab);
                 Assert.Contains("name=\"txtTabs\" id=\"txtTabs\" type=\"text\" value=\"Main page\"", form);

@@ -15,10 +15,9 @@ namespace Tests.Web
             this.site = site;
         }
 
-        /// <summary>A client user signed in (not an agent: only the first user under the trial is one).</summary>
+        /// <summary>A client user signed in (not an agent: the site has no agent licence).</summary>
         HttpClient ClientUser(string name)
         {
-            site.Administrator().Dispose();
             site.AddAccount("LAB\\" + name, name + "-pw");
             var client = site.NewClient();
             Assert.Equal(HttpStatusCode.Found, site.SignIn(client, "LAB", name, name + "-pw").StatusCode);
@@ -36,16 +35,16 @@ namespace Tests.Web
         {
             using (var admin = site.Administrator())
             {
-                int id = Ticket("Printer jams", "admin");
+                int id = Ticket("Printer jams", "Unauthenticated");
                 site.Scalar("INSERT INTO htblnotes (ticketid, userid, note) VALUES (" + id + ", 1, 'first note'), (" + id + ", 1, 'second note')");
 
                 string notes = admin.GetStringAsync(site.BaseUrl + "helpdesk/TicketNotes.aspx?id=" + id + "&notes=1").Result;
                 Assert.Contains("#" + id + " Printer jams", notes);
-                Assert.Contains("admin: second note", notes);
+                Assert.Contains("Unauthenticated: second note", notes);
                 Assert.DoesNotContain("first note", notes);
 
                 string print = admin.GetStringAsync(site.BaseUrl + "helpdesk/printpreview.aspx?id=" + id).Result;
-                Assert.Contains("<p id=\"from\">admin</p>", print);
+                Assert.Contains("<p id=\"from\">Unauthenticated</p>", print);
                 Assert.True(print.IndexOf("second note") < print.IndexOf("first note"));
                 Assert.Equal(2, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblnotes WHERE ticketid = " + id)));
             }
@@ -58,7 +57,7 @@ namespace Tests.Web
             using (var admin = site.Administrator())
             {
                 int own = Ticket("Erin mail", "erin");
-                int other = Ticket("Admin laptop", "admin");
+                int other = Ticket("Admin laptop", "Unauthenticated");
                 Assert.Contains("Erin mail", client.GetStringAsync(site.BaseUrl + "helpdesk/TicketNotes.aspx?id=" + own).Result);
 
                 var refused = client.GetAsync(site.BaseUrl + "helpdesk/TicketNotes.aspx?id=" + other).Result;
@@ -100,7 +99,6 @@ namespace Tests.Web
                 Assert.Contains("ASP.global_asax", admin.GetStringAsync(site.BaseUrl + "helpdesk/refreshcache.aspx").Result);
                 string portal = admin.GetStringAsync(site.BaseUrl + "helpdesk/client.aspx").Result;
                 Assert.Contains("<li data-code=\"78\">N: New ticket</li>", portal);
-                Assert.Contains("<p id=\"agent\">agent</p>", portal);
             }
         }
 

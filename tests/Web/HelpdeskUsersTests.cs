@@ -59,8 +59,16 @@ namespace Tests.Web
 
         long Count(string sql) => Convert.ToInt64(site.Scalar(sql));
 
+        /// <summary>A client made an agent through the agent form (the code stores it inactive: the site has no agent licence).</summary>
+        string Agent(string name, string teams)
+        {
+            string userid = (string)Act("action", "addclient", "name", name, "email", name + "@example.test", "chksm", Forms.Checksum(name + name + "@example.test"))["AddedRows"][0][0];
+            Assert.Equal("False", (string)Act("action", "changeuserrole", "id", userid, "toagent", "1", "teams", teams, "leaders", "")["Emsg"]);
+            return userid;
+        }
+
         [Fact]
-        public void TeamGetsTheAgentAsLeadWhoLeavesItAndOnlyThenTheTeamIsDeleted()
+        public void TeamGetsAnAgentAsLeadWhoLeavesItAndOnlyThenTheTeamIsDeleted()
         {
             var added = Act("action", "addteam", "teamname", "Field", "color", "#00ff00", "typeids", "1", "chksm", Forms.Checksum("Field"));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
@@ -71,14 +79,13 @@ namespace Tests.Web
             Assert.Empty(Act("action", "addteam", "teamname", "", "color", "#00ff00", "typeids", "", "chksm", Forms.Checksum(""))["AddedRows"]);
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblteams WHERE teamname IN ('Desk', '')"));
 
-            string userid = Convert.ToString(site.Scalar("SELECT userid FROM htblusers WHERE username = 'admin'"));
-            string agentid = Convert.ToString(site.Scalar("SELECT agentid FROM htblagents WHERE userid = " + userid));
+            string userid = Agent("Lena", "1");
+            string agentid = Convert.ToString(site.Scalar("SELECT agentid FROM htblagents WHERE userid = @p0", userid));
             var member = Act("action", "changeteams", "id", userid, "teams", "1," + team, "leaders", team);
             Assert.Contains("Field", (string)member["AddedRows"][0][0]);
             Assert.Contains("crown.png", (string)member["AddedRows"][0][0]);
-            Assert.Equal(2L, Count("SELECT webroleid FROM htblagentteam WHERE agentid = " + agentid + " AND teamid = " + team));
+            Assert.Equal(2L, Convert.ToInt64(site.Scalar("SELECT webroleid FROM htblagentteam WHERE agentid = @p0 AND teamid = @p1", agentid, team)));
             Assert.Equal("This team still has some agents.", (string)Act("action", "delteam", "teamid", team)["Emsg"]);
-            Assert.Equal("Agents need to belong to at least one team.", (string)Act("action", "changeteams", "id", userid, "teams", "", "leaders", "")["Emsg"]);
 
             Act("action", "changeteams", "id", userid, "teams", "1", "leaders", "");
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblagentteam WHERE teamid = " + team));
@@ -86,6 +93,15 @@ namespace Tests.Web
             Act("action", "alterteamstypes", "id", team, "typeids", "");
             Assert.False((bool)Act("action", "delteam", "teamid", team)["Error"]);
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblteams WHERE teamid = " + team));
+        }
+
+        [Fact]
+        public void WithoutAnAgentLicenceANewAgentStaysInactiveAndIsNotActivated()
+        {
+            string userid = Agent("Mona", "1");
+            Assert.Equal("You do not have enough licenses to activate another agent.", (string)Act("action", "agentactivity", "id", userid, "active", "1")["Emsg"]);
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblagents WHERE active = 1"));
+            Assert.Equal("False", Convert.ToString(site.Scalar("SELECT active FROM htblagents WHERE userid = @p0", userid)));
         }
 
         [Fact]
@@ -159,7 +175,8 @@ namespace Tests.Web
         {
             site.AddAccount("LAB\\judy", "judy-pw", "LAB\\Helpdesk");
             Assert.False((bool)Forms.Json(admin, site.BaseUrl + "configuration/WebUser/WebUserActions.aspx", "action", "refreshadgroups")["Error"]);
-            Assert.Contains("judy", admin.GetStringAsync(site.BaseUrl + Actions + "?action=addadclients").Result);
+            Assert.Contains("<td>LAB</td>", admin.GetStringAsync(site.BaseUrl + Actions + "?action=addadclients").Result);
+            Assert.Contains("[\"judy\",\"judy\",\"LAB\"", admin.GetStringAsync(site.BaseUrl + Actions + "?action=showadusers&dom=LAB&display=10").Result);
 
             Assert.False((bool)Forms.Json(admin, site.BaseUrl + Actions + "?action=addadclients", "userSelect", "judy|||LAB")["Error"]);
             Assert.Equal("judy", site.Scalar("SELECT name FROM htblusers WHERE username = 'judy' AND userdomain = 'LAB'"));
