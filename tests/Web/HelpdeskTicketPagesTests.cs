@@ -96,7 +96,7 @@ namespace Tests.Web
                 site.Scalar("INSERT INTO htblshortcuts (code, [key], effect) VALUES (78, 'N', 'New ticket')");
                 Assert.DoesNotContain("N: New ticket", admin.GetStringAsync(site.BaseUrl + "helpdesk/client.aspx").Result);
 
-                Assert.Contains("ASP.global_asax", admin.GetStringAsync(site.BaseUrl + "helpdesk/refreshcache.aspx").Result);
+                Assert.Equal(HttpStatusCode.OK, admin.GetAsync(site.BaseUrl + "helpdesk/refreshcache.aspx").Result.StatusCode);
                 string portal = admin.GetStringAsync(site.BaseUrl + "helpdesk/client.aspx").Result;
                 Assert.Contains("<li data-code=\"78\">N: New ticket</li>", portal);
             }
