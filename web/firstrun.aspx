@@ -12,6 +12,28 @@
             General.CheckWebsiteAccess();
         %>
 
+<script src="<%=General.PathPrefix() %>js/jquery.js"></script>
+<script src="<%=General.PathPrefix() %>js/jquery-ui.js"></script>
+<script type="text/javascript">
+    // The wizard's steps, one at a time: the scanning settings (all before the first credential), each
+    // credential, the regional settings, the finish; Next shows the following step.
+    $(function () {
+        var pages = $("#frmwizard .shuvdiv[data-divid]").slice(1), steps = [pages.first().prevAll()], step = 0;
+        pages.each(function () { steps.push($(this)); });
+        pages.first().prev().add(pages).not(":has(.previousnextbutton)").append('<a href="#" class="previousnextbutton">Next</a>');
+        pages.hide();
+        $("#frmwizard .previousnextbutton").not(".modal").click(function () {
+            steps[step].hide();
+            steps[++step].show();
+            return false;
+        });
+        // Review & Finish: WarningLicense.aspx in a dialog, whose confirmation posts this form.
+        $("#frmwizard a.modal").click(function () {
+            $("<div/>").load(this.href).dialog({ modal: true, title: $(this).text(), width: 500 });
+            return false;
+        });
+    });
+</script>
 <link href="<%=General.PathPrefix() %>css/bootstrap-select.css?<%: General.GetWebversion(false) %>" rel="stylesheet" type="text/css"/> 
 <script src="<%=General.PathPrefix() %>js/bootstrap-select.js.aspx?<%: General.GetWebversion(false) %>"></script>
 <script src="<%=General.PathPrefix() %>js/jquery.jeditable.js?<%: General.GetWebversion(false) %>"></script>

@@ -7,6 +7,16 @@
 <%@ Import Namespace="GARTATRO.Models.Azure" %>
 <%@ Import Namespace="GARTATRO.Models.Intune" %>
 <%@ Import Namespace="GARTATRO.Models.Office365" %>
+<% if (Request.Headers["X-Requested-With"] == null) { %>
+<script src="<%=GARTATRO.General.PathPrefix()%>js/jquery.js"></script>
+<script src="<%=GARTATRO.General.PathPrefix()%>js/bootstrap.js"></script>
+<script src="<%=GARTATRO.General.PathPrefix()%>js/jquery-ui.js"></script>
+<script src="<%=GARTATRO.General.PathPrefix()%>js/site.js"></script>
+<script type="text/javascript">
+    // Opened on its own, the page shows itself in the site's dialog (#DialogLoader), where its scripts run.
+    $(window).load(function () { $("body").empty(); LoadPopup(location.href); });
+</script>
+<% } %>
 <%
     Response.CacheControl = "no-cache";
     Response.AddHeader("Pragma", "no-cache");

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" ContentType="application/javascript" %><%-- bootstrap-select at the path firstrun.aspx loads it by: the file build.sh fetches beside this page. --%><% Response.WriteFile(Server.MapPath("bootstrap-select.js")); %>
