@@ -38,17 +38,19 @@ var $noty = {
     }
 };
 
-// TableLib: a page's table, given to init by its selector: the index of a cell among the shown
-// columns (the cells of class dummy hold ids) and the table's loading sign.
+// TableLib: a page's table, given to init with its elements (the table; the page and action that
+// store a cell's new value): a cell's column and the table's loading sign.
 var TableLib = {
-    table: { cellIndex: function (cell) { return $(cell).prevAll().not('.dummy').length; } },
+    table: { cellIndex: function (cell) { return cell.cellIndex; } },
     loading: $(),
     init: function (elements) {
-        this.element = $(elements);
+        this.elements = elements;
+        this.element = $(elements.table);
         this.loading = this.element.find('.loading');
     }
 };
-var perfMgTableElements = '#tblPerformanceScanning';
+// The performance scanning targets' table (Scanning/PerformanceScanning/Default.aspx).
+var perfMgTableElements = { table: '#tblPerformanceScanning', url: 'PerformanceActions.aspx', action: 'TblPerformanceTargets' };
 
 // nlAddRows: a row per array of cells (HTML) at the end of the table's body.
 function nlAddRows(rows, table) {
@@ -62,9 +64,16 @@ function nlRemoveRow(row, table) {
     $(row).remove();
 }
 
-// nlToggleEditState: marks a cell as being edited, or no longer.
+// nlToggleEditState: a cell's text in an input; on leaving it, the text again and, when changed,
+// posted as Value (the row's data-id as TargetId) to the table's action.
 function nlToggleEditState(cell, table) {
-    $(cell).toggleClass('editing');
+    var td = $(cell), value = td.text();
+    if (td.find('input').exists()) return;
+    $('<input type="text"/>').val(value).appendTo(td.empty()).blur(function () {
+        var text = $(this).val();
+        td.text(text);
+        if (text != value) $.post(table.elements.url, { action: table.elements.action, TargetId: td.closest('tr').attr('data-id'), Value: text });
+    });
 }
 
 // The credentials a dialog page (SelectCredential.aspx) has chosen.
