@@ -182,7 +182,7 @@
                                         <td>
                                             <label for="awsRegionId"><strong>Default region:</strong></label>
                                             <br />
-                                            <select id="awsRegionId" name="awsRegionId" class="stylish" style="border-top-width: 1px; width: 350px;">
+                                            <select id="awsRegionId" name="firstrunAwsRegion" class="stylish" style="border-top-width: 1px; width: 350px;">
                                                 <%foreach (var region in regions)
                                                   { %>
                                                     <option value="<%: region.RegionId %>" data-content="<img width='16' height='16' align='absbottom' src='<%=General.PathPrefix() %>images/<%: region.Icon %>'>&nbsp;<span><%: region.Name %></span>"><%: region.Name %></option>

@@ -36,7 +36,16 @@ namespace System.Data.SqlServerCe
 
         public override object GetValue(int ordinal)
         {
-            object value = _inner.GetValue(ordinal);
+            object value;
+            try
+            {
+                value = _inner.GetValue(ordinal);
+            }
+            catch (FormatException)
+            {
+                // A time alone in a date column ("8:30" as a form posts it): SQL Server stores it on 1 January 1900.
+                return DateTime.Parse("1900-01-01 " + _inner.GetString(ordinal), CultureInfo.InvariantCulture);
+            }
             if (value is long && GetFieldType(ordinal) == typeof(int))
                 return checked((int)(long)value);
             if (value is string && Untyped(ordinal) && DateText.IsMatch((string)value))

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -59,6 +61,30 @@ namespace Tests.Web
             Assert.False((bool)Action("deletecredential", F("credid", credId.ToString()))["Error"]);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = " + credId));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE CredID = " + credId));
+        }
+
+        [Fact]
+        public void SelectCredentialMapsTheChosenCredentialAndTheStartPageChangesAndDeletesIt()
+        {
+            Assert.False((bool)Action("addcredential", F("credname", "range-admin"), F("username", "LAB\\admin"), F("password", "pw"), F("credtype", "1"))["Error"]);
+            string credId = Count("SELECT CredID FROM tsysCredentials WHERE Credname = 'range-admin'").ToString();
+            site.Scalar("INSERT INTO tsysIPScanRanges (Servername, Ipstart, Ipend) VALUES ('CRED2', '10.8.0.1', '10.8.0.9')");
+            int rangeId = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.8.0.1'");
+
+            string select = Get("configuration/Credentials/SelectCredential.aspx?type=ipr&id=" + rangeId);
+            Assert.Contains("<li id=\"" + credId + "\"", select);
+            string post = WebUtility.HtmlDecode(Regex.Match(select, "\\$\\.post\\(\"([^\"]*)\"").Groups[1].Value);
+            var mapped = admin.PostAsync(new Uri(new Uri(site.BaseUrl), post), new FormUrlEncodedContent(new[] { F("selected[]", credId) })).Result;
+            Assert.False((bool)JObject.Parse(mapped.Content.ReadAsStringAsync().Result)["Error"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 3 AND TargetId = '" + rangeId + "' AND CredID = " + credId));
+
+            string start = site.BaseUrl + "Scanning/Credentials/Default.aspx";
+            Assert.False((bool)JObject.Parse(Forms.Submit(admin, start, Forms.Of(Get("Scanning/Credentials/Default.aspx"), "action=editcredential",
+                "credid", credId, "credname", "range-admin2", "username", "LAB\\other")))["Error"]);
+            Assert.Equal("LAB\\other", site.Scalar("SELECT Username FROM tsysCredentials WHERE Credname = 'range-admin2'"));
+            Action("delmapping&to=ipr&toid=" + rangeId);
+            Assert.False((bool)JObject.Parse(Forms.Submit(admin, start, Forms.Of(Get("Scanning/Credentials/Default.aspx"), "action=deletecredential", "credid", credId)))["Error"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = " + credId));
         }
 
         [Fact]

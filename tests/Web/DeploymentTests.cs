@@ -76,6 +76,21 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void AWeeklyScheduleRepeatingEveryFourHoursIsStoredAsFourHours()
+        {
+            string page = Get(Schedules);
+            var form = Forms.Of(page, "name=\"executionMode\"", "name", "Every 4 hours", "startTime", "12/15/2026 02:00", "executionMode", "Weekly",
+                "repeatWeekDays", "2,4", "WeekExecuteTimes", "repeat", "WeekInterval", "4");
+            // The page's script leaves out the other modes' fields.
+            foreach (Match m in Regex.Matches(page, "name=\"(\\w+)\" data-mode=\"(\\w+)\""))
+                if (m.Groups[2].Value != "Weekly")
+                    form[m.Groups[1].Value] = null;
+            var answer = JObject.Parse(Forms.Submit(admin, site.BaseUrl + Schedules, form));
+            Assert.False((bool)answer["Error"], (string)answer["Emsg"]);
+            Assert.Equal(4 * TimeSpan.TicksPerHour, Convert.ToInt64(site.Scalar("SELECT Interval FROM tsysSchedule WHERE ScheduleName = 'Every 4 hours'")));
+        }
+
+        [Fact]
         public void APackageGetsTwoStepsAndAMovedStepKeepsItsJumps()
         {
             int package = AddPackage("Editor");

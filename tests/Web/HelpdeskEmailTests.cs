@@ -142,6 +142,26 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void MailboxIsChangedThroughThePagesOwnForm()
+        {
+            string url = site.BaseUrl + "configuration/HelpdeskEmail/Default.aspx";
+            var added = JObject.Parse(Forms.Submit(admin, url, Forms.Of(Page(), "value=\"addemailaccount\"", "displayname", "Desk", "address", "desk@example.test",
+                "username", "mailtest", "password", "mailtest-pw")));
+            Assert.False((bool)added["Error"], (string)added["Emsg"]);
+            string id = Row(added, 0);
+            object password = site.Scalar("SELECT passwordincoming FROM htblemailaccounts WHERE accountid = " + id);
+
+            var changed = JObject.Parse(Forms.Submit(admin, url, Forms.Of(Page(), "value=\"editemailaccount\"", "id", id, "displayname2", "Service desk",
+                "address2", "service@example.test", "username3", "mailtest", "SMTPport2", "587")));
+            Assert.False((bool)changed["Error"], (string)changed["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailaccounts WHERE accountid = " + id + " AND displayname = 'Service desk' AND address = 'service@example.test' AND SMTPport = 587"));
+            Assert.Equal(password, site.Scalar("SELECT passwordincoming FROM htblemailaccounts WHERE accountid = " + id));
+
+            Forms.Submit(admin, url, Forms.Of(Page(), "value=\"deleteemailaccount\"", "accountid", id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblemailaccounts WHERE accountid = " + id));
+        }
+
+        [Fact]
         public void HandlerRefusesEmptyNamesBadChecksumsAndUsersWithoutTheRight()
         {
             var noName = Act("action", "addautomaticclose", "autoclosename", "", "showntypes", "1", "shownstates", "2", "time1a", "1", "time1b", "0",

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -27,6 +29,47 @@ namespace Tests.Web
             string body = Text(client, url, fields);
             Assert.True(body.StartsWith("{"), body);
             return JObject.Parse(body);
+        }
+
+        /// <summary>
+        /// The fields of the page's first form holding this text, as a browser sends it untouched (an unticked box as null),
+        /// with these changes, each to a field the form has; the form's action under the key "".
+        /// </summary>
+        public static Dictionary<string, string> Of(string page, string marker, params string[] changes)
+        {
+            string form = Regex.Matches(page, "<form .*?</form>", RegexOptions.Singleline).Cast<Match>().Select(m => m.Value).First(f => f.Contains(marker));
+            var fields = new Dictionary<string, string> { { "", WebUtility.HtmlDecode(Regex.Match(form, "action=\"([^\"]*)\"").Groups[1].Value) } };
+            foreach (Match m in Regex.Matches(form, "<(input|select|textarea)(?=\\s)[^>]*?\\sname=\"([^\"]+)\"[^>]*>(?:(.*?)</\\1>)?", RegexOptions.Singleline))
+            {
+                string tag = Regex.Match(m.Value, "^<[^>]*>").Value, value;
+                if (m.Groups[1].Value == "select")
+                {
+                    var option = Regex.Match(m.Groups[3].Value, "<option[^>]*selected[^>]*>([^<]*)");
+                    option = option.Success ? option : Regex.Match(m.Groups[3].Value, "<option[^>]*>([^<]*)");
+                    var optionValue = Regex.Match(option.Value, "value=\"([^\"]*)\"");
+                    value = optionValue.Success ? optionValue.Groups[1].Value : option.Groups[1].Value;
+                }
+                else if (m.Groups[1].Value == "textarea")
+                    value = m.Groups[3].Value;
+                else if (Regex.IsMatch(tag, "type=\"(checkbox|radio)\"") && !tag.Contains("checked"))
+                    value = fields.ContainsKey(m.Groups[2].Value) ? fields[m.Groups[2].Value] : null;
+                else
+                    value = Regex.IsMatch(tag, "type=\"(checkbox|radio)\"") && !tag.Contains("value=") ? "on" : Regex.Match(tag, "value=\"([^\"]*)\"").Groups[1].Value;
+                fields[m.Groups[2].Value] = value == null ? null : WebUtility.HtmlDecode(value);
+            }
+            for (int i = 0; i < changes.Length; i += 2)
+            {
+                Assert.True(fields.ContainsKey(changes[i]), "The form has no field " + changes[i]);
+                fields[changes[i]] = changes[i + 1];
+            }
+            return fields;
+        }
+
+        /// <summary>Posts the fields of Of to the form's action, found from the page's URL; returns the answer's text.</summary>
+        public static string Submit(HttpClient client, string pageUrl, Dictionary<string, string> fields)
+        {
+            var form = fields.Where(f => f.Key != "" && f.Value != null).ToList();
+            return client.PostAsync(new Uri(new Uri(pageUrl), fields[""]), new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
         }
 
         /// <summary>The Adler-32 of the value's UTF-8, in decimal, as General.ValidChecksum reads chksm.</summary>

@@ -94,6 +94,19 @@ namespace Tests.Web
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.2.0.1'"));
         }
 
+        [Fact]
+        public void AnIpRangeIsEditedThroughItsEditFormFilledWithItsValues()
+        {
+            Assert.False((bool)JObject.Parse(Post("actaddscanningtarget", IpRange("10.4.0.1", "10.4.0.20")))["Error"]);
+            string url = site.BaseUrl + Page + "?action=actEditScanTarget&type=3&UniqueInfo=10.4.0.1-10.4.0.20&Servername=SCAN1";
+            var form = Forms.Of(admin.GetStringAsync(url).Result, "action=actEditScanTarget", "Ipend", "10.4.0.30", "PingTimeout", "3");
+            Assert.Equal(new[] { "10.4.0.1", "office", "on", "8:30" }, new[] { form["Ipstart"], form["Description"], form["Enabled"], form["txtMon"] });
+
+            var edited = JObject.Parse(Forms.Submit(admin, url, form));
+            Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.4.0.1' AND Ipend = '10.4.0.30' AND PingTimeout = 3 AND Description = 'office' AND Enabled = 1 AND Day1 = 1 AND Day3 = 1 AND Day2 = 0"));
+        }
+
         JObject Import(string csv)
         {
             var form = new MultipartFormDataContent

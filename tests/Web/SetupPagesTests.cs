@@ -186,5 +186,17 @@ namespace Tests.Web
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.9.8.1' AND Ipend = '10.9.8.254' AND Enabled = 1"));
             Assert.Equal("yyyy-MM-dd", site.Scalar("SELECT DateFormat FROM tsysWebUsers WHERE Username = 'LAB\\admin'"));
         }
+
+        [Fact]
+        public void TheFirstRunWizardSavesTheChosenAwsRegion()
+        {
+            site.Scalar("UPDATE tsysconfig SET Firstrun = 1");
+            string wizard = admin.GetStringAsync(site.BaseUrl + "firstrun.aspx").Result;
+            string region = Regex.Match(wizard, "<option value=\"(\\d+)\".*>eu-west-1</option>").Groups[1].Value;
+            var form = Forms.Of(wizard, "id=\"awsRegionId\"", "AwsUsername", "AKIAEXAMPLE", "AwsPass", "aws-secret", "firstrunAwsRegion", region);
+            Forms.Submit(admin, site.BaseUrl + "firstrun.aspx", form);
+            Assert.Equal("AKIAEXAMPLE", site.Scalar("SELECT Username FROM tsysCredentials WHERE GlobalKey = 1 AND CredType = 10"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion WHERE RegionId = " + int.Parse(region)));
+        }
     }
 }

@@ -14,5 +14,13 @@
     Global <input type="checkbox" name="global" />
     <input type="submit" value="Add" />
   </form>
+  <form method="post" action="credentialsactions.aspx?action=editcredential">
+    Credential (id) <input name="credid" /> name <input name="credname" /> user name <input name="username" />
+    password (empty keeps it) <input type="password" name="password" />
+    <input type="submit" value="Change" />
+  </form>
+  <form method="post" action="credentialsactions.aspx?action=deletecredential">
+    Credential (id) <input name="credid" /> <input type="submit" value="Delete" />
+  </form>
 </body>
 </html>

@@ -21,6 +21,7 @@ function sign(f) { var v = ''; ['txtIpstart','txtIpend','txtPingTimeout','SSHPor
 <% if (CurrentDomainController != null) { %>
   <p id="domaincontroller"><%= H(CurrentDomainController["DomainNetbios"]) %>: <%= H(CurrentDomainController["DomainControllerDns"]) %></p>
 <% } %>
+  <form method="post" onsubmit="sign(this)" action="ScanningServerActions.aspx?action=<%= Edit ? "actEditScanTarget" : "actaddscanningtarget" %>">
 <% if (AssetTypes != null) { %>
   <select id="assettypes" name="assetType"><% foreach (DataRow r in AssetTypes.Rows) { %><option value="<%= r["AssetType"] %>"><%= H(r["AssetTypename"]) %></option><% } %></select>
 <% } %>
@@ -34,18 +35,17 @@ function sign(f) { var v = ''; ['txtIpstart','txtIpend','txtPingTimeout','SSHPor
   <select id="awsregions" name="awsregions" multiple="multiple"><% foreach (var r in AwsRegions) { %><option value="<%= r.RegionId %>"><%= H(r.Name) %></option><% } %></select>
   <p>Office 365 target: <span id="hasoffice365"><%= ServerHasO365Target %></span>, Intune target: <span id="hasintune"><%= ServerHasIntuneTarget %></span>, every AWS region: <span id="hasallaws"><%= ServerHasAllAwsRegions %></span></p>
 <% } %>
-  <form method="post" onsubmit="sign(this)" action="ScanningServerActions.aspx?action=<%= Request["action"] == "actEditScanTarget" ? "actEditScanTarget" : "actaddscanningtarget" %>">
     <input type="hidden" name="__EVENTTARGET" value="" />
     <input type="hidden" name="servername" value="<%= H(Request["Servername"]) %>" />
     <input type="hidden" name="UniqueInfo" value="<%= H(Request["UniqueInfo"]) %>" />
-    <input type="hidden" name="chksm" value="" />
+    <input type="hidden" name="chksm" value="" /><% if (Edit) { %><input type="hidden" name="UniqueInformation" value="<%= H(Request["UniqueInfo"]) %>" /><% } %>
     Kind <input name="ScanningTarget" value="<%= H(Request["type"]) %>" />
-    Target <input name="Target" /> Start IP <input name="txtIpstart" /> End IP <input name="txtIpend" />
-    Ping time-out <input name="txtPingTimeout" value="2" /> SSH port <input name="SSHPort" value="22" /> SIP port <input name="SIPPort" value="5060" />
-    Description <input name="description" /> Enabled <input type="checkbox" name="enabledcheck" checked="checked" />
-    <% foreach (var d in new[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" }) { %><%= d %> <input type="checkbox" name="ch<%= d %>" /> <input name="txt<%= d %>" value="12:00" /><% } %>
-    Recurring <input type="checkbox" name="chRecurring" /> every <input name="txtRecurr" value="0" />
-    <select name="minhourip"><option>Minutes</option><option>Hours</option></select>
+    Target <input name="Target" /> Start IP <input name="<%= Edit ? "Ipstart" : "txtIpstart" %>" value="<%= V("Ipstart", "") %>" /> End IP <input name="<%= Edit ? "Ipend" : "txtIpend" %>" value="<%= V("Ipend", "") %>" />
+    Ping time-out <input name="<%= Edit ? "PingTimeout" : "txtPingTimeout" %>" value="<%= V("PingTimeout", "2") %>" /> SSH port <input name="SSHPort" value="<%= V("SSHport", "22") %>" /> SIP port <input name="SIPPort" value="<%= V("SIPport", "5060") %>" />
+    Description <input name="<%= Edit ? "Description" : "description" %>" value="<%= V("Description", "") %>" /> Enabled <input type="checkbox" name="<%= Edit ? "Enabled" : "enabledcheck" %>" <%= Checked("Enabled", true) %> />
+    <% for (int i = 1; i <= 7; i++) { var d = new[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" }[i - 1]; %><%= d %> <input type="checkbox" name="ch<%= d %>" <%= Checked("Day" + i, false) %> /> <input name="txt<%= d %>" value="<%= V("Day" + i + "time", "12:00") %>" /><% } %>
+    Recurring <input type="checkbox" name="chRecurring" <%= Checked("Recurring", false) %> /> every <input name="txtRecurr" value="<%= V("Waittime", "0") %>" />
+    <select name="minhourip"><option>Minutes</option><option <%= Checked("Minutes", true) == "" ? "selected=\"selected\"" : "" %>>Hours</option></select>
     <input type="submit" value="Save" />
   </form>
   <form id="upload" runat="server" enctype="multipart/form-data" action="ScanningServerActions.aspx?action=loadimportranges">

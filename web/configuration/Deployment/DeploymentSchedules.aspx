@@ -24,14 +24,14 @@
 <% } %>
 <% if (Action == null || Action == "editschedule") { %>
   <h2><%= CurrentSchedule == null ? "New schedule" : "Schedule " + H(CurrentSchedule["ScheduleName"]) %></h2>
-  <form id="form1" runat="server"><% if (CurrentSchedule == null) { %><input type="hidden" name="action" value="addschedule" /><% } %>
+  <form id="form1" runat="server" onsubmit="var s = this.querySelectorAll('[data-mode]'); for (var i = 0; i < s.length; i++) s[i].disabled = s[i].getAttribute('data-mode') != this.executionMode.value;"><% if (CurrentSchedule == null) { %><input type="hidden" name="action" value="addschedule" /><% } %>
     <p>Name <input name="name" value="<%= CurrentSchedule == null ? "" : H(CurrentSchedule["ScheduleName"]) %>" />
       Start (<%= H(GARTATRO.User.Current().DateTimeFormat) %>) <input name="startTime" />
       Mode <select name="executionMode"><option>Once</option><option>Interval</option><option>Daily</option><option>Weekly</option><option>Monthly</option></select></p>
     <p>Interval: days <input name="repeatDays" size="3" /> hours <input name="repeatHours" size="3" /> minutes <input name="repeatMins" size="3" /></p>
-    <p>Daily: <select name="DayExecuteTimes"><option>once</option><option>repeat</option></select> every <input name="DayInterval" size="3" /> hours</p>
-    <p>Weekly: days (1 Sunday … 7 Saturday, comma list) <input name="repeatWeekDays" /> <select name="WeekExecuteTimes"><option>once</option><option>repeat</option></select> every <input name="WeekInterval" size="3" /> hours</p>
-    <p>Monthly: days of the month in the interval's days field, <select name="MonthExecuteTimes"><option>once</option><option>repeat</option></select> every <input name="MonthInterval" size="3" /> hours</p>
+    <p>Daily: <select name="DayExecuteTimes" data-mode="Daily"><option>once</option><option>repeat</option></select> every <input name="DayInterval" size="3" /> hours</p>
+    <p>Weekly: days (1 Sunday … 7 Saturday, comma list) <input name="repeatWeekDays" /> <select name="WeekExecuteTimes" data-mode="Weekly"><option>once</option><option>repeat</option></select> every <input name="WeekInterval" size="3" /> hours</p>
+    <p>Monthly: days of the month in the interval's days field, <select name="MonthExecuteTimes" data-mode="Monthly"><option>once</option><option>repeat</option></select> every <input name="MonthInterval" size="3" /> hours</p>
     <p><input type="submit" value="Save schedule" /></p>
   </form>
 <% } %>

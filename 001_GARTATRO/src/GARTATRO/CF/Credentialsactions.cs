@@ -122,7 +122,8 @@ namespace GARTATRO.CF
         private static CredentialMappingType MappingType(HttpContext context)
         {
             CredentialMappingType type;
-            if (!Enum.TryParse(context.Request["to"], true, out type) || !Enum.IsDefined(typeof(CredentialMappingType), type))
+            // SelectCredential.aspx's kinds: "ipr" an IP range; aws, azure, office365 and intune the enum's names.
+            if (!Enum.TryParse(context.Request["to"] == "ipr" ? "IPRange" : context.Request["to"], true, out type) || !Enum.IsDefined(typeof(CredentialMappingType), type))
                 throw new CustomException("Unknown scanning target type.", "");
             return type;
         }

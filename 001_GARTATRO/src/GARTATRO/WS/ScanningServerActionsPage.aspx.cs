@@ -37,6 +37,28 @@ namespace GARTATRO.WS
             get { return AssetTypes != null || AssetGroups != null || Reports != null || CurrentInformation != null || CurrentDomainController != null; }
         }
 
+        /// <summary>True on an edit: the form's fields then carry the names the edits read, filled with the target's values.</summary>
+        protected bool Edit
+        {
+            get { return Request["action"] == "actEditScanTarget"; }
+        }
+
+        /// <summary>The edited target's value of this column (a time as H:mm), or the add form's default.</summary>
+        protected string V(string column, string otherwise)
+        {
+            if (CurrentInformation == null || !CurrentInformation.Table.Columns.Contains(column) || CurrentInformation[column] == DBNull.Value)
+                return otherwise;
+            object value = CurrentInformation[column];
+            return H(value is DateTime ? ((DateTime)value).ToString("H:mm") : value);
+        }
+
+        /// <summary>The checked attribute where the edited target's flag is set, or where the add form ticks it.</summary>
+        protected string Checked(string column, bool otherwise)
+        {
+            string value = V(column, otherwise ? "1" : "0");
+            return value == "1" || value == "True" ? "checked=\"checked\"" : "";
+        }
+
         protected static string H(object value)
         {
             return HttpUtility.HtmlEncode(Convert.ToString(value));
