@@ -61,6 +61,7 @@ namespace System.Data.SqlServerCe
                 string name = p.ParameterName.StartsWith("@") ? p.ParameterName : "@" + p.ParameterName;
                 command.Parameters.Add(new SqliteParameter(name, p.Value ?? DBNull.Value));
             }
+            TSql.TimesOfDay(command);
             return command;
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for System.Data.SqlServerCe: rewrites the T-SQL that the code sends into SQLite, and
 // registers the T-SQL functions that SQLite lacks (GETDATE, DATEADD, CONVERT, LEN, CHARINDEX) and
 // T-SQL's LIKE (bracket sets such as [%] and [_]);
-// Compact's INFORMATION_SCHEMA.TABLES and COLUMNS are read from SQLite's sqlite_master.
+// Compact's INFORMATION_SCHEMA.TABLES and COLUMNS are read from SQLite's sqlite_master; a time of
+// day put as text into a datetime column is kept on 1900-01-01, as Compact keeps it.
 // Only what the code's queries use.
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,6 +19,7 @@ namespace System.Data.SqlServerCe
         private static readonly Regex Literal = new Regex(@"N?'(?:[^']|'')*'");
         private static readonly Regex Top = new Regex(@"\bTOP\s*\(?\s*(\d+)\s*\)?\s", I);
         private static readonly Regex CharType = new Regex(@"^\s*n?(var)?char\b", I);
+        private static readonly Regex TimeOfDay = new Regex(@"^\s*\d{1,2}:\d{2}(:\d{2}(\.\d+)?)?\s*([AP]M)?\s*$", I);
         private static bool _registered;
 
         public static void RegisterFunctions()
@@ -168,6 +170,39 @@ namespace System.Data.SqlServerCe
         }
 
         internal static string Format(DateTime value) => value.ToString(DateFormat, CultureInfo.InvariantCulture);
+
+        /// <summary>
+        /// A text that holds only a time of day ("8:30"), put into a datetime column, is kept as SQL Server
+        /// Compact keeps it: that time on 1900-01-01. The column is the one the parameter is set to or
+        /// compared with, or the one at its place in an INSERT's column list.
+        /// </summary>
+        internal static void TimesOfDay(SqliteCommand command)
+        {
+            string sql = command.CommandText;
+            string table = Regex.Match(sql, @"^\s*(?:INSERT\s+INTO|UPDATE)\s+\[?(\w+)", I).Groups[1].Value;
+            Match insert = Regex.Match(sql, @"^\s*INSERT\s+INTO\s+\[?\w+\]?\s*\(([^)]*)\)\s*VALUES\s*\(([^)]*)\)", I);
+            foreach (SqliteParameter p in command.Parameters)
+            {
+                DateTime time;
+                if (table == "" || !(p.Value is string) || !TimeOfDay.IsMatch((string)p.Value)
+                    || !DateTime.TryParse((string)p.Value, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out time))
+                    continue;
+                string column = Regex.Match(sql, @"\[?(\w+)\]?\s*=\s*" + p.ParameterName + @"\b", I).Groups[1].Value;
+                if (insert.Success)
+                {
+                    string[] columns = insert.Groups[1].Value.Split(','), values = insert.Groups[2].Value.Split(',');
+                    int at = Array.FindIndex(values, v => string.Equals(v.Trim(), p.ParameterName, StringComparison.OrdinalIgnoreCase));
+                    column = columns.Length == values.Length && at >= 0 ? columns[at].Trim().Trim('[', ']') : column;
+                }
+                using (var type = new SqliteCommand("SELECT type FROM pragma_table_info(@table) WHERE name = @column COLLATE NOCASE", command.Connection))
+                {
+                    type.Parameters.Add(new SqliteParameter("@table", table));
+                    type.Parameters.Add(new SqliteParameter("@column", column));
+                    if (string.Equals(type.ExecuteScalar() as string, "DATETIME", StringComparison.OrdinalIgnoreCase))
+                        p.Value = Format(new DateTime(1900, 1, 1) + time.TimeOfDay);
+                }
+            }
+        }
 
         internal static DateTime? ToDate(object value)
         {

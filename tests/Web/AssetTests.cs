@@ -297,6 +297,38 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void AnAwsVpcAndAnEc2InstanceOpenOnTheirAssetPages()
+        {
+            foreach (int type in new[] { 76, 78 })
+            {
+                site.Scalar("INSERT INTO tblAssets (Assettype, AssetUnique, AssetName, Domain, LocationID) VALUES (@p0, @p1, 'cloud', 'AWS', -1)", type, "AWS\\cloud\\" + type);
+                int asset = Count("SELECT MAX(AssetID) FROM tblAssets");
+                site.Scalar("INSERT INTO tblAssetCustom (AssetID, State, Lastchanged) VALUES (@p0, 1, datetime('now'))", asset);
+                var page = admin.GetAsync(site.BaseUrl + "asset.aspx?AssetID=" + asset).Result;
+                Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+                Assert.Contains("cloud", page.Content.ReadAsStringAsync().Result);
+            }
+        }
+
+        [Fact]
+        public void ADeletedAssetTakesItsRowsAlongAndIsAddedBackWithItsMac()
+        {
+            string[] device = { "AssetName", "MACPC", "Assettype", "-1", "domain", "LAB", "IPAddress", "", "macaddress", "00:AA:BB:CC:DD:EE",
+                "description", "", "scanserver", "", "state", "1", "manufacturer", "", "model", "", "serial", "", "location", "", "contact", "",
+                "assetgroups", "1", "chksm", Forms.Checksum("LAB\\MACPC\\1") };
+            PostBack("editasset.aspx?new=1", device);
+            int asset = Count("SELECT AssetID FROM tblAssets WHERE AssetUnique = 'LAB\\MACPC\\1'");
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetMacAddress WHERE Mac = '00:AA:BB:CC:DD:EE' AND AssetID = " + asset));
+
+            Assert.False((bool)JObject.Parse(Get(Actions + "?action=delete&assetid=" + asset))["Error"]);
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT (SELECT COUNT(*) FROM tblAssetCustom WHERE AssetID = @p0) + " +
+                "(SELECT COUNT(*) FROM tblAssetGroupLink WHERE AssetID = @p0) + (SELECT COUNT(*) FROM tblAssetMacAddress WHERE AssetID = @p0)", asset)));
+
+            var back = PostBack("editasset.aspx?new=1", device);
+            Assert.Equal("/asset.aspx?AssetID=" + Count("SELECT AssetID FROM tblAssets WHERE AssetUnique = 'LAB\\MACPC\\1'"), back.Headers.Location?.ToString());
+        }
+
+        [Fact]
         public void TheAssetLimitAndUsersWithoutTheAssetRightAreRefused()
         {
             AddAsset("LIMITPC");

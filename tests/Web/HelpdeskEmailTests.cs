@@ -104,6 +104,22 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void ADeletedTemplatesStatesTypesAndPrioritiesDoNotPassToTheNextTemplate()
+        {
+            var first = Act("action", "addtemplate", "name", "First", "autoreplyoptions", "1", "showntypes", "1", "shownstates", "1,2",
+                "shownpriorities", "1,2,3", "templatetext", "x");
+            string id = Row(first, 0);
+            Assert.False((bool)Act("action", "deltemplate", "templateid", id, "name", "First")["Error"]);
+
+            var next = Act("action", "addtemplate", "name", "Next", "autoreplyoptions", "1", "showntypes", "1", "shownstates", "2",
+                "shownpriorities", "1", "templatetext", "y");
+            Assert.Equal(id, Row(next, 0));
+            Assert.Equal(new[] { "Next", "New ticket", "Open", "Incident", "Low" }, next["AddedRows"][0].Skip(1).Take(5).Select(x => (string)x));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplatesticketstates WHERE templateid = " + id));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplatespriorities WHERE templateid = " + id));
+        }
+
+        [Fact]
         public void DispatchingRuleIsAddedAndDeleted()
         {
             var added = Act("action", "addrule", "name", "Escalate", "description", "Urgent mail", "nrofconditions", "1", "nrofactions", "1",

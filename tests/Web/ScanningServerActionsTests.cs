@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -65,7 +66,7 @@ namespace Tests.Web
         {
             var added = JObject.Parse(Post("actaddscanningtarget", IpRange("10.1.0.1", "10.1.0.50")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Servername = 'SCAN1' AND Ipstart = '10.1.0.1' AND Ipend = '10.1.0.50' AND Day1 = 1 AND Day3 = 1 AND Day2 = 0 AND Day7 = 0 AND Day1time = '8:30'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Servername = 'SCAN1' AND Ipstart = '10.1.0.1' AND Ipend = '10.1.0.50' AND Day1 = 1 AND Day3 = 1 AND Day2 = 0 AND Day7 = 0 AND Day1time = '1900-01-01 08:30:00.000'"));
             int id = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.1.0.1' AND Ipend = '10.1.0.50'");
 
             Get("action=scantargetnow&type=3&UniqueInfo=" + id + "&Servername=SCAN1");
@@ -92,6 +93,31 @@ namespace Tests.Web
             Post("actaddscanningtarget", IpRange("10.3.0.1", "10.3.0.9", Forms.Checksum("10.3.0.1")));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.3.0.1'"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.2.0.1'"));
+        }
+
+        [Fact]
+        public void AnIpRangeSavedAtAOneDigitHourOpensOnItsEditFormAndSchedule()
+        {
+            Assert.False((bool)JObject.Parse(Post("actaddscanningtarget", IpRange("10.4.0.1", "10.4.0.9")))["Error"]);
+            int id = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.4.0.1'");
+            var edit = admin.GetAsync(site.BaseUrl + Page + "?action=actEditScanTarget&type=3&UniqueInfo=10.4.0.1-10.4.0.9&servername=SCAN1").Result;
+            Assert.Equal(HttpStatusCode.OK, edit.StatusCode);
+            Assert.Matches("<th>Day1time</th><td>[^<]*1900 0?8:30:00", edit.Content.ReadAsStringAsync().Result);
+            var schedule = admin.GetAsync(site.BaseUrl + "Scanning/ScanningMethods/ShowSchedule.aspx?type=IPrange&IprangeID=" + id).Result;
+            Assert.Equal(HttpStatusCode.OK, schedule.StatusCode);
+            Assert.Matches("<th>Day3time</th><td>[^<]*1900 0?8:30:00", schedule.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void AWorkgroupTwiceIsRefused()
+        {
+            site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'WGSRV' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'WGSRV')");
+            var workgroup = new Dictionary<string, string> { { "ScanningTarget", "2" }, { "Servername", "WGSRV" }, { "WorkgroupTxt", "LABGROUP" }, { "enabledcheck", "on" } };
+            Assert.False((bool)JObject.Parse(Post("actaddscanningtarget", workgroup))["Error"]);
+            var twice = JObject.Parse(Post("actaddscanningtarget", workgroup));
+            Assert.True((bool)twice["Error"]);
+            Assert.StartsWith("This workgroup already exists!", (string)twice["Emsg"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysASWorkgroups WHERE Servername = 'WGSRV' AND Workgroup = 'LABGROUP'"));
         }
 
         JObject Import(string csv)

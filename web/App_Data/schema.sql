@@ -997,3 +997,237 @@ INSERT INTO tsysDBObjects (DBobjName, query) VALUES
     WHERE i.AssetId = @AssetID ORDER BY n.NetworkInterfaceId'),
   ('Web50hwawsvolumes', 'SELECT v.VolumeId AS [Volume id], v.VolumeType AS Type, v.Size, v.Encrypted, v.LastChanged AS [Last changed]
     FROM tblAWSVolume v INNER JOIN tblAWSInstance i ON i.AwsInstanceId = v.AwsInstanceId WHERE i.AssetId = @AssetID ORDER BY v.VolumeId');
+
+-- SQL Server's delete cascades, as triggers: the rows that go with a deleted row, which the code leaves
+-- to the database (it deletes only the row itself). A deleted asset takes its custom fields, groups, MAC
+-- addresses, comments, documents, relations and scanned data along (its agent record the code unlinks
+-- and keeps; the scanning server's targets stay when a server is deleted, as the code removes their
+-- credential mappings after it).
+CREATE TRIGGER tblAssets_delete AFTER DELETE ON tblAssets BEGIN
+  DELETE FROM tblAssetCustom WHERE AssetID = OLD.AssetID; DELETE FROM tblAssetGroupLink WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblAssetMacAddress WHERE AssetID = OLD.AssetID; DELETE FROM tblAssetComments WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblAssetDocs WHERE AssetID = OLD.AssetID; DELETE FROM tblAssetUserRelations WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblAssetRelations WHERE ParentAssetID = OLD.AssetID OR ChildAssetID = OLD.AssetID;
+  DELETE FROM tblSoftware WHERE AssetID = OLD.AssetID; DELETE FROM tblOperatingsystem WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblADComputers WHERE AssetID = OLD.AssetID; DELETE FROM tblLinuxSystem WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblMacOSInfo WHERE AssetID = OLD.AssetID; DELETE FROM tblComputersystem WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblCPlogoninfo WHERE AssetID = OLD.AssetID; DELETE FROM tblSNMPAssetMac WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblOIDKeys WHERE AssetID = OLD.AssetID; DELETE FROM tblErrors WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblDiskdrives WHERE AssetID = OLD.AssetID; DELETE FROM tblPhysicalMemory WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblSoundDevice WHERE AssetID = OLD.AssetID; DELETE FROM tblBaseBoard WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblVideoController WHERE AssetID = OLD.AssetID; DELETE FROM tblCDROMDrive WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblNetwork WHERE AssetID = OLD.AssetID; DELETE FROM tblSNMPInfo WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblVproAMT WHERE AssetID = OLD.AssetID; DELETE FROM tblcustdevprinter WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblLinuxNetworkDetection WHERE AssetID = OLD.AssetID; DELETE FROM tblMacNetwork WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblSqlServers WHERE AssetID = OLD.AssetID; DELETE FROM tblPowershellResults WHERE AssetId = OLD.AssetID;
+  DELETE FROM tblVmwareGuest WHERE AssetID = OLD.AssetID; DELETE FROM tblVmwareInfo WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblVmwareVcenters WHERE AssetID = OLD.AssetID; DELETE FROM tblExchangeServer WHERE AssetId = OLD.AssetID;
+  DELETE FROM tblCitrixPool WHERE AssetId = OLD.AssetID; DELETE FROM tblCitrixHost WHERE AssetId = OLD.AssetID;
+  DELETE FROM tblCitrixGuest WHERE AssetId = OLD.AssetID; DELETE FROM tblIntuneDevice WHERE AssetId = OLD.AssetID;
+  DELETE FROM tblAzureResourceGroup WHERE AssetId = OLD.AssetID; DELETE FROM tblAzureVirtualMachine WHERE AssetId = OLD.AssetID;
+  DELETE FROM tblAWSContainer WHERE AssetId = OLD.AssetID; DELETE FROM tblAWSInstance WHERE AssetId = OLD.AssetID;
+  DELETE FROM tblWarranty WHERE AssetId = OLD.AssetID; DELETE FROM tsysWarrantyQueue WHERE AssetID = OLD.AssetID;
+  DELETE FROM tblPerformanceTargetAssets WHERE AssetID = OLD.AssetID; DELETE FROM tsysPackageScheduleAsset WHERE AssetID = OLD.AssetID;
+  DELETE FROM tsysPackageLogs WHERE AssetID = OLD.AssetID; DELETE FROM htblticketasset WHERE assetid = OLD.AssetID;
+END;
+CREATE TRIGGER tblCitrixPool_delete AFTER DELETE ON tblCitrixPool BEGIN
+  DELETE FROM tblCitrixNetwork WHERE PoolId = OLD.PoolId; DELETE FROM tblCitrixStorage WHERE PoolId = OLD.PoolId;
+  DELETE FROM tblCitrixAppliance WHERE PoolId = OLD.PoolId;
+END;
+CREATE TRIGGER tblCitrixStorage_delete AFTER DELETE ON tblCitrixStorage BEGIN
+  DELETE FROM tblCitrixVirtualDiskImage WHERE StorageId = OLD.StorageId;
+  DELETE FROM tblCitrixPhysicalBlockDevice WHERE StorageId = OLD.StorageId;
+END;
+CREATE TRIGGER tblCitrixHost_delete AFTER DELETE ON tblCitrixHost BEGIN
+  DELETE FROM tblCitrixPhysicalInterface WHERE HostId = OLD.HostId; DELETE FROM tblCitrixPhysicalBlockDevice WHERE HostId = OLD.HostId;
+END;
+CREATE TRIGGER tblCitrixGuest_delete AFTER DELETE ON tblCitrixGuest BEGIN
+  DELETE FROM tblCitrixVirtualInterface WHERE GuestId = OLD.GuestId; DELETE FROM tblCitrixVirtualBlockDevice WHERE GuestId = OLD.GuestId;
+END;
+-- A resource group takes its virtual machines, disks, networks and security groups along; a virtual
+-- machine its extensions and data disks (the code clears its network interfaces' link itself).
+CREATE TRIGGER tblAzureResourceGroup_delete AFTER DELETE ON tblAzureResourceGroup BEGIN
+  DELETE FROM tblAzureVirtualMachine WHERE AzureResourceGroupId = OLD.Id; DELETE FROM tblAzureDisk WHERE AzureResourceGroupId = OLD.Id;
+  DELETE FROM tblAzureNetwork WHERE AzureResourceGroupId = OLD.Id;
+  DELETE FROM tblAzureNetworkSecurityGroup WHERE AzureResourceGroupId = OLD.Id;
+END;
+CREATE TRIGGER tblAzureVirtualMachine_delete AFTER DELETE ON tblAzureVirtualMachine BEGIN
+  DELETE FROM tblAzureExtension WHERE AzureVirtualMachineId = OLD.Id;
+  DELETE FROM tblAzureVirtualMachineDataDisk WHERE AzureVirtualMachineId = OLD.Id;
+END;
+CREATE TRIGGER tblAzureDisk_delete AFTER DELETE ON tblAzureDisk BEGIN
+  DELETE FROM tblAzureVirtualMachineDataDisk WHERE AzureDiskId = OLD.Id;
+END;
+CREATE TRIGGER tblAzureNetwork_delete AFTER DELETE ON tblAzureNetwork BEGIN
+  DELETE FROM tblAzureSubnet WHERE AzureNetworkId = OLD.Id;
+END;
+CREATE TRIGGER tblAzureNetworkSecurityGroup_delete AFTER DELETE ON tblAzureNetworkSecurityGroup BEGIN
+  DELETE FROM tblAzureSecurityRule WHERE AzureNetworkSecurityGroupId = OLD.Id;
+END;
+-- An AWS VPC (container) takes its instances, security groups and subnets along; an instance its
+-- interfaces, volumes and security group links; a security group its permissions, with their IP ranges.
+CREATE TRIGGER tblAWSContainer_delete AFTER DELETE ON tblAWSContainer BEGIN
+  DELETE FROM tblAWSInstance WHERE AwsContainerId = OLD.AwsContainerId;
+  DELETE FROM tblAWSSecurityGroup WHERE AwsContainerId = OLD.AwsContainerId;
+  DELETE FROM tblAWSSubnet WHERE AwsContainerId = OLD.AwsContainerId;
+END;
+CREATE TRIGGER tblAWSInstance_delete AFTER DELETE ON tblAWSInstance BEGIN
+  DELETE FROM tblAWSNetworkInterface WHERE AwsInstanceId = OLD.AwsInstanceId;
+  DELETE FROM tblAWSVolume WHERE AwsInstanceId = OLD.AwsInstanceId;
+  DELETE FROM tblAWSInstanceSecurityGroup WHERE AwsInstanceId = OLD.AwsInstanceId;
+END;
+CREATE TRIGGER tblAWSSecurityGroup_delete AFTER DELETE ON tblAWSSecurityGroup BEGIN
+  DELETE FROM tblAWSSecurityGroupPermission WHERE AwsSecurityGroupId = OLD.AwsSecurityGroupId;
+  DELETE FROM tblAWSInstanceSecurityGroup WHERE AwsSecurityGroupId = OLD.AwsSecurityGroupId;
+END;
+CREATE TRIGGER tblAWSSecurityGroupPermission_delete AFTER DELETE ON tblAWSSecurityGroupPermission BEGIN
+  DELETE FROM tblAWSSecurityGroupPermissionIpRange WHERE AwsSecurityGroupPermissionId = OLD.AwsSecurityGroupPermissionId;
+END;
+CREATE TRIGGER tblAWSSubnet_delete AFTER DELETE ON tblAWSSubnet BEGIN
+  DELETE FROM tblAWSSubnetIpv6CidrBlock WHERE AwsSubnetId = OLD.AwsSubnetId;
+END;
+-- Asset groups, asset types, relation types, OS and SQL Server licences, credentials, roles and the
+-- dashboard's widgets and tabs.
+CREATE TRIGGER tblAssetGroups_delete AFTER DELETE ON tblAssetGroups BEGIN
+  DELETE FROM tblAssetGroupLink WHERE AssetGroupID = OLD.AssetGroupID;
+  DELETE FROM tsysAssetGroupFilter WHERE AssetGroupID = OLD.AssetGroupID;
+END;
+CREATE TRIGGER tsysAssetTypes_delete AFTER DELETE ON tsysAssetTypes BEGIN
+  DELETE FROM tsysAssetTypeExclude WHERE AssetType = OLD.AssetType;
+END;
+CREATE TRIGGER tsysAssetRelationTypes_delete AFTER DELETE ON tsysAssetRelationTypes BEGIN
+  DELETE FROM htblshownclientrelations WHERE RelationTypeID = OLD.RelationTypeID;
+END;
+CREATE TRIGGER tblOsLicenses_delete AFTER DELETE ON tblOsLicenses BEGIN
+  DELETE FROM tblOssubLicenses WHERE OSLicenseidID = OLD.OSLicenseidID;
+  DELETE FROM tblOSSublicensesOrders WHERE OSLicenseidID = OLD.OSLicenseidID;
+  DELETE FROM tblOSSublicenseDocs WHERE OSLicenseidID = OLD.OSLicenseidID;
+END;
+CREATE TRIGGER tblSqlLicenses_delete AFTER DELETE ON tblSqlLicenses BEGIN
+  DELETE FROM tblSqlLicensesOrders WHERE LicenseID = OLD.LicenseID; DELETE FROM tblSqlLicensesServerOrders WHERE LicenseID = OLD.LicenseID;
+  DELETE FROM tblSqlLicenseDocs WHERE LicenseID = OLD.LicenseID; DELETE FROM tblSqlSubServers WHERE LicenseID = OLD.LicenseID;
+END;
+CREATE TRIGGER tsysCredentials_delete AFTER DELETE ON tsysCredentials BEGIN
+  DELETE FROM tsysCredentialMapping WHERE CredID = OLD.CredID; DELETE FROM tsysO365ScanningTargetCredential WHERE CredId = OLD.CredID;
+END;
+CREATE TRIGGER tsysRoles_delete AFTER DELETE ON tsysRoles BEGIN
+  DELETE FROM tsysRolePermissions WHERE RoleID = OLD.Roleid; DELETE FROM tsysRoleMembers WHERE RoleID = OLD.Roleid;
+END;
+CREATE TRIGGER tsysWebControls_delete AFTER DELETE ON tsysWebControls BEGIN
+  DELETE FROM tsysWebTabControls WHERE ControlID = OLD.ControlID;
+END;
+CREATE TRIGGER tsysWebTabs_delete AFTER DELETE ON tsysWebTabs BEGIN
+  DELETE FROM tsysWebTabControls WHERE TabID = OLD.TabID;
+END;
+-- Help desk: e-mail accounts take their aliases, e-mail templates their ticket types, states, priorities
+-- and attachments, dispatching rules their conditions, actions and tasks (with the tasks' agents and
+-- teams), closing rules their types and states, SLAs their types, priorities, sources, users,
+-- companies and departments, ticket types, states, priorities, sources, custom fields and teams the
+-- rows that name them, events their agents, ticket filters their items; each item its texts in the
+-- other languages (the *Lang tables).
+CREATE TRIGGER htblemailaccounts_delete AFTER DELETE ON htblemailaccounts BEGIN
+  DELETE FROM htblemailaccountaliases WHERE accountid = OLD.accountid; DELETE FROM htblemailaccountsLang WHERE accountid = OLD.accountid;
+END;
+CREATE TRIGGER htblemailtemplates_delete AFTER DELETE ON htblemailtemplates BEGIN
+  DELETE FROM htblemailtemplatestickettypes WHERE templateid = OLD.templateid;
+  DELETE FROM htblemailtemplatesticketstates WHERE templateid = OLD.templateid;
+  DELETE FROM htblemailtemplatespriorities WHERE templateid = OLD.templateid;
+  DELETE FROM htblemailtemplatesattachements WHERE templateid = OLD.templateid;
+  DELETE FROM htblemailtemplatesLang WHERE templateid = OLD.templateid;
+END;
+CREATE TRIGGER htblspecialrules_delete AFTER DELETE ON htblspecialrules BEGIN
+  DELETE FROM htblspecialrulesconditions WHERE ruleid = OLD.ruleid; DELETE FROM htblspecialrulesactions WHERE ruleid = OLD.ruleid;
+  DELETE FROM htblspecialrulestasks WHERE ruleid = OLD.ruleid; DELETE FROM htblspecialrulesLang WHERE ruleid = OLD.ruleid;
+END;
+CREATE TRIGGER htblspecialrulestasks_delete AFTER DELETE ON htblspecialrulestasks BEGIN
+  DELETE FROM htblspecialrulestaskagents WHERE ruletaskid = OLD.ruletaskid;
+  DELETE FROM htblspecialrulestaskteams WHERE ruletaskid = OLD.ruletaskid;
+END;
+CREATE TRIGGER htblautomaticclose_delete AFTER DELETE ON htblautomaticclose BEGIN
+  DELETE FROM htblautomaticclosetickettypes WHERE autocloseid = OLD.autocloseid;
+  DELETE FROM htblautomaticcloseticketstates WHERE autocloseid = OLD.autocloseid;
+  DELETE FROM htblautomaticcloseLang WHERE autocloseid = OLD.autocloseid;
+END;
+CREATE TRIGGER htblsla_delete AFTER DELETE ON htblsla BEGIN
+  DELETE FROM htblslatickettypes WHERE slaid = OLD.slaid; DELETE FROM htblslapriorities WHERE slaid = OLD.slaid;
+  DELETE FROM htblslasource WHERE slaid = OLD.slaid; DELETE FROM htblslausers WHERE slaid = OLD.slaid;
+  DELETE FROM htblslacompanies WHERE slaid = OLD.slaid; DELETE FROM htblsladepartments WHERE slaid = OLD.slaid;
+END;
+CREATE TRIGGER htbltickettypes_delete AFTER DELETE ON htbltickettypes BEGIN
+  DELETE FROM htbltickettypeteams WHERE tickettypeid = OLD.tickettypeid;
+  DELETE FROM htbltickettypecustomfield WHERE tickettypeid = OLD.tickettypeid;
+  DELETE FROM htblslatickettypes WHERE tickettypeid = OLD.tickettypeid;
+  DELETE FROM htblemailtemplatestickettypes WHERE tickettypeid = OLD.tickettypeid;
+  DELETE FROM htblautomaticclosetickettypes WHERE tickettypeid = OLD.tickettypeid;
+  DELETE FROM htbltickettypesLang WHERE tickettypeid = OLD.tickettypeid;
+END;
+CREATE TRIGGER htblticketstates_delete AFTER DELETE ON htblticketstates BEGIN
+  DELETE FROM htblemailtemplatesticketstates WHERE ticketstateid = OLD.ticketstateid;
+  DELETE FROM htblautomaticcloseticketstates WHERE ticketstateid = OLD.ticketstateid;
+  DELETE FROM htblticketstatesLang WHERE ticketstateid = OLD.ticketstateid;
+END;
+CREATE TRIGGER htblpriorities_delete AFTER DELETE ON htblpriorities BEGIN
+  DELETE FROM htblemailtemplatespriorities WHERE priority = OLD.priority; DELETE FROM htblslapriorities WHERE priority = OLD.priority;
+  DELETE FROM htblprioritiesLang WHERE priority = OLD.priority;
+END;
+CREATE TRIGGER htblsource_delete AFTER DELETE ON htblsource BEGIN
+  DELETE FROM htblslasource WHERE sourceid = OLD.sourceid; DELETE FROM htblsourceLang WHERE sourceid = OLD.sourceid;
+END;
+CREATE TRIGGER htblcustomfields_delete AFTER DELETE ON htblcustomfields BEGIN
+  DELETE FROM htblcustomfieldvalues WHERE fieldid = OLD.fieldid; DELETE FROM htbltickettypecustomfield WHERE fieldid = OLD.fieldid;
+  DELETE FROM htblticketcustomfield WHERE fieldid = OLD.fieldid; DELETE FROM htblcustomfieldsLang WHERE fieldid = OLD.fieldid;
+END;
+-- A ticket type's custom field takes the links that nest it under another field's value.
+CREATE TRIGGER htbltickettypecustomfield_delete AFTER DELETE ON htbltickettypecustomfield BEGIN
+  DELETE FROM htblcustomfieldvaluelinks WHERE fieldid = OLD.tickettypecustomfieldid;
+END;
+CREATE TRIGGER htblteams_delete AFTER DELETE ON htblteams BEGIN
+  DELETE FROM htblagentteam WHERE teamid = OLD.teamid; DELETE FROM htbltickettypeteams WHERE teamid = OLD.teamid;
+  DELETE FROM htblknowledgebasecategoriesteams WHERE teamid = OLD.teamid;
+  DELETE FROM htblspecialrulestaskteams WHERE teamid = OLD.teamid; DELETE FROM htblteamsLang WHERE teamid = OLD.teamid;
+END;
+CREATE TRIGGER htblscheduletypes_delete AFTER DELETE ON htblscheduletypes BEGIN
+  DELETE FROM htblscheduletypesLang WHERE typeid = OLD.typeid;
+END;
+CREATE TRIGGER htblschedule_delete AFTER DELETE ON htblschedule BEGIN
+  DELETE FROM htblscheduleagents WHERE scheduleid = OLD.scheduleid;
+END;
+CREATE TRIGGER htbltemplates_delete AFTER DELETE ON htbltemplates BEGIN
+  DELETE FROM htbltemplatesLang WHERE templateid = OLD.templateid;
+END;
+CREATE TRIGGER htblnews_delete AFTER DELETE ON htblnews BEGIN DELETE FROM htblnewsLang WHERE newsid = OLD.newsid; END;
+CREATE TRIGGER htblreports_delete AFTER DELETE ON htblreports BEGIN DELETE FROM htblreportsLang WHERE reportid = OLD.reportid; END;
+CREATE TRIGGER htblcustomticketfilters_delete AFTER DELETE ON htblcustomticketfilters BEGIN
+  DELETE FROM htblcustomticketfilteritems WHERE filterid = OLD.filterid;
+END;
+-- A ticket's custom field values and assets, a user's e-mail verification, SLA memberships, saved
+-- filters and ticket summary settings, an agent's events, task assignments and assignment exclusions
+-- (beside the rows the triggers above already take).
+CREATE TRIGGER htblticket_delete_rows AFTER DELETE ON htblticket BEGIN
+  DELETE FROM htblticketcustomfield WHERE ticketid = OLD.ticketid; DELETE FROM htblticketasset WHERE ticketid = OLD.ticketid;
+END;
+CREATE TRIGGER htblusers_delete_rows AFTER DELETE ON htblusers BEGIN
+  DELETE FROM htblemailverification WHERE userid = OLD.userid; DELETE FROM htblslausers WHERE userid = OLD.userid;
+  DELETE FROM htblsavedcustomfilters WHERE userid = OLD.userid; DELETE FROM htblcustomticketfilters WHERE userid = OLD.userid;
+  DELETE FROM htblticketssummary WHERE userid = OLD.userid;
+END;
+CREATE TRIGGER htblagents_delete_rows AFTER DELETE ON htblagents BEGIN
+  DELETE FROM htblscheduleagents WHERE agentid = OLD.agentid; DELETE FROM htblspecialrulestaskagents WHERE agentid = OLD.agentid;
+  DELETE FROM htblassignexclusions WHERE agentid = OLD.agentid;
+END;
+
+-- The keys that the code's duplicate checks rely on (a second row is refused with Compact's 25016):
+-- a workgroup, domain, OU filter and site filter once per scanning server, an IP address excluded once
+-- per server, an event source and ID ignored once, an IP location's name once.
+CREATE UNIQUE INDEX tsysASWorkgroupsUnique ON tsysASWorkgroups (Servername, Workgroup);
+CREATE UNIQUE INDEX tsysASDomainsUnique ON tsysASDomains (Servername, Domainname);
+CREATE UNIQUE INDEX tsysASOUUnique ON tsysASOU (Servername, OU);
+CREATE UNIQUE INDEX tsysASSitesUnique ON tsysASSites (Servername, Sitename, NetbiosName);
+CREATE UNIQUE INDEX tsysIPExcludeUnique ON tsysIPExclude (Servername, IPaddress);
+CREATE UNIQUE INDEX tsyseventignoreUnique ON tsyseventignore (Sourcename, Eventcode);
+CREATE UNIQUE INDEX tsysIPLocationsUnique ON tsysIPLocations (IPLocation);
+
+-- The asset types the code names by number: an AWS VPC (76) and an EC2 instance (78).
+INSERT OR IGNORE INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10, AssetTypeIcon16, AssetTypeIcon48)
+  VALUES (76, 'AWS VPC', 'aws_vpc10.png', 'aws_vpc16.png', 'aws_vpc48.png'),
+  (78, 'AWS EC2 instance', 'aws_instance10.png', 'aws_instance16.png', 'aws_instance48.png');
