@@ -187,14 +187,14 @@ namespace System.Data.SqlServerCe
                 if (table == "" || !(p.Value is string) || !TimeOfDay.IsMatch((string)p.Value)
                     || !DateTime.TryParse((string)p.Value, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out time))
                     continue;
-                string column = Regex.Match(sql, @"\[?(\w+)\]?\s*=\s*" + p.ParameterName + @"\b", I).Groups[1].Value;
+                string column = Regex.Match(sql, @"\[?(\w+)\]?\s*=\s*" + Regex.Escape(p.ParameterName) + @"\b", I).Groups[1].Value;
                 if (insert.Success)
                 {
                     string[] columns = insert.Groups[1].Value.Split(','), values = insert.Groups[2].Value.Split(',');
                     int at = Array.FindIndex(values, v => string.Equals(v.Trim(), p.ParameterName, StringComparison.OrdinalIgnoreCase));
                     column = columns.Length == values.Length && at >= 0 ? columns[at].Trim().Trim('[', ']') : column;
                 }
-                using (var type = new SqliteCommand("SELECT type FROM pragma_table_info(@table) WHERE name = @column COLLATE NOCASE", command.Connection))
+                using (var type = new SqliteCommand("SELECT type FROM pragma_table_info(@table) WHERE name = @column COLLATE NOCASE", command.Connection, command.Transaction))
                 {
                     type.Parameters.Add(new SqliteParameter("@table", table));
                     type.Parameters.Add(new SqliteParameter("@column", column));
