@@ -14,6 +14,15 @@
   <h1>Edit comment</h1>
   <textarea name="txtcomment" id="txtcomment"><%= H(Comment) %></textarea>
   <input type="submit" value="Save" />
+<% } else if (Request["action"] == "assetfieldschange") { %>
+  <h1>Change fields</h1>
+  <input type="hidden" name="ChangeField(s)" value="<%= H(Request["ChangeField(s)"]) %>" />
+  <% foreach (System.Data.DataRow field in CustomFieldValues.Rows) { string type = field["Type"].ToString(); %>
+  <p><label><input type="checkbox" name="fieldselect" value="<%= H(field["Customname"]) %>" /><%= H(field["Displayname"]) %></label>
+  <% if (type == "3") { %><input type="checkbox" name="xx<%= H(field["Customname"]) %>" /><% } else if (type == "4") { %><select name="xx<%= H(field["Customname"]) %>"><% foreach (string value in field["Values"].ToString().Split(',')) { %>
+    <option><%= H(value) %></option><% } %></select><% } else { %><input name="xx<%= H(field["Customname"]) %>" /><% } %> <%= H(field["Info"]) %></p>
+  <% } %>
+  <input type="submit" value="Save" />
 <% } %>
 </form>
 </body>

@@ -22,7 +22,7 @@ namespace Tests.Web
             admin = site.Administrator();
         }
 
-        /// <summary>The pages' checksum of the posted values: Adler-32 of their UTF-8, in decimal.</summary>
+        /// <summary>The pages' checksum of the posted values joined (Forms.Checksum).</summary>
         internal static string Checksum(params string[] values)
         {
             return Forms.Checksum(string.Concat(values));

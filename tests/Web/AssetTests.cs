@@ -97,9 +97,11 @@ namespace Tests.Web
 
             string form = "editasset.aspx?AssetID=" + asset;
             Assert.Contains("value=\"FORMPC\"", Get(form));
+            // The save takes the checksum that the asset check before it returns.
+            var check = JObject.Parse(Get(Actions + "?action=checkAssetValidity&assetid=" + asset + "&assetType=-1&mac=&assetunique=" + WebUtility.UrlEncode("LAB\\FORMPC\\1")));
             string[] edit = { "assetid", asset.ToString(), "AssetName", "FORMPC", "Assettype", "-1", "domain", "LAB", "IPAddress", "10.0.0.6", "macaddress", "",
                 "description", "changed", "scanserver", "", "state", "1", "manufacturer", "Acme", "model", "M2", "serial", "S1", "location", "Hall",
-                "contact", "Ann", "chksm", Forms.Checksum("LAB\\FORMPC\\1") };
+                "contact", "Ann", "chksm", (string)check["ReturnValues"]["Checksum"] };
             Assert.Equal("/" + form, PostBack(form, edit).Headers.Location.ToString());
             Assert.Equal("changed 10.0.0.6", site.Scalar("SELECT Description || ' ' || IPAddress FROM tblAssets WHERE AssetID = " + asset));
             Assert.Equal("M2", site.Scalar("SELECT Model FROM tblAssetCustom WHERE AssetID = " + asset));
@@ -112,6 +114,37 @@ namespace Tests.Web
             Assert.Contains("AssetUnique already exists", PostText("editasset.aspx?new=1", "AssetName", "FORMPC", "Assettype", "-1", "domain", "LAB",
                 "IPAddress", "", "macaddress", "", "chksm", Forms.Checksum("LAB\\FORMPC\\1")));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetName = 'FORMPC'"));
+        }
+
+        [Fact]
+        public void AnEditThroughThePagesFormKeepsTheFieldsItDidNotChange()
+        {
+            int asset = AddAsset("KEEPPC");
+            site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'SCANNER' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'SCANNER')");
+            site.Scalar("INSERT INTO tblState (State, Statename) SELECT 2, 'Stolen' WHERE NOT EXISTS (SELECT 1 FROM tblState WHERE State = 2)");
+            site.Scalar("UPDATE tblAssets SET FQDN = 'keeppc.lab', AssetNameLock = 1 WHERE AssetID = @p0", asset);
+            site.Scalar("UPDATE tblAssetCustom SET State = 2, BarCode = 'B1', Department = 'IT', Building = 'A', Branchoffice = 'North', OrderNumber = 'O1', " +
+                "PurchaseDate = '2026-03-04 00:00:00', DNSName = 'keeppc', Custom1 = 'c1', Custom20 = 'c20', PreventCleanup = 1, SystemSKU = 'SKU1', LocationLock = 1 WHERE AssetID = @p0", asset);
+            string url = "editasset.aspx?AssetID=" + asset, page = Get(url);
+            var form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(page, "<input [^>]*name=\"([^\"]*)\"[^>]*>"))
+                if (!m.Value.Contains("type=\"checkbox\"") || m.Value.Contains(" checked"))
+                    form[m.Groups[1].Value] = m.Value.Contains("type=\"checkbox\"") ? "on" : WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+            foreach (Match m in Regex.Matches(page, "<select name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+            {
+                var selected = Regex.Match(m.Groups[2].Value, "<option(?: value=\"([^\"]*)\")? selected>([^<]*)<");
+                if (selected.Success)
+                    form[m.Groups[1].Value] = selected.Groups[1].Success ? selected.Groups[1].Value : selected.Groups[2].Value;
+            }
+            foreach (Match m in Regex.Matches(page, "<textarea name=\"([^\"]*)\">([^<]*)</textarea>"))
+                form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            form["description"] = "edited";
+            form["chksm"] = Forms.Checksum("LAB\\KEEPPC\\1");
+            Assert.Equal("/" + url, PostBack(url, form.SelectMany(f => new[] { f.Key, f.Value }).ToArray()).Headers.Location.ToString());
+            Assert.Equal("edited|keeppc.lab|1|SCANNER", site.Scalar("SELECT Description || '|' || FQDN || '|' || AssetNameLock || '|' || Scanserver FROM tblAssets WHERE AssetID = @p0", asset));
+            Assert.Equal("2|B1|IT|A|North|O1|2026-03-04|keeppc|c1|c20|1|SKU1|1", site.Scalar("SELECT State || '|' || BarCode || '|' || Department || '|' || Building || '|' || " +
+                "Branchoffice || '|' || OrderNumber || '|' || date(PurchaseDate) || '|' || DNSName || '|' || Custom1 || '|' || Custom20 || '|' || PreventCleanup || '|' || " +
+                "SystemSKU || '|' || LocationLock FROM tblAssetCustom WHERE AssetID = @p0", asset));
         }
 
         [Fact]
@@ -269,6 +302,15 @@ namespace Tests.Web
             Assert.Equal(new[] { "1", "2", "x", "black", "A4", "", "", "" }, label.ToObject<string[]>());
             fields[5] = "3";
             Assert.Equal("No serial found.", (string)PostJson(Actions + "?action=qrcodes", fields)["Emsg"]);
+        }
+
+        [Fact]
+        public void TheMassEditFormListsTheCustomFields()
+        {
+            site.Scalar("UPDATE tsysCustomNames SET DisplayName = 'Rack' WHERE CustomName = 'Custom3'");
+            string page = Get(Actions + "?action=assetfieldschange");
+            Assert.Contains("<input type=\"checkbox\" name=\"fieldselect\" value=\"Custom3\" />Rack</label>", page);
+            Assert.Contains("<input name=\"xxCustom3\" />", page);
         }
 
         [Fact]

@@ -90,7 +90,9 @@ namespace Tests.Web
                 site.Scalar("UPDATE tblAWSNetworkInterface SET MacAddress = '0A:1B:2C:3D:4E:5F' WHERE NetworkInterfaceId = 'eni-1'");
             }
             const string Page = "hardwareawsinstance.aspx?AssetID=501&amp;maindet=awsinstance&amp;cfgname=aws&amp;subdet=";
-            Assert.Contains("href=\"/" + Page + "AwsInstance&amp;long=1\"", Get("asset.aspx?AssetID=501").Content.ReadAsStringAsync().Result);
+            string menu = Get("asset.aspx?AssetID=501").Content.ReadAsStringAsync().Result;
+            Assert.Contains("href=\"/" + Page + "AwsInstance&amp;long=1\"", menu);
+            Assert.Contains("<a href=\"/" + Page + "AWSVolumes&amp;long=0\">Volumes</a>", menu);
 
             var network = Get(WebUtility.HtmlDecode(Page) + "AWSNetwork&long=0");
             string shown = network.Content.ReadAsStringAsync().Result;

@@ -78,10 +78,10 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void ChecksumIsTheAdler32OfTheValueAndAssetIdThePartAfterTheLastBackslash()
+        public void ChecksumIsTheAssetChecksOwnAndAssetIdThePartAfterTheLastBackslash()
         {
-            Assert.True(General.ValidChecksum("38600999", "abc"));
-            Assert.False(General.ValidChecksum("38600998", "abc"));
+            Assert.True(General.ValidChecksum("653266", "abc"));
+            Assert.False(General.ValidChecksum("653267", "abc"));
             Assert.False(General.ValidChecksum(null, "abc"));
             Assert.Equal("PC1", General.GetAssetID("DOMAIN\\PC1"));
             Assert.Equal("PC1", General.GetAssetID("PC1"));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -29,16 +30,13 @@ namespace Tests.Web
             return JObject.Parse(body);
         }
 
-        /// <summary>The Adler-32 of the value's UTF-8, in decimal, as General.ValidChecksum reads chksm.</summary>
+        /// <summary>The code's checksum, as the asset check returns it and General.ValidChecksum reads chksm: the characters'
+        /// codes one after another, divided by 15 ("R"), without dots and commas, the first ten characters.</summary>
         public static string Checksum(string value)
         {
-            uint a = 1, b = 0;
-            foreach (byte c in Encoding.UTF8.GetBytes(value))
-            {
-                a = (a + c) % 65521;
-                b = (b + a) % 65521;
-            }
-            return ((b << 16) | a).ToString();
+            string digits = string.Concat(value.Select(c => (int)c));
+            string text = double.TryParse(digits, out double number) ? (number / 15).ToString("R").Replace(".", "").Replace(",", "") : digits;
+            return text.Length > 10 ? text.Substring(0, 10) : text;
         }
     }
 

@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Web;
-using ComponentAce.Compression.Libs.zlib;
 using GARTATRO.Exceptions;
 
 namespace GARTATRO
@@ -154,13 +153,35 @@ namespace GARTATRO
         }
 
         /// <summary>
-        /// True when checksum is the Adler-32 (start value 1) of the value's UTF-8 bytes, written in
-        /// decimal: the pages send it as chksm with the values a form posts.
+        /// The code's checksum of a value, as the asset check before a save returns it: each character's code
+        /// written one after another as a decimal number, divided by 15 and written with "R", dots and commas
+        /// removed, the first ten characters.
         /// </summary>
+        public static string Checksum(string assetUnique)
+        {
+            int j;
+            int charCode;
+            string result = "";
+            for (j = 0; j < assetUnique.Length; j++)
+            {
+                charCode = assetUnique[j];
+                result += charCode;
+            }
+
+            try
+            {
+                result = ((double.Parse(result)) / 15.0).ToString("R");
+
+            }
+            catch { }
+            result = result.Replace(".", "").Replace(",", "");
+            return result.Length > 10 ? result.Substring(0, 10) : result;
+        }
+
+        /// <summary>True when checksum is the code's checksum of the value: the pages send it as chksm with the values a form posts.</summary>
         public static bool ValidChecksum(string checksum, string value)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(value ?? "");
-            return checksum == new Adler32().adler32(1, bytes, 0, bytes.Length).ToString();
+            return checksum == Checksum(value ?? "");
         }
 
         /// <summary>True when the value is one e-mail address (user@host), as the mail classes read it.</summary>

@@ -1,9 +1,9 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.ScanningServerActionsPage" %><%@ Import Namespace="System.Data" %><% if (ShowForm) { %><!DOCTYPE html>
 <html>
 <head><title>Scanning target</title>
+<script src="../../js/chksm.js"></script>
 <script>
-function adler32(s) { var b = unescape(encodeURIComponent(s)), a = 1, c = 0; for (var i = 0; i < b.length; i++) { a = (a + b.charCodeAt(i)) % 65521; c = (c + a) % 65521; } return ((c * 65536) + a).toString(); }
-function sign(f) { var v = ''; ['txtIpstart','txtIpend','txtPingTimeout','SSHPort','txtMon','txtTue','txtWed','txtThu','txtFri','txtSat','txtSun','txtRecurr','SIPPort'].forEach(function (n) { v += f[n].value; }); f.chksm.value = adler32(v); }
+function sign(f) { var v = ''; ['txtIpstart','txtIpend','txtPingTimeout','SSHPort','txtMon','txtTue','txtWed','txtThu','txtFri','txtSat','txtSun','txtRecurr','SIPPort'].forEach(function (n) { v += f[n].value; }); f.chksm.value = chksm(v); }
 </script>
 </head>
 <body>

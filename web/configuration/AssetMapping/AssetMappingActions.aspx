@@ -1,7 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="true" EnableEventValidation="false" Inherits="GARTATRO.WS.Configuration.AssetMappingPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Asset types and SNMP mapping</title><script src="../chksm.js"></script></head>
+<head runat="server"><title>Asset types and SNMP mapping</title><script src="../../js/chksm.js"></script><script src="../chksm.js"></script></head>
 <body>
   <form id="form1" runat="server">
     <input type="hidden" name="chksm" />

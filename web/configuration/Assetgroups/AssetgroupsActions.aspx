@@ -1,7 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="true" EnableEventValidation="false" Inherits="GARTATRO.WS.Configuration.AssetgroupsPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Asset groups and IP locations</title><script src="../chksm.js"></script></head>
+<head runat="server"><title>Asset groups and IP locations</title><script src="../../js/chksm.js"></script><script src="../chksm.js"></script></head>
 <body>
   <form id="form1" runat="server" enctype="multipart/form-data">
     <input type="hidden" name="chksm" />

@@ -59,12 +59,11 @@
   <input type="hidden" name="chkr" value="<%= H(Scanserver) %>" />
   <input type="hidden" name="chksm" />
   <p><input type="submit" value="Save" onclick="chksum(this.form)" /></p>
+  <script src="../../js/chksm.js"></script>
   <script>
-    // The handler saves only when chksm is the Adler-32 (decimal) of the UTF-8 of chkr.
+    // The handler saves only when chksm is the code's checksum (js/chksm.js) of chkr.
     function chksum(f) {
-      var bytes = new TextEncoder().encode(f.elements['chkr'].value), a = 1, s = 0;
-      for (var i = 0; i < bytes.length; i++) { a = (a + bytes[i]) % 65521; s = (s + a) % 65521; }
-      f.elements['chksm'].value = String(s * 65536 + a);
+      f.elements['chksm'].value = chksm(f.elements['chkr'].value);
     }
   </script>
 </asp:Content>

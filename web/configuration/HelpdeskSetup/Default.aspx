@@ -114,26 +114,13 @@
   <form method="post" action="HelpdeskSetupActions.aspx">
     <input type="hidden" name="action" value="deletedemotickets" /><button>Delete the demo tickets</button>
   </form>
+  <script type="text/javascript" src="../../js/chksm.js"></script>
   <script type="text/javascript">
-    // chksm: the Adler-32 of the named fields' values joined, as General.ValidChecksum reads it.
-    function adler32(text) {
-      var bytes = unescape(encodeURIComponent(text)), a = 1, b = 0;
-      for (var i = 0; i < bytes.length; i++) { a = (a + bytes.charCodeAt(i)) % 65521; b = (b + a) % 65521; }
-      return (b * 65536 + a).toString();
-    }
     document.getElementById('setting').addEventListener('submit', function () {
       var value = {};
       value[this.elements['field'].value] = this.elements['setting'].value;
       this.elements['value'].value = JSON.stringify(value);
     });
-    var forms = document.querySelectorAll('form[data-chksm]');
-    for (var i = 0; i < forms.length; i++) {
-      forms[i].addEventListener('submit', function () {
-        var names = this.getAttribute('data-chksm').split(' '), text = '';
-        for (var j = 0; j < names.length; j++) { text += this.elements[names[j]].value; }
-        this.elements['chksm'].value = adler32(text);
-      });
-    }
   </script>
 </body>
 </html>

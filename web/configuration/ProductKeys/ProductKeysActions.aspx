@@ -1,7 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.Configuration.ProductKeysPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Product keys</title><script src="../chksm.js"></script></head>
+<head runat="server"><title>Product keys</title><script src="../../js/chksm.js"></script><script src="../chksm.js"></script></head>
 <body>
   <form id="form1" runat="server">
     <h1>Product keys</h1>

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="GARTATRO.WS.Configuration.RelationalMappingActionsPage" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Add a relation type</title><script src="../chksm.js"></script></head>
+<head runat="server"><title>Add a relation type</title><script src="../../js/chksm.js"></script><script src="../chksm.js"></script></head>
 <body>
   <form id="form1" runat="server">
     <h1>Add a relation type</h1>

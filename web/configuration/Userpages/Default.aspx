@@ -33,21 +33,6 @@
     <input type="hidden" name="action" value="deladmin" /> Delete administrator <input name="IDdom" /><button>Delete</button>
   </form>
   <p><a href="UserpagesActions.aspx?action=getallowedadmins">Find administrators</a></p>
-  <script type="text/javascript">
-    // chksm: the Adler-32 of the named fields' values joined, as General.ValidChecksum reads it.
-    function adler32(text) {
-      var bytes = unescape(encodeURIComponent(text)), a = 1, b = 0;
-      for (var i = 0; i < bytes.length; i++) { a = (a + bytes.charCodeAt(i)) % 65521; b = (b + a) % 65521; }
-      return (b * 65536 + a).toString();
-    }
-    var forms = document.querySelectorAll('form[data-chksm]');
-    for (var i = 0; i < forms.length; i++) {
-      forms[i].addEventListener('submit', function () {
-        var names = this.getAttribute('data-chksm').split(' '), text = '';
-        for (var j = 0; j < names.length; j++) { text += this.elements[names[j]].value; }
-        this.elements['chksm'].value = adler32(text);
-      });
-    }
-  </script>
+  <script type="text/javascript" src="../../js/chksm.js"></script>
 </body>
 </html>

@@ -43,7 +43,6 @@ namespace GARTATRO.WS
         {
             User.Current().CheckUserWebsiteAccess();
             OUTcomment = "";
-            int charCode;
             int i;
             int j;
 
@@ -441,23 +440,9 @@ namespace GARTATRO.WS
                     if (!ret.Error)
                     {
                         string assetUnique = c.Request["assetunique"] == "$$$$" ? "" : c.Request["assetunique"];
-                        string result = "";
-                        for (j = 0; j < assetUnique.Length; j++)
-                        {
-                            charCode = assetUnique[j];
-                            result += charCode;
-                        }
-
-                        try
-                        {
-                            result = ((double.Parse(result)) / 15.0).ToString("R");
-
-                        }
-                        catch { }
-                        result = result.Replace(".", "").Replace(",", "");
 
                         ret.ReturnValues = new Dictionary<string, object>();
-                        ret.ReturnValues.Add("Checksum", result.Length > 10 ? result.Substring(0, 10) : result);
+                        ret.ReturnValues.Add("Checksum", General.Checksum(assetUnique));
                     }
                 }
 

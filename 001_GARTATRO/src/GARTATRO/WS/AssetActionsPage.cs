@@ -7,7 +7,7 @@ namespace GARTATRO.WS
 {
     /// <summary>
     /// The asset actions page (AssetActions.aspx): AssetActions.Load answers the action of the
-    /// request; the page itself shows only the forms its posts read (a document upload, a comment to edit).
+    /// request; the page itself shows only the forms its posts read (a document upload, a comment to edit, the fields of a mass edit).
     /// </summary>
     public class AssetActionsPage : NoViewStatePage
     {
@@ -21,7 +21,7 @@ namespace GARTATRO.WS
         {
             AssetActions.Load(sender, e, fileup, docname, out Comment, ref CustomFieldValues);
             string action = Request["action"];
-            ShowPage = !IsPostBack && (action == null || action == "addDoc" || action == "editcomment");
+            ShowPage = !IsPostBack && (action == null || action == "addDoc" || action == "editcomment" || action == "assetfieldschange");
         }
 
         protected static string H(object value)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Web;
 
 namespace GARTATRO.WS
@@ -12,7 +13,7 @@ namespace GARTATRO.WS
     public class EditAssetPage : NoViewStatePage
     {
         protected DataTable Groups = new DataTable(), States = new DataTable(), AllGroups = new DataTable(), AssetTypes = new DataTable(),
-            Scanservers = new DataTable(), RelationTypes = new DataTable();
+            Scanservers = new DataTable(), RelationTypes = new DataTable(), CustomNames = new DataTable();
         protected int AssetId;
         protected List<string> Manufacturers = new List<string>(), Models = new List<string>();
         /// <summary>The asset being edited (its tblAssets and tblAssetCustom row); null for a new one.</summary>
@@ -28,11 +29,22 @@ namespace GARTATRO.WS
                     DB.NewDBParameter("@id", id));
                 Asset = asset.Rows.Count == 0 ? null : asset.Rows[0];
             }
+            // In the order the save reads their types: customfield n is the n-th row.
+            CustomNames = DB.ExecuteDataset("SELECT CustomName, DisplayName, Type FROM tsysCustomNames");
         }
 
+        /// <summary>The stored value, a date in the user's date format, as the save reads it back.</summary>
         protected string V(string column)
         {
-            return Asset == null ? "" : HttpUtility.HtmlAttributeEncode(Convert.ToString(Asset[column]));
+            return Asset == null ? "" : HttpUtility.HtmlAttributeEncode(Asset[column] is DateTime date
+                ? date.ToString(GARTATRO.User.Current().DateFormat, CultureInfo.InvariantCulture) : Convert.ToString(Asset[column]));
+        }
+
+        /// <summary>" checked" for a stored flag that is set (a lock, or a yes/no custom field's "yes").</summary>
+        protected string C(string column)
+        {
+            string value = Asset == null ? "" : Convert.ToString(Asset[column]);
+            return value == "1" || value == "True" || value == "yes" ? " checked" : "";
         }
 
         protected static string H(object value)
