@@ -154,7 +154,7 @@ namespace Tests.Web
             Assert.Equal(0, Count("SELECT COUNT(*) FROM htblemailtemplates WHERE name = ''"));
 
             Assert.Empty(Act("action", "addrule", "name", "Forged", "description", "", "nrofconditions", "1", "nrofactions", "0",
-                "conditiontype1", "1", "conditioncondition1", "1", "conditiontext1", "x", "chksm", Forms.Checksum("Forged"))["AddedRows"]);
+                "conditiontype1", "1", "conditioncondition1", "1", "conditiontext1", "x", "chksm", Forms.Checksum("x"))["AddedRows"]);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM htblspecialrules WHERE name = 'Forged'"));
 
             var template = Act("action", "addtemplate", "name", "Kept", "autoreplyoptions", "1", "showntypes", "1", "shownstates", "2",

@@ -97,7 +97,7 @@ namespace Tests.Web
 
             var twice = Act("action", "addclient", "name", "Caroline", "email", "CAROL@example.test", "chksm", Forms.Checksum("CarolineCAROL@example.test"));
             Assert.Equal("This email is already in use!", (string)twice["Emsg"]);
-            Act("action", "addclient", "name", "Dave", "email", "dave@example.test", "chksm", Forms.Checksum("Dave"));
+            Act("action", "addclient", "name", "Dave", "email", "dave@example.test", "chksm", Forms.Checksum("dave@example.test"));
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblusers WHERE name IN ('Caroline', 'Dave')"));
 
             site.Scalar("INSERT INTO htblticket (fromuserid) VALUES (" + userid + ")");

@@ -89,7 +89,7 @@ namespace Tests.Web
             Assert.True((bool)twice["Error"]);
             Assert.StartsWith("This IP range already exists!", (string)twice["Emsg"]);
 
-            Post("actaddscanningtarget", IpRange("10.3.0.1", "10.3.0.9", Forms.Checksum("10.3.0.1")));
+            Post("actaddscanningtarget", IpRange("10.3.0.1", "10.3.0.9", Forms.Checksum("office")));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.3.0.1'"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.2.0.1'"));
         }
