@@ -72,16 +72,13 @@ namespace Tests.Web
             return client.PostAsync(new Uri(new Uri(pageUrl), fields[""]), new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
         }
 
-        /// <summary>The Adler-32 of the value's UTF-8, in decimal, as General.ValidChecksum reads chksm.</summary>
+        /// <summary>The code's checksum, as the asset check returns it and General.ValidChecksum reads chksm: the characters'
+        /// codes one after another, divided by 15 ("R"), without dots and commas, the first ten characters.</summary>
         public static string Checksum(string value)
         {
-            uint a = 1, b = 0;
-            foreach (byte c in Encoding.UTF8.GetBytes(value))
-            {
-                a = (a + c) % 65521;
-                b = (b + a) % 65521;
-            }
-            return ((b << 16) | a).ToString();
+            string digits = string.Concat(value.Select(c => (int)c));
+            string text = double.TryParse(digits, out double number) ? (number / 15).ToString("R").Replace(".", "").Replace(",", "") : digits;
+            return text.Length > 10 ? text.Substring(0, 10) : text;
         }
     }
 
@@ -158,7 +155,7 @@ namespace Tests.Web
 
             var twice = Act("action", "addclient", "name", "Caroline", "email", "CAROL@example.test", "chksm", Forms.Checksum("CarolineCAROL@example.test"));
             Assert.Equal("This email is already in use!", (string)twice["Emsg"]);
-            Act("action", "addclient", "name", "Dave", "email", "dave@example.test", "chksm", Forms.Checksum("Dave"));
+            Act("action", "addclient", "name", "Dave", "email", "dave@example.test", "chksm", Forms.Checksum("dave@example.test"));
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblusers WHERE name IN ('Caroline', 'Dave')"));
 
             site.Scalar("INSERT INTO htblticket (fromuserid) VALUES (" + userid + ")");
