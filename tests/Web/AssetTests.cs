@@ -307,10 +307,10 @@ namespace Tests.Web
         [Fact]
         public void TheMassEditFormListsTheCustomFields()
         {
-            site.Scalar("UPDATE tsysCustomNames SET DisplayName = 'Rack' WHERE CustomName = 'Custom3'");
+            site.Scalar("UPDATE tsysCustomNames SET DisplayName = 'Rack' WHERE CustomName = 'Custom03'");
             string page = Get(Actions + "?action=assetfieldschange");
-            Assert.Contains("<input type=\"checkbox\" name=\"fieldselect\" value=\"Custom3\" />Rack</label>", page);
-            Assert.Contains("<input name=\"xxCustom3\" />", page);
+            Assert.Contains("<input type=\"checkbox\" name=\"fieldselect\" value=\"Custom03\" />Rack</label>", page);
+            Assert.Contains("<input name=\"xxCustom03\" />", page);
         }
 
         [Fact]
@@ -318,10 +318,10 @@ namespace Tests.Web
         {
             int a = AddAsset("MASS1");
             int b = AddAsset("MASS2");
-            var edited = PostJson(Actions + "?action=assetfieldschange", "fieldselect", "Location",
-                "ChangeField(s)", "{\"" + a + "\":\"MASS1\",\"" + b + "\":\"MASS2\"}", "xxLocation", "Floor 2");
+            var edited = PostJson(Actions + "?action=assetfieldschange", "fieldselect", "Location", "fieldselect", "Custom03",
+                "ChangeField(s)", "{\"" + a + "\":\"MASS1\",\"" + b + "\":\"MASS2\"}", "xxLocation", "Floor 2", "xxCustom03", "R12");
             Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM tblAssetCustom WHERE Location = 'Floor 2' AND LocationLock = 1 AND AssetID IN (" + a + ", " + b + ")"));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tblAssetCustom WHERE Location = 'Floor 2' AND LocationLock = 1 AND Custom3 = 'R12' AND AssetID IN (" + a + ", " + b + ")"));
         }
 
         [Fact]
