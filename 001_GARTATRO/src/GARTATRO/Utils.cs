@@ -46,7 +46,7 @@ namespace GARTATRO
         }
 
         /// <summary>The url with its scheme, host and port taken from the setting ApiBaseUrl when that is set (a local stand-in for the vendor's API).</summary>
-        private static string ApiUrl(string url)
+        internal static string ApiUrl(string url)
         {
             string baseUrl = ConfigurationManager.AppSettings["ApiBaseUrl"];
             if (string.IsNullOrEmpty(baseUrl))

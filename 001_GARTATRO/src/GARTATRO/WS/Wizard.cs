@@ -61,7 +61,7 @@ namespace GARTATRO.WS
                     string executableName = "$.ajax( { type:'Get'";
                     executableName += ", dataType: 'jsonp'";
                     executableName += ", jsonpCallback: 'callback'";
-                    executableName += ",url:'https://update.example/updatejson.aspx?state=" + state + "&type=" + type + "&orderedby=" + orderedby + "&orderref=" + orderref + "&assetstate=" + HttpUtility.JavaScriptStringEncode(User.Current().AssetState) + "&ver=" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Application["webversion"].ToString()) + "&wserver=" + (sqlserver ? "0" : "1") + "&sqlv=" + (oleDB ? "0" : "1") + "&OS=" + os + "&dnet=" + dotnet + "&trversion=2";
+                    executableName += ",url:'" + Utils.ApiUrl("https://update.example/") + "updatejson.aspx?state=" + state + "&type=" + type + "&orderedby=" + orderedby + "&orderref=" + orderref + "&assetstate=" + HttpUtility.JavaScriptStringEncode(User.Current().AssetState) + "&ver=" + HttpUtility.JavaScriptStringEncode(HttpContext.Current.Application["webversion"].ToString()) + "&wserver=" + (sqlserver ? "0" : "1") + "&sqlv=" + (oleDB ? "0" : "1") + "&OS=" + os + "&dnet=" + dotnet + "&trversion=2";
                     executableName += "&callback=?' })";
                     page.ClientScript.RegisterStartupScript(page.GetType(), "script", executableName, true);
                 }
