@@ -41,7 +41,7 @@ namespace Tests.Web
 
         string Get(string path) => admin.GetStringAsync(site.BaseUrl + path).Result;
 
-        long Count(string sql) => Convert.ToInt64(site.Scalar(sql));
+        long Count(string sql, params object[] values) => Convert.ToInt64(site.Scalar(sql, values));
 
         [Fact]
         public void AProductKeySearchEntryIsAddedOnceWithItsChecksumAndDeleted()
@@ -95,7 +95,7 @@ namespace Tests.Web
             Assert.Contains("<option value=\"" + type + "\">Label printer</option>", Get(page + "?action=adddevice"));
             const string oid = "1.3.6.1.4.1.11.2.3.9.1";
             Assert.Contains("\"Error\":false", Post(page + "?action=adddevice", "OID", oid, "model", "LaserJet", "assetType", type.ToString(), "chksm", Checksum(oid, "LaserJet")));
-            Assert.Equal(type, Count("SELECT Itemtype FROM tsysOIDlookup WHERE OID = '" + oid + "' AND Model = 'LaserJet'"));
+            Assert.Equal(type, Count("SELECT Itemtype FROM tsysOIDlookup WHERE OID = @p0 AND Model = 'LaserJet'", oid));
             Assert.Contains("LaserJet", Get(page));
 
             Assert.Contains("This OID already exists!", Post(page + "?action=adddevice", "OID", oid, "model", "LaserJet", "assetType", type.ToString(), "chksm", Checksum(oid, "LaserJet")));
@@ -106,7 +106,7 @@ namespace Tests.Web
             long lookup = Count("SELECT LookupID FROM tsysOIDlookup");
             Assert.Contains("\"Error\":false", Get(page + "?action=removesnmp&id=" + lookup));
             Assert.Contains("\"Error\":false", Get(page + "?action=removeassettype&AssetType=" + type));
-            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysAssetTypes WHERE AssetType = " + type));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysAssetTypes WHERE AssetType = @p0", type));
         }
 
         [Fact]
@@ -149,7 +149,7 @@ namespace Tests.Web
 
             Get(page + "?action=addtogroup&ID=" + group + "&data=" + a + "|" + b);
             Get(page + "?action=delfromgroup&ID=" + group + "&data=" + a);
-            Assert.Equal(b, Count("SELECT AssetID FROM tblAssetGroupLink WHERE AssetGroupID = " + group));
+            Assert.Equal(b, Count("SELECT AssetID FROM tblAssetGroupLink WHERE AssetGroupID = @p0", group));
             Assert.Contains("STATIC-B", Get(page));
         }
 
@@ -159,11 +159,11 @@ namespace Tests.Web
             const string page = "configuration/Assetgroups/AssetgroupsActions.aspx";
             Assert.Contains("\"Error\":false", Post(page + "?action=adddynamicgroup", "groupname", "Printers", "chksm", Checksum("Printers")));
             long group = Count("SELECT AssetGroupID FROM tblAssetGroups WHERE AssetGroup = 'Printers' AND Dynamic = 1");
-            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = " + group + " AND Compare = 12 AND Operator = 1 AND CompareValue = '1'"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = @p0 AND Compare = 12 AND Operator = 1 AND CompareValue = '1'", group));
 
             string filter = Post(page + "?action=addFilter", "assetGroupID", group.ToString(), "filterType", "1", "operator", "3", "filter", "PRN");
             Assert.Contains("\"Asset Name\",\"Like\",\"PRN\"", filter);
-            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = " + group + " AND Compare = 1 AND Operator = 3 AND CompareValue = 'PRN'"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = @p0 AND Compare = 1 AND Operator = 3 AND CompareValue = 'PRN'", group));
             Assert.Contains("<td>PRN</td>", Get(page + "?action=loadfilters&assetGroupID=" + group));
         }
 

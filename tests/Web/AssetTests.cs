@@ -30,15 +30,15 @@ namespace Tests.Web
 
         string Get(string url) => admin.GetStringAsync(site.BaseUrl + url).Result;
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         /// <summary>A scanned Windows asset in the default location, as the scanning service stores it.</summary>
         int AddAsset(string name, string domain = "LAB")
         {
-            site.Scalar("INSERT INTO tblAssets (Assettype, AssetUnique, AssetName, Domain, LocationID, IPAddress, Mac, Scanserver) VALUES (-1, '" +
-                domain + "\\" + name + "\\1', '" + name + "', '" + domain + "', -1, '127.0.0.1', '00:11:22:33:44:55', 'SCANNER')");
+            site.Scalar("INSERT INTO tblAssets (Assettype, AssetUnique, AssetName, Domain, LocationID, IPAddress, Mac, Scanserver) VALUES (-1, @p0, @p1, @p2, " +
+                "-1, '127.0.0.1', '00:11:22:33:44:55', 'SCANNER')", domain + "\\" + name + "\\1", name, domain);
             int id = Count("SELECT MAX(AssetID) FROM tblAssets");
-            site.Scalar("INSERT INTO tblAssetCustom (AssetID, State, Lastchanged) VALUES (" + id + ", 1, datetime('now'))");
+            site.Scalar("INSERT INTO tblAssetCustom (AssetID, State, Lastchanged) VALUES (@p0, 1, datetime('now'))", id);
             return id;
         }
 
@@ -91,9 +91,9 @@ namespace Tests.Web
                 "location", "Hall", "contact", "Ann", "assetgroups", "1", "chksm", Forms.Checksum("LAB\\FORMPC\\1"));
             int asset = Count("SELECT AssetID FROM tblAssets WHERE AssetUnique = 'LAB\\FORMPC\\1'");
             Assert.Equal("/asset.aspx?AssetID=" + asset, added.Headers.Location.ToString());
-            Assert.Equal("10000000005", site.Scalar("SELECT IPNumeric FROM tblAssets WHERE AssetID = " + asset).ToString());
-            Assert.Equal("Acme M1 Hall", site.Scalar("SELECT Manufacturer || ' ' || Model || ' ' || Location FROM tblAssetCustom WHERE AssetID = " + asset));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetGroupLink WHERE AssetGroupID = 1 AND AssetID = " + asset));
+            Assert.Equal("10000000005", site.Scalar("SELECT IPNumeric FROM tblAssets WHERE AssetID = @p0", asset).ToString());
+            Assert.Equal("Acme M1 Hall", site.Scalar("SELECT Manufacturer || ' ' || Model || ' ' || Location FROM tblAssetCustom WHERE AssetID = @p0", asset));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetGroupLink WHERE AssetGroupID = 1 AND AssetID = @p0", asset));
 
             string form = "editasset.aspx?AssetID=" + asset;
             Assert.Contains("value=\"FORMPC\"", Get(form));
@@ -103,14 +103,14 @@ namespace Tests.Web
                 "description", "changed", "scanserver", "", "state", "1", "manufacturer", "Acme", "model", "M2", "serial", "S1", "location", "Hall",
                 "contact", "Ann", "chksm", (string)check["ReturnValues"]["Checksum"] };
             Assert.Equal("/" + form, PostBack(form, edit).Headers.Location.ToString());
-            Assert.Equal("changed 10.0.0.6", site.Scalar("SELECT Description || ' ' || IPAddress FROM tblAssets WHERE AssetID = " + asset));
-            Assert.Equal("M2", site.Scalar("SELECT Model FROM tblAssetCustom WHERE AssetID = " + asset));
+            Assert.Equal("changed 10.0.0.6", site.Scalar("SELECT Description || ' ' || IPAddress FROM tblAssets WHERE AssetID = @p0", asset));
+            Assert.Equal("M2", site.Scalar("SELECT Model FROM tblAssetCustom WHERE AssetID = @p0", asset));
 
             // A wrong checksum changes nothing; a second asset with the same key is refused.
             edit[edit.Length - 1] = "1";
             edit[13] = "wrong";
             Assert.Contains("Invalid checksum", PostText(form, edit));
-            Assert.Equal("changed", site.Scalar("SELECT Description FROM tblAssets WHERE AssetID = " + asset));
+            Assert.Equal("changed", site.Scalar("SELECT Description FROM tblAssets WHERE AssetID = @p0", asset));
             Assert.Contains("AssetUnique already exists", PostText("editasset.aspx?new=1", "AssetName", "FORMPC", "Assettype", "-1", "domain", "LAB",
                 "IPAddress", "", "macaddress", "", "chksm", Forms.Checksum("LAB\\FORMPC\\1")));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetName = 'FORMPC'"));
@@ -151,9 +151,9 @@ namespace Tests.Web
         public void TheAssetPageShowsTheAssetAndItsMenu()
         {
             int asset = AddAsset("PAGEPC");
-            site.Scalar("INSERT INTO tblOperatingsystem (AssetID, Caption) VALUES (" + asset + ", 'Microsoft Windows 11 Pro')");
-            site.Scalar("UPDATE tblAssets SET Memory = 8192, OScode = '10.0.22631' WHERE AssetID = " + asset);
-            site.Scalar("INSERT INTO tblAssetComments (AssetID, Comment, AddedBy) VALUES (" + asset + ", 'c', 'x')");
+            site.Scalar("INSERT INTO tblOperatingsystem (AssetID, Caption) VALUES (@p0, 'Microsoft Windows 11 Pro')", asset);
+            site.Scalar("UPDATE tblAssets SET Memory = 8192, OScode = '10.0.22631' WHERE AssetID = @p0", asset);
+            site.Scalar("INSERT INTO tblAssetComments (AssetID, Comment, AddedBy) VALUES (@p0, 'c', 'x')", asset);
             string page = Get("asset.aspx?AssetID=" + asset);
             Assert.Contains("<title>\r\n\tPAGEPC\r\n</title>".Replace("\r\n", "\n"), page.Replace("\r\n", "\n"));
             Assert.Contains("<li class=\"seltext\"><a href=\"/asset.aspx?AssetID=" + asset + "\">", page);
@@ -163,11 +163,11 @@ namespace Tests.Web
 
             // An ESXi host reads its scanned VMware data: its guests and its cluster's datacenter.
             int host = AddAsset("ESXI1");
-            site.Scalar("UPDATE tblAssets SET Assettype = 18 WHERE AssetID = " + host);
+            site.Scalar("UPDATE tblAssets SET Assettype = 18 WHERE AssetID = @p0", host);
             site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon16) SELECT 18, 'VMware', 'vmware16.png' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 18)");
             site.Scalar("INSERT INTO tblVmwareDatacenters (VcenterID, Name) VALUES (1, 'DC1')");
-            site.Scalar("INSERT INTO tblVmwareInfo (AssetID, HostName, DatacenterID) VALUES (" + host + ", 'esxi1', (SELECT MAX(DatacenterID) FROM tblVmwareDatacenters))");
-            site.Scalar("INSERT INTO tblVmwareGuest (AssetID, HostID, Name) VALUES (" + asset + ", (SELECT MAX(VmwareID) FROM tblVmwareInfo), 'PAGEPC')");
+            site.Scalar("INSERT INTO tblVmwareInfo (AssetID, HostName, DatacenterID) VALUES (@p0, 'esxi1', (SELECT MAX(DatacenterID) FROM tblVmwareDatacenters))", host);
+            site.Scalar("INSERT INTO tblVmwareGuest (AssetID, HostID, Name) VALUES (@p0, (SELECT MAX(VmwareID) FROM tblVmwareInfo), 'PAGEPC')", asset);
             Assert.Contains(">ESXi server</a>", Get("asset.aspx?AssetID=" + host));
             Assert.Contains(">VMware Guest</a>", Get("asset.aspx?AssetID=" + asset));
         }
@@ -176,7 +176,7 @@ namespace Tests.Web
         public void AnUnknownOrMergedAssetIsNotShown()
         {
             int asset = AddAsset("MERGEDPC");
-            site.Scalar("INSERT INTO tblAssetMergeLinks (OldAssetID, NewAssetID) VALUES (99990, " + asset + ")");
+            site.Scalar("INSERT INTO tblAssetMergeLinks (OldAssetID, NewAssetID) VALUES (99990, @p0)", asset);
             Assert.Equal("/asset.aspx?AssetID=" + asset, admin.GetAsync(site.BaseUrl + "asset.aspx?AssetID=99990").Result.Headers.Location.ToString());
             var unknown = admin.GetAsync(site.BaseUrl + "asset.aspx?AssetID=99991").Result;
             Assert.Equal("/AssetNotFound.aspx", unknown.Headers.Location.ToString());
@@ -196,11 +196,11 @@ namespace Tests.Web
             Assert.Contains("First line", Get(Actions + "?action=editcomment&commentId=" + id));
             var edited = PostJson(Actions + "?action=editcomment&commentId=" + id, "txtcomment", "Changed");
             Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
-            Assert.Equal("Changed", site.Scalar("SELECT Comment FROM tblAssetComments WHERE CommentID = " + id));
+            Assert.Equal("Changed", site.Scalar("SELECT Comment FROM tblAssetComments WHERE CommentID = @p0", id));
             Assert.True((bool)PostJson(Actions + "?action=editcomment&commentId=" + id, "txtcomment", new string('x', 4001))["Error"]);
 
             Get(Actions + "?action=delcomment&commentId=" + id);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetComments WHERE CommentID = " + id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetComments WHERE CommentID = @p0", id));
         }
 
         [Fact]
@@ -218,7 +218,7 @@ namespace Tests.Web
             };
             string answer = admin.PostAsync(site.BaseUrl + url, upload).Result.Content.ReadAsStringAsync().Result;
             Assert.Contains("closeIframe", answer);
-            string guid = (string)site.Scalar("SELECT Docguid FROM tblAssetDocs WHERE AssetID = " + asset + " AND Docname = 'Manual.txt'");
+            string guid = (string)site.Scalar("SELECT Docguid FROM tblAssetDocs WHERE AssetID = @p0 AND Docname = 'Manual.txt'", asset);
             Assert.NotNull(guid);
 
             var download = admin.GetAsync(site.BaseUrl + Actions + "?action=getDoc&assetId=" + asset + "&docId=" + guid).Result;
@@ -226,7 +226,7 @@ namespace Tests.Web
             Assert.Contains("Manual.txt", download.Content.Headers.ContentDisposition.ToString());
 
             Get(Actions + "?action=delDoc&assetId=" + asset + "&docId=" + guid);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetDocs WHERE AssetID = " + asset));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetDocs WHERE AssetID = @p0", asset));
             Assert.False(File.Exists(Path.Combine(site.Site, "DOCS", guid + "_Manual.txt")));
         }
 
@@ -237,7 +237,7 @@ namespace Tests.Web
             int child = AddAsset("RELCHILD");
             Assert.Equal("ok", PostText(Actions + "?action=addrelation", "AddRelation(s)", "{\"" + child + "\":\"RELCHILD\"}", "typeSelect", "1",
                 "startdate", "12/01/2026", "assetOrUser", "1", "assetOrUserData", parent.ToString(), "comments", "cable"));
-            Assert.Equal("2026-12-01", site.Scalar("SELECT date(StartDate) FROM tblAssetRelations WHERE ParentAssetID = " + parent + " AND ChildAssetID = " + child + " AND Type = 1"));
+            Assert.Equal("2026-12-01", site.Scalar("SELECT date(StartDate) FROM tblAssetRelations WHERE ParentAssetID = @p0 AND ChildAssetID = @p1 AND Type = 1", parent, child));
             Assert.Equal("Could not complete the action: the selected parent asset was found in the group of selected assets.",
                 PostText(Actions + "?action=addrelation", "AddRelation(s)", "{\"" + parent + "\":\"x\"}", "typeSelect", "1", "startdate", "",
                     "assetOrUser", "1", "assetOrUserData", parent.ToString(), "comments", ""));
@@ -245,11 +245,11 @@ namespace Tests.Web
             // A relation without a start date starts today.
             Assert.Equal("ok", PostText(Actions + "?action=addrelation", "AddRelation(s)", "{\"" + child + "\":\"RELCHILD\"}", "typeSelect", "1",
                 "startdate", "", "assetOrUser", "0", "assetOrUserData", "bob|||lab", "comments", ""));
-            Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), site.Scalar("SELECT date(StartDate) FROM tblAssetUserRelations WHERE AssetID = " + child + " AND Username = 'bob'"));
+            Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), site.Scalar("SELECT date(StartDate) FROM tblAssetUserRelations WHERE AssetID = @p0 AND Username = 'bob'", child));
 
             PostBack(Actions + "?action=addtogroup", "AddToGroupSelect", "1", "AddToGroup", "{\"" + child + "\":\"RELCHILD\"}");
             PostBack(Actions + "?action=addtogroup", "AddToGroupSelect", "1", "AddToGroup", "{\"" + child + "\":\"RELCHILD\"}");
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetGroupLink WHERE AssetGroupID = 1 AND AssetID = " + child));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetGroupLink WHERE AssetGroupID = 1 AND AssetID = @p0", child));
 
             var map = JObject.Parse(admin.PostAsync(site.BaseUrl + Actions + "?action=savemap", new FormUrlEncodedContent(new Dictionary<string, string>
             {
@@ -257,13 +257,13 @@ namespace Tests.Web
             })).Result.Content.ReadAsStringAsync().Result);
             Assert.False((bool)map["Error"], (string)map["Emsg"]);
             int room = Count("SELECT AssetID FROM tblAssets WHERE Assettype = 66 AND AssetName = 'Server room'");
-            Assert.Equal("40;60", site.Scalar("SELECT posX || ';' || posY FROM tblAssetRelations WHERE Type = 14 AND ParentAssetID = " + room + " AND ChildAssetID = " + parent));
+            Assert.Equal("40;60", site.Scalar("SELECT posX || ';' || posY FROM tblAssetRelations WHERE Type = 14 AND ParentAssetID = @p0 AND ChildAssetID = @p1", room, parent));
 
             var located = PostJson(Actions + "?action=addtolocation&assetid=" + child, "locationSelect", room.ToString());
             Assert.False((bool)located["Error"], (string)located["Emsg"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE Type = 14 AND ParentAssetID = " + room + " AND ChildAssetID = " + child));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE Type = 14 AND ParentAssetID = @p0 AND ChildAssetID = @p1", room, child));
             Get(Actions + "?action=removelocation&assetid=" + child);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE Type = 14 AND ChildAssetID = " + child));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE Type = 14 AND ChildAssetID = @p0", child));
         }
 
         [Fact]
@@ -271,13 +271,13 @@ namespace Tests.Web
         {
             int asset = AddAsset("QUEUEPC");
             Get(Actions + "?action=rescans&AssetIDS=" + WebUtility.UrlEncode("{\"" + asset + "\":\"SCANNER\"}"));
-            Assert.Equal("SCANNER", site.Scalar("SELECT Servername FROM tsysscanqueue WHERE Type = 2 AND Scantarget = '" + asset + "'"));
+            Assert.Equal("SCANNER", site.Scalar("SELECT Servername FROM tsysscanqueue WHERE Type = 2 AND Scantarget = @p0", asset));
 
             using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
-                site.Scalar("UPDATE tsysconfig SET wolport = " + ((IPEndPoint)listener.Client.LocalEndPoint).Port);
+                site.Scalar("UPDATE tsysconfig SET wolport = @p0", ((IPEndPoint)listener.Client.LocalEndPoint).Port);
                 Get(Actions + "?action=wol&AssetIDS=" + WebUtility.UrlEncode("{\"" + asset + "\":\"SCANNER\"}"));
-                Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 5 AND Scantarget = '" + asset + "'"));
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 5 AND Scantarget = @p0", asset));
 
                 var sender = Process.Start(new ProcessStartInfo("python3", string.Join(" ", Path.Combine(Repo, "stubs", "ScanQueue", "wakeonlan.py"),
                     "--db", Path.Combine(site.Site, "App_Data", "ralvorix.sdf"), "--server", "SCANNER")) { UseShellExecute = false });
@@ -289,7 +289,7 @@ namespace Tests.Web
                 Assert.Equal("FFFFFFFFFFFF" + string.Concat(Enumerable.Repeat("001122334455", 16)), BitConverter.ToString(packet).Replace("-", ""));
             }
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 5"));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 2 AND Scantarget = '" + asset + "'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysscanqueue WHERE Type = 2 AND Scantarget = @p0", asset));
         }
 
         [Fact]
@@ -321,7 +321,7 @@ namespace Tests.Web
             var edited = PostJson(Actions + "?action=assetfieldschange", "fieldselect", "Location", "fieldselect", "Custom03",
                 "ChangeField(s)", "{\"" + a + "\":\"MASS1\",\"" + b + "\":\"MASS2\"}", "xxLocation", "Floor 2", "xxCustom03", "R12");
             Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM tblAssetCustom WHERE Location = 'Floor 2' AND LocationLock = 1 AND Custom3 = 'R12' AND AssetID IN (" + a + ", " + b + ")"));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tblAssetCustom WHERE Location = 'Floor 2' AND LocationLock = 1 AND Custom3 = 'R12' AND AssetID IN (@p0, @p1)", a, b));
         }
 
         [Fact]
@@ -329,12 +329,12 @@ namespace Tests.Web
         {
             int asset = AddAsset("GONEPC");
             int other = AddAsset("STAYPC");
-            site.Scalar("INSERT INTO tblAssetRelations (ParentAssetID, ChildAssetID, Type) VALUES (" + other + ", " + asset + ", 1)");
+            site.Scalar("INSERT INTO tblAssetRelations (ParentAssetID, ChildAssetID, Type) VALUES (@p0, @p1, 1)", other, asset);
             var deleted = JObject.Parse(Get(Actions + "?action=delete&assetid=" + asset));
             Assert.False((bool)deleted["Error"], (string)deleted["Emsg"]);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetID = " + asset));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE ChildAssetID = " + asset));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetID = " + other));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetID = @p0", asset));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE ChildAssetID = @p0", asset));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetID = @p0", other));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description LIKE '%GONEPC%'"));
         }
 
@@ -360,7 +360,7 @@ namespace Tests.Web
                 "assetgroups", "1", "chksm", Forms.Checksum("LAB\\MACPC\\1") };
             PostBack("editasset.aspx?new=1", device);
             int asset = Count("SELECT AssetID FROM tblAssets WHERE AssetUnique = 'LAB\\MACPC\\1'");
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetMacAddress WHERE Mac = '00:AA:BB:CC:DD:EE' AND AssetID = " + asset));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssetMacAddress WHERE Mac = '00:AA:BB:CC:DD:EE' AND AssetID = @p0", asset));
 
             Assert.False((bool)JObject.Parse(Get(Actions + "?action=delete&assetid=" + asset))["Error"]);
             Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT (SELECT COUNT(*) FROM tblAssetCustom WHERE AssetID = @p0) + " +

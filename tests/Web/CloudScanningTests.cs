@@ -47,17 +47,17 @@ namespace Tests.Web
             return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
         }
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         [Fact]
         public void AnAzureSubscriptionIsAddedWithItsResourceGroupFilterScannedNowAndDisabled()
         {
             var added = Add("14", "Target", Subscription, "description", "prod", "ResourceGroupFilter", "rg-web,rg-db");
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
-            int id = Count("SELECT ScanningTargetId FROM tsysAzureScanningTarget WHERE Servername = 'CLOUD1' AND Name = '" + Subscription + "'");
-            Assert.Equal(1, Count("SELECT Day1 FROM tsysScanSchedule s INNER JOIN tsysAzureScanningTarget t ON t.ScheduleId = s.ScheduleId WHERE t.ScanningTargetId = " + id));
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysAzureScanningTargetFilter WHERE FilterType = 2 AND ScanningTargetId = " + id));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAzureScanningTargetFilter WHERE FilterType = 1 AND Filter = '" + Subscription + "' AND ScanningTargetId = " + id));
+            int id = Count("SELECT ScanningTargetId FROM tsysAzureScanningTarget WHERE Servername = 'CLOUD1' AND Name = @p0", Subscription);
+            Assert.Equal(1, Count("SELECT Day1 FROM tsysScanSchedule s INNER JOIN tsysAzureScanningTarget t ON t.ScheduleId = s.ScheduleId WHERE t.ScanningTargetId = @p0", id));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysAzureScanningTargetFilter WHERE FilterType = 2 AND ScanningTargetId = @p0", id));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAzureScanningTargetFilter WHERE FilterType = 1 AND Filter = @p0 AND ScanningTargetId = @p1", Subscription, id));
 
             string edit = Get("action=actEditScanTarget&type=14&UniqueInfo=" + id + "&Servername=CLOUD1");
             Assert.Contains("<span id=\"resourcegroups\">rg-web,rg-db</span>", edit);
@@ -71,9 +71,9 @@ namespace Tests.Web
             Assert.Contains("<th>Day2</th><td>False</td>", schedule);
 
             Get("action=scantargetnow&type=14&UniqueInfo=" + id + "&Servername=CLOUD1");
-            Assert.Equal(1, Count("SELECT ScanNow FROM tsysAzureScanningTarget WHERE ScanningTargetId = " + id));
+            Assert.Equal(1, Count("SELECT ScanNow FROM tsysAzureScanningTarget WHERE ScanningTargetId = @p0", id));
             Get("action=CHKactaddscanningtarget&TargetName=Azure&ScanServer=CLOUD1&Enabled=0&UniqueInfo=" + id);
-            Assert.Equal(0, Count("SELECT Enabled FROM tsysAzureScanningTarget WHERE ScanningTargetId = " + id));
+            Assert.Equal(0, Count("SELECT Enabled FROM tsysAzureScanningTarget WHERE ScanningTargetId = @p0", id));
         }
 
         [Fact]
@@ -94,18 +94,18 @@ namespace Tests.Web
             var added = Add("15", "username", "scan@corp.example", "credname", "intune-cred", "password", "s3cret-Intune", "applicationId", Subscription, "description", "devices");
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int id = Count("SELECT Id FROM tsysIntuneScanningTarget WHERE Servername = 'CLOUD1' AND Description = 'devices'");
-            int credId = Count("SELECT CredID FROM tsysCredentials WHERE Credname = 'intune-cred' AND CredType = 13 AND Username = 'scan@corp.example' AND ApplicationId = '" + Subscription + "'");
-            Assert.NotEqual("s3cret-Intune", site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = " + credId));
-            Assert.NotEqual(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE KeyHash IS NOT NULL AND CredID = " + credId));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 15 AND TargetId = '" + id + "' AND CredID = " + credId));
+            int credId = Count("SELECT CredID FROM tsysCredentials WHERE Credname = 'intune-cred' AND CredType = 13 AND Username = 'scan@corp.example' AND ApplicationId = @p0", Subscription);
+            Assert.NotEqual("s3cret-Intune", site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = @p0", credId));
+            Assert.NotEqual(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE KeyHash IS NOT NULL AND CredID = @p0", credId));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 15 AND TargetId = @p0 AND CredID = @p1", id, credId));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE Credname = 'intune-bad'"));
 
             Assert.Contains("<th>Day1</th><td>True</td>", admin.GetStringAsync(site.BaseUrl + "Scanning/ScanningMethods/ShowSchedule.aspx?type=intune&targetId=" + id).Result);
 
             Get("action=actDelScanTarget&TargetName=Intune&UniqueInfo=" + id);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIntuneScanningTarget WHERE Id = " + id));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = " + credId));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE CredID = " + credId));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIntuneScanningTarget WHERE Id = @p0", id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = @p0", credId));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE CredID = @p0", credId));
         }
 
         [Fact]
@@ -115,8 +115,8 @@ namespace Tests.Web
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int id = Count("SELECT ScanningTargetId FROM tsysO365ScanningTarget WHERE Servername = 'CLOUD1' AND Description = 'tenant' AND ScanNow = 1");
             int credId = Count("SELECT CredID FROM tsysCredentials WHERE Credname = 'o365-cred' AND CredType = 12");
-            Assert.NotEqual("s3cret-O365", site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = " + credId));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysO365ScanningTargetCredential WHERE ScanningTargetId = " + id + " AND CredId = " + credId));
+            Assert.NotEqual("s3cret-O365", site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = @p0", credId));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysO365ScanningTargetCredential WHERE ScanningTargetId = @p0 AND CredId = @p1", id, credId));
             Assert.Contains("<th>Credname</th><td>o365-cred</td>", Get("action=actEditScanTarget&type=13&UniqueInfo=" + id + "&Servername=CLOUD1"));
 
             var twice = Add("13", "credname", "o365-cred", "username", "other@corp.example", "password", "x", "description", "second");
@@ -141,8 +141,8 @@ namespace Tests.Web
                 "enabled", "on", "chMon", null, "chTue", "on");
             Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
             Assert.Equal("eu-central-1", (string)edited["AddedRows"][0][0]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion r INNER JOIN tsysScanSchedule s ON s.ScheduleId = r.ScheduleId WHERE r.ScanningRegionId = "
-                + scanningRegionId + " AND r.RegionId = 4 AND r.Description = 'frankfurt' AND s.Day1 = 0 AND s.Day2 = 1"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion r INNER JOIN tsysScanSchedule s ON s.ScheduleId = r.ScheduleId WHERE r.ScanningRegionId = @p0 " +
+                "AND r.RegionId = 4 AND r.Description = 'frankfurt' AND s.Day1 = 0 AND s.Day2 = 1", scanningRegionId));
 
         }
     }

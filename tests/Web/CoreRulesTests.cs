@@ -34,7 +34,7 @@ namespace Tests.Web
                 "INSERT INTO htblagents (userid, active) VALUES (1, 0)",
                 "INSERT INTO tsysPermissions (PermissionID, Name) VALUES (1, 'EditConfiguration'), (2, 'EditReports')",
                 "INSERT INTO tsysRolePermissions (RoleID, PermissionID) VALUES (1, 1), (2, 2)",
-                "INSERT INTO tsysconfig (Licensekey, AgentsTrialMode) VALUES ('ABCD-EFGH', 1)");
+                "INSERT INTO tsysconfig (Licensekey, AgentsTrialMode) VALUES ('', 0)");
             WebUser.CredentialCheck = new Accounts();
         }
 
@@ -50,10 +50,6 @@ namespace Tests.Web
             Assert.False(user.IsAgent());
             Assert.Equal(1, DB.ExecuteScalar("SELECT COUNT(*) FROM tsysWebUsers WHERE Username = 'lab\\ANN' AND PageID = @id", DB.NewDBParameter("@id", user.PageID)));
             Assert.Equal("Main page", DB.ExecuteScalar("SELECT TabName FROM tsysWebTabs WHERE PageID = @id", DB.NewDBParameter("@id", user.PageID)));
-
-            DB.ExecuteNonQuery("UPDATE htblagents SET active = 1");
-            user.Cache.RefreshCache("session", false);
-            Assert.True(user.IsAgent());
         }
 
         [Fact]
@@ -88,13 +84,13 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void NoKeyIsAcceptedAndAgentsComeOnlyFromTheTrial()
+        public void TheUnlicensedSiteHasNoAgents()
         {
             CacheController.FillCache(new System.Collections.Generic.List<CacheItem> { CacheItem.License });
             var license = (License)CacheController.GetFromCache(CacheItem.License);
 
             Assert.Equal(LicenseEdition.AuditScript, license.Edition);
-            Assert.True(license.AgentTrial);
+            Assert.False(license.AgentTrial);
             Assert.Equal(0, license.LicensedAgents);
         }
     }

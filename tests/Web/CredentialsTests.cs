@@ -33,7 +33,7 @@ namespace Tests.Web
 
         static KeyValuePair<string, string> F(string name, string value) => new KeyValuePair<string, string>(name, value);
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         [Fact]
         public void ACredentialIsAddedEncodedMappedToATargetChosenAndDeletedOnceUnmapped()
@@ -41,13 +41,13 @@ namespace Tests.Web
             var added = Action("addcredential", F("credname", "lab-admin"), F("username", "LAB\\admin"), F("password", "Pl4in-Secret"), F("credtype", "1"));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int credId = Count("SELECT CredID FROM tsysCredentials WHERE Credname = 'lab-admin' AND CredType = 1 AND KeyHash IS NOT NULL");
-            Assert.NotEqual("Pl4in-Secret", site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = " + credId));
-            Assert.DoesNotContain("Pl4in-Secret", (string)site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = " + credId));
+            Assert.NotEqual("Pl4in-Secret", site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = @p0", credId));
+            Assert.DoesNotContain("Pl4in-Secret", (string)site.Scalar("SELECT Password FROM tsysCredentials WHERE CredID = @p0", credId));
 
             site.Scalar("INSERT INTO tsysIPScanRanges (Servername, Ipstart, Ipend) VALUES ('CRED1', '10.7.0.1', '10.7.0.9')");
             int rangeId = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.7.0.1'");
             Assert.False((bool)Action("addcred&to=IPRange&toid=" + rangeId, F("selected[]", credId.ToString()))["Error"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 3 AND TargetId = '" + rangeId + "' AND CredID = " + credId));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 3 AND TargetId = @p0 AND CredID = @p1", rangeId, credId));
 
             Assert.Contains("<td>lab-admin</td><td>LAB\\admin</td><td>1</td>", Get("Scanning/Credentials/CurrentCredentials.aspx"));
             Assert.Contains("<td>IPRange</td><td>" + rangeId + "</td><td>1</td><td>lab-admin</td>", Get("Scanning/Credentials/CredentialsMappings.aspx"));
@@ -55,12 +55,12 @@ namespace Tests.Web
 
             var refused = Action("deletecredential", F("credid", credId.ToString()));
             Assert.Equal("This credential is still mapped to a scanning target.", (string)refused["Emsg"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = " + credId));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = @p0", credId));
 
             Action("delmapping&to=IPRange&toid=" + rangeId);
             Assert.False((bool)Action("deletecredential", F("credid", credId.ToString()))["Error"]);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = " + credId));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE CredID = " + credId));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = @p0", credId));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE CredID = @p0", credId));
         }
 
         [Fact]
@@ -76,7 +76,7 @@ namespace Tests.Web
             string post = WebUtility.HtmlDecode(Regex.Match(select, "\\$\\.post\\(\"([^\"]*)\"").Groups[1].Value);
             var mapped = admin.PostAsync(new Uri(new Uri(site.BaseUrl), post), new FormUrlEncodedContent(new[] { F("selected[]", credId) })).Result;
             Assert.False((bool)JObject.Parse(mapped.Content.ReadAsStringAsync().Result)["Error"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 3 AND TargetId = '" + rangeId + "' AND CredID = " + credId));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE MappingType = 3 AND TargetId = @p0 AND CredID = @p1", rangeId, credId));
 
             string start = site.BaseUrl + "Scanning/Credentials/Default.aspx";
             Assert.False((bool)JObject.Parse(Forms.Submit(admin, start, Forms.Of(Get("Scanning/Credentials/Default.aspx"), "action=editcredential",
@@ -84,7 +84,7 @@ namespace Tests.Web
             Assert.Equal("LAB\\other", site.Scalar("SELECT Username FROM tsysCredentials WHERE Credname = 'range-admin2'"));
             Action("delmapping&to=ipr&toid=" + rangeId);
             Assert.False((bool)JObject.Parse(Forms.Submit(admin, start, Forms.Of(Get("Scanning/Credentials/Default.aspx"), "action=deletecredential", "credid", credId)))["Error"]);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = " + credId));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentials WHERE CredID = @p0", credId));
         }
 
         [Fact]

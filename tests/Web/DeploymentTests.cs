@@ -61,7 +61,7 @@ namespace Tests.Web
             return (int)added["AddedRows"][0][1];
         }
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         int AddConfiguration(int package)
         {
@@ -100,10 +100,10 @@ namespace Tests.Web
 
             Get(Packages + "?action=changestepnr&packageID=" + package + "&stepID=" + cleanup + "&stepNr=2&swapID=" + install + "&swapNr=1");
 
-            Assert.Equal(1, Count("SELECT StepNr FROM tsysPackageSteps WHERE PackageStepID = " + cleanup));
-            Assert.Equal(2, Count("SELECT StepNr FROM tsysPackageSteps WHERE PackageStepID = " + install));
+            Assert.Equal(1, Count("SELECT StepNr FROM tsysPackageSteps WHERE PackageStepID = @p0", cleanup));
+            Assert.Equal(2, Count("SELECT StepNr FROM tsysPackageSteps WHERE PackageStepID = @p0", install));
             // Install still goes on to Cleanup on success, now step 1.
-            Assert.Equal(1, Count("SELECT OnSuccess FROM tsysPackageSteps WHERE PackageStepID = " + install));
+            Assert.Equal(1, Count("SELECT OnSuccess FROM tsysPackageSteps WHERE PackageStepID = @p0", install));
             // The reports link a package by its packageID.
             var link = admin.GetAsync(site.BaseUrl + Packages + "?packageID=" + package).Result;
             Assert.Equal(HttpStatusCode.Found, link.StatusCode);
@@ -123,9 +123,9 @@ namespace Tests.Web
 
             var copy = GetJson(Packages + "?action=duplicatepackage&packageid=" + package);
             int copyId = (int)copy["AddedRows"][0][3];
-            Assert.Equal("Copy - Viewer", site.Scalar("SELECT PackageName FROM tsysPackages WHERE PackageID = " + copyId));
-            Assert.Equal(2, Count("SELECT RunMode FROM tsysPackages WHERE PackageID = " + copyId));
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysPackageSteps WHERE PackageID = " + copyId));
+            Assert.Equal("Copy - Viewer", site.Scalar("SELECT PackageName FROM tsysPackages WHERE PackageID = @p0", copyId));
+            Assert.Equal(2, Count("SELECT RunMode FROM tsysPackages WHERE PackageID = @p0", copyId));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysPackageSteps WHERE PackageID = @p0", copyId));
 
             string xml = Get(Packages + "?action=exportpackage&PackageID=" + package).Replace("<Name>Viewer</Name>", "<Name>Viewer again</Name>");
             var file = new ByteArrayContent(Encoding.UTF8.GetBytes(xml));
@@ -135,14 +135,14 @@ namespace Tests.Web
             Assert.False((bool)imported["Error"], (string)imported["Emsg"]);
             int importedId = (int)imported["AddedRows"][0][3];
 
-            Assert.Equal(2, Count("SELECT RunMode FROM tsysPackages WHERE PackageID = " + importedId));
-            Assert.Equal(5400, Count("SELECT Timeout FROM tsysPackages WHERE PackageID = " + importedId));
-            Assert.Equal("run Run", site.Scalar("SELECT Commandline FROM tsysPackageSteps WHERE PackageID = " + importedId + " AND StepNr = 1"));
+            Assert.Equal(2, Count("SELECT RunMode FROM tsysPackages WHERE PackageID = @p0", importedId));
+            Assert.Equal(5400, Count("SELECT Timeout FROM tsysPackages WHERE PackageID = @p0", importedId));
+            Assert.Equal("run Run", site.Scalar("SELECT Commandline FROM tsysPackageSteps WHERE PackageID = @p0 AND StepNr = 1", importedId));
             // The registry condition's "(default)" value name is kept as NULL.
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysPackageStepConditions c JOIN tsysPackageSteps s ON s.PackageStepID = c.PackageStepID " +
-                "WHERE s.PackageID = " + package + " AND c.SpecificationTwo IS NULL AND c.Value = '1'"));
+                "WHERE s.PackageID = @p0 AND c.SpecificationTwo IS NULL AND c.Value = '1'", package));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysPackageStepConditions c JOIN tsysPackageSteps s ON s.PackageStepID = c.PackageStepID " +
-                "WHERE s.PackageID = " + importedId + " AND s.StepName = 'Check' AND c.SpecificationOne = 'HKLM\\Software\\Viewer' AND c.ConditionTypeID = 1"));
+                "WHERE s.PackageID = @p0 AND s.StepName = 'Check' AND c.SpecificationOne = 'HKLM\\Software\\Viewer' AND c.ConditionTypeID = 1", importedId));
         }
 
         [Fact]
@@ -157,16 +157,16 @@ namespace Tests.Web
             Assert.True((bool)refused["Error"]);
             Assert.Equal("Cascade", (string)refused["ErrorType"]);
             Assert.Equal("cascadePackage", (string)refused["Action"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysPackages WHERE PackageID = " + package));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysPackages WHERE PackageID = @p0", package));
 
             Get(Packages + "?action=cascadepackage&id=" + package);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackages WHERE PackageID = " + package));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackageSchedule WHERE PackageID = " + package));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackages WHERE PackageID = @p0", package));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackageSchedule WHERE PackageID = @p0", package));
 
             int unused = AddPackage("Unused");
             AddStep(unused, "Setup", "-1");
             Assert.False((bool)GetJson(Packages + "?action=delpackage&packageID=" + unused + "&packagename=Unused")["Error"]);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackageSteps WHERE PackageID IN (" + package + ", " + unused + ")"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackageSteps WHERE PackageID IN (@p0, @p1)", package, unused));
         }
 
         [Fact]
@@ -177,24 +177,24 @@ namespace Tests.Web
             int package = AddPackage("Browser");
             int config = AddConfiguration(package);
 
-            Assert.Equal(10, Count("SELECT s.WeekDays FROM tsysSchedule s JOIN tsysPackageSchedule ps ON ps.ScheduleID = s.ScheduleID WHERE ps.PackageScheduleID = " + config));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysPackageSchedule WHERE PackageScheduleID = " + config +
-                " AND PackageID = " + package + " AND AssetGroupID = 1 AND LinkType = 1 AND Enabled = 1 AND Visible = 1 AND RunMode = 2 AND Creator = 'Unauthenticated'"));
+            Assert.Equal(10, Count("SELECT s.WeekDays FROM tsysSchedule s JOIN tsysPackageSchedule ps ON ps.ScheduleID = s.ScheduleID WHERE ps.PackageScheduleID = @p0", config));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysPackageSchedule WHERE PackageScheduleID = @p0 AND PackageID = @p1 " +
+                "AND AssetGroupID = 1 AND LinkType = 1 AND Enabled = 1 AND Visible = 1 AND RunMode = 2 AND Creator = 'Unauthenticated'", config, package));
             string list = Get(Schedules + "?action=loadconfigs");
             Assert.Matches("<td>" + config + "</td><td>Browser</td><td>Nightly " + package + "</td><td>Servers</td>", list);
 
             // A new start time marks the configuration changed.
-            int schedule = Count("SELECT ScheduleID FROM tsysPackageSchedule WHERE PackageScheduleID = " + config);
+            int schedule = Count("SELECT ScheduleID FROM tsysPackageSchedule WHERE PackageScheduleID = @p0", config);
             var edited = PostBack(Schedules + "?action=editschedule&scheduleID=" + schedule, "name", "Early", "startTime", "12/15/2026 01:00",
                 "executionMode", "Weekly", "repeatWeekDays", "2,4", "WeekExecuteTimes", "once");
             Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
-            Assert.Equal(1, Count("SELECT HasChanged FROM tsysPackageSchedule WHERE PackageScheduleID = " + config));
+            Assert.Equal(1, Count("SELECT HasChanged FROM tsysPackageSchedule WHERE PackageScheduleID = @p0", config));
 
             var refused = GetJson(Schedules + "?action=delschedule&ScheduleID=" + schedule);
             Assert.Equal("Cascade", (string)refused["ErrorType"]);
             Get(Schedules + "?action=cascadeschedules&id=" + schedule);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackageSchedule WHERE PackageScheduleID = " + config));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysSchedule WHERE ScheduleID = " + schedule));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackageSchedule WHERE PackageScheduleID = @p0", config));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysSchedule WHERE ScheduleID = @p0", schedule));
         }
 
         [Fact]
@@ -204,7 +204,7 @@ namespace Tests.Web
             int config = AddConfiguration(AddPackage("Runner"));
             site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'SCAN1' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'SCAN1')");
             site.Scalar("INSERT INTO tsysASServers (Servername) SELECT 'SCAN2' WHERE NOT EXISTS (SELECT 1 FROM tsysASServers WHERE Servername = 'SCAN2')");
-            site.Scalar("INSERT INTO tsysPackageExecution (PackageScheduleID, ScanServer, LastRun) VALUES (" + config + ", 'SCAN1', '2026-12-14 10:30:00')");
+            site.Scalar("INSERT INTO tsysPackageExecution (PackageScheduleID, ScanServer, LastRun) VALUES (@p0, 'SCAN1', '2026-12-14 10:30:00')", config);
 
             string list = Get(Schedules + "?action=showlastexecuted&ConfigID=" + config);
             Assert.Contains("<tr><td>SCAN1</td><td>12/14/2026 10:30</td></tr>", list);
@@ -220,14 +220,14 @@ namespace Tests.Web
 
             var saved = PostBack(edit, "SharePackage", "\\\\files\\deploy", "ShareUsername", "LAB\\deployer", "SharePassword", "pw1");
             Assert.False((bool)saved["Error"], (string)saved["Emsg"]);
-            Assert.Equal("\\\\files\\deploy", site.Scalar("SELECT PackageShare FROM tsysIPLocations WHERE LocationID = " + location));
-            string stored = (string)site.Scalar("SELECT SharePassword FROM tsysIPLocations WHERE LocationID = " + location);
+            Assert.Equal("\\\\files\\deploy", site.Scalar("SELECT PackageShare FROM tsysIPLocations WHERE LocationID = @p0", location));
+            string stored = (string)site.Scalar("SELECT SharePassword FROM tsysIPLocations WHERE LocationID = @p0", location);
             Assert.False(string.IsNullOrEmpty(stored) || stored == "pw1");
 
             Assert.Equal("Username can not be empty.", (string)PostBack(edit, "SharePackage", "\\\\files\\other", "ShareUsername", "", "SharePassword", "pw1")["Emsg"]);
             // Without a share no credentials are asked for.
             Assert.False((bool)PostBack(edit, "SharePackage", "", "ShareUsername", "", "SharePassword", "")["Error"]);
-            Assert.Equal("", site.Scalar("SELECT PackageShare FROM tsysIPLocations WHERE LocationID = " + location));
+            Assert.Equal("", site.Scalar("SELECT PackageShare FROM tsysIPLocations WHERE LocationID = @p0", location));
 
             Assert.False((bool)PostBack(Shares + "?action=editshare", "share", "\\\\files\\default", "name", "LAB\\dep", "password", "pw2")["Error"]);
             Assert.Equal("LAB\\dep", site.Scalar("SELECT DefaultShareUsername FROM tsysconfig"));
@@ -248,7 +248,7 @@ namespace Tests.Web
                 "success", "-1", "fail", "-1", "command", "", "succesCodes", "0")["Emsg"]);
             Assert.Equal("Schedule name must be filled in", (string)PostBack(Schedules, "action", "addschedule", "name", "",
                 "startTime", "12/15/2026 02:00", "executionMode", "Once")["Emsg"]);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackages WHERE PackageName IN ('', 'Zero')") + Count("SELECT COUNT(*) FROM tsysPackageSteps WHERE PackageID = " + package));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackages WHERE PackageName IN ('', 'Zero')") + Count("SELECT COUNT(*) FROM tsysPackageSteps WHERE PackageID = @p0", package));
 
             site.AddAccount("LAB\\carol", "carol-pw");
             using (var user = site.NewClient())

@@ -38,7 +38,7 @@ namespace Tests.Web
             return answer.Content.ReadAsStringAsync().Result;
         }
 
-        string Scalar(string sql) => Convert.ToString(site.Scalar(sql));
+        string Scalar(string sql, params object[] values) => Convert.ToString(site.Scalar(sql, values));
 
         [Fact]
         public void HelpdeskLookIsChangedAndReadBackAndBadFieldsAreRefused()
@@ -167,20 +167,20 @@ namespace Tests.Web
                     Post(admin, main, "action", "addnews", "description", "Forged", "addnewstext", "x", "type", "4", "chksm", "1"));
                 string outage = Scalar("SELECT newsid FROM htblnews WHERE description = 'Outage'");
                 string upgrade = Scalar("SELECT newsid FROM htblnews WHERE description = 'Upgrade'");
-                Assert.Equal("<b>down</b>", Scalar("SELECT text FROM htblnews WHERE newsid = " + outage));
+                Assert.Equal("<b>down</b>", Scalar("SELECT text FROM htblnews WHERE newsid = @p0", outage));
                 Assert.Equal("0", Scalar("SELECT COUNT(*) FROM htblnews WHERE description = 'Forged'"));
 
                 Assert.Contains("<textarea name=\"editnewstext\">&lt;b&gt;down&lt;/b&gt;</textarea>", Get(admin, main + "?action=editnews&id=" + outage));
                 Post(admin, main, "action", "editnews", "newsid", outage, "editnewstext", "up again");
-                Assert.Equal("up again", Scalar("SELECT text FROM htblnews WHERE newsid = " + outage));
+                Assert.Equal("up again", Scalar("SELECT text FROM htblnews WHERE newsid = @p0", outage));
 
                 Get(admin, main + "?action=newssort&ids=" + upgrade + "," + outage);
-                Assert.Equal("1", Scalar("SELECT sort FROM htblnews WHERE newsid = " + upgrade));
+                Assert.Equal("1", Scalar("SELECT sort FROM htblnews WHERE newsid = @p0", upgrade));
                 string page = Get(admin, "configuration/MainPage/Default.aspx");
                 Assert.True(page.IndexOf("<td>Upgrade</td>") < page.IndexOf("<td>Outage</td>"));
 
                 Get(admin, main + "?action=deletenews&newsid=" + outage);
-                Assert.Equal("0", Scalar("SELECT COUNT(*) FROM htblnews WHERE newsid = " + outage));
+                Assert.Equal("0", Scalar("SELECT COUNT(*) FROM htblnews WHERE newsid = @p0", outage));
                 Assert.DoesNotContain("<td>Outage</td>", Get(admin, "configuration/MainPage/Default.aspx"));
             }
         }
@@ -198,12 +198,12 @@ namespace Tests.Web
 
                 Assert.Contains("\"Error\":false", Post(admin, texts, "lang1", "Maintenance", "lang1x", "tonight at ten",
                     "lang2", "Onderhoud", "lang2x", "<b>vanavond</b><script>x()</script>"));
-                Assert.Equal("tonight at ten", Scalar("SELECT text FROM htblnews WHERE newsid = " + id));
-                Assert.Equal("<b>vanavond</b>", Scalar("SELECT text FROM htblnewsLang WHERE language = 2 AND newsid = " + id));
+                Assert.Equal("tonight at ten", Scalar("SELECT text FROM htblnews WHERE newsid = @p0", id));
+                Assert.Equal("<b>vanavond</b>", Scalar("SELECT text FROM htblnewsLang WHERE language = 2 AND newsid = @p0", id));
                 Assert.Contains("<textarea name=\"lang2\">Onderhoud</textarea>", Get(admin, texts));
 
                 Assert.Contains("Please enter a shorter title. (Maximum 100 characters)", Post(admin, texts, "lang1", new string('x', 101), "lang1x", "y"));
-                Assert.Equal("Maintenance", Scalar("SELECT description FROM htblnews WHERE newsid = " + id));
+                Assert.Equal("Maintenance", Scalar("SELECT description FROM htblnews WHERE newsid = @p0", id));
             }
         }
 
@@ -216,7 +216,7 @@ namespace Tests.Web
                 string id = Scalar("SELECT MAX(kbid) FROM htblknowledgebase");
                 Assert.Contains("\"Error\":false", Post(admin, "configuration/HdConfig/HdConfigActions.aspx?type=kb&id=" + id,
                     "lang1", "Printer jams", "lang1x", "<p>Open the <b>tray</b></p>", "lang2", "Printer loopt vast", "lang2x", "<p>Open de lade</p>"));
-                Assert.Equal("Printer loopt vast", Scalar("SELECT name FROM htblknowledgebaseLang WHERE language = 2 AND kbid = " + id));
+                Assert.Equal("Printer loopt vast", Scalar("SELECT name FROM htblknowledgebaseLang WHERE language = 2 AND kbid = @p0", id));
 
                 using (var directory = Lucene.Net.Store.FSDirectory.Open(Path.Combine(site.Site, "App_Data", "kbs_index")))
                 using (var reader = Lucene.Net.Index.DirectoryReader.Open(directory))
@@ -244,7 +244,7 @@ namespace Tests.Web
 
                 Assert.Contains("value=\"Open tickets\"", Get(admin, main + "?action=editreport&id=" + id));
                 Post(admin, main, "action", "editreport", "id", id, "title", "Closed tickets", "text", "SELECT 2");
-                Assert.Equal("SELECT 2", Scalar("SELECT query FROM htblreports WHERE reportid = " + id));
+                Assert.Equal("SELECT 2", Scalar("SELECT query FROM htblreports WHERE reportid = @p0", id));
                 Assert.Contains("<td>Closed tickets</td>", Get(admin, "configuration/MainPage/Default.aspx"));
 
                 Get(admin, main + "?action=deletereport&reportid=" + id);
@@ -287,8 +287,8 @@ namespace Tests.Web
                 Assert.Contains("name=\"txtTabs\" id=\"txtTabs\" type=\"text\" value=\"Main page\"", form);
                 string validation = Regex.Match(form, "name=\"__EVENTVALIDATION\" id=\"__EVENTVALIDATION\" value=\"([^\"]*)\"").Groups[1].Value;
                 Assert.StartsWith("Overview &lt;1&gt;", Post(admin, "EditTab.aspx?tabID=" + tab, "__EVENTVALIDATION", validation, "txtTabID", tab, "txtTabs", "Overview <1>"));
-                Assert.Equal("Overview <1>", Scalar("SELECT TabName FROM tsysWebTabs WHERE TabID = " + tab));
-                Assert.Equal("False", Scalar("SELECT GlobalTabs FROM tsysWebTabs WHERE TabID = " + tab));
+                Assert.Equal("Overview <1>", Scalar("SELECT TabName FROM tsysWebTabs WHERE TabID = @p0", tab));
+                Assert.Equal("False", Scalar("SELECT GlobalTabs FROM tsysWebTabs WHERE TabID = @p0", tab));
             }
         }
 

@@ -38,7 +38,7 @@ namespace Tests.Web
 
         static string Row(JObject answer, int column) => (string)answer["AddedRows"][0][column];
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         string Page() => admin.GetStringAsync(site.BaseUrl + "configuration/HelpdeskEmail/Default.aspx").Result;
 
@@ -83,9 +83,9 @@ namespace Tests.Web
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int id = int.Parse(Row(added, 0));
             Assert.Equal(new[] { "Welcome", "New ticket", "Open", "Incident", "Low, Medium" }, added["AddedRows"][0].Skip(1).Take(5).Select(x => (string)x));
-            string contentid = (string)site.Scalar("SELECT contentid FROM htblemailtemplatesattachements WHERE templateid = " + id);
-            Assert.Equal("<p>Hello <img src=\"cid:" + contentid + "\"></p>", site.Scalar("SELECT text FROM htblemailtemplates WHERE templateid = " + id));
-            string file = (string)site.Scalar("SELECT uid FROM htblfiles f JOIN htblemailtemplatesattachements a ON a.fileid = f.fileid WHERE a.templateid = " + id);
+            string contentid = (string)site.Scalar("SELECT contentid FROM htblemailtemplatesattachements WHERE templateid = @p0", id);
+            Assert.Equal("<p>Hello <img src=\"cid:" + contentid + "\"></p>", site.Scalar("SELECT text FROM htblemailtemplates WHERE templateid = @p0", id));
+            string file = (string)site.Scalar("SELECT uid FROM htblfiles f JOIN htblemailtemplatesattachements a ON a.fileid = f.fileid WHERE a.templateid = @p0", id);
             Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, File.ReadAllBytes(Path.Combine(site.Site, "helpdesk", "files", file)));
             Assert.Contains("Welcome", Page().Split(new[] { "tbltemplates_wrapper" }, StringSplitOptions.None)[1]);
             Assert.Equal("3", Row(Act("action", "prioritynotused", "stateid", "2", "typeid", "1", "art", "1"), 0));
@@ -95,11 +95,11 @@ namespace Tests.Web
                 "shownstates", "1,2", "shownpriorities", "3", "templatetext", "Hi", "chksm", Forms.Checksum("Welcome back"));
             Assert.Equal(new[] { "Welcome back", "New note", "Closed, Open", "Incident", "High", "0", "0" }, changed["AddedRows"][0].Select(x => (string)x));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplates WHERE name = 'Welcome back' AND replytype = 2 AND text = 'Hi' AND enabled = 0"));
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM htblemailtemplatesticketstates WHERE templateid = " + id));
-            Assert.Equal(3, Count("SELECT priority FROM htblemailtemplatespriorities WHERE templateid = " + id));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM htblemailtemplatesticketstates WHERE templateid = @p0", id));
+            Assert.Equal(3, Count("SELECT priority FROM htblemailtemplatespriorities WHERE templateid = @p0", id));
 
             Assert.False((bool)Act("action", "deltemplate", "templateid", id.ToString(), "name", "Welcome back")["Error"]);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblemailtemplates WHERE templateid = " + id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblemailtemplates WHERE templateid = @p0", id));
             Assert.DoesNotContain("Welcome back", Page());
         }
 
@@ -115,8 +115,8 @@ namespace Tests.Web
                 "shownpriorities", "1", "templatetext", "y");
             Assert.Equal(id, Row(next, 0));
             Assert.Equal(new[] { "Next", "New ticket", "Open", "Incident", "Low" }, next["AddedRows"][0].Skip(1).Take(5).Select(x => (string)x));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplatesticketstates WHERE templateid = " + id));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplatespriorities WHERE templateid = " + id));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplatesticketstates WHERE templateid = @p0", id));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplatespriorities WHERE templateid = @p0", id));
         }
 
         [Fact]
@@ -128,12 +128,12 @@ namespace Tests.Web
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int id = int.Parse(Row(added, 0));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM htblspecialrules WHERE name = 'Escalate' AND stopdispatching = 1 AND enabled = 1 AND sortorder = 1"));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblspecialrulesconditions WHERE ruleid = " + id + " AND text = 'urgent'"));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblspecialrulesactions WHERE ruleid = " + id + " AND type = 3 AND typeid = 3"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblspecialrulesconditions WHERE ruleid = @p0 AND text = 'urgent'", id));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblspecialrulesactions WHERE ruleid = @p0 AND type = 3 AND typeid = 3", id));
             Assert.Contains("Escalate", Page().Split(new[] { "tbldispatching_wrapper" }, StringSplitOptions.None)[1]);
 
             Assert.False((bool)Act("action", "deleterule", "ruleid", id.ToString())["Error"]);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblspecialrules WHERE ruleid = " + id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblspecialrules WHERE ruleid = @p0", id));
         }
 
         [Fact]
@@ -146,8 +146,8 @@ namespace Tests.Web
             Assert.Equal(new[] { "Stale", "Open", "Incident" }, added["AddedRows"][0].Skip(1).Take(3).Select(x => (string)x));
             int id = int.Parse(Row(added, 0));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM htblautomaticclose WHERE name = 'Stale' AND time1 = 3 AND day1 = 1 AND time3 = 12 AND day3 = 0 AND mail1 = 1 AND mail2 = 0"));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblautomaticclosetickettypes WHERE autocloseid = " + id + " AND tickettypeid = 1"));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblautomaticcloseticketstates WHERE autocloseid = " + id + " AND ticketstateid = 2"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblautomaticclosetickettypes WHERE autocloseid = @p0 AND tickettypeid = 1", id));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblautomaticcloseticketstates WHERE autocloseid = @p0 AND ticketstateid = 2", id));
 
             var twice = Act(rule);
             Assert.Equal("Automatic closing name already in use.", (string)twice["Emsg"]);
@@ -165,16 +165,16 @@ namespace Tests.Web
                 "username", "mailtest", "password", "mailtest-pw")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             string id = Row(added, 0);
-            object password = site.Scalar("SELECT passwordincoming FROM htblemailaccounts WHERE accountid = " + id);
+            object password = site.Scalar("SELECT passwordincoming FROM htblemailaccounts WHERE accountid = @p0", id);
 
             var changed = JObject.Parse(Forms.Submit(admin, url, Forms.Of(Page(), "value=\"editemailaccount\"", "id", id, "displayname2", "Service desk",
                 "address2", "service@example.test", "username3", "mailtest", "SMTPport2", "587")));
             Assert.False((bool)changed["Error"], (string)changed["Emsg"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailaccounts WHERE accountid = " + id + " AND displayname = 'Service desk' AND address = 'service@example.test' AND SMTPport = 587"));
-            Assert.Equal(password, site.Scalar("SELECT passwordincoming FROM htblemailaccounts WHERE accountid = " + id));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailaccounts WHERE accountid = @p0 AND displayname = 'Service desk' AND address = 'service@example.test' AND SMTPport = 587", id));
+            Assert.Equal(password, site.Scalar("SELECT passwordincoming FROM htblemailaccounts WHERE accountid = @p0", id));
 
             Forms.Submit(admin, url, Forms.Of(Page(), "value=\"deleteemailaccount\"", "accountid", id));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblemailaccounts WHERE accountid = " + id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblemailaccounts WHERE accountid = @p0", id));
         }
 
         [Fact]
@@ -197,7 +197,7 @@ namespace Tests.Web
                 "shownpriorities", "1", "templatetext", "x");
             Act("action", "changetemplatetext", "id", Row(template, 0), "name", "Forged", "autoreplyoptions", "1", "showntypes", "1",
                 "shownstates", "2", "shownpriorities", "1", "templatetext", "y", "chksm", Forms.Checksum("Kept"));
-            Assert.Equal("Kept", site.Scalar("SELECT name FROM htblemailtemplates WHERE templateid = " + Row(template, 0)));
+            Assert.Equal("Kept", site.Scalar("SELECT name FROM htblemailtemplates WHERE templateid = @p0", Row(template, 0)));
 
             site.AddAccount("LAB\\carol", "carol-pw");
             using (var user = site.NewClient())
@@ -208,7 +208,7 @@ namespace Tests.Web
                 Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
                 Assert.Equal(HttpStatusCode.Found, user.GetAsync(site.BaseUrl + "configuration/HelpdeskEmail/Default.aspx").Result.StatusCode);
             }
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplates WHERE templateid = " + Row(template, 0)));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblemailtemplates WHERE templateid = @p0", Row(template, 0)));
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Tests.Web
 
         JObject Act(params string[] fields) => Forms.Json(admin, site.BaseUrl + Actions, fields);
 
-        long Count(string sql) => Convert.ToInt64(site.Scalar(sql));
+        long Count(string sql, params object[] values) => Convert.ToInt64(site.Scalar(sql, values));
 
         [Fact]
         public void SlaIsAddedWithItsTimesWhichChangeOnlyWhileTheResponseComesBeforeTheResolution()
@@ -31,17 +31,17 @@ namespace Tests.Web
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             string id = (string)added["AddedRows"][0][1];
             Assert.Equal("1900-01-01 04:30:00|1900-01-02 02:00:00|1|3", site.Scalar("SELECT initial || '|' || resolved || '|' || t.tickettypeid || '|' || p.priority FROM htblsla " +
-                "JOIN htblslatickettypes t ON t.slaid = htblsla.slaid JOIN htblslapriorities p ON p.slaid = htblsla.slaid WHERE htblsla.slaid = " + id));
+                "JOIN htblslatickettypes t ON t.slaid = htblsla.slaid JOIN htblslapriorities p ON p.slaid = htblsla.slaid WHERE htblsla.slaid = @p0", id));
             Assert.Contains("Gold", admin.GetStringAsync(site.BaseUrl + "configuration/HelpdeskSetup/Default.aspx").Result);
 
             Assert.False((bool)Act("action", "editslatimes", "id", id, "day1", "0", "hour1", "1", "minute1", "0", "day2", "3", "hour2", "0", "minute2", "0")["Error"]);
-            Assert.Equal("1900-01-01 01:00:00|1900-01-04 00:00:00", site.Scalar("SELECT initial || '|' || resolved FROM htblsla WHERE slaid = " + id));
+            Assert.Equal("1900-01-01 01:00:00|1900-01-04 00:00:00", site.Scalar("SELECT initial || '|' || resolved FROM htblsla WHERE slaid = @p0", id));
 
             var late = Act("action", "editslatimes", "id", id, "day1", "3", "hour1", "0", "minute1", "0", "day2", "3", "hour2", "0", "minute2", "0");
             Assert.True((bool)late["Error"]);
             Assert.Equal("The initial response time needs to be smaller than the resolve time.", (string)late["Emsg"]);
             Assert.Equal(new[] { "0", "1", "0", "3", "0", "0" }, late["AddedRows"][0].ToObject<string[]>());
-            Assert.Equal(new DateTime(1900, 1, 4), Convert.ToDateTime(site.Scalar("SELECT resolved FROM htblsla WHERE slaid = " + id)));
+            Assert.Equal(new DateTime(1900, 1, 4), Convert.ToDateTime(site.Scalar("SELECT resolved FROM htblsla WHERE slaid = @p0", id)));
 
             Assert.True((bool)Act("action", "addsla", "name", "Late", "hours", "0", "days1", "1", "hours1", "0", "minutes1", "0", "days2", "1",
                 "hours2", "0", "minutes2", "0", "selectedslatypes", "", "selectedslapriorities", "", "selectedslasources", "", "selectedslaclients", "",
@@ -64,11 +64,11 @@ namespace Tests.Web
             Assert.Equal("ok", Forms.Text(admin, site.BaseUrl + Actions, "action", "scheduletypecolor", "id", id.ToString(), "color", "#0000ff"));
             Act("action", "setscheduletypedefault", "id", id.ToString());
             Assert.Equal(id, Count("SELECT typeid FROM htblscheduletypes WHERE [default] = 1"));
-            Assert.Equal("#0000ff", site.Scalar("SELECT color FROM htblscheduletypes WHERE typeid = " + id));
+            Assert.Equal("#0000ff", site.Scalar("SELECT color FROM htblscheduletypes WHERE typeid = @p0", id));
 
-            site.Scalar("INSERT INTO htblschedule (typeid, title) VALUES (" + id + ", 'Away')");
+            site.Scalar("INSERT INTO htblschedule (typeid, title) VALUES (@p0, 'Away')", id);
             Assert.False((bool)Act("action", "deletescheduletype", "id", id.ToString(), "newid", "1")["Error"]);
-            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblscheduletypes WHERE typeid = " + id));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblscheduletypes WHERE typeid = @p0", id));
             Assert.Equal(1L, Count("SELECT typeid FROM htblschedule WHERE title = 'Away'"));
         }
 

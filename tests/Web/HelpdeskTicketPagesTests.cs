@@ -26,8 +26,8 @@ namespace Tests.Web
 
         int Ticket(string subject, string fromUser)
         {
-            site.Scalar("INSERT INTO htblticket (subject, fromuserid, date) SELECT '" + subject + "', userid, datetime('now') FROM htblusers WHERE username = '" + fromUser + "'");
-            return Convert.ToInt32(site.Scalar("SELECT MAX(ticketid) FROM htblticket WHERE subject = '" + subject + "'"));
+            site.Scalar("INSERT INTO htblticket (subject, fromuserid, date) SELECT @p0, userid, datetime('now') FROM htblusers WHERE username = @p1", subject, fromUser);
+            return Convert.ToInt32(site.Scalar("SELECT MAX(ticketid) FROM htblticket WHERE subject = @p0", subject));
         }
 
         [Fact]
@@ -36,7 +36,7 @@ namespace Tests.Web
             using (var admin = site.Administrator())
             {
                 int id = Ticket("Printer jams", "Unauthenticated");
-                site.Scalar("INSERT INTO htblnotes (ticketid, userid, note) VALUES (" + id + ", 1, 'first note'), (" + id + ", 1, 'second note')");
+                site.Scalar("INSERT INTO htblnotes (ticketid, userid, note) VALUES (@p0, 1, 'first note'), (@p1, 1, 'second note')", id, id);
 
                 string notes = admin.GetStringAsync(site.BaseUrl + "helpdesk/TicketNotes.aspx?id=" + id + "&notes=1").Result;
                 Assert.Contains("#" + id + " Printer jams", notes);
@@ -46,7 +46,7 @@ namespace Tests.Web
                 string print = admin.GetStringAsync(site.BaseUrl + "helpdesk/printpreview.aspx?id=" + id).Result;
                 Assert.Contains("<p id=\"from\">Unauthenticated</p>", print);
                 Assert.True(print.IndexOf("second note") < print.IndexOf("first note"));
-                Assert.Equal(2, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblnotes WHERE ticketid = " + id)));
+                Assert.Equal(2, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM htblnotes WHERE ticketid = @p0", id)));
             }
         }
 

@@ -97,7 +97,7 @@ namespace Tests.Web
 
         JObject Act(params string[] fields) => Forms.Json(admin, site.BaseUrl + Actions, fields);
 
-        long Count(string sql) => Convert.ToInt64(site.Scalar(sql));
+        long Count(string sql, params object[] values) => Convert.ToInt64(site.Scalar(sql, values));
 
         /// <summary>A client made an agent through the agent form (the code stores it inactive: the site has no agent licence).</summary>
         string Agent(string name, string teams)
@@ -114,7 +114,7 @@ namespace Tests.Web
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             string team = (string)added["AddedRows"][0][1];
             Assert.Equal("Incident", (string)added["AddedRows"][0][3]);
-            Assert.Equal(1L, Count("SELECT COUNT(*) FROM htbltickettypeteams WHERE tickettypeid = 1 AND teamid = " + team));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM htbltickettypeteams WHERE tickettypeid = 1 AND teamid = @p0", team));
             Assert.Empty(Act("action", "addteam", "teamname", "Desk", "color", "#00ff00", "typeids", "", "chksm", "1")["AddedRows"]);
             Assert.Empty(Act("action", "addteam", "teamname", "", "color", "#00ff00", "typeids", "", "chksm", Forms.Checksum(""))["AddedRows"]);
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblteams WHERE teamname IN ('Desk', '')"));
@@ -128,11 +128,11 @@ namespace Tests.Web
             Assert.Equal("This team still has some agents.", (string)Act("action", "delteam", "teamid", team)["Emsg"]);
 
             Act("action", "changeteams", "id", userid, "teams", "1", "leaders", "");
-            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblagentteam WHERE teamid = " + team));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblagentteam WHERE teamid = @p0", team));
             Assert.Equal("This team still has some linked ticket types.", (string)Act("action", "delteam", "teamid", team)["Emsg"]);
             Act("action", "alterteamstypes", "id", team, "typeids", "");
             Assert.False((bool)Act("action", "delteam", "teamid", team)["Error"]);
-            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblteams WHERE teamid = " + team));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblteams WHERE teamid = @p0", team));
         }
 
         [Fact]
@@ -150,7 +150,7 @@ namespace Tests.Web
             var added = Act("action", "addclient", "name", "Carol", "email", "carol@example.test", "company", "Acme", "chksm", Forms.Checksum("Carolcarol@example.test"));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             string userid = (string)added["AddedRows"][0][0];
-            Assert.Equal("Acme", site.Scalar("SELECT company FROM htblusers WHERE name = 'Carol' AND email = 'carol@example.test' AND userid = " + userid));
+            Assert.Equal("Acme", site.Scalar("SELECT company FROM htblusers WHERE name = 'Carol' AND email = 'carol@example.test' AND userid = @p0", userid));
             Assert.Contains("carol@example.test", admin.GetStringAsync(site.BaseUrl + "configuration/HelpdeskUsers/Default.aspx").Result);
 
             var twice = Act("action", "addclient", "name", "Caroline", "email", "CAROL@example.test", "chksm", Forms.Checksum("CarolineCAROL@example.test"));
@@ -158,14 +158,14 @@ namespace Tests.Web
             Act("action", "addclient", "name", "Dave", "email", "dave@example.test", "chksm", Forms.Checksum("dave@example.test"));
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblusers WHERE name IN ('Caroline', 'Dave')"));
 
-            site.Scalar("INSERT INTO htblticket (fromuserid) VALUES (" + userid + ")");
+            site.Scalar("INSERT INTO htblticket (fromuserid) VALUES (@p0)", userid);
             var refused = Forms.Post(admin, site.BaseUrl + Actions, "action", "delclient", "userid", userid);
             Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
             Assert.Equal("This client still has some tickets.", refused.Content.ReadAsStringAsync().Result.Trim());
-            site.Scalar("DELETE FROM htblticket WHERE fromuserid = " + userid);
+            site.Scalar("DELETE FROM htblticket WHERE fromuserid = @p0", userid);
 
             Assert.Equal(HttpStatusCode.OK, Forms.Post(admin, site.BaseUrl + Actions, "action", "delclient", "userid", userid).StatusCode);
-            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblusers WHERE userid = " + userid));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM htblusers WHERE userid = @p0", userid));
         }
 
         JObject Import(string csv)
@@ -201,13 +201,13 @@ namespace Tests.Web
             var role = Act("action", "addpermission", "name", "Reporters", "permission_13", "on", "chksm", Forms.Checksum("Reporters"));
             Assert.False((bool)role["Error"], (string)role["Emsg"]);
             string roleid = (string)role["AddedRows"][0][1];
-            Assert.Equal(13L, Count("SELECT PermissionID FROM tsysRolePermissions WHERE RoleID = " + roleid));
+            Assert.Equal(13L, Count("SELECT PermissionID FROM tsysRolePermissions WHERE RoleID = @p0", roleid));
 
             string userid = (string)Act("action", "addclient", "name", "Ivan", "email", "ivan@example.test", "chksm", Forms.Checksum("Ivanivan@example.test"))["AddedRows"][0][0];
             Assert.Equal("ok", Forms.Text(admin, site.BaseUrl + Actions, "action", "SELECTtblusers", "userid", userid, "permissionselect", roleid));
-            Assert.Equal(Convert.ToInt64(roleid), Count("SELECT roleid FROM htblusers WHERE userid = " + userid));
+            Assert.Equal(Convert.ToInt64(roleid), Count("SELECT roleid FROM htblusers WHERE userid = @p0", userid));
             Forms.Text(admin, site.BaseUrl + Actions, "action", "SELECTtblusers", "userid", userid, "permissionselect", "0");
-            Assert.Equal(DBNull.Value, site.Scalar("SELECT roleid FROM htblusers WHERE userid = " + userid));
+            Assert.Equal(DBNull.Value, site.Scalar("SELECT roleid FROM htblusers WHERE userid = @p0", userid));
         }
 
         [Fact]

@@ -22,20 +22,20 @@ namespace Tests.Web
 
         string Get(string path) => admin.GetStringAsync(site.BaseUrl + path).Result;
 
-        long Count(string sql) => Convert.ToInt64(site.Scalar(sql));
+        long Count(string sql, params object[] values) => Convert.ToInt64(site.Scalar(sql, values));
 
         [Fact]
         public void ASoftwareLicenceGetsAnOrderAndADocumentThatDownloadsBackAndIsDeletedWithIt()
         {
             Assert.Contains("\"Error\":false", Post(Page + "?action=addsoftware", "id", "-1", "to", "licenses", "selected", "[[\"Acrobat Reader\",\"11.0\"]]"));
             long id = Count("SELECT LicenseidID FROM tblLicenses WHERE softwareName = 'Acrobat Reader'");
-            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblSublicenses WHERE LicenseidID = " + id + " AND softwareVersion = '11.0'"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblSublicenses WHERE LicenseidID = @p0 AND softwareVersion = '11.0'", id));
             Assert.Contains("the same software was already added to a license",
                 Post(Page + "?action=addsoftware", "id", "-1", "to", "licenses", "selected", "[[\"Acrobat Reader\",\"11.0\"]]"));
 
             Assert.Contains("\"Error\":false", Post(Page + "?action=addorder", "id", id.ToString(), "to", "licenses", "Orderdate", "12/1/2026",
                 "Ordernumber", "PO-7", "Nrlicenses", "5", "Priceperlicense", "12.50", "Licensekey", "K-1", "Comments", "first"));
-            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblSublicensesOrders WHERE LicenseidID = " + id + " AND Nrlicenses = 5 AND Priceperlicense = 12.5 AND Orderdate = '2026-12-01 00:00:00'"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblSublicensesOrders WHERE LicenseidID = @p0 AND Nrlicenses = 5 AND Priceperlicense = 12.5 AND Orderdate = '2026-12-01 00:00:00'", id));
             Assert.Contains("Invalid order date.", Post(Page + "?action=addorder", "id", id.ToString(), "to", "licenses", "Orderdate", "someday", "Nrlicenses", "1", "Priceperlicense", "1"));
             Assert.Contains("The price cannot be negative.", Post(Page + "?action=addorder", "id", id.ToString(), "to", "licenses", "Orderdate", "12/1/2026", "Nrlicenses", "1", "Priceperlicense", "-3"));
             Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblSublicensesOrders"));
@@ -44,7 +44,7 @@ namespace Tests.Web
                 { new StringContent("licenses"), "to" }, { new StringContent("contract"), "docname" }, { new StringContent("signed"), "doccomment" },
                 { new ByteArrayContent(Encoding.UTF8.GetBytes("the contract")), "fileupload", "scan.txt" } };
             Assert.Contains("\"Error\":false", admin.PostAsync(site.BaseUrl + Page + "?action=adddoc", form).Result.Content.ReadAsStringAsync().Result);
-            string link = (string)site.Scalar("SELECT Doclink FROM tblSublicenseDocs WHERE LicenseidID = " + id + " AND Docname = 'contract.txt' AND Comments = 'signed'");
+            string link = (string)site.Scalar("SELECT Doclink FROM tblSublicenseDocs WHERE LicenseidID = @p0 AND Docname = 'contract.txt' AND Comments = 'signed'", id);
             Assert.Contains(link, Get(Page + "?action=getdocs&id=" + id));
             Assert.Equal("the contract", Get(Page + "?action=getdocfile&id=" + link));
 
@@ -63,7 +63,7 @@ namespace Tests.Web
             long sql = Count("SELECT LicenseID FROM tblSqlLicenses WHERE Name = 'SQL Server 2019 Standard' AND LicenseType = 1");
             Assert.Contains("\"Error\":false", Post(Page + "?action=addorder", "id", sql.ToString(), "to", "sql", "type", "server", "Orderdate", "3/15/2026",
                 "Ordernumber", "PO-9", "Nrlicenses", "2", "Priceperlicense", "900"));
-            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblSqlLicensesServerOrders WHERE LicenseID = " + sql + " AND Nrlicenses = 2"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblSqlLicensesServerOrders WHERE LicenseID = @p0 AND Nrlicenses = 2", sql));
 
             string tracking = Get("configuration/Licenses/LicenseTracking.aspx");
             Assert.Contains("<td>Debian 12</td>", tracking);

@@ -36,7 +36,7 @@ namespace Tests.Web
             return admin.PostAsync(site.BaseUrl + Page + "?action=" + action, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
         }
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         /// <summary>The schedule fields of the target forms: Monday and Wednesday at 08:30, the other days unticked.</summary>
         static Dictionary<string, string> Schedule(params string[] fields)
@@ -70,16 +70,16 @@ namespace Tests.Web
             int id = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.1.0.1' AND Ipend = '10.1.0.50'");
 
             Get("action=scantargetnow&type=3&UniqueInfo=" + id + "&Servername=SCAN1");
-            Assert.Equal(1, Count("SELECT ScanNow FROM tsysIPScanRanges WHERE IprangeID = " + id));
+            Assert.Equal(1, Count("SELECT ScanNow FROM tsysIPScanRanges WHERE IprangeID = @p0", id));
 
             var edited = JObject.Parse(Post("actEditScanTarget", Schedule("ScanningTarget", "3", "servername", "SCAN1", "UniqueInfo", "10.1.0.1-10.1.0.50",
                 "Ipstart", "10.1.0.1", "Ipend", "10.1.0.60", "PingTimeout", "3", "SSHport", "22", "SIPport", "5060", "Description", "office",
                 "Enabled", "on", "chMon", null, "chWed", null, "chFri", "on", "txtRecurr", "")));
             Assert.False((bool)edited["Error"], (string)edited["Emsg"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = " + id + " AND Ipend = '10.1.0.60' AND PingTimeout = 3 AND Day1 = 0 AND Day3 = 0 AND Day5 = 1"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = @p0 AND Ipend = '10.1.0.60' AND PingTimeout = 3 AND Day1 = 0 AND Day3 = 0 AND Day5 = 1", id));
 
             Get("action=actDelScanTarget&TargetName=IP%20Range&UniqueInfo=10.1.0.1-10.1.0.60&servername=SCAN1");
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = " + id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE IprangeID = @p0", id));
         }
 
         [Fact]
@@ -227,10 +227,10 @@ namespace Tests.Web
             site.Scalar("INSERT INTO tsysIPScanRanges (Servername, Ipstart, Ipend) VALUES ('GONE', '10.8.0.1', '10.8.0.9')");
             int rangeId = Count("SELECT IprangeID FROM tsysIPScanRanges WHERE Ipstart = '10.8.0.1'");
             site.Scalar("INSERT INTO tsysCredentials (Credname, CredType) VALUES ('gone-cred', 1)");
-            site.Scalar("INSERT INTO tsysCredentialMapping (MappingType, TargetId, CredID) SELECT 3, '" + rangeId + "', CredID FROM tsysCredentials WHERE Credname = 'gone-cred'");
+            site.Scalar("INSERT INTO tsysCredentialMapping (MappingType, TargetId, CredID) SELECT 3, @p0, CredID FROM tsysCredentials WHERE Credname = 'gone-cred'", rangeId);
             Assert.False((bool)JObject.Parse(Get("action=delserver&server=GONE"))["Error"]);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysASServers WHERE Servername = 'GONE'"));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE TargetId = '" + rangeId + "'"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysCredentialMapping WHERE TargetId = @p0", rangeId));
         }
 
         [Fact]
@@ -246,13 +246,13 @@ namespace Tests.Web
         {
             site.Scalar("INSERT INTO tblAssets (AssetName) VALUES ('WARRANTY1')");
             int asset = Count("SELECT AssetID FROM tblAssets WHERE AssetName = 'WARRANTY1'");
-            site.Scalar("INSERT INTO tblAssetCustom (AssetID, State) VALUES (" + asset + ", 1)");
-            site.Scalar("INSERT INTO tblWarranty (AssetId) VALUES (" + asset + ")");
+            site.Scalar("INSERT INTO tblAssetCustom (AssetID, State) VALUES (@p0, 1)", asset);
+            site.Scalar("INSERT INTO tblWarranty (AssetId) VALUES (@p0)", asset);
 
             Get("action=rescanfailedwarranties");
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysWarrantyQueue WHERE AssetID = " + asset));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysWarrantyQueue WHERE AssetID = @p0", asset));
             Get("action=rescanallwarranties");
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysWarrantyQueue WHERE AssetID = " + asset + " AND Queued IS NOT NULL"));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tsysWarrantyQueue WHERE AssetID = @p0 AND Queued IS NOT NULL", asset));
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace Tests.Web
 
         string Get(string url) => admin.GetStringAsync(site.BaseUrl + url).Result;
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         /// <summary>Posts the page's form back as a browser does: its fields as shown, with these changed.</summary>
         string PostBack(string url, Dictionary<string, string> changes)

@@ -26,7 +26,7 @@ namespace Tests.Web
             site.Scalar("INSERT INTO tblAssetGroups (AssetGroup) SELECT 'Servers' WHERE NOT EXISTS (SELECT 1 FROM tblAssetGroups)");
         }
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         /// <summary>Opens the target form as the page's script does (a post naming the action) and posts it back with these fields.</summary>
         string SubmitTargetForm(Dictionary<string, string> open, Dictionary<string, string> fields)
@@ -53,20 +53,20 @@ namespace Tests.Web
             Assert.Contains("\"Error\":false", added);
             Assert.Contains("\"Workstations\",\"Assets\",\"7, 9\",\"1 h 30 min\"", added);
             int id = Convert.ToInt32(site.Scalar("SELECT TargetID FROM tblPerformanceTargets WHERE Name = 'Workstations'"));
-            Assert.Equal(90, Count("SELECT Interval FROM tblPerformanceTargets WHERE TargetID = " + id));
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM tblPerformanceTargetAssets WHERE TargetID = " + id));
+            Assert.Equal(90, Count("SELECT Interval FROM tblPerformanceTargets WHERE TargetID = @p0", id));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tblPerformanceTargetAssets WHERE TargetID = @p0", id));
             Assert.Contains("<td class=\"targetGroupCell lock\">PC7, PC9</td>", admin.GetStringAsync(site.BaseUrl + "Scanning/PerformanceScanning/Default.aspx").Result);
 
             string edited = SubmitTargetForm(new Dictionary<string, string> { { "action", "EditPerformanceTarget" }, { "TargetId", id.ToString() } },
                 new Dictionary<string, string> { { "Name", "Servers only" }, { "targetGroupType", "1" }, { "assetGroup", "1" }, { "intervalHours", "0" }, { "intervalMin", "15" } });
             Assert.Contains("\"TargetGroupText\":\"Servers\"", edited);
             Assert.Contains("\"IntervalText\":\"15 min\"", edited);
-            Assert.Equal(1, Count("SELECT AssetGroupID FROM tblPerformanceTargets WHERE Name = 'Servers only' AND Interval = 15 AND TargetGroupType = 1 AND TargetID = " + id));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblPerformanceTargetAssets WHERE TargetID = " + id));
+            Assert.Equal(1, Count("SELECT AssetGroupID FROM tblPerformanceTargets WHERE Name = 'Servers only' AND Interval = 15 AND TargetGroupType = 1 AND TargetID = @p0", id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblPerformanceTargetAssets WHERE TargetID = @p0", id));
 
             admin.PostAsync(site.BaseUrl + Actions, new FormUrlEncodedContent(new Dictionary<string, string>
                 { { "action", "ChkTblPerformanceTargets" }, { "TargetId", id.ToString() }, { "Enabled", "0" } })).Wait();
-            Assert.Equal(0, Count("SELECT Enabled FROM tblPerformanceTargets WHERE TargetID = " + id));
+            Assert.Equal(0, Count("SELECT Enabled FROM tblPerformanceTargets WHERE TargetID = @p0", id));
 
             string list = admin.GetStringAsync(site.BaseUrl + "Scanning/PerformanceScanning/Default.aspx").Result;
             Assert.Contains("<tr data-id=\"" + id + "\" class=\"groupRow\">", list);
@@ -76,7 +76,7 @@ namespace Tests.Web
 
             admin.PostAsync(site.BaseUrl + Actions, new FormUrlEncodedContent(new Dictionary<string, string>
                 { { "action", "DeletePerformanceTarget" }, { "TargetId", id.ToString() } })).Wait();
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblPerformanceTargets WHERE TargetID = " + id));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tblPerformanceTargets WHERE TargetID = @p0", id));
         }
 
         [Fact]
@@ -143,7 +143,7 @@ namespace Tests.Web
         {
             string host = Dns.GetHostName();
             site.Scalar("DELETE FROM tsysASServers");
-            site.Scalar("INSERT INTO tsysASServers (Servername, DomainName, IsDomain, Currentuser, startIP, endIP, is64bit) VALUES ('" + host + "', 'WORKGROUP', 0, '" + host + "\\" + Environment.UserName + "', '', '', 1)");
+            site.Scalar("INSERT INTO tsysASServers (Servername, DomainName, IsDomain, Currentuser, startIP, endIP, is64bit) VALUES (@p0, 'WORKGROUP', 0, @p1, '', '', 1)", host, host + "\\" + Environment.UserName);
             var interfaces = new List<string[]>();
             foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
                 foreach (UnicastIPAddressInformation a in nic.GetIPProperties().UnicastAddresses)
@@ -156,7 +156,7 @@ namespace Tests.Web
                             end[i] = (byte)(ip[i] | ~mask[i]);
                         }
                         interfaces.Add(new[] { nic.Name, new IPAddress(start).ToString(), new IPAddress(end).ToString() });
-                        site.Scalar("INSERT INTO tsysInitialNetworkInterfaces (Name, Ipstart, Ipend) VALUES ('" + nic.Name + "', '" + interfaces[interfaces.Count - 1][1] + "', '" + interfaces[interfaces.Count - 1][2] + "')");
+                        site.Scalar("INSERT INTO tsysInitialNetworkInterfaces (Name, Ipstart, Ipend) VALUES (@p0, @p1, @p2)", nic.Name, interfaces[interfaces.Count - 1][1], interfaces[interfaces.Count - 1][2]);
                     }
             site.Scalar("UPDATE tsysconfig SET Firstrun = 1");
 
@@ -196,7 +196,7 @@ namespace Tests.Web
             var form = Forms.Of(wizard, "id=\"awsRegionId\"", "AwsUsername", "AKIAEXAMPLE", "AwsPass", "aws-secret", "firstrunAwsRegion", region);
             Forms.Submit(admin, site.BaseUrl + "firstrun.aspx", form);
             Assert.Equal("AKIAEXAMPLE", site.Scalar("SELECT Username FROM tsysCredentials WHERE GlobalKey = 1 AND CredType = 10"));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion WHERE RegionId = " + int.Parse(region)));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion WHERE RegionId = @p0", int.Parse(region)));
         }
     }
 }

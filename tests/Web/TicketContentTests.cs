@@ -34,7 +34,7 @@ namespace Tests.Web
             return answer.Content.ReadAsStringAsync().Result;
         }
 
-        int Count(string sql) => Convert.ToInt32(site.Scalar(sql));
+        int Count(string sql, params object[] values) => Convert.ToInt32(site.Scalar(sql, values));
 
         [Fact]
         public void TicketTypeIsAddedGivenACustomFieldAndDeleted()
@@ -43,21 +43,21 @@ namespace Tests.Web
                 "defnotetype", "1", "defteam", "1", "initialdescription", "0", "extraticketoptions", "0", "chksm", Forms.Checksum("Change")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int typeid = Count("SELECT tickettypeid FROM htbltickettypes WHERE typename = 'Change'");
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htbltickettypeteams WHERE teamid = 1 AND tickettypeid = " + typeid));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htbltickettypeteams WHERE teamid = 1 AND tickettypeid = @p0", typeid));
 
             Post("addcustomfield", "name", "Site", "labeltext", "Site", "type", "1", "nroffields", "0", "chksm", Forms.Checksum("Site"));
             int fieldid = Count("SELECT fieldid FROM htblcustomfields WHERE name = 'Site'");
             string fields = "{\"0\":{\"id\":" + fieldid + ",\"order\":0,\"agentsOnly\":false,\"required\":true,\"requiredOnClosing\":false," +
                 "\"linked\":false,\"collapsed\":false,\"selected\":true,\"parentvalueid\":null}}";
             Post("altertypecustomfields", "id", typeid.ToString(), "fieldsJSON", fields);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htbltickettypecustomfield WHERE requiredoncreation = 1 AND tickettypeid = " + typeid + " AND fieldid = " + fieldid));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htbltickettypecustomfield WHERE requiredoncreation = 1 AND tickettypeid = @p0 AND fieldid = @p1", typeid, fieldid));
 
             string page = site.BaseUrl + "configuration/TicketContent/Default.aspx";
             Assert.Contains(">Change<", admin.GetStringAsync(page).Result);
             var deleted = JObject.Parse(Post("deltickettype", "id", typeid.ToString(), "newid", "1"));
             Assert.False((bool)deleted["Error"], (string)deleted["Emsg"]);
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM htbltickettypes WHERE tickettypeid = " + typeid));
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM htbltickettypecustomfield WHERE tickettypeid = " + typeid));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM htbltickettypes WHERE tickettypeid = @p0", typeid));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM htbltickettypecustomfield WHERE tickettypeid = @p0", typeid));
             Assert.DoesNotContain(">Change<", admin.GetStringAsync(page).Result);
         }
 
@@ -68,10 +68,10 @@ namespace Tests.Web
                 "chksm", Forms.Checksum("WaitingOn the user")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int stateid = Count("SELECT ticketstateid FROM htblticketstates WHERE statename = 'Waiting'");
-            Assert.Equal(3, Count("SELECT sortorder FROM htblticketstates WHERE ticketstateid = " + stateid));
+            Assert.Equal(3, Count("SELECT sortorder FROM htblticketstates WHERE ticketstateid = @p0", stateid));
 
             Post("statesortchange", "id", stateid.ToString(), "oid", "2", "sort", "3", "sort2", "2");
-            Assert.Equal(2, Count("SELECT sortorder FROM htblticketstates WHERE ticketstateid = " + stateid));
+            Assert.Equal(2, Count("SELECT sortorder FROM htblticketstates WHERE ticketstateid = @p0", stateid));
             Assert.Equal(3, Count("SELECT sortorder FROM htblticketstates WHERE ticketstateid = 2"));
             Assert.Contains("Waiting", admin.GetStringAsync(site.BaseUrl + "configuration/TicketContent/Default.aspx").Result);
         }
@@ -89,7 +89,7 @@ namespace Tests.Web
             var refused = JObject.Parse(Post("delpriority", "id", priority.ToString(), "newid", "1"));
             Assert.True((bool)refused["Error"]);
             Assert.Equal("Cannot delete the default priority.", (string)refused["Emsg"]);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblpriorities WHERE priority = " + priority));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htblpriorities WHERE priority = @p0", priority));
             Post("selectchange", "type", "defaultpriority", "val", "2");
         }
 
@@ -119,12 +119,12 @@ namespace Tests.Web
                 "val1", "Ground", "val2", "First", "color21", "#00ff00", "color22", "#0000ff", "chksm", Forms.Checksum("FloorGroundFirst")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             int fieldid = Count("SELECT fieldid FROM htblcustomfields WHERE name = 'Floor'");
-            Assert.Equal(3, Count("SELECT COUNT(*) FROM htblcustomfieldvalues WHERE fieldid = " + fieldid + " AND value IN ('Filled In', 'Ground', 'First')"));
+            Assert.Equal(3, Count("SELECT COUNT(*) FROM htblcustomfieldvalues WHERE fieldid = @p0 AND value IN ('Filled In', 'Ground', 'First')", fieldid));
 
             int valueid = Count("SELECT fieldvalueid FROM htblcustomfieldvalues WHERE value = 'First'");
             Post("removevalue", "id", valueid.ToString());
-            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblcustomfieldvalues WHERE fieldvalueid = " + valueid));
-            Assert.Equal(2, Count("SELECT COUNT(*) FROM htblcustomfieldvalues WHERE fieldid = " + fieldid));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM htblcustomfieldvalues WHERE fieldvalueid = @p0", valueid));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM htblcustomfieldvalues WHERE fieldid = @p0", fieldid));
         }
 
         [Fact]
@@ -136,7 +136,7 @@ namespace Tests.Web
             var added = JObject.Parse(Post("addtemplate", "name", "Reboot", "cid", categoryid.ToString(), "templatetext", "Please reboot.",
                 "inlineattachments", "0", "chksm", Forms.Checksum("Reboot")));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
-            Assert.Equal("Please reboot.", site.Scalar("SELECT text FROM htbltemplates WHERE name = 'Reboot' AND categoryid = " + categoryid));
+            Assert.Equal("Please reboot.", site.Scalar("SELECT text FROM htbltemplates WHERE name = 'Reboot' AND categoryid = @p0", categoryid));
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace Tests.Web
             return client;
         }
 
-        long Count(string sql) => Convert.ToInt64(site.Scalar(sql));
+        long Count(string sql, params object[] values) => Convert.ToInt64(site.Scalar(sql, values));
 
         [Fact]
         public void WebsiteAccessByGroupRefusesAnAccountOutsideItsGroups()
