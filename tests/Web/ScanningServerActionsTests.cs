@@ -108,6 +108,86 @@ namespace Tests.Web
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = '10.4.0.1' AND Ipend = '10.4.0.30' AND PingTimeout = 3 AND Description = 'office' AND Enabled = 1 AND Day1 = 1 AND Day3 = 1 AND Day2 = 0"));
         }
 
+        /// <summary>The page's add or edit form of that kind, asked with GET, with these changes; its URL under "url".</summary>
+        Dictionary<string, string> TargetForm(string query, params string[] changes)
+        {
+            string url = site.BaseUrl + Page + "?" + query + "&Servername=SCAN1";
+            var form = Forms.Of(admin.GetStringAsync(url).Result, "ScanningTarget", changes);
+            form["url"] = url;
+            return form;
+        }
+
+        /// <summary>Posts a TargetForm with the checksum the page's script computes of these fields; returns the answer.</summary>
+        JObject SubmitTarget(Dictionary<string, string> form, params string[] signed)
+        {
+            string url = form["url"];
+            form.Remove("url");
+            form["chksm"] = Forms.Checksum(string.Concat(Array.ConvertAll(signed, n => form[n])));
+            var answer = JObject.Parse(Forms.Submit(admin, url, form));
+            Assert.False((bool)answer["Error"], (string)answer["Emsg"]);
+            return answer;
+        }
+
+        [Fact]
+        public void AWorkgroupAndADomainAreAddedAndEditedThroughTheirForms()
+        {
+            SubmitTarget(TargetForm("action=actaddscanningtarget&type=2", "WorkgroupTxt", "FORMGROUP", "description", "lab"));
+            var workgroup = TargetForm("action=actEditScanTarget&type=2&UniqueInfo=FORMGROUP", "Description", "lab2", "Enabled", null);
+            Assert.Equal("FORMGROUP", workgroup["workgroup"]);
+            workgroup["workgroup"] = "FORMGROUP2";
+            SubmitTarget(workgroup);
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysASWorkgroups WHERE Servername = 'SCAN1' AND Workgroup = @p0 AND Description = @p1 AND Enabled = 0", "FORMGROUP2", "lab2")));
+
+            SubmitTarget(TargetForm("action=actaddscanningtarget&type=1", "DomDNS", "form.example.org", "DomNetbios", "FORMDOM", "ous", "ou=pcs", "sites", "Main"), "DomDNS", "DomNetbios");
+            var domain = TargetForm("action=actEditScanTarget&type=1&UniqueInfo=" + Uri.EscapeDataString("form.example.org|||FORMDOM"), "Description", "hq");
+            Assert.Equal(new[] { "FORMDOM", "form.example.org(FORMDOM)", "ou=pcs,dc=form,dc=example,dc=org", "Main" },
+                new[] { domain["Netbiosdomain"], domain["UniqueInformation"], domain["ous"], domain["sites"] });
+            SubmitTarget(domain, "DomDNS", "Netbiosdomain");
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysASDomains WHERE Servername = 'SCAN1' AND Domainname = @p0 AND Netbiosname = @p1 AND Description = @p2", "form.example.org", "FORMDOM", "hq")));
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysASSites WHERE Servername = 'SCAN1' AND Sitename = @p0 AND NetbiosName = @p1", "Main", "FORMDOM")));
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysASOU WHERE Servername = 'SCAN1' AND OU = @p0", "ou=pcs,dc=form,dc=example,dc=org")));
+        }
+
+        [Fact]
+        public void ComputerUserAndEventlogTargetsAreAddedAndEditedThroughTheirForms()
+        {
+            var days = new[] { "txtMon", "txtTue", "txtWed", "txtThu", "txtFri", "txtSat", "txtSun" };
+            foreach (var kind in new[] { new[] { "7", "tsysAdsischedule", "Target" }, new[] { "8", "tsysAdsischedule", "Adsi" }, new[] { "9", "tsysUserSchedule", "Adsi" },
+                new[] { "10", "tsysLogSchedule", "Target" }, new[] { "11", "tsysLogSchedule", "Adsi" } })
+            {
+                string target = kind[2] == "Target" ? "PC" + kind[0] : "OU=K" + kind[0] + ",DC=corp,DC=example", table = kind[1];
+                var signed = new List<string> { kind[2], "DomNetbios" };
+                signed.AddRange(table == "tsysLogSchedule" ? new[] { "txtRecurr" } : days);
+                SubmitTarget(TargetForm("action=actaddscanningtarget&type=" + kind[0], kind[2], target, "DomNetbios", "CORP", "description", "k" + kind[0],
+                    "chMon", "on", "txtRecurr", "5", "minhourip", "Hours"), signed.ToArray());
+                string id = Convert.ToString(site.Scalar("SELECT ScheduleID FROM " + table + " WHERE Description = @p0", "k" + kind[0]));
+
+                var edit = TargetForm("action=actEditScanTarget&type=" + kind[0] + "&UniqueInfo=" + id, "Description", "edited" + kind[0]);
+                Assert.Equal(new[] { target, "CORP" }, new[] { edit[kind[2]], edit["Netbiosdomain"] });
+                signed[1] = "Netbiosdomain";
+                SubmitTarget(edit, signed.ToArray());
+                Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM " + table + " WHERE ScheduleID = @p0 AND Scantarget = @p1 AND Netbiosdomain = 'CORP' AND Description = @p2 AND Enabled = 1"
+                    + (table == "tsysLogSchedule" ? " AND EveryXvalue = 5 AND EveryX = 'H'" : " AND Day1 = 1"), id, target, "edited" + kind[0])));
+            }
+        }
+
+        [Fact]
+        public void AnIpRangesAndAnAssetTypesOptionsStayAsStoredThroughTheirEditForms()
+        {
+            SubmitTarget(TargetForm("action=actaddscanningtarget&type=3", "txtIpstart", "10.6.0.1", "txtIpend", "10.6.0.9", "chNoSSH", "on", "chPing", "on"),
+                "txtIpstart", "txtIpend", "txtPingTimeout", "SSHPort", "txtMon", "txtTue", "txtWed", "txtThu", "txtFri", "txtSat", "txtSun", "txtRecurr", "SIPPort");
+            SubmitTarget(TargetForm("action=actEditScanTarget&type=3&UniqueInfo=10.6.0.1-10.6.0.9", "Description", "options"));
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysIPScanRanges WHERE Ipstart = @p0 AND Description = @p1 AND NoSSH = 1 AND DontPing = 1 AND IPIgnoreWindows = 0", "10.6.0.1", "options")));
+
+            string type = Convert.ToString(site.Scalar("SELECT MAX(AssetType) FROM tsysAssetTypes"));
+            SubmitTarget(TargetForm("action=actaddscanningtarget&type=5", "assetType", type, "DNSCheck", "on", "description", "types"));
+            string id = Convert.ToString(site.Scalar("SELECT AssetGroupScanID FROM tsysAssetGroupScan WHERE Servername = 'SCAN1' AND AssetType = @p0", type));
+            var edit = TargetForm("action=actEditScanTarget&type=5&UniqueInfo=" + id, "Description", "types2");
+            Assert.Equal(new[] { type, "on" }, new[] { edit["assetType"], edit["chDNSg"] });
+            SubmitTarget(edit);
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysAssetGroupScan WHERE AssetGroupScanID = @p0 AND AssetType = @p1 AND DNS = 1 AND Description = @p2", id, type, "types2")));
+        }
+
         [Fact]
         public void AnIpRangeSavedAtAOneDigitHourOpensOnItsEditFormAndSchedule()
         {

@@ -59,6 +59,22 @@ namespace GARTATRO.WS
             return value == "1" || value == "True" ? "checked=\"checked\"" : "";
         }
 
+        /// <summary>The selected attribute on the option holding the edited target's value of this column.</summary>
+        protected string Selected(string column, object value)
+        {
+            return V(column, null) == H(value) ? "selected=\"selected\"" : "";
+        }
+
+        /// <summary>The rows' values of this column joined by '$', as the domain's add and edit read their OUs and sites.</summary>
+        protected static string Joined(DataTable rows, string column)
+        {
+            var values = new List<string>();
+            if (rows != null)
+                foreach (DataRow r in rows.Rows)
+                    values.Add(Convert.ToString(r[column]));
+            return H(string.Join("$", values));
+        }
+
         protected static string H(object value)
         {
             return HttpUtility.HtmlEncode(Convert.ToString(value));
