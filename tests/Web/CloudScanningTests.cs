@@ -124,6 +124,36 @@ namespace Tests.Web
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysO365ScanningTarget WHERE Description = 'second'"));
         }
 
+        /// <summary>Posts the page's add or edit form, asked with GET, with these changes; returns the answer.</summary>
+        JObject ThroughForm(string query, params string[] changes)
+        {
+            string url = site.BaseUrl + Page + "?" + query + "&Servername=CLOUD1";
+            var answer = JObject.Parse(Forms.Submit(admin, url, Forms.Of(admin.GetStringAsync(url).Result, "ScanningTarget", changes)));
+            Assert.False((bool)answer["Error"], (string)answer["Emsg"]);
+            return answer;
+        }
+
+        [Fact]
+        public void CloudTargetsAreAddedAndEditedThroughThePagesForms()
+        {
+            ThroughForm("action=actaddscanningtarget&type=13", "credname", "o365-form", "username", "form@corp.example", "password", "s3cret", "description", "o365 form");
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysCredentials WHERE Credname = @p0 AND Username = @p1", "o365-form", "form@corp.example")));
+            ThroughForm("action=actaddscanningtarget&type=15", "credname", "intune-form", "username", "form@corp.example", "password", "s3cret", "applicationId", Subscription, "description", "intune form");
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysCredentials WHERE Credname = @p0 AND ApplicationId = @p1", "intune-form", Subscription)));
+
+            string azure = "1f8fad5b-d9cb-469f-a165-70867728950e";
+            ThroughForm("action=actaddscanningtarget&type=14", "Target", azure, "ResourceGroupFilter", "rg-form", "description", "azure form");
+            string azureId = Convert.ToString(site.Scalar("SELECT ScanningTargetId FROM tsysAzureScanningTarget WHERE Name = @p0", azure));
+            ThroughForm("action=actEditScanTarget&type=14&UniqueInfo=" + azureId, "Description", "azure edited");
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysAzureScanningTarget t INNER JOIN tsysAzureScanningTargetFilter f ON f.ScanningTargetId = t.ScanningTargetId "
+                + "WHERE t.ScanningTargetId = @p0 AND t.Name = @p1 AND t.Description = @p2 AND f.FilterType = 2 AND f.Filter = @p3", azureId, azure, "azure edited", "rg-form")));
+
+            ThroughForm("action=actaddscanningtarget&type=12", "awsregions", "5", "description", "aws form");
+            string regionId = Convert.ToString(site.Scalar("SELECT ScanningRegionId FROM tsysAWSScanningRegion WHERE Servername = 'CLOUD1' AND RegionId = 5"));
+            ThroughForm("action=actEditScanTarget&type=12&UniqueInfo=" + regionId, "Description", "aws edited");
+            Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysAWSScanningRegion WHERE ScanningRegionId = @p0 AND RegionId = 5 AND Description = @p1", regionId, "aws edited")));
+        }
+
         [Fact]
         public void TwoAwsRegionsAreScannedLeaveTheAddFormsListAndOneIsMovedAndRescheduled()
         {
