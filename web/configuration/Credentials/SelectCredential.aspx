@@ -109,7 +109,7 @@
             return;
         }
 
-        $('#DialogLoader').parent().find(".ui-dialog-buttonset").children().first().find(".ui-button-text").html("Add (" + selectedrows.length + ")");
+        <% if(Request["mtype"] != "windows") {%> $('#DialogLoader').parent().find(".ui-dialog-buttonset").children().first().find(".ui-button-text").html("Add (" + selectedrows.length + ")"); <%}%>
 
         var type;
         if($(this).find(".img-drivewindows").length > 0) type = "windows";
@@ -131,7 +131,7 @@
             }
             else
             {
-        <% } %>
+        <% } else { %> { <% } %>
             $('#DialogLoader').parent().find(".ui-dialog-buttonset").children().first().addClass("ui-state-disabled");
             $('#DialogLoader').parent().find(".ui-dialog-buttonset").children().first("button").prop("disabled", true);
         }
