@@ -529,7 +529,7 @@ CREATE TABLE tsysIPExclude (Servername TEXT COLLATE NOCASE, IPaddress TEXT COLLA
 CREATE TABLE TsysDonotscan (AssetName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE, ServerName TEXT COLLATE NOCASE);
 CREATE TABLE tsysAssetTypeExclude (AssetType INTEGER, ServerName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
 CREATE TABLE tsysDomainExclude (ServerName TEXT COLLATE NOCASE, DomainName TEXT COLLATE NOCASE, Comment TEXT COLLATE NOCASE);
-CREATE TABLE tsyseventignore (Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
+CREATE TABLE tsyseventignore (IgnoreID INTEGER PRIMARY KEY AUTOINCREMENT, Sourcename TEXT COLLATE NOCASE, Eventcode INTEGER, Comment TEXT COLLATE NOCASE);
 
 -- Product keys, relation types, asset types and SNMP mapping, asset page options, asset groups and
 -- IP locations, licences.
