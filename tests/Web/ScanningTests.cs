@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests.Web
@@ -13,6 +14,7 @@ namespace Tests.Web
     {
         const string DatabaseServer = "configuration/DatabaseServer/DatabaseServer.aspx";
         const string Field = "ctl00$ctl00$MainContent$MainContent$";
+        const string Exclusions = "Scanning/ScanningMethods/Exclusions.aspx?Server=SCAN1";
 
         readonly SiteFixture site;
         readonly HttpClient admin;
@@ -162,6 +164,81 @@ namespace Tests.Web
             Assert.Contains("<li>PC9 (lab)</li>", page);
             Assert.Contains("<li>Camera (no cameras)</li>", page);
             Assert.Contains("<li>GUEST (guests)</li>", page);
+        }
+
+        /// <summary>Posts the exclusions page's first form holding the marker, with these changes; the handler's JSON answer.</summary>
+        JObject Exclude(string marker, params string[] changes)
+        {
+            var answer = JObject.Parse(Forms.Submit(admin, site.BaseUrl + Exclusions, Forms.Of(Get(Exclusions), marker, changes)));
+            Assert.False((bool)answer["Error"], (string)answer["Emsg"]);
+            return answer;
+        }
+
+        [Fact]
+        public void AnIpRangeAndAnIgnoredEventAreAddedAndDeletedThroughTheExclusionsPagesForms()
+        {
+            Exclude("action=acteditexclusion", "exclusions", "4", "IPaddress", "10.7.0.1-10.7.0.9", "comment", "lab", "chksm", Forms.Checksum("10.7.0.1-10.7.0.9"));
+            Exclude("action=acteditexclusion", "exclusions", "5", "Sourcename", "Disk", "EventID", "51", "comment", "noisy");
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPExclude WHERE Servername = @p0 AND IPaddress = @p1 AND Comment = @p2", "SCAN1", "10.7.0.1-10.7.0.9", "lab"));
+            object ignoreId = site.Scalar("SELECT IgnoreID FROM tsyseventignore WHERE Sourcename = @p0 AND Eventcode = @p1", "Disk", 51);
+            Assert.Contains("<option value=\"" + ignoreId + "\">Disk 51</option>", Get(Exclusions));
+
+            Exclude("name=\"type\" value=\"4\"", "target", "10.7.0.1-10.7.0.9");
+            Exclude("name=\"eventid\"", "eventid", ignoreId.ToString());
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysIPExclude WHERE IPaddress = @p0", "10.7.0.1-10.7.0.9"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsyseventignore WHERE Sourcename = @p0", "Disk"));
+        }
+
+        [Fact]
+        public void AnExclusionOfEachKindIsAddedThroughItsOwnFormAndDeletedThroughItsDeleteForm()
+        {
+            Forms.Submit(admin, site.BaseUrl + Exclusions, Forms.Of(Get(Exclusions), "action=ipexcludeadd", "IPaddress", "10.7.1.1", "chksm", Forms.Checksum("10.7.1.1")));
+            Exclude("action=frmaddexclusion", "exclude", "PC5", "comment", "lab", "chksm", Forms.Checksum("PC5"));
+            Exclude("action=addDomainExclusion", "domainToExclude", "LABDOM", "isGlobal", "true", "chksm", Forms.Checksum("LABDOM"));
+            Exclude("action=addtypeexclusion", "excludedTypes", "66");
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPExclude WHERE Servername = @p0 AND IPaddress = @p1", "SCAN1", "10.7.1.1"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM TsysDonotscan WHERE ServerName = @p0 AND AssetName = @p1 AND Comment = @p2", "SCAN1", "PC5", "lab"));
+            Assert.Equal(Count("SELECT COUNT(*) FROM tsysASServers"), Count("SELECT COUNT(*) FROM tsysDomainExclude WHERE DomainName = @p0", "LABDOM"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAssetTypeExclude WHERE ServerName = @p0 AND AssetType = @p1", "SCAN1", 66));
+
+            Exclude("name=\"type\" value=\"1\"", "target", "PC5");
+            Exclude("name=\"type\" value=\"2\"", "target", "LABDOM", "excludeOption", "all");
+            Exclude("name=\"type\" value=\"3\"", "target", "Location");
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM TsysDonotscan WHERE AssetName = @p0", "PC5"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysDomainExclude WHERE DomainName = @p0", "LABDOM"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysAssetTypeExclude WHERE AssetType = @p0", 66));
+            site.Scalar("DELETE FROM tsysIPExclude WHERE IPaddress = @p0", "10.7.1.1");
+        }
+
+        [Fact]
+        public void AnExclusionMovesToTheServersTickedInTheChangeForm()
+        {
+            site.Scalar("INSERT INTO TsysDonotscan (AssetName, Comment, ServerName) VALUES (@p0, @p1, @p2)", "PC6", "lab", "SCAN1");
+            Exclude("action=changeExclusionServers", "type", "1", "target", "PC6", "serverSCAN2", "on", "commentSCAN2", "moved");
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM TsysDonotscan WHERE AssetName = @p0 AND ServerName = @p1", "PC6", "SCAN1"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM TsysDonotscan WHERE AssetName = @p0 AND ServerName = @p1 AND Comment = @p2", "PC6", "SCAN2", "moved"));
+        }
+
+        [Fact]
+        public void TheFileFormReadsTheNamesOfATextFile()
+        {
+            var fields = Forms.Of(Get(Exclusions), "action=addscanningtext");
+            var form = new MultipartFormDataContent();
+            foreach (var field in fields)
+                if (field.Key != "" && field.Key != "FileText")
+                    form.Add(new StringContent(field.Value), field.Key);
+            form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes("PC1;PC2\nPC3\n")), "FileText", "names.txt");
+            string answer = admin.PostAsync(new Uri(new Uri(site.BaseUrl + Exclusions), fields[""]), form).Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("\"AddedRows\":[[\"PC1\",\"PC2\"],[\"PC3\"]]", answer);
+        }
+
+        [Fact]
+        public void AnExclusionForNoServerIsRefused()
+        {
+            var answer = JObject.Parse(Forms.Submit(admin, site.BaseUrl + Exclusions, Forms.Of(Get(Exclusions), "action=acteditexclusion",
+                "exclusions", "1", "excludewindows", "PC4", "serverSCAN1", null, "chksm", Forms.Checksum("PC4"))));
+            Assert.Equal("* No scanserver selected.", (string)answer["Emsg"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM TsysDonotscan WHERE AssetName = @p0", "PC4"));
         }
 
         [Fact]
