@@ -63,6 +63,24 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void AProductKeyIsChangedDisabledAndDeletedThroughThePagesForms()
+        {
+            string url = site.BaseUrl + "configuration/ProductKeys/ProductKeysActions.aspx";
+            site.Scalar("INSERT INTO TsysSerials (Product, Regkey, Value, SerialID) VALUES (@p0, @p1, @p2, 1)", "Acrobat", "HKLM\\A", "Id");
+            Func<string, string[], string> submit = (marker, changes) => Forms.Submit(admin, url, Forms.Of(admin.GetStringAsync(url).Result, marker, changes));
+            Assert.Contains("\"Error\":false", submit("action=editTsysSerials", new[] { "Product", "Acrobat", "Regkey", "HKLM\\Adobe", "TValue", "Serial" }));
+            submit("action=SELECTeditTsysSerials", new[] { "Product", "Acrobat", "SerialID", "2" });
+            submit("select name=\"Variations\"", new[] { "Product", "Acrobat" });
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM TsysSerials WHERE Product = @p0 AND Regkey = @p1 AND Value = @p2 AND SerialID = 2 AND Variations = 1", "Acrobat", "HKLM\\Adobe", "Serial"));
+            submit("action=toggleAll", new[] { "enable", "false" });
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM TsysSerials WHERE Enabled = 1"));
+            submit("select name=\"Enabled\"", new[] { "Product", "Acrobat" });
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM TsysSerials WHERE Enabled = 1 AND Product = @p0", "Acrobat"));
+            submit("action=delTsysSerials", new[] { "Product", "Acrobat" });
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM TsysSerials WHERE Product = @p0", "Acrobat"));
+        }
+
+        [Fact]
         public void ARelationTypeIsAddedFrom200AndAStandardOneStaysLocked()
         {
             const string page = "configuration/RelationalMapping/RelationalMappingActions.aspx";

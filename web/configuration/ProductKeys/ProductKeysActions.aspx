@@ -15,5 +15,12 @@
       <label><input type="checkbox" name="Variations" /> Variations</label></p>
     <p><button type="submit" formaction="ProductKeysActions.aspx?action=actproductkeyadd" data-chksm="Product Regkey value">Add</button></p>
   </form>
+  <h2>Change or delete a product key</h2>
+  <form method="post" action="ProductKeysActions.aspx?action=editTsysSerials">Product <input name="Product" /> registry key <input name="Regkey" /> value <input name="TValue" /><button>Change</button></form>
+  <form method="post" action="ProductKeysActions.aspx?action=SELECTeditTsysSerials">Product <input name="Product" /> type <select name="SerialID"><option value="1">Microsoft</option><option value="2">Adobe</option><option value="3">Plain Text</option></select><button>Change</button></form>
+  <form method="post" action="ProductKeysActions.aspx?action=CHKeditTsysSerials">Product <input name="Product" /> <select name="Enabled"><option value="1">enabled</option><option value="0">disabled</option></select><button>Change</button></form>
+  <form method="post" action="ProductKeysActions.aspx?action=CHKeditTsysSerials">Product <input name="Product" /> variations <select name="Variations"><option value="1">on</option><option value="0">off</option></select><button>Change</button></form>
+  <form method="post" action="ProductKeysActions.aspx?action=delTsysSerials">Delete product <input name="Product" /><button>Delete</button></form>
+  <form method="post" action="ProductKeysActions.aspx?action=toggleAll"><select name="enable"><option value="true">Enable</option><option value="false">Disable</option></select> every product key <button>Apply</button></form>
 </body>
 </html>
