@@ -101,6 +101,44 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void ARelationTypeIsChangedAndDeletedThroughThePagesForms()
+        {
+            string url = site.BaseUrl + "configuration/RelationalMapping/RelationalMappingActions.aspx";
+            site.Scalar("INSERT INTO tsysAssetRelationTypes (RelationTypeID, Name, ReverseName, Standard) VALUES (201, @p0, @p0, 0)", "Hosts");
+            Func<string, string[], string> submit = (marker, changes) => Forms.Submit(admin, url, Forms.Of(admin.GetStringAsync(url).Result, marker, changes));
+            Assert.Contains("\"Error\":false", submit("action=relationtypestable", new[] { "RelationType", "201", "RelationTypename", "Runs on",
+                "RelationTypenameReverse", "Runs", "RelationTypeIcon10", "r10.png", "RelationTypeIcon16", "r16.png" }));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetRelationTypes WHERE RelationTypeID = 201 AND Name = @p0 AND ReverseName = @p1 AND RelationTypeIcon10 = @p2 AND RelationTypeIcon16 = @p3",
+                "Runs on", "Runs", "r10.png", "r16.png"));
+            Assert.Contains("\"Error\":false", submit("action=removerelationtype", new[] { "RelationType", "201" }));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysAssetRelationTypes WHERE RelationTypeID = 201"));
+        }
+
+        [Fact]
+        public void AnAssetTypeIsChangedAndDeletedAndAnOidMappingDeletedThroughThePagesForms()
+        {
+            string url = site.BaseUrl + "configuration/AssetMapping/AssetMappingActions.aspx";
+            site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename) VALUES (950, @p0); INSERT INTO tsysOIDlookup (OID, Itemtype, Model) VALUES (@p1, 950, @p2)",
+                "Scanner", "1.3.6.1.4.1.1602.4.7", "Canon");
+            Func<string, string[], string> submit = (marker, changes) => Forms.Submit(admin, url, Forms.Of(admin.GetStringAsync(url).Result, marker, changes));
+            Assert.Contains("\"Error\":false", submit("action=edittsysassettypes", new[] { "AssetType", "950", "AssetTypename", "Document scanner",
+                "AssetTypeIcon10", "s10.png", "AssetTypeIcon16", "s16.png", "AssetTypeIcon48", "s48.png" }));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetTypes WHERE AssetType = 950 AND AssetTypename = @p0 AND AssetTypeIcon10 = @p1 AND AssetTypeIcon16 = @p2 AND AssetTypeIcon48 = @p3",
+                "Document scanner", "s10.png", "s16.png", "s48.png"));
+            Assert.Contains("This item is locked!!!", submit("action=edittsysassettypes", new[] { "AssetType", "-1", "AssetTypename", "Linux" }));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetTypes WHERE AssetType = -1 AND AssetTypename = 'Windows'"));
+
+            long lookup = Count("SELECT LookupID FROM tsysOIDlookup WHERE Model = 'Canon'");
+            Assert.Contains("\"Error\":false", submit("action=removesnmp", new[] { "id", lookup.ToString() }));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysOIDlookup WHERE LookupID = @p0", lookup));
+            site.Scalar("INSERT INTO tblAssets (AssetName, Assettype) VALUES ('SCAN-1', 950)");
+            Assert.Contains("There are still 1 Assets using this asset type.", submit("action=removeassettype", new[] { "AssetType", "950" }));
+            site.Scalar("DELETE FROM tblAssets WHERE AssetName = 'SCAN-1'");
+            Assert.Contains("\"Error\":false", submit("action=removeassettype", new[] { "AssetType", "950" }));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysAssetTypes WHERE AssetType = 950"));
+        }
+
+        [Fact]
         public void AnAssetTypeIsAddedFrom900AndAnSnmpModelMappedToItButNotAReservedOid()
         {
             const string page = "configuration/AssetMapping/AssetMappingActions.aspx";
@@ -183,6 +221,50 @@ namespace Tests.Web
             Assert.Contains("\"Asset Name\",\"Like\",\"PRN\"", filter);
             Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = @p0 AND Compare = 1 AND Operator = 3 AND CompareValue = 'PRN'", group));
             Assert.Contains("<td>PRN</td>", Get(page + "?action=loadfilters&assetGroupID=" + group));
+        }
+
+        [Fact]
+        public void GroupsTheirAssetsAndFiltersAreDeletedThroughThePagesForms()
+        {
+            string url = site.BaseUrl + "configuration/Assetgroups/AssetgroupsActions.aspx";
+            site.Scalar("INSERT INTO tblAssetGroups (AssetGroupID, AssetGroup, Builtin, Dynamic) VALUES (60, @p0, 0, 0), (61, @p1, 0, 1);" +
+                " INSERT INTO tsysAssetGroupFilter (AssetGroupID, Compare, Operator, CompareValue) VALUES (61, 12, 1, '1'), (61, 1, 3, 'PRN');" +
+                " INSERT INTO tblAssets (AssetName) VALUES ('GROUP-A'), ('GROUP-B')", "Desks", "Printers 2");
+            long a = Count("SELECT AssetID FROM tblAssets WHERE AssetName = 'GROUP-A'"), b = Count("SELECT AssetID FROM tblAssets WHERE AssetName = 'GROUP-B'");
+            Func<string, string[], string> submit = (marker, changes) => Forms.Submit(admin, url, Forms.Of(admin.GetStringAsync(url).Result, marker, changes));
+            submit("action=addtogroup", new[] { "ID", "60", "data", a + "|" + b });
+            submit("action=delfromgroup", new[] { "ID", "60", "data", a.ToString() });
+            Assert.Equal(b, Count("SELECT AssetID FROM tblAssetGroupLink WHERE AssetGroupID = 60"));
+            submit("action=delfilter", new[] { "filterID", Count("SELECT FilterID FROM tsysAssetGroupFilter WHERE CompareValue = 'PRN'").ToString() });
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = 61"));
+
+            submit("action=delassetgroup", new[] { "groupID", "60" });
+            submit("action=deldynassetgroup", new[] { "groupID", "61" });
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tblAssetGroups WHERE AssetGroupID IN (60, 61)"));
+            Assert.Equal(0L, Count("SELECT (SELECT COUNT(*) FROM tblAssetGroupLink WHERE AssetGroupID = 60) + (SELECT COUNT(*) FROM tsysAssetGroupFilter WHERE AssetGroupID = 61)"));
+        }
+
+        [Fact]
+        public void AnAdSiteIsImportedAsAnIpLocationAndTheShownLocationDeleted()
+        {
+            const string page = "configuration/Assetgroups/AssetgroupsActions.aspx";
+            string url = site.BaseUrl + page;
+            site.Scalar("INSERT INTO tblAssets (AssetName, IPNumeric) VALUES ('BRANCH-PC', 10001002007)");
+            Func<string, string> import = options =>
+            {
+                var fields = Forms.Of(admin.GetStringAsync(url).Result, "action=importiplocationad", "tempSelectedOptions", options);
+                fields[""] = "AssetgroupsActions.aspx?action=importiplocationad";
+                return Forms.Submit(admin, url, fields);
+            };
+            Assert.Contains("No IP locations selected!", import("{}"));
+            Assert.Contains("\"Error\":false", import("{\"1\":\"Branch:10.1.2.0/24\"}"));
+            long location = Count("SELECT LocationID FROM tsysIPLocations WHERE IPLocation = 'Branch' AND Realstart = '10.1.2.0' AND Realend = '10.1.2.255'");
+            Assert.Equal(location, Count("SELECT LocationID FROM tblAssets WHERE AssetName = 'BRANCH-PC'"));
+
+            string shown = url + "?action=editiplocation&startIP=10.1.2.0&endIP=10.1.2.255";
+            Forms.Submit(admin, shown, Forms.Of(admin.GetStringAsync(shown).Result, "action=deliplocation"));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysIPLocations WHERE IPLocation = 'Branch'"));
+            Assert.Equal(-1L, Count("SELECT LocationID FROM tblAssets WHERE AssetName = 'BRANCH-PC'"));
         }
 
         [Fact]

@@ -35,6 +35,15 @@
     <h2>Import IP locations (CSV: Name, StartIp, EndIp, Share, User, Password)</h2>
     <p><asp:FileUpload ID="FileText" runat="server" />
       <button type="submit" formaction="AssetgroupsActions.aspx?action=importiplocation">Import</button></p>
+    <h2>Import IP locations from AD sites (JSON: {"1":"Name:10.0.0.0/24"})</h2>
+    <p><input name="tempSelectedOptions" /> <button type="submit" formaction="AssetgroupsActions.aspx?action=importiplocationad">Import</button></p>
   </form>
+  <h2>Delete a group, add or remove assets, delete a filter or an IP location</h2>
+  <form method="post" action="AssetgroupsActions.aspx?action=delassetgroup">Delete static group ID <input name="groupID" /><button>Delete</button></form>
+  <form method="post" action="AssetgroupsActions.aspx?action=deldynassetgroup">Delete dynamic group ID <input name="groupID" /><button>Delete</button></form>
+  <form method="post" action="AssetgroupsActions.aspx?action=addtogroup">Group ID <input name="ID" /> add asset IDs (1|2) <input name="data" /><button>Add</button></form>
+  <form method="post" action="AssetgroupsActions.aspx?action=delfromgroup">Group ID <input name="ID" /> remove asset IDs (1|2) <input name="data" /><button>Remove</button></form>
+  <form method="post" action="AssetgroupsActions.aspx?action=delfilter">Delete filter ID <input name="filterID" /><button>Delete</button></form>
+  <form method="post" action="AssetgroupsActions.aspx?action=deliplocation">Delete IP location <input name="IPLocation" value="<%: Shown("IPLocation") %>" /> start IP <input name="Realstart" value="<%: Shown("Realstart") %>" /> end IP <input name="Realend" value="<%: Shown("Realend") %>" /><button>Delete</button></form>
 </body>
 </html>

@@ -6,7 +6,7 @@
   <form id="form1" runat="server">
   <h1>Relation types</h1>
   <asp:GridView ID="RelationTypes" runat="server" EnableViewState="false" />
-  <p><a href="RelationalMappingActions.aspx">Add a relation type</a></p>
+  <p><a href="RelationalMappingActions.aspx">Add, change or delete a relation type</a></p>
   </form>
 </body>
 </html>

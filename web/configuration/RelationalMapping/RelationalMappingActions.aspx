@@ -11,5 +11,8 @@
     <p><button type="submit" formaction="RelationalMappingActions.aspx?action=addrelationtype" data-chksm="name reversename icon10 icon16">Add</button></p>
     <p><a href="RelationalMapping.aspx">Relation types</a></p>
   </form>
+  <h2>Change or delete a relation type</h2>
+  <form method="post" action="RelationalMappingActions.aspx?action=relationtypestable">Relation type ID <input name="RelationType" /> name <input name="RelationTypename" /> reverse name <input name="RelationTypenameReverse" /> icon 10 <input name="RelationTypeIcon10" /> icon 16 <input name="RelationTypeIcon16" /><button>Change</button></form>
+  <form method="post" action="RelationalMappingActions.aspx?action=removerelationtype">Delete relation type ID <input name="RelationType" /><button>Delete</button></form>
 </body>
 </html>
