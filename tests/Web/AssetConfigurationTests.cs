@@ -153,6 +153,25 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void ACustomActionASupportLinkAndAStateNoAssetUsesAreDeletedThroughThePagesForms()
+        {
+            string url = site.BaseUrl + "configuration/Assetpages/AssetpagesActions.aspx";
+            Func<string, string[], string> submit = (marker, changes) => Forms.Submit(admin, url, Forms.Of(admin.GetStringAsync(url).Result, marker, changes));
+            site.Scalar("INSERT INTO tsysactions (Description, Action, sortorder) VALUES (@p0, @p1, 9)", "Wake", "wol {computer}");
+            site.Scalar("INSERT INTO tsysassetlinks VALUES (@p0, @p1)", "Acme", "http://support.acme/{serial}");
+            site.Scalar("INSERT INTO tblState VALUES (77, @p0)", "Lent");
+            site.Scalar("INSERT INTO tblAssetCustom (AssetID, State) VALUES (977, 77)");
+            submit("action=deltsysactions", new[] { "actionid", Count("SELECT ActionID FROM tsysactions WHERE Description = @p0", "Wake").ToString(), "Description", "Wake" });
+            submit("action=deltsysassetlinks", new[] { "Vendor", "Acme" });
+            Assert.Contains("There are some assets which use this state!", submit("action=delstates", new[] { "State", "77", "statename", "Lent" }));
+            site.Scalar("DELETE FROM tblAssetCustom WHERE AssetID = 977");
+            Assert.Contains("\"Error\":false", submit("action=delstates", new[] { "State", "77", "statename", "Lent" }));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysactions WHERE Description = @p0", "Wake") + Count("SELECT COUNT(*) FROM tsysassetlinks WHERE Vendor = @p0", "Acme")
+                + Count("SELECT COUNT(*) FROM tblState WHERE State = 77"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = @p0", "Deleted Asset state 'Lent'. (Asset states)"));
+        }
+
+        [Fact]
         public void AStaticGroupGetsTwoAssetsAndLosesOne()
         {
             const string page = "configuration/Assetgroups/AssetgroupsActions.aspx";

@@ -71,6 +71,28 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void ThePagesFormsAddServersToASqlServerLicenceAndDeleteThemAndEachKindOfLicence()
+        {
+            string url = site.BaseUrl + Page;
+            Func<string, string[], string> submit = (marker, changes) => Forms.Submit(admin, url, Forms.Of(Get(Page), marker, changes));
+            site.Scalar("INSERT INTO tblLicenses (softwareName) VALUES (@p0)", "Visio");
+            site.Scalar("INSERT INTO tblOsLicenses (OS) VALUES (@p0)", "Windows 11 Pro");
+            site.Scalar("INSERT INTO tblSqlLicenses (Name, LicenseType) VALUES (@p0, 1)", "SQL Server 2022 Standard");
+            long sql = Count("SELECT LicenseID FROM tblSqlLicenses WHERE Name = @p0", "SQL Server 2022 Standard");
+            Assert.Contains("\"Error\":false", submit("action=addsqlserver", new[] { "", "LicenseActions.aspx?action=addsqlserver", "id", sql.ToString(), "selected", "[[\"2022\",\"Standard\",\"DB1\"]]" }));
+            long server = Count("SELECT SubServerID FROM tblSqlSubServers WHERE LicenseID = @p0 AND Name = @p1 AND AssetName = @p2", sql, "2022 Standard", "DB1");
+            submit("action=delsqlserver", new[] { "SubServerID", server.ToString() });
+            submit("action=delsqllicense", new[] { "LicenseID", sql.ToString() });
+            submit("action=deloslicense", new[] { "LicenseidID", Count("SELECT OSLicenseidID FROM tblOsLicenses WHERE OS = @p0", "Windows 11 Pro").ToString() });
+            submit("action=dellicense", new[] { "LicenseidID", Count("SELECT LicenseidID FROM tblLicenses WHERE softwareName = @p0", "Visio").ToString() });
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM tblSqlSubServers WHERE SubServerID = @p0", server) + Count("SELECT COUNT(*) FROM tblSqlLicenses WHERE LicenseID = @p0", sql)
+                + Count("SELECT COUNT(*) FROM tblOsLicenses WHERE OS = @p0", "Windows 11 Pro") + Count("SELECT COUNT(*) FROM tblLicenses WHERE softwareName = @p0", "Visio"));
+
+            Assert.Contains("[\"Visio\",\"Microsoft\",\"2021\"]", submit("action=addnewsoftlicense", new[] { "name", "Visio", "version", "2021", "publisher", "Microsoft" }));
+            Assert.Contains("[\"Windows 11 Pro\"]", submit("action=addnewos", new[] { "addOS", "Windows 11 Pro" }));
+        }
+
+        [Fact]
         public void AProductKeyIsRefusedByTheLicenceRulesAndNotStored()
         {
             const string page = "configuration/Licenses/LicenseSaveKey.aspx";

@@ -32,5 +32,9 @@
     <p><select name="id"><option value="txtactionpath">Action path</option><option value="txtwolport">WOL port</option>
       <option value="Qrcodehostname">QR-code host name</option></select> <input name="val" /> <button type="submit">Save</button></p>
   </form>
+  <h2>Delete a custom action, an asset state or a support link</h2>
+  <form method="post" action="AssetpagesActions.aspx?action=deltsysactions">Action id <input name="actionid" /> description <input name="Description" /><button>Delete</button></form>
+  <form method="post" action="AssetpagesActions.aspx?action=delstates">State <input name="State" /> name <input name="statename" /><button>Delete</button></form>
+  <form method="post" action="AssetpagesActions.aspx?action=deltsysassetlinks">Vendor <input name="Vendor" /><button>Delete</button></form>
 </body>
 </html>
