@@ -140,6 +140,35 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void EachKindIsDeletedThroughThePagesDeleteForms()
+        {
+            string page = site.BaseUrl + "configuration/TicketContent/Default.aspx";
+            Func<string, string[], string> submit = (action, changes) => Forms.Submit(admin, page, Forms.Of(admin.GetStringAsync(page).Result, "value=\"" + action + "\"", changes));
+            Post("addtickettype", "typename", "Obsolete", "icon", "incident.png", "defagent", "0", "defnotetype", "1", "defteam", "1",
+                "initialdescription", "0", "extraticketoptions", "0", "chksm", Forms.Checksum("Obsolete"));
+            Post("addticketstate", "statename", "Parked", "description", "", "color", "#000000", "chksm", Forms.Checksum("Parked"));
+            Post("addpriority", "priority", "Someday", "color", "#000000", "chksm", Forms.Checksum("Someday"));
+            Post("addticketsource", "name", "Fax", "description", "By fax", "icon", "email.png");
+            Post("addcustomfield", "name", "Desk", "labeltext", "Desk", "type", "1", "nroffields", "0", "chksm", Forms.Checksum("Desk"));
+            Post("addtemplatecategory", "name", "Printing");
+            int categoryid = Count("SELECT categoryid FROM htbltemplatecategories WHERE name = 'Printing'");
+            Post("addtemplate", "name", "Toner", "cid", categoryid.ToString(), "templatetext", "New toner.", "inlineattachments", "0", "chksm", Forms.Checksum("Toner"));
+
+            Assert.Contains("\"Error\":false", submit("deltickettype", new[] { "id", Count("SELECT tickettypeid FROM htbltickettypes WHERE typename = 'Obsolete'").ToString() }));
+            Assert.Contains("\"Error\":false", submit("delticketstate", new[] { "id", Count("SELECT ticketstateid FROM htblticketstates WHERE statename = 'Parked'").ToString() }));
+            Assert.Contains("\"Error\":false", submit("delpriority", new[] { "id", Count("SELECT priority FROM htblpriorities WHERE name = 'Someday'").ToString() }));
+            Assert.Contains("\"Error\":false", submit("delsource", new[] { "sid", Count("SELECT sourceid FROM htblsource WHERE name = 'Fax'").ToString() }));
+            submit("delcustomfield", new[] { "fieldid", Count("SELECT fieldid FROM htblcustomfields WHERE name = 'Desk'").ToString() });
+            Assert.Contains("This category still has some templates.", submit("delCat", new[] { "categoryid", categoryid.ToString() }));
+            submit("deltemplate", new[] { "templateid", Count("SELECT templateid FROM htbltemplates WHERE name = 'Toner'").ToString() });
+            Assert.Contains("\"Error\":false", submit("delCat", new[] { "categoryid", categoryid.ToString() }));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM htbltickettypes WHERE typename = 'Obsolete'") + Count("SELECT COUNT(*) FROM htblticketstates WHERE statename = 'Parked'")
+                + Count("SELECT COUNT(*) FROM htblpriorities WHERE name = 'Someday'") + Count("SELECT COUNT(*) FROM htblsource WHERE name = 'Fax'")
+                + Count("SELECT COUNT(*) FROM htblcustomfields WHERE name = 'Desk'") + Count("SELECT COUNT(*) FROM htbltemplates WHERE name = 'Toner'")
+                + Count("SELECT COUNT(*) FROM htbltemplatecategories WHERE categoryid = @p0", categoryid));
+        }
+
+        [Fact]
         public void EmptyNamesBadChecksumsAndContentInUseAreRefused()
         {
             Post("addtickettype", "typename", "", "icon", "incident.png", "defagent", "0", "defnotetype", "1", "defteam", "1",

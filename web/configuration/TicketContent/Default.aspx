@@ -60,6 +60,33 @@
     Template <input name="name" /> category <input name="cid" /> text <textarea name="templatetext"></textarea>
     <input type="hidden" name="chksm" /><button>Add</button>
   </form>
+
+  <h2>Delete</h2>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="deltickettype" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Ticket type <input name="id" /> its tickets to type <input name="newid" value="1" /><button>Delete</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="delticketstate" /><input type="hidden" name="__EVENTTARGET" value="" />
+    State <input name="id" /> its tickets to state <input name="newid" value="1" /><button>Delete</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="delpriority" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Priority <input name="id" /> its tickets to priority <input name="newid" value="1" /><button>Delete</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="delsource" /><input type="hidden" name="__EVENTTARGET" value="" />
+    Source <input name="sid" /> its tickets to source <input name="repl" value="1" /><button>Delete</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="delcustomfield" /> Custom field <input name="fieldid" /><button>Delete</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="delCat" /> Template category <input name="categoryid" /><button>Delete</button>
+  </form>
+  <form method="post" action="TicketContentActions.aspx">
+    <input type="hidden" name="action" value="deltemplate" /> Template <input name="templateid" /><button>Delete</button>
+  </form>
   <script type="text/javascript" src="../../js/chksm.js"></script>
 </body>
 </html>
