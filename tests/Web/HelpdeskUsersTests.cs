@@ -213,15 +213,18 @@ namespace Tests.Web
         [Fact]
         public void UsersOfTheSignInDirectoryAreAddedAsHelpdeskUsers()
         {
-            site.AddAccount("LAB\\judy", "judy-pw", "LAB\\Helpdesk");
-            Assert.False((bool)Forms.Json(admin, site.BaseUrl + "configuration/WebUser/WebUserActions.aspx", "action", "refreshadgroups")["Error"]);
-            Assert.Contains("<td>LAB</td>", admin.GetStringAsync(site.BaseUrl + Actions + "?action=addadclients").Result);
-            Assert.Contains("[\"judy\",\"judy\",\"LAB\"", admin.GetStringAsync(site.BaseUrl + Actions + "?action=showadusers&dom=LAB&display=10").Result);
+            site.AddAccount("WORKGROUP\\kate", "kate-pw");
+            site.AddAccount("WORKGROUP\\liam", "liam-pw");
+            string webUsers = site.BaseUrl + "configuration/WebUser/Default.aspx";
+            Assert.Contains("\"Error\":false", Forms.Submit(admin, webUsers, Forms.Of(admin.GetStringAsync(webUsers).Result, "refreshadgroups")));
+            string listed = admin.GetStringAsync(site.BaseUrl + Actions + "?action=addadclients").Result;
+            Assert.Contains("<td>kate</td>", listed);
+            Assert.Contains("<td>liam</td>", listed);
 
-            Assert.False((bool)Forms.Json(admin, site.BaseUrl + Actions + "?action=addadclients", "userSelect", "judy|||LAB")["Error"]);
-            Assert.Equal("judy", site.Scalar("SELECT name FROM htblusers WHERE username = 'judy' AND userdomain = 'LAB'"));
-            Assert.Equal("<ul><li>This user is already created (judy|||LAB).</li></ul>",
-                (string)Forms.Json(admin, site.BaseUrl + Actions + "?action=addadclients", "userSelect", "judy|||LAB")["Emsg"]);
+            Assert.False((bool)Forms.Json(admin, site.BaseUrl + Actions + "?action=addadclients", "userSelect", "kate|||WORKGROUP")["Error"]);
+            Assert.Equal("kate", site.Scalar("SELECT name FROM htblusers WHERE username = 'kate' AND userdomain = 'WORKGROUP'"));
+            Assert.Equal("<ul><li>This user is already created (kate|||WORKGROUP).</li></ul>",
+                (string)Forms.Json(admin, site.BaseUrl + Actions + "?action=addadclients", "userSelect", "kate|||WORKGROUP")["Emsg"]);
         }
     }
 }

@@ -41,6 +41,29 @@ namespace Tests.Web
             }
         }
 
+        // The sign-in stand-in stands for the host's authentication: no page runs for a session that has not signed
+        // in, on its first request or a later one, nor after a failing page.
+        [Fact]
+        public void ASessionThatHasNotSignedInRunsNoPage()
+        {
+            const string add = "Scanning/ScanningMethods/ScanningServerActions.aspx?action=ipexcludeadd";
+            using (var client = site.NewClient())
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var refused = Forms.Post(client, site.BaseUrl + add, "IPaddress", "10.9.9.9", "chksm", Forms.Checksum("10.9.9.9"));
+                    Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
+                    Assert.EndsWith("/login.aspx", refused.Headers.Location.ToString());
+                }
+                Assert.Equal(0L, Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM tsysIPExclude WHERE IPaddress = @p0", "10.9.9.9")));
+
+                client.GetAsync(site.BaseUrl + "Asset/Aws/SummarySections/Volumes.aspx").Wait();
+                var dashboard = client.GetAsync(site.BaseUrl + "Default.aspx").Result;
+                Assert.Equal(HttpStatusCode.Found, dashboard.StatusCode);
+                Assert.EndsWith("/login.aspx", dashboard.Headers.Location.ToString());
+            }
+        }
+
         // The built-in admin signs in with its accounts file line, and only while tsysconfig.adminlogin allows it;
         // it cannot switch that off for itself.
         [Fact]

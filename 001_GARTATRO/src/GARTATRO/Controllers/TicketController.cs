@@ -6,13 +6,13 @@ namespace GARTATRO.Controllers
     public static class TicketController
     {
         /// <summary>
-        /// The current user may change the ticket: an agent allowed to act on tickets, for a ticket that exists and
-        /// that the agent sees (every ticket with AccessAllTickets, else those of the agent's teams).
+        /// The current user may change the ticket: one allowed to act on tickets, for a ticket that exists and that
+        /// the user sees (every ticket with AccessAllTickets, else those of the user's agent teams).
         /// </summary>
         public static bool HasEditRights(int ticketId)
         {
             var user = User.Current();
-            if (!user.IsAgent() || !user.IsInRole(Permission.PerformTicketActions))
+            if (!user.IsInRole(Permission.PerformTicketActions))
             {
                 return false;
             }

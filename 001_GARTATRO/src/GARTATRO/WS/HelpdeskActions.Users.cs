@@ -10,7 +10,7 @@ namespace GARTATRO.WS
         /// <summary>
         /// Reads the accounts of the sign-in check's directory (its domains and users) into
         /// tblADusers, where adding help desk users from the domain finds them; accounts already
-        /// there stay as they are.
+        /// there stay as they are. The built-in admin (..\Unauthenticated) is no directory account.
         /// </summary>
         public static void SetADDomains()
         {
@@ -22,6 +22,10 @@ namespace GARTATRO.WS
             {
                 string domain = account.Substring(0, account.IndexOf('\\'));
                 string username = account.Substring(account.IndexOf('\\') + 1);
+                if (domain == ".." && username == "Unauthenticated")
+                {
+                    continue;
+                }
                 if (DB.ExecuteDataset("SELECT Username FROM tblADusers WHERE Username = @username AND Userdomain = @userdomain",
                     DB.NewDBParameter("@username", username), DB.NewDBParameter("@userdomain", domain)).Rows.Count == 0)
                 {

@@ -19,18 +19,13 @@ namespace GARTATRO.WS
     {
         /// <summary>
         /// Entry point of helpdesk/HelpdeskActions.aspx (helpdesk_HelpdeskActions): runs the ticket action that
-        /// Request "action" names and writes its JSON answer. Only help desk agents act; the actions that change
-        /// tickets, users or templates also need the right to do so.
+        /// Request "action" names and writes its JSON answer. The actions that change tickets, users or templates
+        /// need the right to do so.
         /// </summary>
         public static void Load(object sender, EventArgs e)
         {
             var page = (System.Web.UI.Page)HttpContext.Current.Handler;
             General.CheckWebsiteAccess();
-            if (!User.Current().IsAgent())
-            {
-                page.Response.Write(new JsReturnObject { Error = true, Emsg = "Only help desk agents can perform ticket actions." }.GetJson());
-                return;
-            }
 
             switch (page.Request["action"])
             {
