@@ -133,8 +133,9 @@ namespace Tests.Web
             Post("addtemplatecategory", "name", "Network");
             int categoryid = Count("SELECT categoryid FROM htbltemplatecategories WHERE name = 'Network'");
 
-            var added = JObject.Parse(Post("addtemplate", "name", "Reboot", "cid", categoryid.ToString(), "templatetext", "Please reboot.",
-                "inlineattachments", "0", "chksm", Forms.Checksum("Reboot")));
+            string page = site.BaseUrl + "configuration/TicketContent/Default.aspx";
+            var added = JObject.Parse(Forms.Submit(admin, page, Forms.Of(admin.GetStringAsync(page).Result, "value=\"addtemplate\"",
+                "name", "Reboot", "cid", categoryid.ToString(), "templatetext", "Please reboot.", "chksm", Forms.Checksum("Reboot"))));
             Assert.False((bool)added["Error"], (string)added["Emsg"]);
             Assert.Equal("Please reboot.", site.Scalar("SELECT text FROM htbltemplates WHERE name = 'Reboot' AND categoryid = @p0", categoryid));
         }

@@ -58,7 +58,7 @@
   <form method="post" action="TicketContentActions.aspx" data-chksm="name">
     <input type="hidden" name="action" value="addtemplate" /><input type="hidden" name="__EVENTTARGET" value="" />
     Template <input name="name" /> category <input name="cid" /> text <textarea name="templatetext"></textarea>
-    <input type="hidden" name="chksm" /><button>Add</button>
+    <input type="hidden" name="inlineattachments" value="0" /><input type="hidden" name="chksm" /><button>Add</button>
   </form>
 
   <h2>Delete</h2>
