@@ -110,8 +110,9 @@ namespace Tests.Web
                 "RelationTypenameReverse", "Runs", "RelationTypeIcon10", "r10.png", "RelationTypeIcon16", "r16.png" }));
             Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysAssetRelationTypes WHERE RelationTypeID = 201 AND Name = @p0 AND ReverseName = @p1 AND RelationTypeIcon10 = @p2 AND RelationTypeIcon16 = @p3",
                 "Runs on", "Runs", "r10.png", "r16.png"));
-            Assert.Contains("\"Error\":false", submit("action=removerelationtype", new[] { "RelationType", "201" }));
+            Assert.Contains("\"Error\":false", submit("action=removerelationtype", new[] { "RelationType", "201", "relationtypename", "Runs on" }));
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysAssetRelationTypes WHERE RelationTypeID = 201"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = @p0", "Deleted relation type: 'Runs on'. (Relation types)"));
         }
 
         [Fact]
@@ -134,8 +135,9 @@ namespace Tests.Web
             site.Scalar("INSERT INTO tblAssets (AssetName, Assettype) VALUES ('SCAN-1', 950)");
             Assert.Contains("There are still 1 Assets using this asset type.", submit("action=removeassettype", new[] { "AssetType", "950" }));
             site.Scalar("DELETE FROM tblAssets WHERE AssetName = 'SCAN-1'");
-            Assert.Contains("\"Error\":false", submit("action=removeassettype", new[] { "AssetType", "950" }));
+            Assert.Contains("\"Error\":false", submit("action=removeassettype", new[] { "AssetType", "950", "assetTypename", "Document scanner" }));
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysAssetTypes WHERE AssetType = 950"));
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description = @p0", "Deleted asset type 'Document scanner'. (Asset types)"));
         }
 
         [Fact]

@@ -198,6 +198,20 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void AConfigurationsDisableAndDeleteLinksLogItsPackageAndSchedule()
+        {
+            site.Scalar("INSERT INTO tblAssetGroups (AssetGroup) SELECT 'Servers' WHERE NOT EXISTS (SELECT 1 FROM tblAssetGroups)");
+            int package = AddPackage("Cleanup"), config = AddConfiguration(package);
+            Func<string, string> link = text => WebUtility.HtmlDecode(Regex.Match(Get(Schedules + "?action=loadconfigs"), "href=\"([^\"]*ID=" + config + "&[^\"]*)\">" + text + "<").Groups[1].Value);
+            Get("configuration/Deployment/" + link("Disable"));
+            Get("configuration/Deployment/" + link("Delete"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackageSchedule WHERE PackageScheduleID = @p0", config));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description IN (@p0, @p1)",
+                "Altered 'Enabled' checkbox of deployment configuration with schedule 'Nightly " + package + "' and package 'Cleanup' (Schedules).",
+                "Deleted deployment configuration with package 'Cleanup' and schedule 'Nightly " + package + "' (Configurations)."));
+        }
+
+        [Fact]
         public void TheLastExecutedListShowsEachScanningServer()
         {
             site.Scalar("INSERT INTO tblAssetGroups (AssetGroup) SELECT 'Servers' WHERE NOT EXISTS (SELECT 1 FROM tblAssetGroups)");

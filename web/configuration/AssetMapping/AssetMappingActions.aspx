@@ -20,7 +20,7 @@
   </form>
   <h2>Change or delete an asset type, delete an OID's mapping</h2>
   <form method="post" action="AssetMappingActions.aspx?action=edittsysassettypes">Asset type <input name="AssetType" /> name <input name="AssetTypename" /> icon 10 <input name="AssetTypeIcon10" /> icon 16 <input name="AssetTypeIcon16" /> icon 48 <input name="AssetTypeIcon48" /><button>Change</button></form>
-  <form method="post" action="AssetMappingActions.aspx?action=removeassettype">Delete asset type <input name="AssetType" /><button>Delete</button></form>
+  <form method="post" action="AssetMappingActions.aspx?action=removeassettype">Delete asset type <input name="AssetType" /> name <input name="assetTypename" /><button>Delete</button></form>
   <form method="post" action="AssetMappingActions.aspx?action=removesnmp">Delete mapping LookupID <input name="id" /><button>Delete</button></form>
 </body>
 </html>

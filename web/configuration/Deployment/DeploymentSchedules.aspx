@@ -39,13 +39,13 @@
   <h2>Configurations</h2>
   <table id="configs">
     <tr><th>ID</th><th>Package</th><th>Schedule</th><th>Asset group</th><th>Report</th><th>Assets</th><th>Enabled</th><th>Last run</th><th></th></tr>
-  <% foreach (DataRow r in Configs.Rows) { int cid = Convert.ToInt32(r["ConfigID"]); %>
+  <% foreach (DataRow r in Configs.Rows) { int cid = Convert.ToInt32(r["ConfigID"]); string names = "&amp;package=" + HttpUtility.UrlEncode(Convert.ToString(r["PackageName"])) + "&amp;schedule=" + HttpUtility.UrlEncode(Convert.ToBoolean(r["DeployAfterScan"]) ? "After scanning" : Convert.ToString(r["ScheduleName"])); %>
     <tr><td><%= cid %></td><td><%= H(r["PackageName"]) %></td><td><%= Convert.ToBoolean(r["DeployAfterScan"]) ? "After scanning" : H(r["ScheduleName"]) %></td><td><%= H(r["AssetGroup"]) %></td><td><%= H(r["Reporttitle"]) %></td>
       <td><%= H(string.Join(", ", SelectedAssets[cid])) %></td><td><%= H(r["Enabled"]) %></td>
       <td><%= Execution.ContainsKey(cid.ToString()) ? (Execution[cid.ToString()] == DateTime.MinValue ? "Never" : H(Execution[cid.ToString()])) : "" %></td>
       <td><a href="DeploymentSchedules.aspx?action=editconfig&amp;configID=<%= cid %>">Edit</a>
-        <a href="DeploymentSchedules.aspx?action=chkconfigtbl&amp;ID=<%= cid %>&amp;enabled=<%= Convert.ToBoolean(r["Enabled"]) ? 0 : 1 %>"><%= Convert.ToBoolean(r["Enabled"]) ? "Disable" : "Enable" %></a>
-        <a href="DeploymentSchedules.aspx?action=delconfig&amp;ID=<%= cid %>">Delete</a>
+        <a href="DeploymentSchedules.aspx?action=chkconfigtbl&amp;ID=<%= cid %>&amp;enabled=<%= Convert.ToBoolean(r["Enabled"]) ? 0 : 1 %><%= names %>"><%= Convert.ToBoolean(r["Enabled"]) ? "Disable" : "Enable" %></a>
+        <a href="DeploymentSchedules.aspx?action=delconfig&amp;ID=<%= cid %><%= names %>">Delete</a>
         <a href="DeploymentSchedules.aspx?action=showlastexecuted&amp;ConfigID=<%= cid %>">Last executed</a></td></tr>
   <% } %>
   </table>

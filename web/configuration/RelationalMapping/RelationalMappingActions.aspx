@@ -13,6 +13,6 @@
   </form>
   <h2>Change or delete a relation type</h2>
   <form method="post" action="RelationalMappingActions.aspx?action=relationtypestable">Relation type ID <input name="RelationType" /> name <input name="RelationTypename" /> reverse name <input name="RelationTypenameReverse" /> icon 10 <input name="RelationTypeIcon10" /> icon 16 <input name="RelationTypeIcon16" /><button>Change</button></form>
-  <form method="post" action="RelationalMappingActions.aspx?action=removerelationtype">Delete relation type ID <input name="RelationType" /><button>Delete</button></form>
+  <form method="post" action="RelationalMappingActions.aspx?action=removerelationtype">Delete relation type ID <input name="RelationType" /> name <input name="relationtypename" /><button>Delete</button></form>
 </body>
 </html>
