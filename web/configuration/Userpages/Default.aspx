@@ -30,6 +30,10 @@
     Domain <input name="Domain" /> name <input name="AdminName" /><input type="hidden" name="chksm" /><button>Add</button>
   </form>
   <form method="post" action="UserpagesActions.aspx">
+    <input type="hidden" name="action" value="editallowedadmin" />
+    Administrator <input name="IDdom" /> domain <input name="Domain" /> name <input name="AdminName" /><button>Change</button>
+  </form>
+  <form method="post" action="UserpagesActions.aspx">
     <input type="hidden" name="action" value="deladmin" /> Delete administrator <input name="IDdom" /><button>Delete</button>
   </form>
   <p><a href="UserpagesActions.aspx?action=getallowedadmins">Find administrators</a></p>
