@@ -219,7 +219,7 @@
                             }},
                         buttons: [
                             { addClass: 'btn-primary', id: "okBtn", text: $.i18n._("Ok"), onClick: function($noty) {
-                                perfTargetForm.submit();
+                                $(perfTargetForm).submit();
                             }},
                             { addClass: 'btn-primary', text: 'Ok', onClick: function ($noty) {
                                 $noty.close();
@@ -279,7 +279,7 @@
                             }},
                         buttons: [
                             { addClass: 'btn-primary', id: "okBtn", text: $.i18n._("Ok"), onClick: function($noty) {
-                                perfTargetForm.submit();
+                                $(perfTargetForm).submit();
                             }},
                             { addClass: 'btn-primary', text: 'Ok', onClick: function ($noty) {
                                 $noty.close();
