@@ -159,7 +159,7 @@ namespace Tests.Web
                 var signed = new List<string> { kind[2], "DomNetbios" };
                 signed.AddRange(table == "tsysLogSchedule" ? new[] { "txtRecurr" } : days);
                 SubmitTarget(TargetForm("action=actaddscanningtarget&type=" + kind[0], kind[2], target, "DomNetbios", "CORP", "description", "k" + kind[0],
-                    "chMon", "on", "txtRecurr", "5", "minhourip", "Hours"), signed.ToArray());
+                    "chMon", "on", "txtRecurr", "30", "minhourip", "Minutes"), signed.ToArray());
                 string id = Convert.ToString(site.Scalar("SELECT ScheduleID FROM " + table + " WHERE Description = @p0", "k" + kind[0]));
 
                 var edit = TargetForm("action=actEditScanTarget&type=" + kind[0] + "&UniqueInfo=" + id, "Description", "edited" + kind[0]);
@@ -167,7 +167,7 @@ namespace Tests.Web
                 signed[1] = "Netbiosdomain";
                 SubmitTarget(edit, signed.ToArray());
                 Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM " + table + " WHERE ScheduleID = @p0 AND Scantarget = @p1 AND Netbiosdomain = 'CORP' AND Description = @p2 AND Enabled = 1"
-                    + (table == "tsysLogSchedule" ? " AND EveryXvalue = 5 AND EveryX = 'H'" : " AND Day1 = 1"), id, target, "edited" + kind[0])));
+                    + (table == "tsysLogSchedule" ? " AND EveryXvalue = 30 AND EveryX = 'M'" : " AND Day1 = 1"), id, target, "edited" + kind[0])));
             }
         }
 
