@@ -51,7 +51,8 @@ namespace System.Data.SqlServerCe
             if (State == ConnectionState.Open)
                 return;
             TSql.RegisterFunctions();
-            Inner = new SqliteConnection("Data Source=" + FilePath() + ";Version=3");
+            // A Guid parameter binds as its text, as the ids are stored, so that it compares as a uniqueidentifier does.
+            Inner = new SqliteConnection("Data Source=" + FilePath() + ";Version=3;BinaryGUID=False");
             try
             {
                 Inner.Open();

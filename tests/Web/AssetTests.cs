@@ -325,17 +325,22 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void AnAssetIsDeletedWithItsRelations()
+        public void AnAssetIsDeletedWithItsRelationsAndItsAgentDisabled()
         {
             int asset = AddAsset("GONEPC");
             int other = AddAsset("STAYPC");
             site.Scalar("INSERT INTO tblAssetRelations (ParentAssetID, ChildAssetID, Type) VALUES (@p0, @p1, 1)", other, asset);
+            const string agent = "bbbbbbbb-0000-0000-0000-000000000001";
+            site.Scalar("INSERT INTO tblDalteLorAsset (DalteLorAssetID, AssetID, Status, ComputerUnique, PartofDomain) VALUES (@p0, @p1, 1, 'gone1', 1)", agent, asset);
             var deleted = JObject.Parse(Get(Actions + "?action=delete&assetid=" + asset));
             Assert.False((bool)deleted["Error"], (string)deleted["Emsg"]);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetID = @p0", asset));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tblAssetRelations WHERE ChildAssetID = @p0", asset));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblAssets WHERE AssetID = @p0", other));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tblConfigLog WHERE description LIKE '%GONEPC%'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tblDalteLorAsset WHERE DalteLorAssetID = @p0 AND Status = 0 AND AssetID IS NULL", agent));
+            var agents = JObject.Parse(Get("Scanning/Echo/AssetsJson.aspx?s5=gone1"))["ReturnValue"]["Assets"];
+            Assert.Equal(new[] { 0 }, agents.Select(a => (int)a["Status"]).ToArray());
         }
 
         [Fact]
