@@ -188,15 +188,19 @@ namespace Tests.Web
         }
 
         [Fact]
-        public void TheFirstRunWizardSavesTheChosenAwsRegion()
+        public void TheFirstRunWizardSavesTheChosenAwsRegionAndTheCloudTargetsToScanNow()
         {
             site.Scalar("UPDATE tsysconfig SET Firstrun = 1");
             string wizard = admin.GetStringAsync(site.BaseUrl + "firstrun.aspx").Result;
-            string region = Regex.Match(wizard, "<option value=\"(\\d+)\".*>eu-west-1</option>").Groups[1].Value;
-            var form = Forms.Of(wizard, "id=\"awsRegionId\"", "AwsUsername", "AKIAEXAMPLE", "AwsPass", "aws-secret", "firstrunAwsRegion", region);
+            string region = Regex.Match(wizard, "<option value=\"(\\d+)\".*>eu-west-1</option>").Groups[1].Value, subscription = "0a0a0a0a-0000-0000-0000-000000000001";
+            var form = Forms.Of(wizard, "id=\"awsRegionId\"", "AwsUsername", "AKIAEXAMPLE", "AwsPass", "aws-secret", "firstrunAwsRegion", region,
+                "AzureDirectoryId", "azure-dir", "AzureAppId", "azure-app", "AzureAppSecret", "azure-secret", "AzureSubId", subscription,
+                "IntuneUsername", "intune@example.org", "IntunePassword", "intune-pw", "IntuneAppId", "intune-app");
             Forms.Submit(admin, site.BaseUrl + "firstrun.aspx", form);
             Assert.Equal("AKIAEXAMPLE", site.Scalar("SELECT Username FROM tsysCredentials WHERE GlobalKey = 1 AND CredType = 10"));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion WHERE RegionId = @p0", int.Parse(region)));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAWSScanningRegion WHERE RegionId = @p0 AND ScanNow = 1", int.Parse(region)));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysAzureScanningTarget WHERE Name = @p0 AND ScanNow = 1", subscription));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIntuneScanningTarget WHERE ScanNow = 1"));
         }
     }
 }

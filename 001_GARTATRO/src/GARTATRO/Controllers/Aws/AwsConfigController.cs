@@ -57,10 +57,10 @@ namespace GARTATRO.Controllers.Aws
             int scheduleId = ScanScheduleRepository.AddSchedule(region.Schedule);
             int id;
             DB.ExecuteInsert(@"INSERT INTO tsysAWSScanningRegion (RegionId, Servername, Description, Enabled, ScheduleId, ScanNow)
-                VALUES (@regionid, @servername, @description, @enabled, @scheduleid, 0)", out id,
+                VALUES (@regionid, @servername, @description, @enabled, @scheduleid, @scannow)", out id,
                 DB.NewDBParameter("@regionid", region.RegionId), DB.NewDBParameter("@servername", region.Servername),
                 DB.NewDBParameter("@description", region.Description ?? ""), DB.NewDBParameter("@enabled", region.Enabled),
-                DB.NewDBParameter("@scheduleid", scheduleId));
+                DB.NewDBParameter("@scheduleid", scheduleId), DB.NewDBParameter("@scannow", region.ScanNow));
             return id;
         }
 

@@ -60,10 +60,10 @@ namespace GARTATRO.Controllers.Azure
             int scheduleId = ScanScheduleRepository.AddSchedule(target.Schedule);
             int id;
             DB.ExecuteInsert(@"INSERT INTO tsysAzureScanningTarget (Servername, Name, Description, Enabled, ScheduleId, ScanNow)
-                VALUES (@servername, @name, @description, @enabled, @scheduleid, 0)", out id,
+                VALUES (@servername, @name, @description, @enabled, @scheduleid, @scannow)", out id,
                 DB.NewDBParameter("@servername", target.Servername), DB.NewDBParameter("@name", target.Name),
                 DB.NewDBParameter("@description", target.Description ?? ""), DB.NewDBParameter("@enabled", target.Enabled),
-                DB.NewDBParameter("@scheduleid", scheduleId));
+                DB.NewDBParameter("@scheduleid", scheduleId), DB.NewDBParameter("@scannow", target.ScanNow));
             SaveFilters(id, target.Filters);
             return id;
         }

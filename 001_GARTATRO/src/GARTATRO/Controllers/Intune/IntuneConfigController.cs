@@ -47,9 +47,10 @@ namespace GARTATRO.Controllers.Intune
             int scheduleId = ScanScheduleRepository.AddSchedule(target.Schedule);
             int id;
             DB.ExecuteInsert(@"INSERT INTO tsysIntuneScanningTarget (Servername, Description, Enabled, ScheduleId, ScanNow)
-                VALUES (@servername, @description, @enabled, @scheduleid, 0)", out id,
+                VALUES (@servername, @description, @enabled, @scheduleid, @scannow)", out id,
                 DB.NewDBParameter("@servername", target.Servername), DB.NewDBParameter("@description", target.Description ?? ""),
-                DB.NewDBParameter("@enabled", target.Enabled), DB.NewDBParameter("@scheduleid", scheduleId));
+                DB.NewDBParameter("@enabled", target.Enabled), DB.NewDBParameter("@scheduleid", scheduleId),
+                DB.NewDBParameter("@scannow", target.ScanNow));
             return id;
         }
 
