@@ -22,13 +22,13 @@ namespace Tests.Web
         /// <summary>Three active assets of a type of their own, so that each test has its own report rows.</summary>
         Dictionary<string, long> AddAssets(int type)
         {
-            site.Scalar($"INSERT INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10) VALUES ({type}, 'Type{-type}', 'windows.png')");
+            site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename, AssetTypeIcon10) VALUES (@p0, @p1, 'windows.png')", type, "Type" + -type);
             var ids = new Dictionary<string, long>();
             foreach (var asset in new[] { new[] { "LAB\\pc10", "10.0.0.10" }, new[] { "B\\PC9", "10.0.0.9" }, new[] { "A\\zeta", "10.0.0.100" } })
             {
-                site.Scalar($"INSERT INTO tblAssets (Assettype, AssetUnique, AssetName, IPAddress, Lastseen) VALUES ({type}, '{asset[0]}', '{asset[0]}', '{asset[1]}', '2026-12-01 10:00:00')");
+                site.Scalar("INSERT INTO tblAssets (Assettype, AssetUnique, AssetName, IPAddress, Lastseen) VALUES (@p0, @p1, @p1, @p2, '2026-12-01 10:00:00')", type, asset[0], asset[1]);
                 ids[asset[0]] = Convert.ToInt64(site.Scalar("SELECT MAX(AssetID) FROM tblAssets"));
-                site.Scalar($"INSERT INTO tblAssetCustom (AssetID, State) VALUES ({ids[asset[0]]}, 1)");
+                site.Scalar("INSERT INTO tblAssetCustom (AssetID, State) VALUES (@p0, 1)", ids[asset[0]]);
             }
             return ids;
         }
@@ -102,7 +102,7 @@ namespace Tests.Web
                 int column = grid["Columns"].Select(c => (string)c).ToList().IndexOf("AssetName");
                 Assert.Equal($"<a href='/asset.aspx?AssetID={id}' class='popup' rel='{id}'>PC9</a>", (string)grid["AddedRows"][1][column]);
             }
-            Assert.Equal("B\\PC9", site.Scalar($"SELECT AssetName FROM tblAssets WHERE AssetID = {id}"));
+            Assert.Equal("B\\PC9", site.Scalar("SELECT AssetName FROM tblAssets WHERE AssetID = @p0", id));
         }
 
         [Fact]
@@ -119,20 +119,20 @@ namespace Tests.Web
                 Assert.False((bool)saved["Error"], (string)saved["Emsg"]);
                 string det = (string)saved["ReturnValues"]["Det"];
                 Assert.Matches("^web50rep[0-9a-f]{32}$", det);
-                Assert.Equal("Type4 assets", site.Scalar($"SELECT Reporttitle FROM tsysreports WHERE Reportquery = '{det}'"));
+                Assert.Equal("Type4 assets", site.Scalar("SELECT Reporttitle FROM tsysreports WHERE Reportquery = @p0", det));
                 Assert.Equal("SELECT TOP 1000000  tblAssets.AssetID, tblAssets.AssetName From tblAssets Where tblAssets.Assettype = -4",
-                    site.Scalar($"SELECT query FROM tsysDBObjects WHERE DBobjName = '{det}'"));
+                    site.Scalar("SELECT query FROM tsysDBObjects WHERE DBobjName = @p0", det));
 
                 string page = client.GetStringAsync(site.BaseUrl + "Report/report.aspx?det=" + det).Result;
                 Assert.Contains("<h1 id=\"reporttitle\">Type4 assets</h1>", page);
                 Assert.Contains("configuration/Report/EditReport.aspx?det=" + det, page);
                 Assert.Equal(new[] { "pc10", "PC9", "zeta" }, Cells(Grid(client, "det=" + det + "&top=10&page=1&orderby=AssetName&order=asc"), "AssetName"));
-                Assert.Equal(3, Convert.ToInt32(site.Scalar($"SELECT Total FROM tsysreports WHERE Reportquery = '{det}'")));
+                Assert.Equal(3, Convert.ToInt32(site.Scalar("SELECT Total FROM tsysreports WHERE Reportquery = @p0", det)));
 
                 var changed = Save(client, site, "Type4 names", "Select AssetName From tblAssets Where Assettype = -4", det);
                 Assert.False((bool)changed["Error"], (string)changed["Emsg"]);
                 Assert.Equal(det, (string)changed["ReturnValues"]["Det"]);
-                Assert.Equal("Type4 names", site.Scalar($"SELECT Reporttitle FROM tsysreports WHERE Reportquery = '{det}'"));
+                Assert.Equal("Type4 names", site.Scalar("SELECT Reporttitle FROM tsysreports WHERE Reportquery = @p0", det));
                 editor = client.GetStringAsync(site.BaseUrl + "configuration/Report/EditReport.aspx?det=" + det).Result;
                 Assert.Contains("name=\"title\" value=\"Type4 names\"", editor);
                 Assert.Contains(">SELECT TOP 1000000  AssetName From tblAssets Where Assettype = -4</textarea>", editor);
