@@ -70,6 +70,10 @@ namespace GARTATRO.AssetJournal
                 if (!isInScope)
                     return;
 
+                // Rows the database did not accept are not journaled.
+                if (e.Status == UpdateStatus.ErrorsOccurred)
+                    return;
+
                 // Action codes stored in the journal: 1 for insert, 2 for update, -1 for delete.
                 // Any other statement type, such as a batch, returns before anything is written.
                 switch (e.StatementType)
@@ -90,16 +94,18 @@ namespace GARTATRO.AssetJournal
 
                 // The key column is matched by a case-insensitive substring, not by equal names.
                 // With key "ASSETID", a column "ASSETID" matches, but so would "PARENTASSETID".
-                // SingleOrDefault throws InvalidOperationException when more than one column
-                // matches, so a table holding two such columns makes this handler throw rather
-                // than skip the row.
-                var dataColumn = e.Row.Table.Columns.Cast<DataColumn>().SingleOrDefault(x => x.ColumnName.ToLower().Contains(tableDefinition.PrimaryKeyColumnName.ToLower()));
+                // When more than one column matches, the shortest name is taken, so an exact
+                // match wins over longer names containing the key.
+                var dataColumn = e.Row.Table.Columns.Cast<DataColumn>().Where(x => x.ColumnName.ToLower().Contains(tableDefinition.PrimaryKeyColumnName.ToLower())).OrderBy(x => x.ColumnName.Length).FirstOrDefault();
+
+                // A deleted row has no current version, so its original values are read instead.
+                var version = e.Row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default;
 
                 if (dataColumn != null)
                 {
                     // A DBNull key turns into an empty string here, so the journal row gets an
                     // empty EntityId.
-                    primaryKey = e.Row[dataColumn].ToString();
+                    primaryKey = e.Row[dataColumn, version].ToString();
                 }
                 else
                 {
@@ -115,7 +121,7 @@ namespace GARTATRO.AssetJournal
                 // Only the values are joined with ", ", with no column names, so a row (5, "PC01",
                 // DBNull) becomes "5, PC01, ". A comma inside a value cannot be told apart from
                 // the separator.
-                string content = string.Join(", ", columns.Select(c => e.Row[c].ToString()));
+                string content = string.Join(", ", columns.Select(c => e.Row[c, version].ToString()));
 
 
                 StringBuilder query = new StringBuilder();
@@ -129,10 +135,8 @@ namespace GARTATRO.AssetJournal
                 foreach (var a in columns)
                 {
                     query.Append(Environment.NewLine + Environment.NewLine);
-                    // Reading e.Row[a] returns the current version of the row. For a deleted row,
-                    // accessing the current version throws DeletedRowInaccessibleException, and
-                    // the same applies to the key and content reads above.
-                    query.Append("*** " + a.ColumnName + " ***'" + e.Row[a] + "'");
+                    // Values are read with the same row version as the key and content reads above.
+                    query.Append("*** " + a.ColumnName + " ***'" + e.Row[a, version] + "'");
                 }
 
                 // The journal write uses a fresh connection from DB, not the adapter's own
