@@ -48,7 +48,7 @@ namespace GARTATRO.AssetJournal
         /// finds no match and returns null.
         /// </summary>
         private static Regex REGEX_PARSE_TABLE_NAME_DELETE
-            = new Regex(@"(?<=(delete)( *?)(from)?)(?!.*from)(.*?)(?=where)", RegexOptions.IgnoreCase);
+            = new Regex(@"(?<=(delete)( *?)(from)?)(?!(?:(?!where).)*from)(.*?)(?=where)", RegexOptions.IgnoreCase);
 
 
         /// <summary>
