@@ -308,5 +308,15 @@ namespace Tests.Web
             Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysIPLocations WHERE IPLocation LIKE 'Office%'"));
             Assert.Contains("192.168.1.254", Get(page + "?action=loadiplocations"));
         }
+
+        [Fact]
+        public void AnIpLocationFileWithoutTheShareColumnsIsImported()
+        {
+            const string page = "configuration/Assetgroups/AssetgroupsActions.aspx";
+            var form = new MultipartFormDataContent { { new StringContent(""), "__EVENTTARGET" },
+                { new ByteArrayContent(Encoding.UTF8.GetBytes("Name,StartIp,EndIp\nWarehouse,10.30.0.1,10.30.0.254\n")), "FileText", "locations.csv" } };
+            Assert.Contains("IP locations successfully imported.", admin.PostAsync(site.BaseUrl + page + "?action=importiplocation", form).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysIPLocations WHERE IPLocation = 'Warehouse' AND Realstart = '10.30.0.1' AND Realend = '10.30.0.254'"));
+        }
     }
 }

@@ -1366,7 +1366,7 @@ namespace GARTATRO.CF
                                     end = Value;
                                     newRow[0] = Value = line[0];
                                     name = Value;
-                                    if (line[3] != "" && line[4] != "" && line[5] != "")
+                                    if (line.Length > 5 && line[3] != "" && line[4] != "" && line[5] != "")
                                     {
                                         share = line[3];
                                         user = line[4];
@@ -1395,7 +1395,7 @@ namespace GARTATRO.CF
                                         }
 
                                         somedict = new Dictionary<string, List<string>>();
-                                        DataTable allips = DB.ExecuteDataset("Select Realstart, Realend, LocationID from tsysIPLocations WHERE LocationID <> -1");
+                                        DataTable allips = DB.ExecuteDataset("Select Realstart, Realend, LocationID, IPLocation from tsysIPLocations WHERE LocationID <> -1");
 
 
 
@@ -1406,6 +1406,7 @@ namespace GARTATRO.CF
 
                                             ipvalues.Add(dr[0].ToString());
                                             ipvalues.Add(dr[1].ToString());
+                                            ipvalues.Add(dr[3].ToString());
                                             somedict.Add(dr[2].ToString(), ipvalues);
 
                                         }
@@ -1456,7 +1457,7 @@ namespace GARTATRO.CF
 
                                             //there can be IP locations with the same name, check if this is the case.
                                             //ranges will look like 'naam(1)' and 'naam(2)'
-                                            string[] somedictCompareLocationname = val.Split('(');
+                                            string[] somedictCompareLocationname = somedict[val][2].Split('(');
 
                                             if (somedictCompareLocationname.Length > 1)
                                             {
@@ -1465,7 +1466,7 @@ namespace GARTATRO.CF
                                                     locationID++;
                                                 }
                                             }
-                                            else if (val == name)
+                                            else if (somedict[val][2] == name)
                                             {
                                                 locationID++;
                                             }
@@ -1526,7 +1527,6 @@ namespace GARTATRO.CF
 
 
                                                 ipLocations.Add(ipLocationID);
-                                            }
 
                                             DB.ExecuteNonQuery(@"UPDATE tblAssets SET tblAssets.LocationID = @locationid
                                             WHERE @IPStart <= tblAssets.IPNumeric AND @IPEnd >= tblAssets.IPNumeric", 
@@ -1534,6 +1534,7 @@ namespace GARTATRO.CF
                                                 DB.NewDBParameter("@IPEnd", newEndIP),
                                                 DB.NewDBParameter("@locationid", ipLocationID)
                                                 );
+                                            }
 
 
                                             //update datatable
@@ -1601,6 +1602,10 @@ namespace GARTATRO.CF
                 if(retObject.Error && ipLocations.Count > 0)
                 {
                     
+                    foreach (int ipLocationID in ipLocations)
+                    {
+                        DB.ExecuteNonQuery("UPDATE tblAssets SET tblAssets.LocationID = -1 WHERE tblAssets.LocationID = @LocationID", DB.NewDBParameter("@LocationID", ipLocationID));
+                    }
                     DB.ExecuteNonQuery("DELETE FROM tsysIPLocations WHERE LocationID IN (" + string.Join(",", ipLocations)  + ")");
                 }
 
@@ -1771,7 +1776,7 @@ namespace GARTATRO.CF
             {               
                 using (DirectoryEntry myLDAPConnection = new DirectoryEntry("LDAP://" + domain + "/RootDSE", username, password, AuthenticationTypes.Secure))
                 {
-                    using (DirectoryEntry entry = new DirectoryEntry("LDAP://cn=Subnets,cn=Sites," + myLDAPConnection.Properties["configurationNamingContext"].Value))
+                    using (DirectoryEntry entry = new DirectoryEntry("LDAP://cn=Subnets,cn=Sites," + myLDAPConnection.Properties["configurationNamingContext"].Value, username, password, AuthenticationTypes.Secure))
                     {
                         int index1 = 0;
                         foreach (DirectoryEntry Dentry in entry.Children)
