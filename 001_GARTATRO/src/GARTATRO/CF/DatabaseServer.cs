@@ -115,7 +115,7 @@ namespace GARTATRO.CF
 
                 // The stored values from this row are the baseline for every comparison below. A
                 // setting is logged only when the posted value differs from it.
-                DataTable dt = DB.ExecuteDataset("SELECT * FROM tsysASServers ORDER BY Servername");
+                DataTable dt = DB.ExecuteDataset("SELECT * FROM tsysASServers WHERE Servername=@p1", DB.NewDBParameter("@p1", scanserver));
                 if (dt.Rows.Count > 0)
                     serverData = dt.Rows[0];
                 else
