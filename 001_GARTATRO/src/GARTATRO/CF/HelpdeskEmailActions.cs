@@ -312,7 +312,7 @@ namespace GARTATRO.CF
                 {
                     throw new Exceptions.CustomException("Ignored folder and inbox folder(s) should have different names.");
                 }
-                if (archivefolder.ToLowerInvariant() == ignoredfolder.ToLowerInvariant())
+                if (archivefolder != "" && archivefolder.ToLowerInvariant() == ignoredfolder.ToLowerInvariant())
                 {
                     throw new Exceptions.CustomException("Archive folder and ingnored folder should have different names.");
                 }
@@ -512,7 +512,7 @@ namespace GARTATRO.CF
 
                 if (noincomingmail == 0)
                 {
-                    if (mailserver == "" || serverport == 0 || inboxfolders == "" || archivefolder == "" || trashfolder == "")
+                    if (mailserver == "" || (protocol != 3 && serverport == 0) || inboxfolders == "" || archivefolder == "" || trashfolder == "")
                     {
                         throw new Exceptions.CustomException("Not all <u>incoming</u> mail fields are filled in.");
                     }
@@ -520,7 +520,7 @@ namespace GARTATRO.CF
 
                 if (nooutgoingmail == 0)
                 {
-                    if (SMTPserver == "" || smtpport == 0)
+                    if (SMTPserver == "" || (protocol2 != 2 && smtpport == 0))
                     {
                         throw new Exceptions.CustomException("Not all <u>outgoing</u> mail fields are filled in.");
                     }
@@ -545,7 +545,7 @@ namespace GARTATRO.CF
                 {
                     throw new Exceptions.CustomException("Ignored folder and inbox folder(s) should have different names.");
                 }
-                if (archivefolder.ToLowerInvariant() == trashfolder.ToLowerInvariant())
+                if (archivefolder != "" && archivefolder.ToLowerInvariant() == trashfolder.ToLowerInvariant())
                 {
                     throw new Exceptions.CustomException("Archive folder and ignored folder should have different names.");
                 }
@@ -1163,7 +1163,7 @@ namespace GARTATRO.CF
 
                     DB.ExecuteNonQuery(@"DELETE FROM htblemailtemplatespriorities WHERE templateid=@p1", DB.NewDBParameter("@p1", id));
 
-                    if (shownstates[0] != "")
+                    if (shownpriorities[0] != "")
                     {
                         foreach (string priority in shownpriorities)
                         {
@@ -1812,9 +1812,8 @@ namespace GARTATRO.CF
                     possiblefolders += ifolder.Name;
                 }
 
-                // Folder lists are split on commas here, while the account forms split inbox
-                // folders on semicolons. A semicolon-separated list reaches the server as one
-                // folder name.
+                // The archive folder list is split on commas. Inbox folders are split on commas
+                // or semicolons, since the account forms separate them with semicolons.
                 foreach (var fooder in archivefolder.Split(','))
                 {
                     if (!imap.FolderExists(fooder))
@@ -1824,7 +1823,7 @@ namespace GARTATRO.CF
                     }
                 }
 
-                foreach (var fooder in inboxfolders.Split(','))
+                foreach (var fooder in inboxfolders.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()))
                 {
                     if (!imap.FolderExists(fooder))
                     {
@@ -2144,13 +2143,13 @@ namespace GARTATRO.CF
             try
             {
                 id = int.Parse(context.Request["ruleid"]);
-                // Inline edits send only "value", which is then used for both name and
-                // description. The full form sends both fields separately.
+                // Inline edits send only "value", which is then used as the name, and the stored
+                // description is kept. The full form sends both fields separately.
                 newname = context.Request["name"] ?? context.Request["value"];
-                description = context.Request["description"] ?? context.Request["value"];
+                description = context.Request["description"];
                 
                 oldname = (string)DB.ExecuteScalar(@"Select name from htblspecialrules where ruleid=@p1", DB.NewDBParameter("@p1", id));
-                DB.ExecuteNonQuery(@"UPDATE htblspecialrules SET name=@p1, description=@p2 WHERE ruleid=@p3", DB.NewDBParameter("@p1", newname), DB.NewDBParameter("@p2", description), DB.NewDBParameter("@p3", id));
+                DB.ExecuteNonQuery(@"UPDATE htblspecialrules SET name=@p1" + (description == null ? "" : ", description=@p2") + " WHERE ruleid=@p3", DB.NewDBParameter("@p1", newname), DB.NewDBParameter("@p2", description ?? ""), DB.NewDBParameter("@p3", id));
 
                 returnObject.AddedRows.Add(new string[] { context.Request["value"] });
 
