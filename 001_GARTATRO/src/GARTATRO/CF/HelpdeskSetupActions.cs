@@ -166,7 +166,7 @@ namespace GARTATRO.CF
                         case "attfolderlogin": LoggingController.InsertLogItem(1, "Altered 'login' text field. (Use custom folder for attachments, General)", prev, value, User.Current()); break;
                         case "pasteventsdeletion": LoggingController.InsertLogItem(1, "Altered 'Delete past events after x days' text field. (Events)", prev, value, User.Current()); break;
                         case "assigntype": LoggingController.InsertLogItem(1, "Altered 'Assign tickets' combobox. (Auto assign)", GetTextValue((int)prev), GetTextValue((int)value), User.Current());break;
-                        case "attfolderpass": LoggingController.InsertLogItem(1, "Altered 'custom folder password'. (General)", GetTextValue((int)prev), GetTextValue((int)value), User.Current()); break;
+                        case "attfolderpass": LoggingController.InsertLogItem(1, "Altered 'custom folder password'. (General)", User.Current()); break;
                         case "disablehelpdesk": LoggingController.InsertLogItem(1, "Helpdesk menus " + (value.ToString() == "on" ? "disabled" : "enabled") + ". (General)", GetTextValue((int)prev), GetTextValue((int)value), User.Current());break;
                         case "kbattachmentstop": LoggingController.InsertLogItem(1, "Knowledgebase attachments location altered . (Knowledgebase options)", ((bool)prev ? 1 : 0), value, User.Current());break;
                         case "maxkbarticles": LoggingController.InsertLogItem(1, "Altered max shown knowledgebase articles. (Knowledgebase options)", prev, value, User.Current()); break;
