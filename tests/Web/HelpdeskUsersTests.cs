@@ -226,5 +226,17 @@ namespace Tests.Web
             Assert.Equal("<ul><li>This user is already created (kate|||WORKGROUP).</li></ul>",
                 (string)Forms.Json(admin, site.BaseUrl + Actions + "?action=addadclients", "userSelect", "kate|||WORKGROUP")["Emsg"]);
         }
+
+        [Fact]
+        public void CopyingFromAnAgentShowsItsRoleAndTeamsFirst()
+        {
+            string from = Agent("Nora", "1"), to = Agent("Otto", "1");
+            site.Scalar("UPDATE htblusers SET roleid = 1 WHERE userid = @p0", from);
+            string agentid = Convert.ToString(site.Scalar("SELECT agentid FROM htblagents WHERE userid = @p0", from));
+            var preview = Act("action", "copyfromagent", "agentselect", agentid, "id", to, "senddata", "1");
+            Assert.False((bool)preview["Error"], (string)preview["Emsg"]);
+            Assert.Equal(new[] { "0", "1" }, preview["AddedRows"][0].ToObject<string[]>());
+            Assert.Equal(new[] { "1", "1" }, preview["AddedRows"][1].ToObject<string[]>());
+        }
     }
 }

@@ -2009,7 +2009,7 @@ namespace GARTATRO.CF
                                                     FROM htblagentteam INNER JOIN htblteams ON htblagentteam.teamid = htblteams.teamid
                                                     WHERE (htblagentteam.agentid = @p1)", DB.NewDBParameter("@p1", fromAgentid));
 
-                DataTable user = DB.ExecuteDataset("SELECT htblusers.userid, htblagents.active, htblusers.ticketssort FROM htblagents INNER JOIN htblusers ON htblusers.userid = htblagents.userid WHERE htblagents.agentid = @p1", DB.NewDBParameter("@p1", fromAgentid));
+                DataTable user = DB.ExecuteDataset("SELECT htblusers.userid, htblagents.active, htblusers.ticketssort, htblusers.roleid AS permissionid FROM htblagents INNER JOIN htblusers ON htblusers.userid = htblagents.userid WHERE htblagents.agentid = @p1", DB.NewDBParameter("@p1", fromAgentid));
                 
 
                 #region Logging
@@ -2922,7 +2922,6 @@ namespace GARTATRO.CF
                     {
                         throw new CustomException("This agent is set as a default agent for a tickettype. Alter the default agent first.");
                     }
-                    AgentController.DeleteAgent(agentid);
 
 
                 }
@@ -2939,6 +2938,10 @@ namespace GARTATRO.CF
 
                 DB.ExecuteNonQuery("UPDATE htblhistory SET userid3 = userid2, luceneadded = 0 WHERE userid3 = @p1", DB.NewDBParameter("@p1", userid1));
                 DB.ExecuteNonQuery("DELETE FROM htblusers WHERE userid = @p1", DB.NewDBParameter("@p1", userid1));
+                if (agentdt.Rows.Count > 0)
+                {
+                    AgentController.DeleteAgent((int)agentdt.Rows[0][0]);
+                }
                 ClientController.DeleteClient(userid1);
 
                 LoggingController.InsertLogItem(LogTypes.Remove, "Deleted user :'" + username + "' (Users)", User.Current());
