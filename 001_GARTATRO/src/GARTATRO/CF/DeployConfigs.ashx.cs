@@ -918,7 +918,7 @@ namespace GARTATRO.CF
 
             // Paging is done in memory on the full result. The total and filtered counts both
             // equal the number of rows matching the search.
-            foreach (DataRow row in tableResults.AsEnumerable().Skip(iDisplayStart-1).Take(iDisplayLength))
+            foreach (DataRow row in tableResults.AsEnumerable().Skip(iDisplayStart).Take(iDisplayLength))
             {
                 sb.Append('{');
                 sb.Append(string.Format("\"DT_RowId\":{0},", ("asset_" + row["assetID"]).ToJSON()));

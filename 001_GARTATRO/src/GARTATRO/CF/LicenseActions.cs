@@ -1098,7 +1098,7 @@ namespace GARTATRO.CF
             sCols = string.Empty;
 
 
-            var resultSet = dtDownload.AsEnumerable().Skip(curPage - 1).
+            var resultSet = dtDownload.AsEnumerable().Skip(curPage).
                     Take(pageSize);
 
 
@@ -1601,7 +1601,7 @@ namespace GARTATRO.CF
 
 
 
-            var resultSet = dtDownload.AsEnumerable().Skip(curPage - 1).
+            var resultSet = dtDownload.AsEnumerable().Skip(curPage).
                     Take(pageSize);
 
             int recHat = totalRecordCount;
