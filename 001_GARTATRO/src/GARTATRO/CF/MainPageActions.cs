@@ -138,14 +138,14 @@ namespace GARTATRO.CF
             try
             {
                 int newsid = int.Parse(context.Request["newsid"]);
-                string value = context.Request["value"];
+                string value = HtmlSanitizer.SanitizeHtml(context.Request["value"]);
                 // The old description is read before the update so the log entry can show both
                 // values.
                 string previousValue = (string)DB.ExecuteScalar("Select description from htblnews where newsid = @p2", DB.NewDBParameter("@p2", newsid));
                 DB.ExecuteNonQuery("UPDATE htblnews SET description = @p1 WHERE newsid = @p2",
                     DB.NewDBParameter("@p1", value), DB.NewDBParameter("@p2", newsid));
 
-                returnObj.AddedRows.Add(new[] { context.Request["value"] });
+                returnObj.AddedRows.Add(new[] { value });
 
                 NewsController.UpdateNews(newsid);
 
