@@ -149,6 +149,23 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void ADomainsEditKeepsTheOusOfOtherDomainsAndABadChecksumKeepsTheDomain()
+        {
+            site.Scalar("INSERT INTO tsysASDomains (Servername, Domainname, Netbiosname) VALUES ('SCAN1', 'corp.example.com', 'CORP')");
+            site.Scalar("INSERT INTO tsysASOU (OU, Servername) VALUES ('ou=main,dc=corp,dc=example,dc=com', 'SCAN1'), " +
+                "('ou=other,dc=corp,dc=example,dc=org', 'SCAN1'), ('ou=child,dc=eu,dc=corp,dc=example,dc=com', 'SCAN1')");
+            string query = "action=actEditScanTarget&type=1&UniqueInfo=" + Uri.EscapeDataString("corp.example.com|||CORP");
+            var domain = TargetForm(query, "Description", "main");
+            Assert.Equal("ou=main,dc=corp,dc=example,dc=com", domain["ous"]);
+            SubmitTarget(domain, "DomDNS", "Netbiosdomain");
+            Assert.Equal(3, Count("SELECT COUNT(*) FROM tsysASOU WHERE Servername = 'SCAN1' AND OU IN ('ou=main,dc=corp,dc=example,dc=com', " +
+                "'ou=other,dc=corp,dc=example,dc=org', 'ou=child,dc=eu,dc=corp,dc=example,dc=com')"));
+
+            SubmitTarget(TargetForm(query, "Description", "forged"), "Description");
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysASDomains WHERE Servername = 'SCAN1' AND Domainname = 'corp.example.com' AND Description = 'main'"));
+        }
+
+        [Fact]
         public void ComputerUserAndEventlogTargetsAreAddedAndEditedThroughTheirForms()
         {
             var days = new[] { "txtMon", "txtTue", "txtWed", "txtThu", "txtFri", "txtSat", "txtSun" };

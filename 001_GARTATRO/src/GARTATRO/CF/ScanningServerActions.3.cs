@@ -352,12 +352,14 @@ namespace GARTATRO.CF
                 originalid = context.Request["UniqueInformation"].Split('(')[0];
                 var originalNetbiosName = context.Request["UniqueInformation"].Split('(')[1].Split(')')[0];
 
-                // Only the first two labels of the original domain go into the pattern, so
-                // "corp.example.com" gives "%dc=corp,dc=example%" and every OU of this server
-                // containing those components is removed. A name without a dot throws here before
-                // any row is deleted, and the generic catch reports it.
-                DB.ExecuteNonQuery("DELETE FROM tsysASOU WHERE OU like @OU AND Servername=@Servername",
-                    DB.NewDBParameter("@OU", ("%dc=" + originalid.Split('.')[0] + ",dc=" + originalid.Split('.')[1] + "%")),
+                // Every label of the original domain goes into the pattern, so
+                // "corp.example.com" gives "%,dc=corp,dc=example,dc=com" and every OU of this
+                // server ending in those components is removed, except those of a child domain
+                // such as "eu.corp.example.com", which have another dc= component before them.
+                string originalsuffix = ",dc=" + string.Join(",dc=", originalid.Split('.'));
+                DB.ExecuteNonQuery("DELETE FROM tsysASOU WHERE OU like @OU AND OU NOT LIKE @ChildOU AND Servername=@Servername",
+                    DB.NewDBParameter("@OU", ("%" + originalsuffix)),
+                    DB.NewDBParameter("@ChildOU", ("%dc=%" + originalsuffix)),
                     DB.NewDBParameter("@Servername", servername));
 
                 // Each filter is replaced by delete-then-insert, one statement at a time. An error
@@ -384,13 +386,13 @@ namespace GARTATRO.CF
                                        DB.NewDBParameter("@NetbiosName", netbiosdomain));
                 }
                 filterName = "DNS name";
-                // The domain row is matched on the original DNS name, so a renamed domain replaces
-                // the old row instead of adding a second one.
-                DB.ExecuteNonQuery("DELETE FROM tsysASDomains WHERE Domainname=@Domainname AND Servername=@Servername",
-                    DB.NewDBParameter("@Domainname", originalid),
-                    DB.NewDBParameter("@Servername", servername));
                 if (General.ValidChecksum(context.Request["chksm"], domainname + netbiosdomain))
                 {
+                    // The domain row is matched on the original DNS name, so a renamed domain replaces
+                    // the old row instead of adding a second one.
+                    DB.ExecuteNonQuery("DELETE FROM tsysASDomains WHERE Domainname=@Domainname AND Servername=@Servername",
+                        DB.NewDBParameter("@Domainname", originalid),
+                        DB.NewDBParameter("@Servername", servername));
                     DB.ExecuteNonQuery("INSERT INTO tsysASDomains(Servername, Domainname, Netbiosname, Description, Enabled) VALUES(@Servername,@Domainname,"
                                        + "@Netbiosname,@Description,@Enabled)",
                                        DB.NewDBParameter("@Servername", servername),

@@ -164,10 +164,11 @@ namespace GARTATRO.CF
                     // for every lookup below, so a UniqueInfo with no stored row fails instead of
                     // returning empty settings.
                     CurrentInformation = DB.ExecuteDataset("SELECT * FROM tsysASDomains WHERE Servername=@servername AND Domainname=@domainname", DB.NewDBParameter("@servername", servername), DB.NewDBParameter("@domainname", context.Request["UniqueInfo"].Split(new[] { "|||" }, StringSplitOptions.None)[0])).Rows[0];
-                    // UniqueInfo for a domain is "dnsname|||netbiosname". Only the first two
-                    // labels of the DNS name go into the OU pattern, so "corp.example.com" gives
-                    // "%dc=corp,dc=example%". A name without a dot throws here.
-                    OUFilters = DB.ExecuteDataset("SELECT * FROM tsysASOU WHERE OU like @ou AND Servername=@servername", DB.NewDBParameter("@ou", "%dc=" + domain.Split('.')[0] + ",dc=" + domain.Split('.')[1] + "%"), DB.NewDBParameter("@servername", servername));
+                    // UniqueInfo for a domain is "dnsname|||netbiosname". Every label of the DNS
+                    // name goes into the OU pattern, so "corp.example.com" gives
+                    // "%,dc=corp,dc=example,dc=com", and OUs of a child domain are left out, as
+                    // EditActiveScanning replaces them.
+                    OUFilters = DB.ExecuteDataset("SELECT * FROM tsysASOU WHERE OU like @ou AND OU NOT LIKE @childou AND Servername=@servername", DB.NewDBParameter("@ou", "%,dc=" + string.Join(",dc=", domain.Split('.'))), DB.NewDBParameter("@childou", "%dc=%,dc=" + string.Join(",dc=", domain.Split('.'))), DB.NewDBParameter("@servername", servername));
                     SiteFilters = DB.ExecuteDataset("SELECT * FROM tsysASSites WHERE NetbiosName=@netbiosname AND Servername=@servername", DB.NewDBParameter("@netbiosname", netbiosName), DB.NewDBParameter("@servername", servername));
                     break;
                 case ScanningTargetType.Workgroup:
@@ -362,10 +363,10 @@ namespace GARTATRO.CF
                 }
                 else if (optionType == "ActiveScanning")
                 {
-                    // This is the same "dnsname|||netbiosname" format and the same two-label OU
-                    // pattern as in GetScanTargetInformation.
+                    // This is the same "dnsname|||netbiosname" format and the same OU pattern
+                    // as in GetScanTargetInformation.
                     string domainname = context.Request["Domain"].Split(new[] { "|||" }, StringSplitOptions.None)[0];
-                    OptionInformations = DB.ExecuteDataset("SELECT * FROM tsysASOU WHERE OU like @ou AND Servername=@servername", DB.NewDBParameter("@ou", "%dc=" + domainname.Split('.')[0] + ",dc=" + domainname.Split('.')[1] + "%"), DB.NewDBParameter("@servername", context.Request["Servername"]));
+                    OptionInformations = DB.ExecuteDataset("SELECT * FROM tsysASOU WHERE OU like @ou AND OU NOT LIKE @childou AND Servername=@servername", DB.NewDBParameter("@ou", "%,dc=" + string.Join(",dc=", domainname.Split('.'))), DB.NewDBParameter("@childou", "%dc=%,dc=" + string.Join(",dc=", domainname.Split('.'))), DB.NewDBParameter("@servername", context.Request["Servername"]));
                     SiteInformation = DB.ExecuteDataset("SELECT * FROM tsysASSites WHERE Netbiosname=@netbiosname AND Servername=@servername", DB.NewDBParameter("@netbiosname", context.Request["Domain"].Split(new[] { "|||" }, StringSplitOptions.None)[1]), DB.NewDBParameter("@servername", context.Request["Servername"]));
                 }
                 else if (optionType == "azure")
