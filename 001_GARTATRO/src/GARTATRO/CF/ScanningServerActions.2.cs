@@ -205,7 +205,7 @@ namespace GARTATRO.CF
                 jsreturnObject.Emsg = ex.Message;
                 // On failure, the submitted originalvalue comes back as a single-cell row
                 // alongside the error.
-                jsreturnObject.AddedRows.Add(new[] {context.Request["originalvalue"]});
+                jsreturnObject.AddedRows.Add(new[] {System.Web.HttpUtility.HtmlEncode(context.Request["originalvalue"])});
             }
             return jsreturnObject;
         }
@@ -477,7 +477,7 @@ namespace GARTATRO.CF
                 }
                 jsreturnObject.Error = true;
                 jsreturnObject.Emsg = ex.Message;
-                jsreturnObject.AddedRows.Add(new[] {context.Request["originalvalue"]});
+                jsreturnObject.AddedRows.Add(new[] {System.Web.HttpUtility.HtmlEncode(context.Request["originalvalue"])});
             }
             return jsreturnObject;
         }
@@ -565,7 +565,7 @@ namespace GARTATRO.CF
                 }
                 jsreturnObject.Error = true;
                 jsreturnObject.Emsg = ex.Message;
-                jsreturnObject.AddedRows.Add(new[] { context.Request["originalvalue"] });
+                jsreturnObject.AddedRows.Add(new[] { System.Web.HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
             }
             return jsreturnObject;
         }

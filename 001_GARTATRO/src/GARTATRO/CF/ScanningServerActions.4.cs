@@ -491,7 +491,7 @@ namespace GARTATRO.CF
 
                 jsonObject.Error = true;
                 jsonObject.Emsg = exp.Message;
-                jsonObject.AddedRows.Add(new[] { context.Request["originalvalue"] });
+                jsonObject.AddedRows.Add(new[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
             }
 
             return jsonObject;

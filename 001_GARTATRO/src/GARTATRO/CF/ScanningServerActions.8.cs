@@ -607,7 +607,7 @@ namespace GARTATRO.CF
                 if (ex.GetType() != typeof (CustomException)) ErrorLogging.LogToFile(ex);
                 e.Error = true;
                 e.Emsg = ex.Message;
-                e.AddedRows.Add(new[] { context.Request["originalvalue"] });
+                e.AddedRows.Add(new[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
             }
             return e;
         }

@@ -89,7 +89,7 @@ namespace GARTATRO.CF
                 if (e.GetType() != typeof(CustomException)) ErrorLogging.LogToFile(e);
                 ret.Error = true;
                 ret.Emsg = e.Message;
-                ret.AddedRows.Add(new string[] { context.Request["originalvalue"] });
+                ret.AddedRows.Add(new string[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
 
             }
 
@@ -194,7 +194,7 @@ namespace GARTATRO.CF
                 if (e.GetType() != typeof(CustomException)) ErrorLogging.LogToFile(e);
                 ret.Error = true;
                 ret.Emsg = e.Message;
-                ret.AddedRows.Add(new string[] { context.Request["originalvalue"] });
+                ret.AddedRows.Add(new string[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
 
             }
 
@@ -247,7 +247,7 @@ namespace GARTATRO.CF
                 if (e.GetType() != typeof(CustomException)) ErrorLogging.LogToFile(e);
                 ret.Error = true;
                 ret.Emsg = e.Message;
-                ret.AddedRows.Add(new string[] { context.Request["originalvalue"] });
+                ret.AddedRows.Add(new string[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
 
             }
 
@@ -338,7 +338,7 @@ namespace GARTATRO.CF
                 if (e.GetType() != typeof(CustomException)) ErrorLogging.LogToFile(e);
                 ret.Error = true;
                 ret.Emsg = e.Message;
-                ret.AddedRows.Add(new string[] { context.Request["originalvalue"] });
+                ret.AddedRows.Add(new string[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
             }
 
             return ret;
@@ -445,7 +445,7 @@ namespace GARTATRO.CF
                 if (e.GetType() != typeof(CustomException)) ErrorLogging.LogToFile(e);
                 ret.Error = true;
                 ret.Emsg = e.Message;
-                ret.AddedRows.Add(new string[] { context.Request["originalvalue"] });
+                ret.AddedRows.Add(new string[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
 
             }
 
@@ -542,7 +542,7 @@ namespace GARTATRO.CF
                 if (e.GetType() != typeof(CustomException)) ErrorLogging.LogToFile(e);
                 ret.Error = true;
                 ret.Emsg = e.Message;
-                ret.AddedRows.Add(new string[] { context.Request["originalvalue"] });
+                ret.AddedRows.Add(new string[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
 
             }
 
@@ -605,7 +605,7 @@ namespace GARTATRO.CF
                 if (e.GetType() != typeof(CustomException)) ErrorLogging.LogToFile(e);
                 ret.Error = true;
                 ret.Emsg = e.Message;
-                ret.AddedRows.Add(new string[] { context.Request["originalvalue"] });
+                ret.AddedRows.Add(new string[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
 
             }
 
