@@ -180,7 +180,7 @@ namespace GARTATRO.CF
                    "UPDATE tsysASDomains SET ScanNow=1 WHERE servername = @servername AND Enabled=1",
                    DB.NewDBParameter("@servername", servername)
                );
-                UpdateController.Update(UpdateItem.EventsIgnore);
+                UpdateController.Update(UpdateItem.AsDomains);
             }
             catch
             {
