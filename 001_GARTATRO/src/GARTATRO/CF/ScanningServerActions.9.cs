@@ -580,7 +580,7 @@ namespace GARTATRO.CF
                 var credName = IntuneConfigController.GetCredentialNameFromLinkedCredential(scanningTargetId);
 
                 ret.AddedRows.Add(new string[] {
-                    credName,
+                    HttpUtility.HtmlEncode(credName),
                     HttpUtility.HtmlEncode(description),
                     "intune16.png",
                     "",
