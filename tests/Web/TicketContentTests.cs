@@ -62,6 +62,26 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void ATypesCustomFieldsAreSavedWithANewFieldBesideAnExistingOne()
+        {
+            Post("addtickettype", "typename", "Access", "icon", "incident.png", "defagent", "0", "defnotetype", "1", "defteam", "1",
+                "initialdescription", "0", "extraticketoptions", "0", "chksm", Forms.Checksum("Access"));
+            int typeid = Count("SELECT tickettypeid FROM htbltickettypes WHERE typename = 'Access'");
+            Post("addcustomfield", "name", "Room", "labeltext", "Room", "type", "1", "nroffields", "0", "chksm", Forms.Checksum("Room"));
+            Post("addcustomfield", "name", "Badge", "labeltext", "Badge", "type", "1", "nroffields", "0", "chksm", Forms.Checksum("Badge"));
+            int room = Count("SELECT fieldid FROM htblcustomfields WHERE name = 'Room'"), badge = Count("SELECT fieldid FROM htblcustomfields WHERE name = 'Badge'");
+            Func<int, int, string, string> field = (id, order, typefieldid) => "{\"id\":" + id + ",\"order\":" + order + ",\"agentsOnly\":false,\"required\":false," +
+                "\"requiredOnClosing\":false,\"linked\":false,\"collapsed\":false,\"selected\":true,\"parentvalueid\":null,\"typefieldid\":" + typefieldid + "}";
+            Post("altertypecustomfields", "id", typeid.ToString(), "fieldsJSON", "{\"0\":" + field(room, 0, "null") + "}");
+            int roomTypeField = Count("SELECT tickettypecustomfieldid FROM htbltickettypecustomfield WHERE tickettypeid = @p0 AND fieldid = @p1", typeid, room);
+
+            Post("altertypecustomfields", "id", typeid.ToString(), "fieldsJSON", "{\"0\":" + field(room, 1, roomTypeField.ToString()) + ",\"1\":" + field(badge, 0, "null") + "}");
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htbltickettypecustomfield WHERE tickettypeid = @p0 AND fieldid = @p1 AND orderindex = 1", typeid, room));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM htbltickettypecustomfield WHERE tickettypeid = @p0 AND fieldid = @p1", typeid, badge));
+            Post("deltickettype", "id", typeid.ToString(), "newid", "1");
+        }
+
+        [Fact]
         public void StateIsAddedAndMovedUp()
         {
             var added = JObject.Parse(Post("addticketstate", "statename", "Waiting", "description", "On the user", "color", "#ffcc00",

@@ -33,7 +33,7 @@ namespace GARTATRO.CF
 
                 foreach (DataRow customField in existing.Rows)
                 {
-                    var cfield = fields.Where(row => ((row.Value.ContainsKey("typefieldid") && (bool)row.Value["selected"])))
+                    var cfield = fields.Where(row => ((row.Value.ContainsKey("typefieldid") && row.Value["typefieldid"] != null && (bool)row.Value["selected"])))
                              .SingleOrDefault(row => int.Parse(row.Value["typefieldid"].ToString()) == (int)customField["tickettypecustomfieldid"]);
 
                     //cfield not found so delete it.
