@@ -276,9 +276,10 @@ namespace GARTATRO.CF
                 {
                     DirectoryInfo diTemp = new DirectoryInfo(FolderMethods.GetPath(LSFolder.HelpdeskTemplateFiles));
 
-                    // Files are matched by the pattern "*<id>_*", so deleting template 1 also
-                    // removes files of templates such as 11 or 21 whose names contain "1_".
-                    FileInfo[] templateFiles = diTemp.GetFiles("*" + templateid + "_*");
+                    // A template's files are stored as "<id>_<name>" (attachments) and
+                    // "_<id>_<name>" (its images), so deleting template 1 leaves files of
+                    // templates 11 or 21.
+                    FileInfo[] templateFiles = diTemp.GetFiles(templateid + "_*").Concat(diTemp.GetFiles("_" + templateid + "_*")).ToArray();
 
                     foreach (FileInfo templatefile in templateFiles)
                     {
@@ -668,9 +669,10 @@ namespace GARTATRO.CF
                 DB.ExecuteNonQuery("UPDATE htblcustomfieldvalues SET color = @p1, color2 = @p3 WHERE fieldvalueid = @p2", 
                                         DB.NewDBParameter("@p1", color), DB.NewDBParameter("@p2", id), DB.NewDBParameter("@p3", color2));
 
-                // The refresh receives the value id, not the field id that UpdateCustomField takes
-                // elsewhere.
-                HDCustomFieldController.UpdateCustomField(id);
+                // The refresh receives the owning field id of the changed value.
+                int fieldid = (int)DB.ExecuteScalar("SELECT fieldid FROM htblcustomfieldvalues where fieldvalueid = @p1",
+                                                DB.NewDBParameter("@p1", id));
+                HDCustomFieldController.UpdateCustomField(fieldid);
                 TicketTypeController.UpdateAllTicketTypes();
             }
             catch (Exception ex)
