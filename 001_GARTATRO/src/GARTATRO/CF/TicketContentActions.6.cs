@@ -541,6 +541,10 @@ namespace GARTATRO.CF {
 					}
 					DB.ExecuteNonQuery("INSERT htblsource (sourceid, name, icon, description) VALUES (@p1,@p2,@p3,@p4)", DB.NewDBParameter("@p1", inc), DB.NewDBParameter("@p2", name), DB.NewDBParameter("@p3", img), DB.NewDBParameter("@p4", description));
 				}
+				else
+				{
+					throw new Exceptions.CustomException("Please enter a name and select an icon.");
+				}
 
 				imgStr = "<select name=\"sourceicon\" class=\"sourceicon\" title=\"sourceicon\"><option value=\"0\">None selected...</option>";
 				foreach (string su in icons)
