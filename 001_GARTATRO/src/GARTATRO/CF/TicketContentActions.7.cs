@@ -22,14 +22,16 @@ namespace GARTATRO.CF
             try
             {
                 int sourceId = int.Parse(request.Request["sourceid"]);
-                // A "name" field marks a rename; without it, "value" is stored as the name. The
-                // description falls back to "value" the same way, so a request carrying only
-                // "value" writes it into both columns.
+                // A "name" field marks a rename; without it, the edit targets the description. Each
+                // column falls back to "value", and only the targeted column is written.
                 string strnewsource = request.Request["name"] ?? request.Request["value"];
                 string strNewDescription = request.Request["description"] ?? request.Request["value"];
+                int editName = request.Request["name"] != null ? 1 : 0;
+                int editDescription = (request.Request["description"] != null || editName == 0) ? 1 : 0;
 
-                DB.ExecuteNonQuery("UPDATE htblsource SET name=@p1, description = @p4 WHERE sourceid=@p3",
-                    DB.NewDBParameter("@p1", strnewsource), DB.NewDBParameter("@p3", sourceId), DB.NewDBParameter("@p4", strNewDescription));
+                DB.ExecuteNonQuery("UPDATE htblsource SET name = CASE WHEN @p5 = 1 THEN @p1 ELSE name END, description = CASE WHEN @p6 = 1 THEN @p4 ELSE description END WHERE sourceid=@p3",
+                    DB.NewDBParameter("@p1", strnewsource), DB.NewDBParameter("@p3", sourceId), DB.NewDBParameter("@p4", strNewDescription),
+                    DB.NewDBParameter("@p5", editName), DB.NewDBParameter("@p6", editDescription));
                 // The echoed row is the raw "value" field, not the stored name or description; the
                 // client gets back exactly what it sent.
                 retval.AddedRows.Add(new[] { request.Request["value"] });
