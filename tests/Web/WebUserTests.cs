@@ -79,5 +79,16 @@ namespace Tests.Web
             Assert.Equal(HttpStatusCode.OK, admin.PostAsync(site.BaseUrl + UserpagesActions, delete).Result.StatusCode);
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM tsysuseractions"));
         }
+
+        [Fact]
+        public void ABareGroupNameBecomesTheUsersGroupOfThatNameNotALongerOne()
+        {
+            site.Scalar("INSERT INTO htblusers (name, username, userdomain, roleid) VALUES ('Kim', 'kim', 'LAB', 1)");
+            var kim = SignedIn("kim", "LAB\\SubAdmins,LAB\\Admins");
+            site.Scalar("INSERT INTO tsysWebRoles (AuthID, AuthName) VALUES (5, 'Managers')");
+            var saved = Forms.Json(kim, site.BaseUrl + "configuration/WebUser/WebUserActions.aspx", "action", "tsysWebroles", "AuthID", "5", "value", "Admins");
+            Assert.Equal("LAB\\Admins", (string)saved["AddedRows"][0][0]);
+            Assert.Equal("LAB\\Admins", site.Scalar("SELECT AuthMembers FROM tsysWebRoles WHERE AuthID = 5"));
+        }
     }
 }

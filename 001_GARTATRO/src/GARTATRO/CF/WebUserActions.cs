@@ -57,11 +57,11 @@ namespace GARTATRO.CF
                             if (!(item.Contains("\\")))
                             {
                                 // A bare name is matched against the current user's Windows groups
-                                // by suffix, ignoring case, and the first hit wins. For example
-                                // "Admins" could resolve to "DOMAIN\Admins", but it could also
-                                // match a longer group name that ends the same way.
+                                // by the whole name after the backslash, ignoring case, and the
+                                // first hit wins. For example "Admins" could resolve to
+                                // "DOMAIN\Admins", but not to a longer group name that ends the same way.
                                 cwinggroups = (from i in User.Current().WindowsGroups.Cast<string>()
-                                               where i.EndsWith(itemtrimmed, StringComparison.InvariantCultureIgnoreCase) select i).ToArray();
+                                               where i.Equals(itemtrimmed, StringComparison.InvariantCultureIgnoreCase) || i.EndsWith("\\" + itemtrimmed, StringComparison.InvariantCultureIgnoreCase) select i).ToArray();
 
                                 if (cwinggroups.Length > 0)
                                 {
