@@ -318,5 +318,20 @@ namespace Tests.Web
             Assert.Contains("IP locations successfully imported.", admin.PostAsync(site.BaseUrl + page + "?action=importiplocation", form).Result.Content.ReadAsStringAsync().Result);
             Assert.Equal(1L, Count("SELECT COUNT(*) FROM tsysIPLocations WHERE IPLocation = 'Warehouse' AND Realstart = '10.30.0.1' AND Realend = '10.30.0.254'"));
         }
+
+        [Fact]
+        public void AStateIsNotRenamedToTheNameOfAnotherState()
+        {
+            site.Scalar("INSERT INTO tblState VALUES (81, 'Loaned'), (82, 'Broken')");
+            try
+            {
+                Assert.Contains("This State name already exists!", Get("configuration/Assetpages/AssetpagesActions.aspx?action=tblstates&State=82&value=Loaned&originalvalue=Broken"));
+                Assert.Equal("Broken", site.Scalar("SELECT Statename FROM tblState WHERE State = 82"));
+            }
+            finally
+            {
+                site.Scalar("DELETE FROM tblState WHERE State IN (81, 82)");
+            }
+        }
     }
 }

@@ -699,7 +699,7 @@ namespace GARTATRO.CF
             try
             {
                 string stateName = context.Request["value"];
-                if (DB.ExecuteDataset("SELECT State FROM tblState WHERE Statename=@st", DB.NewDBParameter("@st", stateName)).Rows.Count > 1)
+                if (DB.ExecuteDataset("SELECT State FROM tblState WHERE Statename=@st AND State<>@State", DB.NewDBParameter("@st", stateName), DB.NewDBParameter("@State", int.Parse(context.Request["State"].ToString()))).Rows.Count > 0)
                 {
                     throw new Exceptions.CustomException("This State name already exists!");
                 }
