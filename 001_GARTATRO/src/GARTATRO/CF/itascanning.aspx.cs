@@ -179,7 +179,7 @@ namespace GARTATRO.CF
                 j.Error = true;
                 j.Emsg = ex.Message;
                 // On failure the posted originalvalue is returned in place of a table row.
-                j.AddedRows.Add(new string[] { context.Request["originalvalue"] });
+                j.AddedRows.Add(new string[] { HttpUtility.HtmlEncode(context.Request["originalvalue"]) });
             }
             return j;
         }
