@@ -74,6 +74,14 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void TheLastReportFilterIsPagedOverItsMatches()
+        {
+            var filtered = List("sort=6&order=asc&s6=2026-12-03&top=1&page=1");
+            Assert.Equal(new[] { "PCXA" }, Names(filtered));
+            Assert.Equal(1, (int)filtered["ReturnValue"]["Total"]);
+        }
+
+        [Fact]
         public void ASortOutsideTheListOrANonNumericStatusIsAnsweredWithTheErrorAndNoAssets()
         {
             foreach (string query in new[] { "sort=99", "s2=x" })

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using System.Net;
 using System.Net.Mail;
 using System.Web;
@@ -158,12 +159,11 @@ namespace GARTATRO.WS
                 //filter on date
                 if (!string.IsNullOrEmpty(filters[5]))
                 {
-                    var rows = dsLsAssets.Select(SqlUtils.GetSqlDateCondition(filters[5], "LastDalteLor"));
+                    var rows = dt.Select(SqlUtils.GetSqlDateCondition(filters[5], "LastDalteLor"));
+                    total = rows.Length;
 
-                    dsLsAssets = Optimized.ArrayAny(rows) ? rows.CopyToDataTable() : dsLsAssets.Clone();
-
-                    rows = dt.Select(SqlUtils.GetSqlDateCondition(filters[5], "LastDalteLor"));
-                    total = Optimized.ArrayAny(rows) ? rows.CopyToDataTable().Rows.Count : 0;
+                    var pageRows = rows.Skip(page*rPP - rPP).Take(rPP).ToArray();
+                    dsLsAssets = Optimized.ArrayAny(pageRows) ? pageRows.CopyToDataTable() : dsLsAssets.Clone();
                 }
 
                 if (dsLsAssets.Rows.Count > 0)
