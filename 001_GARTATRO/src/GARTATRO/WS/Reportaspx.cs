@@ -497,6 +497,10 @@ namespace GARTATRO.WS
                                         {
                                             hyperlink = "<a href='" + General.PathPrefix() + "Report/report.aspx?det=Web50FindSoftwareFull&amp;@soft=" + HttpUtility.UrlEncode(rows[i]["software"].ToString()) + "&amp;@v=" + HttpUtility.UrlEncode(rows[i]["version"].ToString()) + "&amp;title=Software+report+for+" + HttpUtility.UrlEncode(rows[i]["software"].ToString()) + "'>" + context.Server.HtmlEncode(rows[i][c.ColumnName].ToString()) + "</a>";
                                         }
+                                        else
+                                        {
+                                            hyperlink = context.Server.HtmlEncode(rows[i][c.ColumnName].ToString());
+                                        }
                                         break;
                                     case "linux software":
                                         hyperlink = "<a href='" + General.PathPrefix() + "Report/report.aspx?det=Web50FindSoftwareFullLinux&amp;@soft=" + HttpUtility.UrlEncode(rows[i]["linux software"].ToString()) + "&amp;title=Software+report+for+" + HttpUtility.UrlEncode(rows[i]["linux software"].ToString()) + "'>" + context.Server.HtmlEncode(rows[i][c.ColumnName].ToString()) + "</a>";
