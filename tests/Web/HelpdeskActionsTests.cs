@@ -151,6 +151,25 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void ATemplateIsDeletedWithItsFilesButNotThoseOfATemplateWhoseIdEndsInItsId()
+        {
+            using (var admin = site.Administrator())
+            {
+                site.Scalar("INSERT INTO htbltemplates (name, text, categoryid) VALUES ('Farewell', 'Bye', 1)");
+                int id = Id("SELECT MAX(templateid) FROM htbltemplates WHERE name = 'Farewell'");
+                string folder = Path.Combine(site.Site, "helpdesk", "templatefiles");
+                Directory.CreateDirectory(folder);
+                string own = Path.Combine(folder, id + "_notes.txt"), image = Path.Combine(folder, "_" + id + "_logo.png"), other = Path.Combine(folder, "1" + id + "_notes.txt");
+                foreach (string file in new[] { own, image, other })
+                    File.WriteAllText(file, "x");
+
+                Assert.Contains(Ok, Act(admin, "action=deletetemplate&tempid=" + id));
+                Assert.False(File.Exists(own) || File.Exists(image));
+                Assert.True(File.Exists(other));
+            }
+        }
+
+        [Fact]
         public void ATicketsCalendarFileIsReadBack()
         {
             using (var admin = site.Administrator())

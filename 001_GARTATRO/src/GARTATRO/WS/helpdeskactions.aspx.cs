@@ -366,7 +366,7 @@ namespace GARTATRO.WS
                 {
                     var di = new DirectoryInfo(FolderMethods.GetPath(LSFolder.HelpdeskTemplateFiles));
 
-                    foreach (var f in di.GetFiles("*" + templateid + "_*"))
+                    foreach (var f in di.GetFiles(templateid + "_*").Concat(di.GetFiles("_" + templateid + "_*")))
                     {
                         f.Delete();
                     }
