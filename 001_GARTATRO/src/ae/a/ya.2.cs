@@ -923,7 +923,7 @@ namespace ae.a
 				},
 				{
 					this.E.ed.a,
-					new ya.g(this.E.Dc, new ya.f(KH2NSQAa6PHA))
+					new ya.g(this.E.ed, new ya.f(KH2NSQAa6PHA))
 				},
 				{
 					this.E.Ib.a,
