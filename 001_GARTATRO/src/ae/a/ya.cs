@@ -58,7 +58,10 @@ namespace ae.a
                     {
                         c = Activator.CreateInstance(Nullable.GetUnderlyingType(a.DeclaringType));
                     }
-                    c = b;
+                    else
+                    {
+                        c = b;
+                    }
                 }
                 else
                 {
