@@ -68,8 +68,8 @@ internal sealed class PortScanner
 	};
 
 	/// <summary>
-	/// Ports probed on every scan, each with a display label. RunScan can change this instance's
-	/// map, so a second scan on the same object starts with the altered port set.
+	/// Ports probed on every scan, each with a display label. RunScan works on a copy of this
+	/// map, so every scan on the same object starts with the same port set.
 	/// </summary>
 	private readonly Dictionary<int, string> portNames = new Dictionary<int, string>
 	{
@@ -153,10 +153,11 @@ internal sealed class PortScanner
 			// stored under sshPort, so port 22 is not probed and the open/closed lists show the
 			// SSH name against the custom port. This runs before checkAllPorts so the new key is
 			// included in the probe.
+			Dictionary<int, string> scanPorts = new Dictionary<int, string>(this.portNames);
 			if (sshPort != 22)
 			{
-				this.portNames.Remove(22);
-				this.portNames[sshPort] = StringDecoder.fz(-2008735236);
+				scanPorts.Remove(22);
+				scanPorts[sshPort] = StringDecoder.fz(-2008735236);
 			}
 			this.logger(StringDecoder.fz(-2008735439), 0);
 			this.logger(StringDecoder.fz(-2008735473) + ScanningMethods.detectLanswweperService(ref flag), 1);
@@ -186,9 +187,9 @@ internal sealed class PortScanner
 			// SNMP sections.
 			SnmpScanner snmpScanner = string.IsNullOrWhiteSpace(snmpString) ? null : new SnmpScanner(ip, user, password, snmpString, snmpReadString, snmpWriteString, cmdTimeout);
 			this.logger(StringDecoder.fz(-2008735598), 0);
-			Dictionary<int, bool> dictionary = ScanningMethods.checkAllPorts(ip, this.portNames.Keys.ToArray<int>(), cmdTimeout);
+			Dictionary<int, bool> dictionary = ScanningMethods.checkAllPorts(ip, scanPorts.Keys.ToArray<int>(), cmdTimeout);
 			this.logger(StringDecoder.fz(-2008735627), 1);
-			foreach (KeyValuePair<int, string> keyValuePair in this.portNames)
+			foreach (KeyValuePair<int, string> keyValuePair in scanPorts)
 			{
 				// The ContainsKey check keeps a port that has no result out of both the open and
 				// the closed lists.
@@ -198,7 +199,7 @@ internal sealed class PortScanner
 				}
 			}
 			this.logger(StringDecoder.fz(-2008735664), 1);
-			foreach (KeyValuePair<int, string> keyValuePair2 in this.portNames)
+			foreach (KeyValuePair<int, string> keyValuePair2 in scanPorts)
 			{
 				if (dictionary.ContainsKey(keyValuePair2.Key) && !dictionary[keyValuePair2.Key])
 				{
