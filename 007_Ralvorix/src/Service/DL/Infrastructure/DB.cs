@@ -440,7 +440,7 @@ namespace Ralvorix.Service.DL.Infrastructure
                 }
                 catch (SqlException sx)
                 {
-                    errorcode = sx.ErrorCode;
+                    errorcode = sx.Number;
                 }
                 catch (SqlCeException sqe)
                 {
@@ -924,10 +924,10 @@ namespace Ralvorix.Service.DL.Infrastructure
                 int errornumber;
                 obj = this.ExecuteScalar(sqlConn, insertSQL, out errornumber, parameterValues);
 
-                // Parameters typed only as IDbDataParameter make the cast give null, so the
-                // journaled command then has no parameters. The journal entry is written whether
-                // or not the insert succeeded.
-                _journal.AddToJournal(NewDbCommand(insertSQL, sqlConn, parameterValues as DbParameter[]));
+                // The journaled command gets its own copies of the parameters, and the journal
+                // entry is written only when the insert succeeded.
+                if (errornumber == 0 && obj != null)
+                    _journal.AddToJournal(NewDbCommand(insertSQL, sqlConn, parameterValues.Select(p => NewDBParameter(p.ParameterName, p.Value ?? System.DBNull.Value)).ToArray()));
                 if (errornumber == 2627)
                     retval = (int)this.ExecuteScalar(sqlConn, selectSQL, parameterValues);
                 else if (obj != null)
@@ -995,7 +995,7 @@ namespace Ralvorix.Service.DL.Infrastructure
             // Table, key and condition are spliced into the SQL text as given, so they must be
             // valid SQL fragments.
             string selectQuery =
-                $@"SELECT TOP {amount} {table}.{primaryKey} FROM {table} 
+                $@"SELECT DISTINCT TOP {amount} {table}.{primaryKey} FROM {table} 
                                   {joins} WHERE {condition}";
             using (DataTable set = ExecuteDataset(sqlcon, selectQuery))
             {
