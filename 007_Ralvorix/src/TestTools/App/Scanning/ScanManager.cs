@@ -55,61 +55,68 @@ namespace Ralvorix.TestTools.App.Scanning
                 {
                     ScanMethod.VCenter, new List<ParameterItem>
                     {
-                        new ParameterItem("IP address", "string", oldParameters?[ScanMethod.VCenter][0].Value),
-                        new ParameterItem("User", "string", oldParameters?[ScanMethod.VCenter][1].Value),
-                        new ParameterItem("Password", "string", oldParameters?[ScanMethod.VCenter][2].Value, true, true)
+                        new ParameterItem("IP address", "string", OldValue(oldParameters, ScanMethod.VCenter, 0)),
+                        new ParameterItem("User", "string", OldValue(oldParameters, ScanMethod.VCenter, 1)),
+                        new ParameterItem("Password", "string", OldValue(oldParameters, ScanMethod.VCenter, 2), true, true)
                     }
                 },
                 {
                     ScanMethod.Citrix, new List<ParameterItem>
                     {
-                        new ParameterItem("Host", "string", oldParameters?[ScanMethod.Citrix][0].Value),
-                        new ParameterItem("User", "string", oldParameters?[ScanMethod.Citrix][1].Value),
-                        new ParameterItem("Password", "string", oldParameters?[ScanMethod.Citrix][2].Value, true, true)
+                        new ParameterItem("Host", "string", OldValue(oldParameters, ScanMethod.Citrix, 0)),
+                        new ParameterItem("User", "string", OldValue(oldParameters, ScanMethod.Citrix, 1)),
+                        new ParameterItem("Password", "string", OldValue(oldParameters, ScanMethod.Citrix, 2), true, true)
                     }
                 },
                 {
                     ScanMethod.Office365, new List<ParameterItem>
                     {
-                        new ParameterItem("Host", "string", oldParameters?[ScanMethod.Office365][0].Value),
-                        new ParameterItem("User", "string", oldParameters?[ScanMethod.Office365][1].Value),
-                        new ParameterItem("Password", "string", oldParameters?[ScanMethod.Office365][2].Value, true, true)
+                        new ParameterItem("Host", "string", OldValue(oldParameters, ScanMethod.Office365, 0)),
+                        new ParameterItem("User", "string", OldValue(oldParameters, ScanMethod.Office365, 1)),
+                        new ParameterItem("Password", "string", OldValue(oldParameters, ScanMethod.Office365, 2), true, true)
                     }
                 },
                 {
                     ScanMethod.Azure, new List<ParameterItem>
                     {
-                        new ParameterItem("Tenant Id", "string", oldParameters?[ScanMethod.Azure][0].Value),
-                        new ParameterItem("App Id", "string", oldParameters?[ScanMethod.Azure][1].Value),
-                        new ParameterItem("Secret", "string", oldParameters?[ScanMethod.Azure][2].Value, true, true),
-                        new ParameterItem("Subscription Id", "string", oldParameters?[ScanMethod.Azure][3].Value, false)
+                        new ParameterItem("Tenant Id", "string", OldValue(oldParameters, ScanMethod.Azure, 0)),
+                        new ParameterItem("App Id", "string", OldValue(oldParameters, ScanMethod.Azure, 1)),
+                        new ParameterItem("Secret", "string", OldValue(oldParameters, ScanMethod.Azure, 2), true, true),
+                        new ParameterItem("Subscription Id", "string", OldValue(oldParameters, ScanMethod.Azure, 3), false)
                     }
                 },
                 {
                     ScanMethod.Aws, new List<ParameterItem>
                     {
-                        new ParameterItem("Access Key", "string", oldParameters?[ScanMethod.Aws][0].Value),
-                        new ParameterItem("Secret Key", "string", oldParameters?[ScanMethod.Aws][1].Value, true, true),
-                        new ParameterItem("Region", "string", oldParameters?[ScanMethod.Aws][2].Value)
+                        new ParameterItem("Access Key", "string", OldValue(oldParameters, ScanMethod.Aws, 0)),
+                        new ParameterItem("Secret Key", "string", OldValue(oldParameters, ScanMethod.Aws, 1), true, true),
+                        new ParameterItem("Region", "string", OldValue(oldParameters, ScanMethod.Aws, 2))
                     }
                 },
                 {
                     ScanMethod.Intune, new List<ParameterItem>
                     {
-                        new ParameterItem("App Id", "string", oldParameters?[ScanMethod.Intune][0].Value),
-                        new ParameterItem("User (email)", "string", oldParameters?[ScanMethod.Intune][1].Value),
-                        new ParameterItem("Password", "string", oldParameters?[ScanMethod.Intune][2].Value, true, true)
+                        new ParameterItem("App Id", "string", OldValue(oldParameters, ScanMethod.Intune, 0)),
+                        new ParameterItem("User (email)", "string", OldValue(oldParameters, ScanMethod.Intune, 1)),
+                        new ParameterItem("Password", "string", OldValue(oldParameters, ScanMethod.Intune, 2), true, true)
                     }
                 },
                 {
                     ScanMethod.Exchange, new List<ParameterItem>
                     {
-                        new ParameterItem("Host", "string", oldParameters?[ScanMethod.Exchange][0].Value),
-                        new ParameterItem("User", "string", oldParameters?[ScanMethod.Exchange][1].Value),
-                        new ParameterItem("Password", "string", oldParameters?[ScanMethod.Exchange][2].Value, true, true)
+                        new ParameterItem("Host", "string", OldValue(oldParameters, ScanMethod.Exchange, 0)),
+                        new ParameterItem("User", "string", OldValue(oldParameters, ScanMethod.Exchange, 1)),
+                        new ParameterItem("Password", "string", OldValue(oldParameters, ScanMethod.Exchange, 2), true, true)
                     }
                 },
             };
+        }
+
+        private static string OldValue(Dictionary<ScanMethod, List<ParameterItem>> oldParameters, ScanMethod method, int index)
+        {
+            if (oldParameters == null || !oldParameters.TryGetValue(method, out var items) || items == null || index >= items.Count)
+                return null;
+            return items[index]?.Value;
         }
 
         public string Scan(ScanMethod key)
