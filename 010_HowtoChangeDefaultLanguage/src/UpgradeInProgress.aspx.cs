@@ -67,11 +67,13 @@ public partial class UpgradeInProgress : NoViewStatePage
                     errorCode == 25118)          // Certificate chain issued by an authority that is not trusted
                     throw;
 
-                // Outside setup, a failed query switches the application to the SQL Server Compact
-                // path before rethrowing, so the next request uses that branch.
+                // Outside setup, a failed query that the SQL Server Compact provider reported
+                // switches the application to the SQL Server Compact path before rethrowing, so the
+                // next request uses that branch.
                 if (String.IsNullOrEmpty(inSetup))
                 {
-                    Context.Application["IsSqlServer"] = false;
+                    if (ex is SqlCeException)
+                        Context.Application["IsSqlServer"] = false;
                     throw;
                 }
             }
