@@ -171,10 +171,11 @@ namespace Ralvorix.Echo.Client.BL
                     searcher.Scope = managementScope;
 
                     // With several rows the last one wins, so only one adapter's address is kept.
-                    // An adapter with a null MacAddress throws, and the remaining adapters are
-                    // skipped.
+                    // Adapters with a null MacAddress are skipped.
                     foreach (ManagementBaseObject managementObject in searcher.Get())
                         {
+                            if (managementObject.Properties["MacAddress"].Value == null)
+                                continue;
                             windowsScan.MacAddress = managementObject.Properties["MacAddress"].Value.ToString().Trim();
                         }
 
@@ -589,10 +590,10 @@ namespace Ralvorix.Echo.Client.BL
                 {
                     foreach (ManagementObject queryObj in searcher.Get())
                     {
-                        // Only the first loaded profile is examined. If its path contains
-                        // "windows" (system profiles), the loop stops and the fallbacks run.
+                        // Profiles whose path contains "windows" (system profiles) are skipped;
+                        // the first other loaded profile is used.
                         if (queryObj == null || queryObj["LocalPath"] == null || queryObj["LocalPath"].ToString().ToLowerInvariant().Contains("windows"))
-                            break;
+                            continue;
 
                         result = queryObj["LocalPath"].ToString();
                         break;
@@ -639,13 +640,13 @@ namespace Ralvorix.Echo.Client.BL
 
                 try
                 {
-                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(new ObjectQuery("SELECT Owner FROM Win32_Process WHERE Name = 'explorer.exe'")))
+                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(new ObjectQuery("SELECT Handle FROM Win32_Process WHERE Name = 'explorer.exe'")))
                     {
                         foreach (ManagementObject queryObj in searcher.Get())
                         {
                             // Backslashes and quotes are escaped so the name can sit inside the
                             // WQL string literal.
-                            using (ManagementObjectSearcher searcher2 = new ManagementObjectSearcher("select * from WIN32_UserAccount where disabled='false' and name='" + Convert.ToString(queryObj["User"]).Replace("\\", "\\\\").Replace("'", "\\'") + "'"))
+                            using (ManagementObjectSearcher searcher2 = new ManagementObjectSearcher("select * from WIN32_UserAccount where disabled='false' and name='" + Convert.ToString(queryObj.InvokeMethod("GetOwner", null, null)["User"]).Replace("\\", "\\\\").Replace("'", "\\'") + "'"))
                             {
                                 searcher2.Options.ReturnImmediately = true;
                                 searcher2.Options.Rewindable = false;
