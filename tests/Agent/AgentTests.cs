@@ -68,12 +68,25 @@ namespace Tests.Agent
             Assert.DoesNotContain(":8421:", log);
         }
 
+        [Fact]
+        public void IniValueHoldingAnEqualsSignIsKept()
+        {
+            var line = "OverrideRelayUrl=https://localhost/EchoService.svc?v=1";
+            var ini = Path.Combine(_dir, "agent/DalteLor.ini");
+            RunAgent("Enabled", _port, "Scan sent.", pid =>
+            {
+                // The ini is saved after the pass.
+                for (int i = 0; i < 100 && !File.ReadAllText(ini).Contains(line); i++) Thread.Sleep(200);
+            }, $"[default]\nserver=localhost\nport={_port}\nenabled=yes\n{line}\n");
+            Assert.Contains(line, File.ReadAllText(ini));
+        }
+
         /// <summary>
         /// Installs the agent in the temporary folder with its ini pointed at the port, starts it,
         /// waits for the line in its log, then runs the check while it still runs and stops it as
         /// the README does.
         /// </summary>
-        string RunAgent(string assetStatus, int port, string awaited, Action<string> whileRunning = null)
+        string RunAgent(string assetStatus, int port, string awaited, Action<string> whileRunning = null, string ini = null)
         {
             File.WriteAllText(Path.Combine(_dir, "srv/data/assetstatus.txt"), assetStatus);
             var install = Path.Combine(_dir, "agent");
@@ -82,7 +95,7 @@ namespace Tests.Agent
             foreach (var file in Directory.GetFiles(Path.Combine(Root, "build/SolroZo/bin/Debug/net48"))
                          .Where(x => !Path.GetFileName(x).StartsWith("SolroZo.log") && !x.EndsWith("DalteLorConfig.txt")))
                 File.Copy(file, Path.Combine(install, Path.GetFileName(file)), true);
-            File.WriteAllText(Path.Combine(install, "DalteLor.ini"), $"[default]\nserver=localhost\nport={port}\nenabled=yes\n");
+            File.WriteAllText(Path.Combine(install, "DalteLor.ini"), ini ?? $"[default]\nserver=localhost\nport={port}\nenabled=yes\n");
             var lockFile = Path.Combine(_dir, "agent.lock");
             Start("mono-service", $"-d:\"{install}\" -l:\"{lockFile}\" SolroZo.exe", install).WaitForExit(30000);
             var logFile = Path.Combine(install, "SolroZo.log");

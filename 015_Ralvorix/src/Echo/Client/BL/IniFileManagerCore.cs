@@ -102,8 +102,8 @@ namespace Ralvorix.Echo.Client.BL
                 outputFile.WriteLine("[" + _section + "]");
                 foreach (var item in _dataItems)
                 {
-                    // Values are written raw. A value holding '=' produces a line the reader
-                    // ignores, because it needs exactly two parts.
+                    // Values are written raw. The reader splits only at the first '=', so a
+                    // value may hold '='.
                     outputFile.WriteLine(item.Key + "=" + item.Value);
                 }
             }
@@ -201,15 +201,19 @@ namespace Ralvorix.Echo.Client.BL
             Update("lastsent", settings.LastSent.HasValue ? settings.LastSent.Value.Ticks.ToString(System.Globalization.CultureInfo.InvariantCulture) : string.Empty);
             Update("status", settings.Status.ToString());
             Update("version", settings.Version);
-            // These flags are only written when true. Because the buffer keeps earlier items, a
-            // flag set earlier in this instance is not cleared by a later false.
-            if (settings.ForceScan) { Update("forcescan",  "yes" );}
-            if (settings.DebugLogging) { Update("debuglogging", "yes"); }
-            if (settings.UseRelayAccUrl) { Update("UseRelayAccUrl", "yes"); }
-            if (settings.UseRelayPrd2Url) { Update("UseRelayPrd2Url", "yes"); }
+            // These flags are always written as yes or no, so a later false replaces a flag set
+            // earlier in this instance.
+            Update("forcescan", settings.ForceScan ? "yes" : "no");
+            Update("debuglogging", settings.DebugLogging ? "yes" : "no");
+            Update("UseRelayAccUrl", settings.UseRelayAccUrl ? "yes" : "no");
+            Update("UseRelayPrd2Url", settings.UseRelayPrd2Url ? "yes" : "no");
             if (!string.IsNullOrWhiteSpace(settings.OverrideRelayUrl)) 
             { 
                 Update("OverrideRelayUrl", settings.OverrideRelayUrl); 
+            }
+            else
+            {
+                Update("OverrideRelayUrl", string.Empty);
             }
 
             Save();
@@ -261,7 +265,7 @@ namespace Ralvorix.Echo.Client.BL
                         }
                         else
                         {
-                            var params1 = line.Split('=');
+                            var params1 = line.Split(new[] { '=' }, 2);
                             if (params1.Length == 2)
                             {
                                 // A key=value line before any section header leaves currentSection
