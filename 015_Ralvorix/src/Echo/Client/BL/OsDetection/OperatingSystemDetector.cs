@@ -70,22 +70,22 @@ namespace Ralvorix.Echo.Client.BL.OsDetection
                     switch (minor)
                     {
                         case 0:
-                            // The edition is picked from the version string containing "Server".
+                            // The edition is picked from whether the system reports itself as a server.
                             // NT 6.0 is shared by Vista and 2008.
-                            return !os.VersionString.Contains("Server") ? BuildInOs.Vista : BuildInOs.Win2008;
+                            return !IsWindowsServer() ? BuildInOs.Vista : BuildInOs.Win2008;
                         case 1:
-                            return !os.VersionString.Contains("Server") ? BuildInOs.Win7 : BuildInOs.Win2008R2;
+                            return !IsWindowsServer() ? BuildInOs.Win7 : BuildInOs.Win2008R2;
                         case 2:
-                            return !os.VersionString.Contains("Server") ? BuildInOs.Win8 : BuildInOs.Win2012;
+                            return !IsWindowsServer() ? BuildInOs.Win8 : BuildInOs.Win2012;
                         case 3:
-                            return !os.VersionString.Contains("Server") ? BuildInOs.Win81 : BuildInOs.Win2012R2;
+                            return !IsWindowsServer() ? BuildInOs.Win81 : BuildInOs.Win2012R2;
                     }
                     break;
                 case 10:
                     switch (minor)
                     {
                         case 0:
-                            return !os.VersionString.Contains("Server") ? BuildInOs.Win10 : BuildInOs.Win2016;
+                            return !IsWindowsServer() ? BuildInOs.Win10 : BuildInOs.Win2016;
                     }
                     break;
             }
@@ -103,6 +103,16 @@ namespace Ralvorix.Echo.Client.BL.OsDetection
         private OperatingSystemVersion GetLinux()
         {
             return BuildInOs.Linux;
+        }
+
+        private const int OS_ANYSERVER = 29;
+
+        [DllImport("shlwapi.dll", EntryPoint = "#437")]
+        private static extern bool IsOS(int os);
+
+        private static bool IsWindowsServer()
+        {
+            return IsOS(OS_ANYSERVER);
         }
     }
 }
