@@ -124,10 +124,10 @@ namespace Ralvorix.Echo.Client.BL.Scanning.Model
 			// The fragment has no wrapping element, so the caller must supply the enclosing tag.
 			// Status is written as 1 or 0, not as true or false.
 			stringBuilder.AppendLine("<FileStatus>" + (IsFound ? "1" : "0") + "</FileStatus>");
-			// Only the path and company name are XML-encoded. Version, size and the dates are
+			// Only the path, version and company name are XML-encoded. Size and the dates are
 			// trimmed but written raw, so they must never hold markup characters.
 			stringBuilder.AppendLine("<FileName>" + MyStrings.XMLEncode(MyStrings.Trim(FullPath)) + "</FileName>");
-			stringBuilder.AppendLine("<FileVersion>" + MyStrings.Trim(Version) + "</FileVersion>");
+			stringBuilder.AppendLine("<FileVersion>" + MyStrings.XMLEncode(MyStrings.Trim(Version)) + "</FileVersion>");
 			stringBuilder.AppendLine("<FileCompany>" + MyStrings.XMLEncode(MyStrings.Trim(CompanyName)) + "</FileCompany>");
 			stringBuilder.AppendLine("<FileSize>" + MyStrings.Trim(Filesize) + "</FileSize>");
 			stringBuilder.AppendLine("<FileCreationDate>" + MyStrings.Trim(CreationDate) + "</FileCreationDate>");
