@@ -212,9 +212,9 @@ namespace Ralvorix.Echo.Client.BL.Scanning
                         () => wmiResults.Add(Section.ENCRYPTABLEVOLUME, GetEncryptableVolumeData()),
                         () => wmiResults.Add(Section.EVENTLOG, GetEventlogData()),
                         () => wmiResults.Add(Section.FEATURES, GetWindowsFeatureData()),
-                        () => wmiResults.Add(Section.HYPERV, hyperVManager[Section.HYPERV]),
-                        () => wmiResults.Add(Section.HYPERVETHERNET, hyperVManager[Section.HYPERVETHERNET]),
-                        () => wmiResults.Add(Section.HYPERVMEMORY, hyperVManager[Section.HYPERVMEMORY]),
+                        () => { if (hyperVManager.ContainsKey(Section.HYPERV)) wmiResults.Add(Section.HYPERV, hyperVManager[Section.HYPERV]); },
+                        () => { if (hyperVManager.ContainsKey(Section.HYPERVETHERNET)) wmiResults.Add(Section.HYPERVETHERNET, hyperVManager[Section.HYPERVETHERNET]); },
+                        () => { if (hyperVManager.ContainsKey(Section.HYPERVMEMORY)) wmiResults.Add(Section.HYPERVMEMORY, hyperVManager[Section.HYPERVMEMORY]); },
                         () => wmiResults.Add(Section.IDECONTROLLER, GetIdeControllerData()),
                         () => wmiResults.Add(Section.INFRARED, GetInfraredData()),
                         () => wmiResults.Add(Section.KEYBOARD, GetKeyboardData()),
@@ -309,13 +309,13 @@ namespace Ralvorix.Echo.Client.BL.Scanning
         }
 
         /// <summary>
-        /// The three-day filter uses the same WMI datetime format as the event log query.
+        /// The three-day filter compares the 100-nanosecond timestamp against a file time value.
         /// </summary>
         private List<ScanCollection> GetUptimeData()
         {
             var now = DateTime.Now;
             var last3days = now.AddDays(-3);
-            return GetWmi(_c, Section.UPTIME, "root\\CIMv2", "SELECT * FROM Win32_PerfFormattedData_PerfOS_System WHERE Timestamp_Sys100NS >= '" + DateToWmiDateEventlog(last3days, _c.bias) + "'", true);
+            return GetWmi(_c, Section.UPTIME, "root\\CIMv2", "SELECT * FROM Win32_PerfFormattedData_PerfOS_System WHERE Timestamp_Sys100NS >= " + last3days.ToFileTimeUtc(), true);
         }
 
         /// <summary>
@@ -418,13 +418,13 @@ namespace Ralvorix.Echo.Client.BL.Scanning
 
 
             // A positive value gets an explicit "+", and zero gets "-", which WMI accepts as the
-            // same offset. A value that already starts with "-" keeps its own sign. A non-numeric
+            // same offset. A negative value gets "-" as well. A non-numeric
             // offset makes int.Parse throw.
             if (int.Parse(offset2) > 0)
             {
                 eventTimeStamp += "+";
             }
-            else if (offset2.Substring(0, 1) != "-")
+            else
             {
                 eventTimeStamp += "-";
             }
@@ -868,10 +868,10 @@ namespace Ralvorix.Echo.Client.BL.Scanning
         {
             if (_c.IsWin2000)
             {
-                return GetWmi(_c, Section.PROCESS, "root\\CIMv2", "SELECT ExecutablePath Description, ExecutablePath FROM Win32_Process", true);
+                return GetWmi(_c, Section.PROCESS, "root\\CIMv2", "SELECT ExecutablePath, Description, ExecutablePath FROM Win32_Process", true);
             }
 
-            return GetWmi(_c, Section.PROCESS, "root\\CIMv2", "SELECT Name, ExecutablePath Description, ExecutablePath, CommandLine, CreationDate, WorkingSetSize FROM Win32_Process", true);
+            return GetWmi(_c, Section.PROCESS, "root\\CIMv2", "SELECT Name, ExecutablePath, Description, ExecutablePath, CommandLine, CreationDate, WorkingSetSize FROM Win32_Process", true);
         }
 
         /// <summary>
