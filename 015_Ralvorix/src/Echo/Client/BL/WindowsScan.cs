@@ -548,7 +548,7 @@ sealed class ChainedReader
         BinaryReader currentStream = stack.Peek();
         int value;
 
-        while ((value = currentStream.Read()) == -1)
+        while ((value = currentStream.BaseStream.ReadByte()) == -1)
         {
             currentStream.Dispose();
             stack.Pop();
@@ -647,7 +647,7 @@ sealed class ChainedReader
 
         while (true)
         {
-            int b = currentStream.Read();
+            int b = currentStream.BaseStream.ReadByte();
 
             //end is reached
             while (b == -1)
@@ -662,7 +662,7 @@ sealed class ChainedReader
 
                 currentStream.Dispose();
                 currentStream = stack.Peek();
-                b = currentStream.ReadByte();
+                b = currentStream.BaseStream.ReadByte();
             }
 
             if (!slashr.Contains((byte)b))
@@ -887,6 +887,8 @@ sealed class BufferedStreamReader: IDisposable
                 this.collector.PushBytes(dataPushed);
             }
         }
+        else if (numRead > 0)
+            return MoreData();
 
         return numRead;
     }
