@@ -378,22 +378,32 @@ namespace Ralvorix.Echo.Client.SA.InternalCommunication
                 while (previousRead != 0);
 
                 // Defaults match FilePart's short constructor.
-                var contentDisposition = headerParts.ContainsKey("Content-Disposition") ? headerParts["Content-Disposition"] : "file; name=file; filename=\"file\"";
-                var contentType = headerParts.ContainsKey("Content-Type") ? headerParts["Content-Type"] : "application/octet-stream";
+                var contentDisposition = GetHeaderValue(headerParts, "Content-Disposition", "file; name=file; filename=\"file\"");
+                var contentType = GetHeaderValue(headerParts, "Content-Type", "application/octet-stream");
 
                 // A part without a "name" key makes this lookup throw KeyNotFoundException.
                 return new FilePart(headerParts["name"], headerParts["filename"], temp, contentType, contentDisposition);
             }
 
             /// <summary>
-            /// Lines are appended with no separator, so a value sent as lines "a" and "b" comes
-            /// back as "ab".
+            /// Returns the text after the colon of the header line stored as a key, or the default.
+            /// </summary>
+            private static string GetHeaderValue(Dictionary<string, string> headerParts, string headerName, string defaultValue)
+            {
+                string key = headerParts.Keys.FirstOrDefault(k => k.StartsWith(headerName + ":", StringComparison.OrdinalIgnoreCase));
+                return key == null ? defaultValue : key.Substring(headerName.Length + 1).Trim();
+            }
+
+            /// <summary>
+            /// Lines are joined with CRLF, so a value sent as lines "a" and "b" comes
+            /// back as "a\r\nb".
             /// </summary>
             private ParameterPart ParseParameterPart(Dictionary<string, string> headerParts, BufferedStreamReader reader)
             {
                 StringBuilder contentBuilder = new StringBuilder();
 
                 string currentLine = reader.ReadLine();
+                string separator = string.Empty;
 
                 while (currentLine != this.startBoundary && currentLine != this.endBoundary)
                 {
@@ -402,7 +412,8 @@ namespace Ralvorix.Echo.Client.SA.InternalCommunication
                         throw new ReaderException("Incomplete mime body sub-header found. No end-boundary.");
                     }
 
-                    contentBuilder.Append(currentLine);
+                    contentBuilder.Append(separator).Append(currentLine);
+                    separator = "\r\n";
                     currentLine = reader.ReadLine();
                 }
 
