@@ -16,7 +16,7 @@ import argparse, datetime, gzip, http.server, os, re, ssl, subprocess, sys, uuid
 
 def parse_multipart(body, content_type):
     """Parts of a multipart/form-data body as (name, filename, data). Lenient: the agent separates
-    parts with a bare newline and puts none before the closing boundary."""
+    parts, and the last part from the closing boundary, with a bare newline."""
     boundary = re.search(r'boundary="?([^";]+)', content_type).group(1).encode()
     segments = body.split(b"--" + boundary)[1:]
     parts = []

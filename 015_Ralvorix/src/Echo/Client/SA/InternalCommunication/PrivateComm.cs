@@ -191,6 +191,10 @@ namespace Ralvorix.Echo.Client.SA.InternalCommunication
                         memStream.Write(param.Value, 0, param.Value.Length);
                     }
                 }
+                if (beenHere)
+                {
+                    memStream.Write(newlineBytes, 0, newlineBytes.Length);
+                }
                 var trailer = encoding.GetBytes("--" + requestReference + "--");
                 memStream.Write(trailer,0, encoding.GetByteCount("--" + requestReference + "--"));
                 // Rewind before copying the whole buffer out.
