@@ -173,8 +173,8 @@ namespace Ralvorix.Echo.Client.SA.Wcf
             {
                 channel.Abort();
             }
-            // Throwing from an event handler propagates to whoever raised the Faulted event.
-            throw new ApplicationException("Error, a channel faulted. (closed for being broken)");
+            // This handler runs on whoever raised the Faulted event, so the fault is only logged.
+            Log.Warn("Error, a channel faulted. (closed for being broken)");
         }
 
         private void ChannelFactoryFaulted(object sender, EventArgs e)
@@ -198,7 +198,7 @@ namespace Ralvorix.Echo.Client.SA.Wcf
                     channels.Remove(key);
                 }
             }
-            throw new ApplicationException("Error, Factory faulted. (closed for being broken)");
+            Log.Warn("Error, Factory faulted. (closed for being broken)");
         }
 
         #region Desctructor
