@@ -81,6 +81,14 @@ namespace Tests.Agent
             Assert.Contains(line, File.ReadAllText(ini));
         }
 
+        [Fact]
+        public void ScanTaskEndingOnAnErrorIsLogged()
+        {
+            // Keys before any section header make reading and saving the ini throw.
+            RunAgent("Enabled", _port, "The scan task stopped because of an unexpected exception", null,
+                $"server=localhost\nport={_port}\nenabled=yes\n");
+        }
+
         /// <summary>
         /// Installs the agent in the temporary folder with its ini pointed at the port, starts it,
         /// waits for the line in its log, then runs the check while it still runs and stops it as

@@ -36,6 +36,9 @@ namespace Ralvorix.Echo.Client.WindowsService
         public void Start()
         {
             this._scanTask.Start();
+            this._scanTask.ContinueWith(
+                t => Tools.Log.Error("The scan task stopped because of an unexpected exception", t.Exception),
+                TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void StartCore()
