@@ -116,7 +116,7 @@ namespace Ralvorix.Scanning.Linux.Model {
                 {"Chassis Information.Lock", new SMBiosField("Lock", 300) },
                 {"Serial Number", new SMBiosField("SerialNumber", 300) },
                 {"Version", new SMBiosField("Version", 300) },
-                {"Chassis Information.Type", new SMBiosIndexedField("ChassisType", EnclosureBooleanValues, false.ToString()) },
+                {"Chassis Information.Type", new SMBiosIndexedField("ChassisType", EnclosureChassisArchitecture, "Unknown") },
                 {"Chassis Information.Form Factor", new SMBiosIndexedField("FormFactor", EnclosureChassisArchitectureVR, "Unknown") },
                 {"Chassis Information.Family", new SMBiosIndexedField("Type", EnclosureChassisArchitecture, "Unknown") },
             };
