@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Management.Automation;
 using Ralvorix.Service.Domain;
@@ -48,7 +49,7 @@ namespace Ralvorix.Scanning.PowerShell
             if (dtLastChanged == null) dtLastChanged = dtNow.AddDays(-30);
             // The start time is put into the script text by replacing the placeholder, in a fixed
             // month/day/year 24-hour layout, e.g. 03/15/2018 15:53:00.
-            var code = Ralvorix.Service.Resources.PowerShell.Resources.GetClusterEventLogsBasedOnClusterTime.Replace("#ClusterLogStartTime", dtLastChanged.Value.ToString("MM/dd/yyyy HH:mm:ss"));
+            var code = Ralvorix.Service.Resources.PowerShell.Resources.GetClusterEventLogsBasedOnClusterTime.Replace("#ClusterLogStartTime", dtLastChanged.Value.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
             PsScriptResult psResult = null;
             var psRunner = new PsRunner();
             //Eventlog
@@ -126,7 +127,7 @@ namespace Ralvorix.Scanning.PowerShell
             var scanCredentials = GetScanCredentialsForMachine(systemCredential).ToList();
             // Without a previous change time, the scan looks back 30 days from dtNow.
             if (dtLastChanged == null) dtLastChanged = dtNow.AddDays(-30);
-            var code = Ralvorix.Service.Resources.PowerShell.Resources.GetHyperVEventLogs.Replace("#HyperVLogStartTime", dtLastChanged.Value.ToString("MM/dd/yyyy HH:mm:ss"));
+            var code = Ralvorix.Service.Resources.PowerShell.Resources.GetHyperVEventLogs.Replace("#HyperVLogStartTime", dtLastChanged.Value.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
             PsScriptResult psResult = null;
             var psRunner = new PsRunner();
             //Eventlog
