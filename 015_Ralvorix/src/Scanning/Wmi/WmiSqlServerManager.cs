@@ -320,23 +320,27 @@ namespace Ralvorix.Scanning.Wmi
 								sqlServer.SpLevel = spLevel;
 								sqlServer.SkuName = versionLevel[3].Remove(versionLevel[3].IndexOf('(')).Trim();
 
-								using (var databaseData = WmiUtils.GetObjectCollection(@"Select name, filename, cmptlevel, size FROM Master.dbo.sysdatabases", cimScope, false))
+								try
 								{
-									foreach (ManagementObject databaseObject in databaseData)
+									using (var databaseData = WmiUtils.GetObjectCollection(@"Select name, filename, cmptlevel, size FROM Master.dbo.sysdatabases", cimScope, false))
 									{
-										try
+										foreach (ManagementObject databaseObject in databaseData)
 										{
-											var database = new SqlServerDatabase
+											try
 											{
-												Name = databaseObject["name"].ToString(),
-												DataFilesSizeKb = int.Parse(databaseObject["size"].ToString()) * 1024
-											};
+												var database = new SqlServerDatabase
+												{
+													Name = databaseObject["name"].ToString(),
+													DataFilesSizeKb = int.Parse(databaseObject["size"].ToString()) * 1024
+												};
 
-											sqlServer.Databases.Add(database);
+												sqlServer.Databases.Add(database);
+											}
+											catch { }
 										}
-										catch { }
 									}
 								}
+								catch { }
 								sqlServers.Add(sqlServer);
 							}
 							catch { }
