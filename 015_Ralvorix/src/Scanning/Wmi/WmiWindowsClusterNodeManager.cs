@@ -92,7 +92,7 @@ namespace Ralvorix.Scanning.Wmi
                         // compared without regard to case; if none matches, IpAddress stays unset.
                         if (string.Equals(managementObject["Name"].ToString(), "Cluster (Public)", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            windowsCluster.IpAddress = ((ManagementBaseObject)managementObject["Address"]).Properties["IPAddress"].Value.ToString();
+                            windowsCluster.IpAddress = managementObject["Address"].ToString();
                             break;
                         }
                         managementObject.Dispose();
