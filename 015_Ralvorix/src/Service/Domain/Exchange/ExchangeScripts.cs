@@ -506,8 +506,8 @@ namespace Ralvorix.Service.Domain.Exchange
         $WarningPreference = $OldWarningPreference
         ";
         /// <summary>
-        /// Same layout as the other server/mailbox/statistics scripts. Get-Mailbox runs without
-        /// -ResultSize, so the cmdlet's default cap applies for each server.
+        /// Same layout as the other server/mailbox/statistics scripts. Get-Mailbox runs with
+        /// -ResultSize Unlimited, so no default cap applies for each server.
         /// </summary>
         public const string GetExchangeServerMailboxesUnlimited = @"#GetExchangeServerMailboxesUnlimited
         $OldErrorActionPreference = $ErrorActionPreference
@@ -542,7 +542,7 @@ namespace Ralvorix.Service.Domain.Exchange
                 $Splitter
                 foreach($Server in $Servers)
                 {
-	                Get-Mailbox -Server $Server
+	                Get-Mailbox -Server $Server -ResultSize Unlimited 
                 }
                 $Server = $Null
             
