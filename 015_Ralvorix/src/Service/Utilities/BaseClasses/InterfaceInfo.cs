@@ -76,7 +76,7 @@ namespace Ralvorix.Service.Utilities.BaseClasses
 		}
         
         /// <summary>
-        /// Compares only the first eight characters after trimming, replacing spaces with colons
+        /// Compares the first three octets found in the first eight characters after trimming, replacing spaces with colons
         /// and upper-casing. Null or blank input counts as not unknown.
         /// </summary>
         private bool IsUnknownDeviceConnected(string mac)
@@ -87,6 +87,8 @@ namespace Ralvorix.Service.Utilities.BaseClasses
             
             // The listed prefixes have no leading zeros, so input must be in that form to match.
             mac = MyStrings.Left(mac, 8).ToUpperInvariant();
+            var octets = mac.Split(':');
+            mac = string.Join(":", octets, 0, Math.Min(3, octets.Length));
             
             return mac != "0:1:42" &&
                    mac != "0:2:B3" &&
