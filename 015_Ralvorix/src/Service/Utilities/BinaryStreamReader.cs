@@ -61,9 +61,9 @@ namespace Ralvorix.Service.Utilities
             while (true)
             {
                 int input;
-                // BinaryReader.Read() decodes a character with TextEncoding, so with UTF-8 a
-                // multi-byte sequence gives one char value here, not one byte.
-                while ((input = reader.Read()) != -1)
+                // The base stream is read directly, so each value here is one byte, even where
+                // TextEncoding spreads a character over several bytes.
+                while ((input = reader.BaseStream.ReadByte()) != -1)
                 {
                     int result = input;
                     return result;
@@ -160,7 +160,7 @@ namespace Ralvorix.Service.Utilities
             return result;
         }
         /// <summary>
-        /// Returns bytes up to the next '\n' with every '\r' byte dropped and the newline itself
+        /// Returns bytes up to the next '\n' with every single-byte '\r' dropped and the newline itself
         /// left out. isFinished turns true only when the whole stack runs out; in that case the
         /// partial line is returned. Returns null when nothing is nested.
         /// </summary>
@@ -181,7 +181,7 @@ namespace Ralvorix.Service.Utilities
             MemoryStream buffer = new MemoryStream();
             while (true)
             {
-                int input = current.Read();
+                int input = current.BaseStream.ReadByte();
                 while (input == -1)
                 {
                     // Each reader is popped here before the empty check, so reaching the end
@@ -195,11 +195,11 @@ namespace Ralvorix.Service.Utilities
                     }
                     current.Dispose();
                     current = this.readerStack.Peek();
-                    input = current.ReadByte();
+                    input = current.BaseStream.ReadByte();
                 }
-                // Any byte that appears in the encoded '\r' is thrown away wherever it occurs, not
-                // only in front of '\n'.
-                bool isCarriageReturned = carriageReturnBytes.Contains((byte)input);
+                // When '\r' encodes to a single byte, that byte is thrown away wherever it occurs,
+                // not only in front of '\n'; wider encodings keep it.
+                bool isCarriageReturned = carriageReturnBytes.Length == 1 && input == carriageReturnBytes[0];
                 if (isCarriageReturned)
                 {
                 }
