@@ -135,6 +135,10 @@ namespace Ralvorix.Service.Utilities
                         byte[] result = buffer.ToArray();
                         return result;
                     }
+                    if (!this.internalBuffer.IsNested())
+                    {
+                        continue;
+                    }
                 }
                 bool isFinished;
                 byte[] value = this.internalBuffer.ReadLine(out isFinished);
