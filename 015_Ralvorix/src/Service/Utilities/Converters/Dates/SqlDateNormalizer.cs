@@ -30,8 +30,8 @@ namespace Ralvorix.Service.Utilities.Converters.Dates
         
         public DateTime? Convert(DateTime? obj)
         {
-            // The nullable overload passes values through unclamped.
-            return obj.HasValue ? obj.Value : (DateTime?) null;
+            // The nullable overload clamps values the same way and keeps null as null.
+            return obj.HasValue ? Convert(obj.Value) : (DateTime?) null;
         }
 
         /// <summary>
