@@ -85,7 +85,7 @@ namespace Ralvorix.Service.Utilities.Data
                 if (dynamicFooterCount + jsonBytesCount + rowDataSizeHeader + footerBytesCount + rowDataInsertBytesCount < maxAwsSizePerReq)
                 {
                     masterRowData.Add(contextData);
-                    dynamicFooterCount += jsonBytesCount + footerBytesCount;
+                    dynamicFooterCount += jsonBytesCount + rowDataSizeHeader + footerBytesCount;
                 }
                 else
                 {
@@ -95,7 +95,7 @@ namespace Ralvorix.Service.Utilities.Data
                         contextData
                     };
                     // A new batch starts from the header plus the row that did not fit.
-                    dynamicFooterCount = headerBytesCount + jsonBytesCount;
+                    dynamicFooterCount = headerBytesCount + jsonBytesCount + rowDataSizeHeader;
                 }
             }
             // The last partial batch is yielded only when it is non-empty.
