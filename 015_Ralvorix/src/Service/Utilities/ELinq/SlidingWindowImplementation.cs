@@ -29,7 +29,7 @@ namespace Ralvorix.Service.Utilities.ELinq
 
                 if (subset.Count == subsetSize)
                 {
-                    yield return subset;
+                    yield return new List<T>(subset);
                     subset.RemoveAt(0);
                 }
             }
