@@ -6,7 +6,7 @@ namespace Ralvorix.Service.Utilities.ELinq
         {
         }
 
-        public UintRange(uint numberOfElements) : base(0, numberOfElements - 1)
+        public UintRange(uint numberOfElements) : base(numberOfElements == 0 ? 1u : 0u, numberOfElements == 0 ? 0u : numberOfElements - 1)
         {
         }
 
