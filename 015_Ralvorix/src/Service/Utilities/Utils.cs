@@ -101,7 +101,7 @@ namespace Ralvorix.Service.Utilities
                 var c = s[i];
                 // Each quote, dollar or backslash gets a backslash in front, so the text can sit
                 // inside double quotes. For example, a$b becomes a\$b.
-                if (c == '"' || c == '$' || c == '\\')
+                if (c == '"' || c == '$' || c == '`' || c == '\\')
                     sb.Append('\\');
                 sb.Append(c);
             }
@@ -147,7 +147,7 @@ namespace Ralvorix.Service.Utilities
                             case null:
                                 break;
                             case ushort ushortValue:
-                                result = $"{result}{ushortValue}{separator}";
+                                result = result + ushortValue + ek.bqw(-1798138667) + separator + ek.bqw(-1798138667);
                                 break;
                             case string stringValue:
                                 if (!string.IsNullOrWhiteSpace(stringValue))
