@@ -5,8 +5,8 @@ internal static class Program
 	[STAThread]
 	private static void Main(string[] args)
 	{
-		// Hands the raw arguments straight to ao.hb; Main does no parsing or validation of its
+		// Hands the raw arguments straight to CommandLine.Run; Main does no parsing or validation of its
 		// own.
-		ao.hb(args);
+		CommandLine.Run(args);
 	}
 }

@@ -8,7 +8,7 @@ using System.Threading;
 /// <summary>
 /// The tool's entry: reads the command line and runs one scan with a console logger.
 /// </summary>
-internal static class ao
+internal static class CommandLine
 {
 	private const string Usage = "usage: PortScanner.exe <address> [-noping] [-timeout ms] [-sshport n] [-sipport n] [-snmp community] [-snmpread community] [-snmpwrite community] [-trap community]... [-user n] [-password n] [-largesubnet text] [-smallsubnet text]";
 
@@ -17,7 +17,7 @@ internal static class ao
 	/// scan's completion callback has run; a missing or unresolvable address is reported and nothing is
 	/// scanned.
 	/// </summary>
-	public static void hb(string[] args)
+	public static void Run(string[] args)
 	{
 		if (args.Length == 0 || args[0].StartsWith("-"))
 		{
