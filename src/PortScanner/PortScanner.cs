@@ -607,7 +607,7 @@ internal sealed class PortScanner
 			try
 			{
 				this.logger(StringDecoder.fz(-2008732778), 0);
-				RMCPPingSample.PlatformData platformData = au.hc(ip);
+				RMCPPingSample.PlatformData platformData = RmcpPing.GetPlatformData(ip);
 				this.logger(string.Concat(new object[]
 				{
 					StringDecoder.fz(-2008732811),

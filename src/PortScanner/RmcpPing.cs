@@ -6,7 +6,7 @@ using TesterCore;
 /// <summary>
 /// The management controller ping (RMCP, UDP 623).
 /// </summary>
-internal static class au
+internal static class RmcpPing
 {
 	private const int RmcpPort = 623;
 
@@ -14,7 +14,7 @@ internal static class au
 	/// Sends an ASF presence ping to ip and reads the platform data from the pong. Throws when nothing
 	/// answers (SocketException on the timeout) or the answer is no pong.
 	/// </summary>
-	public static RMCPPingSample.PlatformData hc(string ip)
+	public static RMCPPingSample.PlatformData GetPlatformData(string ip)
 	{
 		// RMCP header (version 6, reserved, sequence 0xFF = no ack, class 6 = ASF), then the ASF message:
 		// IANA number 4542, type 0x80 = presence ping, tag, reserved, data length 0.
