@@ -520,8 +520,8 @@ internal sealed class PortScanner
 				{
 					this.logger(StringDecoder.fz(-2008734576), 1);
 				}
-				// Trap strings are only scanned when the list is not null and b.av accepts it.
-				if (snmpTrapStrings != null && b.av<string>(snmpTrapStrings))
+				// Trap strings are only scanned when the list is not null and ListChecks.HasContent accepts it.
+				if (snmpTrapStrings != null && ListChecks.HasContent<string>(snmpTrapStrings))
 				{
 					this.logger(StringDecoder.fz(-2008734593), 0);
 					Dictionary<string, string> dictionary10 = snmpScanner.scanSnmp(snmpTrapStrings);
