@@ -144,8 +144,8 @@ internal sealed class PortScanner
 	{
 		// These flags are filled by the service and version checks and read at the end to decide
 		// whether a closing notice is added.
-		bool flag = false;
-		bool flag2 = false;
+		bool serviceFound = false;
+		bool versionFound = false;
 		try
 		{
 			this.logger(StringDecoder.fz(-2008735406) + Assembly.GetEntryAssembly().GetName().Version);
@@ -160,8 +160,8 @@ internal sealed class PortScanner
 				scanPorts[sshPort] = StringDecoder.fz(-2008735236);
 			}
 			this.logger(StringDecoder.fz(-2008735439), 0);
-			this.logger(StringDecoder.fz(-2008735473) + ScanningMethods.detectLanswweperService(ref flag), 1);
-			this.logger(StringDecoder.fz(-2008735490) + ScanningMethods.detectLanswweperVersion(ref flag2), 1);
+			this.logger(StringDecoder.fz(-2008735473) + ScanningMethods.detectLanswweperService(ref serviceFound), 1);
+			this.logger(StringDecoder.fz(-2008735490) + ScanningMethods.detectLanswweperVersion(ref versionFound), 1);
 			if (doPing)
 			{
 				this.logger(StringDecoder.fz(-2008735506) + ip, 0);
@@ -329,12 +329,12 @@ internal sealed class PortScanner
 					this.logger(text3, 1);
 				}
 			}
-			// flag3 enables the virtualization scan, flag4 is passed to it as an extra option, and
-			// flag5 enables the remote-access scan. Both the HTTP and the HTTPS sections can set
-			// them, and a later match never clears an earlier one.
-			bool flag3 = false;
-			bool flag4 = false;
-			bool flag5 = false;
+			// virtualizationFound enables the virtualization scan, virtualizationLogin is passed to it as
+			// an extra option, and remoteAccessFound enables the remote-access scan. Both the HTTP and the
+			// HTTPS sections can set them, and a later match never clears an earlier one.
+			bool virtualizationFound = false;
+			bool virtualizationLogin = false;
+			bool remoteAccessFound = false;
 			if (dictionary[80])
 			{
 				this.logger(StringDecoder.fz(-2008733997), 0);
@@ -357,31 +357,31 @@ internal sealed class PortScanner
 						// case differs.
 						if (keyValuePair7.Key == StringDecoder.fz(-2008734030) && keyValuePair7.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
 						{
-							flag3 = true;
+							virtualizationFound = true;
 						}
 						if (keyValuePair7.Key.ToLowerInvariant() == StringDecoder.fz(-2008734056))
 						{
-							// This else-if chain keeps the first matching pattern only; the flag4
-							// branch is checked first and outranks the others.
+							// This else-if chain keeps the first matching pattern only; the
+							// virtualizationLogin branch is checked first and outranks the others.
 							if (keyValuePair7.Value.Contains(StringDecoder.fz(-2008734068)))
 							{
-								flag3 = true;
-								flag4 = true;
+								virtualizationFound = true;
+								virtualizationLogin = true;
 								this.logger(StringDecoder.fz(-2008734089), 1);
 							}
 							else if (keyValuePair7.Value.Contains(StringDecoder.fz(-2008734124)))
 							{
-								flag3 = true;
+								virtualizationFound = true;
 								this.logger(StringDecoder.fz(-2008734119), 1);
 							}
 							else if (keyValuePair7.Value.Contains(StringDecoder.fz(-2008734157)))
 							{
-								flag3 = true;
+								virtualizationFound = true;
 								this.logger(StringDecoder.fz(-2008734169), 1);
 							}
 							else if (keyValuePair7.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734184)))
 							{
-								flag5 = true;
+								remoteAccessFound = true;
 							}
 						}
 					}
@@ -410,29 +410,29 @@ internal sealed class PortScanner
 						}
 						if (keyValuePair8.Key == StringDecoder.fz(-2008734030) && keyValuePair8.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
 						{
-							flag3 = true;
+							virtualizationFound = true;
 						}
 						if (keyValuePair8.Key.ToLowerInvariant() == StringDecoder.fz(-2008734056))
 						{
 							if (keyValuePair8.Value.Contains(StringDecoder.fz(-2008734068)))
 							{
-								flag3 = true;
-								flag4 = true;
+								virtualizationFound = true;
+								virtualizationLogin = true;
 								this.logger(StringDecoder.fz(-2008734089), 1);
 							}
 							else if (keyValuePair8.Value.Contains(StringDecoder.fz(-2008734124)))
 							{
-								flag3 = true;
+								virtualizationFound = true;
 								this.logger(StringDecoder.fz(-2008734119), 1);
 							}
 							else if (keyValuePair8.Value.Contains(StringDecoder.fz(-2008734157)))
 							{
-								flag3 = true;
+								virtualizationFound = true;
 								this.logger(StringDecoder.fz(-2008734169), 1);
 							}
 							else if (keyValuePair8.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734184)))
 							{
-								flag5 = true;
+								remoteAccessFound = true;
 							}
 						}
 					}
@@ -442,16 +442,16 @@ internal sealed class PortScanner
 					this.logger(StringDecoder.fz(-2008734242), 1);
 				}
 			}
-			// flag3 is read here, so any setting made by the management-port sections further down
-			// comes too late to trigger this scan.
-			if (flag3)
+			// virtualizationFound is read here, so any setting made by the management-port sections
+			// further down comes too late to trigger this scan.
+			if (virtualizationFound)
 			{
 				this.logger(StringDecoder.fz(-2008734287), 0);
 				// Its own try/catch lets a virtualization failure be logged as a finding while the
 				// remaining probes continue.
 				try
 				{
-					Dictionary<string, string> dictionary8 = ScanningMethods.scanVmware(ip, flag4, largeSubnet, smallSubnet);
+					Dictionary<string, string> dictionary8 = ScanningMethods.scanVmware(ip, virtualizationLogin, largeSubnet, smallSubnet);
 					if (dictionary8 != null && dictionary8.Count > 0)
 					{
 						foreach (KeyValuePair<string, string> keyValuePair9 in dictionary8)
@@ -469,7 +469,7 @@ internal sealed class PortScanner
 					this.logger(StringDecoder.fz(-2008734365) + ex.Message + StringDecoder.fz(-2008734423), 1);
 				}
 			}
-			if (flag5)
+			if (remoteAccessFound)
 			{
 				this.logger(StringDecoder.fz(-2008734447), 0);
 				List<string> list = ScanningMethods.ScanCitrix(ip, largeSubnet, smallSubnet);
@@ -565,7 +565,7 @@ internal sealed class PortScanner
 						}
 						if (keyValuePair12.Key == StringDecoder.fz(-2008734030) && keyValuePair12.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
 						{
-							flag3 = true;
+							virtualizationFound = true;
 						}
 					}
 				}
@@ -593,7 +593,7 @@ internal sealed class PortScanner
 						}
 						if (keyValuePair13.Key == StringDecoder.fz(-2008734030) && keyValuePair13.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
 						{
-							flag3 = true;
+							virtualizationFound = true;
 						}
 					}
 				}
@@ -652,7 +652,7 @@ internal sealed class PortScanner
 			}
 			// The closing notice is added when either the service check or the version check
 			// earlier in the scan set its flag to false.
-			if (!flag || !flag2)
+			if (!serviceFound || !versionFound)
 			{
 				this.logger(string.Empty, 0);
 				this.logger(StringDecoder.fz(-2008732958), 0);
