@@ -187,23 +187,23 @@ internal sealed class PortScanner
 			// SNMP sections.
 			SnmpScanner snmpScanner = string.IsNullOrWhiteSpace(snmpString) ? null : new SnmpScanner(ip, user, password, snmpString, snmpReadString, snmpWriteString, cmdTimeout);
 			this.logger(StringDecoder.fz(-2008735598), 0);
-			Dictionary<int, bool> dictionary = ScanningMethods.checkAllPorts(ip, scanPorts.Keys.ToArray<int>(), cmdTimeout);
+			Dictionary<int, bool> portOpen = ScanningMethods.checkAllPorts(ip, scanPorts.Keys.ToArray<int>(), cmdTimeout);
 			this.logger(StringDecoder.fz(-2008735627), 1);
-			foreach (KeyValuePair<int, string> keyValuePair in scanPorts)
+			foreach (KeyValuePair<int, string> port in scanPorts)
 			{
 				// The ContainsKey check keeps a port that has no result out of both the open and
 				// the closed lists.
-				if (dictionary.ContainsKey(keyValuePair.Key) && dictionary[keyValuePair.Key])
+				if (portOpen.ContainsKey(port.Key) && portOpen[port.Key])
 				{
-					this.logger(keyValuePair.Key + StringDecoder.fz(-2008735641) + keyValuePair.Value + StringDecoder.fz(-2008735640), 2);
+					this.logger(port.Key + StringDecoder.fz(-2008735641) + port.Value + StringDecoder.fz(-2008735640), 2);
 				}
 			}
 			this.logger(StringDecoder.fz(-2008735664), 1);
-			foreach (KeyValuePair<int, string> keyValuePair2 in scanPorts)
+			foreach (KeyValuePair<int, string> port in scanPorts)
 			{
-				if (dictionary.ContainsKey(keyValuePair2.Key) && !dictionary[keyValuePair2.Key])
+				if (portOpen.ContainsKey(port.Key) && !portOpen[port.Key])
 				{
-					this.logger(keyValuePair2.Key + StringDecoder.fz(-2008735641) + keyValuePair2.Value + StringDecoder.fz(-2008735640), 2);
+					this.logger(port.Key + StringDecoder.fz(-2008735641) + port.Value + StringDecoder.fz(-2008735640), 2);
 				}
 			}
 			// MAC lookup is only tried when the target shares a subnet with this machine.
@@ -233,7 +233,7 @@ internal sealed class PortScanner
 			// Indexing the port result map directly assumes checkAllPorts returns an entry for
 			// every key it was given; a missing port here would throw and end the scan through the
 			// outer catch.
-			if (dictionary[139] || dictionary[445])
+			if (portOpen[139] || portOpen[445])
 			{
 				this.logger(StringDecoder.fz(-2008733726), 0);
 				Dictionary<string, string> dictionary2 = ScanningMethods.scanNetbios(ip);
@@ -264,7 +264,7 @@ internal sealed class PortScanner
 			{
 				this.logger(StringDecoder.fz(-2008733748), 1);
 			}
-			if (dictionary[445])
+			if (portOpen[445])
 			{
 				this.logger(StringDecoder.fz(-2008733824), 0);
 				Dictionary<string, string> dictionary4 = ScanningMethods.NetbiosProbeDirect(ip, cmdTimeout);
@@ -280,7 +280,7 @@ internal sealed class PortScanner
 					this.logger(StringDecoder.fz(-2008733748), 1);
 				}
 			}
-			if (dictionary[21])
+			if (portOpen[21])
 			{
 				this.logger(StringDecoder.fz(-2008733849), 0);
 				string text2 = ScanningMethods.scanFtp(ip, cmdTimeout);
@@ -316,7 +316,7 @@ internal sealed class PortScanner
 			{
 				this.logger(StringDecoder.fz(-2008733910), 1);
 			}
-			if (dictionary[25])
+			if (portOpen[25])
 			{
 				this.logger(StringDecoder.fz(-2008733949), 0);
 				string text3 = ScanningMethods.scanSmtp(ip, cmdTimeout);
@@ -335,7 +335,7 @@ internal sealed class PortScanner
 			bool virtualizationFound = false;
 			bool virtualizationLogin = false;
 			bool remoteAccessFound = false;
-			if (dictionary[80])
+			if (portOpen[80])
 			{
 				this.logger(StringDecoder.fz(-2008733997), 0);
 				Dictionary<string, string> dictionary6 = ScanningMethods.scanHttp(HttpProtocol.Http, ip, cmdTimeout, StringDecoder.fz(-2008734007));
@@ -391,7 +391,7 @@ internal sealed class PortScanner
 					this.logger(StringDecoder.fz(-2008734195), 1);
 				}
 			}
-			if (dictionary[443])
+			if (portOpen[443])
 			{
 				this.logger(StringDecoder.fz(-2008734233), 0);
 				Dictionary<string, string> dictionary7 = ScanningMethods.scanHttp(HttpProtocol.Https, ip, cmdTimeout, StringDecoder.fz(-2008734007));
@@ -487,7 +487,7 @@ internal sealed class PortScanner
 			}
 			// This lookup works for a non-standard SSH port only because RunScan moved the SSH
 			// entry to sshPort before checkAllPorts was called, so that key was probed.
-			if (dictionary[sshPort])
+			if (portOpen[sshPort])
 			{
 				this.logger(StringDecoder.fz(-2008734482), 0);
 				// A null smallSubnet is passed as an empty string, while largeSubnet is passed as
@@ -546,7 +546,7 @@ internal sealed class PortScanner
 					}
 				}
 			}
-			if (dictionary[16992])
+			if (portOpen[16992])
 			{
 				this.logger(StringDecoder.fz(-2008734679), 0);
 				Dictionary<string, string> dictionary11 = ScanningMethods.scanHttp(HttpProtocol.Http, ip, cmdTimeout, StringDecoder.fz(-2008734720));
@@ -574,7 +574,7 @@ internal sealed class PortScanner
 					this.logger(StringDecoder.fz(-2008732684), 1);
 				}
 			}
-			if (dictionary[16993])
+			if (portOpen[16993])
 			{
 				this.logger(StringDecoder.fz(-2008732690), 0);
 				Dictionary<string, string> dictionary12 = ScanningMethods.scanHttp(HttpProtocol.Https, ip, cmdTimeout, StringDecoder.fz(-2008732734));
