@@ -210,14 +210,14 @@ internal sealed class PortScanner
 			if (ScanningMethods.inSameSubnet(ip))
 			{
 				this.logger(StringDecoder.fz(-2008735668), 0);
-				string text = ScanningMethods.scanMacAdress(ip);
-				if (string.IsNullOrWhiteSpace(text))
+				string mac = ScanningMethods.scanMacAdress(ip);
+				if (string.IsNullOrWhiteSpace(mac))
 				{
 					this.logger(StringDecoder.fz(-2008735687), 1);
 				}
 				else
 				{
-					this.logger(text, 1);
+					this.logger(mac, 1);
 				}
 			}
 			this.logger(StringDecoder.fz(-2008735725), 0);
@@ -236,12 +236,12 @@ internal sealed class PortScanner
 			if (portOpen[139] || portOpen[445])
 			{
 				this.logger(StringDecoder.fz(-2008733726), 0);
-				Dictionary<string, string> dictionary2 = ScanningMethods.scanNetbios(ip);
-				if (dictionary2 != null && dictionary2.Count > 0)
+				Dictionary<string, string> netbios = ScanningMethods.scanNetbios(ip);
+				if (netbios != null && netbios.Count > 0)
 				{
-					foreach (KeyValuePair<string, string> keyValuePair3 in dictionary2)
+					foreach (KeyValuePair<string, string> entry in netbios)
 					{
-						this.logger(keyValuePair3.Key + StringDecoder.fz(-2008733733) + keyValuePair3.Value, 1);
+						this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 					}
 				}
 				else
@@ -252,12 +252,12 @@ internal sealed class PortScanner
 			this.logger(StringDecoder.fz(-2008733791), 0);
 			// This probe runs whatever the port results are, unlike the name scan above, which
 			// needs 139 or 445.
-			Dictionary<string, string> dictionary3 = ScanningMethods.NetbiosProbe(ip, cmdTimeout);
-			if (dictionary3 != null && dictionary3.Count > 0)
+			Dictionary<string, string> netbiosProbe = ScanningMethods.NetbiosProbe(ip, cmdTimeout);
+			if (netbiosProbe != null && netbiosProbe.Count > 0)
 			{
-				foreach (KeyValuePair<string, string> keyValuePair4 in dictionary3)
+				foreach (KeyValuePair<string, string> entry in netbiosProbe)
 				{
-					this.logger(keyValuePair4.Key + StringDecoder.fz(-2008733733) + keyValuePair4.Value, 1);
+					this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 				}
 			}
 			else
@@ -267,12 +267,12 @@ internal sealed class PortScanner
 			if (portOpen[445])
 			{
 				this.logger(StringDecoder.fz(-2008733824), 0);
-				Dictionary<string, string> dictionary4 = ScanningMethods.NetbiosProbeDirect(ip, cmdTimeout);
-				if (dictionary4 != null && dictionary4.Count > 0)
+				Dictionary<string, string> netbiosDirect = ScanningMethods.NetbiosProbeDirect(ip, cmdTimeout);
+				if (netbiosDirect != null && netbiosDirect.Count > 0)
 				{
-					foreach (KeyValuePair<string, string> keyValuePair5 in dictionary4)
+					foreach (KeyValuePair<string, string> entry in netbiosDirect)
 					{
-						this.logger(keyValuePair5.Key + StringDecoder.fz(-2008733733) + keyValuePair5.Value, 1);
+						this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 					}
 				}
 				else
@@ -283,32 +283,32 @@ internal sealed class PortScanner
 			if (portOpen[21])
 			{
 				this.logger(StringDecoder.fz(-2008733849), 0);
-				string text2 = ScanningMethods.scanFtp(ip, cmdTimeout);
-				if (string.IsNullOrWhiteSpace(text2))
+				string ftpBanner = ScanningMethods.scanFtp(ip, cmdTimeout);
+				if (string.IsNullOrWhiteSpace(ftpBanner))
 				{
 					this.logger(StringDecoder.fz(-2008733860), 1);
 				}
 				else
 				{
-					this.logger(text2, 1);
+					this.logger(ftpBanner, 1);
 				}
 			}
 			this.logger(StringDecoder.fz(-2008733899), 0);
-			Dictionary<string, string> dictionary5 = ScanningMethods.scanSip(ip, cmdTimeout, sipPort);
-			if (dictionary5 != null && dictionary5.Count > 0)
+			Dictionary<string, string> sip = ScanningMethods.scanSip(ip, cmdTimeout, sipPort);
+			if (sip != null && sip.Count > 0)
 			{
-				foreach (KeyValuePair<string, string> keyValuePair6 in dictionary5)
+				foreach (KeyValuePair<string, string> entry in sip)
 				{
 					// Multi-line values are logged as a key line followed by the value one level
 					// deeper, so a single-line layout is not broken.
-					if (keyValuePair6.Value.Contains('\n'))
+					if (entry.Value.Contains('\n'))
 					{
-						this.logger(keyValuePair6.Key + StringDecoder.fz(-2008733918), 1);
-						this.logger(keyValuePair6.Value, 2);
+						this.logger(entry.Key + StringDecoder.fz(-2008733918), 1);
+						this.logger(entry.Value, 2);
 					}
 					else
 					{
-						this.logger(keyValuePair6.Key + StringDecoder.fz(-2008733733) + keyValuePair6.Value, 1);
+						this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 					}
 				}
 			}
@@ -319,14 +319,14 @@ internal sealed class PortScanner
 			if (portOpen[25])
 			{
 				this.logger(StringDecoder.fz(-2008733949), 0);
-				string text3 = ScanningMethods.scanSmtp(ip, cmdTimeout);
-				if (string.IsNullOrWhiteSpace(text3))
+				string smtpBanner = ScanningMethods.scanSmtp(ip, cmdTimeout);
+				if (string.IsNullOrWhiteSpace(smtpBanner))
 				{
 					this.logger(StringDecoder.fz(-2008733959), 1);
 				}
 				else
 				{
-					this.logger(text3, 1);
+					this.logger(smtpBanner, 1);
 				}
 			}
 			// virtualizationFound enables the virtualization scan, virtualizationLogin is passed to it as
@@ -338,48 +338,48 @@ internal sealed class PortScanner
 			if (portOpen[80])
 			{
 				this.logger(StringDecoder.fz(-2008733997), 0);
-				Dictionary<string, string> dictionary6 = ScanningMethods.scanHttp(HttpProtocol.Http, ip, cmdTimeout, StringDecoder.fz(-2008734007));
-				if (dictionary6 != null && dictionary6.Count > 0)
+				Dictionary<string, string> http = ScanningMethods.scanHttp(HttpProtocol.Http, ip, cmdTimeout, StringDecoder.fz(-2008734007));
+				if (http != null && http.Count > 0)
 				{
-					foreach (KeyValuePair<string, string> keyValuePair7 in dictionary6)
+					foreach (KeyValuePair<string, string> entry in http)
 					{
-						if (keyValuePair7.Value.Contains('\n'))
+						if (entry.Value.Contains('\n'))
 						{
-							this.logger(keyValuePair7.Key + StringDecoder.fz(-2008733918), 1);
-							this.logger(keyValuePair7.Value, 2);
+							this.logger(entry.Key + StringDecoder.fz(-2008733918), 1);
+							this.logger(entry.Value, 2);
 						}
 						else
 						{
-							this.logger(keyValuePair7.Key + StringDecoder.fz(-2008733733) + keyValuePair7.Value, 1);
+							this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 						}
 						// The header key is compared case-sensitively, while the other key below
 						// is lowercased first, so the two tests behave differently for keys whose
 						// case differs.
-						if (keyValuePair7.Key == StringDecoder.fz(-2008734030) && keyValuePair7.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
+						if (entry.Key == StringDecoder.fz(-2008734030) && entry.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
 						{
 							virtualizationFound = true;
 						}
-						if (keyValuePair7.Key.ToLowerInvariant() == StringDecoder.fz(-2008734056))
+						if (entry.Key.ToLowerInvariant() == StringDecoder.fz(-2008734056))
 						{
 							// This else-if chain keeps the first matching pattern only; the
 							// virtualizationLogin branch is checked first and outranks the others.
-							if (keyValuePair7.Value.Contains(StringDecoder.fz(-2008734068)))
+							if (entry.Value.Contains(StringDecoder.fz(-2008734068)))
 							{
 								virtualizationFound = true;
 								virtualizationLogin = true;
 								this.logger(StringDecoder.fz(-2008734089), 1);
 							}
-							else if (keyValuePair7.Value.Contains(StringDecoder.fz(-2008734124)))
+							else if (entry.Value.Contains(StringDecoder.fz(-2008734124)))
 							{
 								virtualizationFound = true;
 								this.logger(StringDecoder.fz(-2008734119), 1);
 							}
-							else if (keyValuePair7.Value.Contains(StringDecoder.fz(-2008734157)))
+							else if (entry.Value.Contains(StringDecoder.fz(-2008734157)))
 							{
 								virtualizationFound = true;
 								this.logger(StringDecoder.fz(-2008734169), 1);
 							}
-							else if (keyValuePair7.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734184)))
+							else if (entry.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734184)))
 							{
 								remoteAccessFound = true;
 							}
@@ -394,43 +394,43 @@ internal sealed class PortScanner
 			if (portOpen[443])
 			{
 				this.logger(StringDecoder.fz(-2008734233), 0);
-				Dictionary<string, string> dictionary7 = ScanningMethods.scanHttp(HttpProtocol.Https, ip, cmdTimeout, StringDecoder.fz(-2008734007));
-				if (dictionary7 != null && dictionary7.Count > 0)
+				Dictionary<string, string> https = ScanningMethods.scanHttp(HttpProtocol.Https, ip, cmdTimeout, StringDecoder.fz(-2008734007));
+				if (https != null && https.Count > 0)
 				{
-					foreach (KeyValuePair<string, string> keyValuePair8 in dictionary7)
+					foreach (KeyValuePair<string, string> entry in https)
 					{
-						if (keyValuePair8.Value.Contains('\n'))
+						if (entry.Value.Contains('\n'))
 						{
-							this.logger(keyValuePair8.Key + StringDecoder.fz(-2008733918), 1);
-							this.logger(keyValuePair8.Value, 2);
+							this.logger(entry.Key + StringDecoder.fz(-2008733918), 1);
+							this.logger(entry.Value, 2);
 						}
 						else
 						{
-							this.logger(keyValuePair8.Key + StringDecoder.fz(-2008733733) + keyValuePair8.Value, 1);
+							this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 						}
-						if (keyValuePair8.Key == StringDecoder.fz(-2008734030) && keyValuePair8.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
+						if (entry.Key == StringDecoder.fz(-2008734030) && entry.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
 						{
 							virtualizationFound = true;
 						}
-						if (keyValuePair8.Key.ToLowerInvariant() == StringDecoder.fz(-2008734056))
+						if (entry.Key.ToLowerInvariant() == StringDecoder.fz(-2008734056))
 						{
-							if (keyValuePair8.Value.Contains(StringDecoder.fz(-2008734068)))
+							if (entry.Value.Contains(StringDecoder.fz(-2008734068)))
 							{
 								virtualizationFound = true;
 								virtualizationLogin = true;
 								this.logger(StringDecoder.fz(-2008734089), 1);
 							}
-							else if (keyValuePair8.Value.Contains(StringDecoder.fz(-2008734124)))
+							else if (entry.Value.Contains(StringDecoder.fz(-2008734124)))
 							{
 								virtualizationFound = true;
 								this.logger(StringDecoder.fz(-2008734119), 1);
 							}
-							else if (keyValuePair8.Value.Contains(StringDecoder.fz(-2008734157)))
+							else if (entry.Value.Contains(StringDecoder.fz(-2008734157)))
 							{
 								virtualizationFound = true;
 								this.logger(StringDecoder.fz(-2008734169), 1);
 							}
-							else if (keyValuePair8.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734184)))
+							else if (entry.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734184)))
 							{
 								remoteAccessFound = true;
 							}
@@ -451,12 +451,12 @@ internal sealed class PortScanner
 				// remaining probes continue.
 				try
 				{
-					Dictionary<string, string> dictionary8 = ScanningMethods.scanVmware(ip, virtualizationLogin, largeSubnet, smallSubnet);
-					if (dictionary8 != null && dictionary8.Count > 0)
+					Dictionary<string, string> virtualization = ScanningMethods.scanVmware(ip, virtualizationLogin, largeSubnet, smallSubnet);
+					if (virtualization != null && virtualization.Count > 0)
 					{
-						foreach (KeyValuePair<string, string> keyValuePair9 in dictionary8)
+						foreach (KeyValuePair<string, string> entry in virtualization)
 						{
-							this.logger(keyValuePair9.Key + StringDecoder.fz(-2008733733) + keyValuePair9.Value, 1);
+							this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 						}
 					}
 					else
@@ -472,12 +472,12 @@ internal sealed class PortScanner
 			if (remoteAccessFound)
 			{
 				this.logger(StringDecoder.fz(-2008734447), 0);
-				List<string> list = ScanningMethods.ScanCitrix(ip, largeSubnet, smallSubnet);
-				if (list != null && list.Count > 0)
+				List<string> remoteAccess = ScanningMethods.ScanCitrix(ip, largeSubnet, smallSubnet);
+				if (remoteAccess != null && remoteAccess.Count > 0)
 				{
-					foreach (string text4 in list)
+					foreach (string line in remoteAccess)
 					{
-						this.logger(text4, 1);
+						this.logger(line, 1);
 					}
 				}
 				else
@@ -492,28 +492,28 @@ internal sealed class PortScanner
 				this.logger(StringDecoder.fz(-2008734482), 0);
 				// A null smallSubnet is passed as an empty string, while largeSubnet is passed as
 				// given.
-				Dictionary<string, string> dictionary9 = TesterCore_SSH.SshScanning.scanSsh(ip, this.sshCommands, largeSubnet, smallSubnet ?? string.Empty, sshPort, cmdTimeout, false);
-				if (dictionary9 == null || dictionary9.Count <= 0)
+				Dictionary<string, string> ssh = TesterCore_SSH.SshScanning.scanSsh(ip, this.sshCommands, largeSubnet, smallSubnet ?? string.Empty, sshPort, cmdTimeout, false);
+				if (ssh == null || ssh.Count <= 0)
 				{
 					this.logger(StringDecoder.fz(-2008734501), 1);
 				}
 				else
 				{
-					foreach (KeyValuePair<string, string> keyValuePair10 in dictionary9)
+					foreach (KeyValuePair<string, string> entry in ssh)
 					{
-						this.logger(keyValuePair10.Key + StringDecoder.fz(-2008733733) + keyValuePair10.Value, 1);
+						this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 					}
 				}
 			}
 			if (snmpScanner != null)
 			{
 				this.logger(StringDecoder.fz(-2008734534), 0);
-				List<string> list2 = snmpScanner.getSnmpResult();
-				if (list2 != null && list2.Count > 0)
+				List<string> snmpResult = snmpScanner.getSnmpResult();
+				if (snmpResult != null && snmpResult.Count > 0)
 				{
-					foreach (string text5 in list2)
+					foreach (string line in snmpResult)
 					{
-						this.logger(text5, 1);
+						this.logger(line, 1);
 					}
 				}
 				else
@@ -524,19 +524,19 @@ internal sealed class PortScanner
 				if (snmpTrapStrings != null && ListChecks.HasContent<string>(snmpTrapStrings))
 				{
 					this.logger(StringDecoder.fz(-2008734593), 0);
-					Dictionary<string, string> dictionary10 = snmpScanner.scanSnmp(snmpTrapStrings);
-					if (dictionary10 != null && dictionary10.Count > 0)
+					Dictionary<string, string> traps = snmpScanner.scanSnmp(snmpTrapStrings);
+					if (traps != null && traps.Count > 0)
 					{
-						foreach (KeyValuePair<string, string> keyValuePair11 in dictionary10)
+						foreach (KeyValuePair<string, string> entry in traps)
 						{
-							if (keyValuePair11.Value.Contains('\n'))
+							if (entry.Value.Contains('\n'))
 							{
-								this.logger(keyValuePair11.Key + StringDecoder.fz(-2008733918), 1);
-								this.logger(keyValuePair11.Value, 2);
+								this.logger(entry.Key + StringDecoder.fz(-2008733918), 1);
+								this.logger(entry.Value, 2);
 							}
 							else
 							{
-								this.logger(keyValuePair11.Key + StringDecoder.fz(-2008733733) + keyValuePair11.Value, 1);
+								this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 							}
 						}
 					}
@@ -549,21 +549,21 @@ internal sealed class PortScanner
 			if (portOpen[16992])
 			{
 				this.logger(StringDecoder.fz(-2008734679), 0);
-				Dictionary<string, string> dictionary11 = ScanningMethods.scanHttp(HttpProtocol.Http, ip, cmdTimeout, StringDecoder.fz(-2008734720));
-				if (dictionary11 != null && dictionary11.Count > 0)
+				Dictionary<string, string> managementHttp = ScanningMethods.scanHttp(HttpProtocol.Http, ip, cmdTimeout, StringDecoder.fz(-2008734720));
+				if (managementHttp != null && managementHttp.Count > 0)
 				{
-					foreach (KeyValuePair<string, string> keyValuePair12 in dictionary11)
+					foreach (KeyValuePair<string, string> entry in managementHttp)
 					{
-						if (keyValuePair12.Value.Contains('\n'))
+						if (entry.Value.Contains('\n'))
 						{
-							this.logger(keyValuePair12.Key + StringDecoder.fz(-2008733918), 1);
-							this.logger(keyValuePair12.Value, 2);
+							this.logger(entry.Key + StringDecoder.fz(-2008733918), 1);
+							this.logger(entry.Value, 2);
 						}
 						else
 						{
-							this.logger(keyValuePair12.Key + StringDecoder.fz(-2008733733) + keyValuePair12.Value, 1);
+							this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 						}
-						if (keyValuePair12.Key == StringDecoder.fz(-2008734030) && keyValuePair12.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
+						if (entry.Key == StringDecoder.fz(-2008734030) && entry.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
 						{
 							virtualizationFound = true;
 						}
@@ -577,21 +577,21 @@ internal sealed class PortScanner
 			if (portOpen[16993])
 			{
 				this.logger(StringDecoder.fz(-2008732690), 0);
-				Dictionary<string, string> dictionary12 = ScanningMethods.scanHttp(HttpProtocol.Https, ip, cmdTimeout, StringDecoder.fz(-2008732734));
-				if (dictionary12 != null && dictionary12.Count > 0)
+				Dictionary<string, string> managementHttps = ScanningMethods.scanHttp(HttpProtocol.Https, ip, cmdTimeout, StringDecoder.fz(-2008732734));
+				if (managementHttps != null && managementHttps.Count > 0)
 				{
-					foreach (KeyValuePair<string, string> keyValuePair13 in dictionary12)
+					foreach (KeyValuePair<string, string> entry in managementHttps)
 					{
-						if (keyValuePair13.Value.Contains('\n'))
+						if (entry.Value.Contains('\n'))
 						{
-							this.logger(keyValuePair13.Key + StringDecoder.fz(-2008733918), 1);
-							this.logger(keyValuePair13.Value, 2);
+							this.logger(entry.Key + StringDecoder.fz(-2008733918), 1);
+							this.logger(entry.Value, 2);
 						}
 						else
 						{
-							this.logger(keyValuePair13.Key + StringDecoder.fz(-2008733733) + keyValuePair13.Value, 1);
+							this.logger(entry.Key + StringDecoder.fz(-2008733733) + entry.Value, 1);
 						}
-						if (keyValuePair13.Key == StringDecoder.fz(-2008734030) && keyValuePair13.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
+						if (entry.Key == StringDecoder.fz(-2008734030) && entry.Value.ToLowerInvariant().Contains(StringDecoder.fz(-2008734037)))
 						{
 							virtualizationFound = true;
 						}
@@ -623,14 +623,14 @@ internal sealed class PortScanner
 				this.logger(StringDecoder.fz(-2008732824), 1);
 			}
 			this.logger(StringDecoder.fz(-2008732852), 0);
-			List<string> list3 = ScanningMethods.scanDnsSD(ip, cmdTimeout);
+			List<string> dnsSd = ScanningMethods.scanDnsSD(ip, cmdTimeout);
 			// Count is read without a null check, so scanDnsSD and scanUpnp must return a list and
 			// not null.
-			if (list3.Count > 0)
+			if (dnsSd.Count > 0)
 			{
-				foreach (string text6 in list3)
+				foreach (string line in dnsSd)
 				{
-					this.logger(text6, 1);
+					this.logger(line, 1);
 				}
 			}
 			else
@@ -638,12 +638,12 @@ internal sealed class PortScanner
 				this.logger(StringDecoder.fz(-2008732892), 1);
 			}
 			this.logger(StringDecoder.fz(-2008732899), 0);
-			List<string> list4 = ScanningMethods.scanUpnp(ip, cmdTimeout);
-			if (list4.Count > 0)
+			List<string> upnp = ScanningMethods.scanUpnp(ip, cmdTimeout);
+			if (upnp.Count > 0)
 			{
-				foreach (string text7 in list4)
+				foreach (string line in upnp)
 				{
-					this.logger(text7, 1);
+					this.logger(line, 1);
 				}
 			}
 			else
