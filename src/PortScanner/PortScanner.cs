@@ -658,11 +658,11 @@ internal sealed class PortScanner
 				this.logger(StringDecoder.fz(-2008732958), 0);
 			}
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			// Any uncaught failure stops the remaining probes; only its message is logged, at
 			// heading level.
-			this.logger(StringDecoder.fz(-2008733001) + ex2.Message, 0);
+			this.logger(StringDecoder.fz(-2008733001) + ex.Message, 0);
 		}
 		finally
 		{
