@@ -615,7 +615,7 @@ namespace GARTATRO.WS
                 User.Current().CheckRoleRedirect(Permission.EditData);
                 JsReturnObject ret = new JsReturnObject();
                 string[] fields = c.Request["fieldselect"].Split(new char[] { ',' });
-                string result1 = "", result2 = "", result3 = "";
+                string lockedAssetNames = "", windowsAssetNames = "", noDomainAssetNames = "";
                 customFieldValues = DB.ExecuteDataset("SELECT Customname, Displayname, [Type] FROM tsysCustomNames");
                 var xxDomain = c.Request["xxDomain"] ?? "";
                 JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
@@ -662,11 +662,11 @@ namespace GARTATRO.WS
                                     bool.TryParse(dt.Rows[0][field + "Lock"].ToString(), out locked);
                                     if (dt.Rows[0][field + "Lock"].ToString() != "" && locked)
                                     {
-                                        if (result1 != "")
+                                        if (lockedAssetNames != "")
                                         {
-                                            result1 += ", ";
+                                            lockedAssetNames += ", ";
                                         }
-                                        result1 += dt.Rows[0]["AssetName"].ToString();
+                                        lockedAssetNames += dt.Rows[0]["AssetName"].ToString();
                                         break;
                                     }
                                 }
@@ -680,11 +680,11 @@ namespace GARTATRO.WS
                                     bool.TryParse(dt.Rows[0][field + "Lock"].ToString(), out locked);
                                     if (dt.Rows[0][field + "Lock"].ToString() != "" && locked)
                                     {
-                                        if (result1 != "")
+                                        if (lockedAssetNames != "")
                                         {
-                                            result1 += ", ";
+                                            lockedAssetNames += ", ";
                                         }
-                                        result1 += dt.Rows[0]["AssetName"].ToString();
+                                        lockedAssetNames += dt.Rows[0]["AssetName"].ToString();
                                         break;
                                     }
                                 }
@@ -694,36 +694,36 @@ namespace GARTATRO.WS
                                 DataTable dt = DB.ExecuteDataset("SELECT Assettype, AssetName, AssetTypeLock, Domain FROM tblAssets WHERE AssetID=@aid", DB.NewDBParameter("@aid", asset.Key));
                                 if (dt.Rows[0]["Assettype"].ToString() == "-1" && c.Request["xxAssettype"] != "Windows")
                                 {
-                                    if (result2 != "")
+                                    if (windowsAssetNames != "")
                                     {
-                                        result2 += ", ";
+                                        windowsAssetNames += ", ";
                                     }
-                                    result2 += dt.Rows[0]["AssetName"].ToString();
+                                    windowsAssetNames += dt.Rows[0]["AssetName"].ToString();
                                 }
                                 bool locked;
                                 bool.TryParse(dt.Rows[0]["AssetTypeLock"].ToString(), out locked);
                                 if (locked)
                                 {
-                                    result1 += dt.Rows[0]["AssetName"].ToString();
+                                    lockedAssetNames += dt.Rows[0]["AssetName"].ToString();
                                 }
                                 if (c.Request["xxAssettype"] == "Windows" && dt.Rows[0]["Domain"].ToString() == "" && xxDomain == "")
                                 {
-                                    if (result3 != "")
+                                    if (noDomainAssetNames != "")
                                     {
-                                        result3 += ", ";
+                                        noDomainAssetNames += ", ";
                                     }
-                                    result3 += dt.Rows[0]["AssetName"].ToString();
+                                    noDomainAssetNames += dt.Rows[0]["AssetName"].ToString();
                                 }
                             }
                         }
                     }
-                    if (result2 == "" && result3 == "" && result1 != "")
+                    if (windowsAssetNames == "" && noDomainAssetNames == "" && lockedAssetNames != "")
                     {
-                        throw new CustomException("These assets have got some of their fields locked: " + HttpUtility.HtmlEncode(result1) + Environment.NewLine + "Continue anyway?", "");
+                        throw new CustomException("These assets have got some of their fields locked: " + HttpUtility.HtmlEncode(lockedAssetNames) + Environment.NewLine + "Continue anyway?", "");
                     }
-                    if (result2 != "" || result3 != "" || result1 != "")
+                    if (windowsAssetNames != "" || noDomainAssetNames != "" || lockedAssetNames != "")
                     {
-                        throw new CustomException((result1 == "" ? "" : "These assets have got some of their fields locked: " + HttpUtility.HtmlEncode(result1)) + "<br/>" + (result2 == "" ? "" : "These are Windows assets, which types' cannot be changed: " + HttpUtility.HtmlEncode(result2)) + "<br/>" + (result3 == "" ? "" : "These assets require a domain in order to become a Windows asset: " + HttpUtility.HtmlEncode(result3)), "");
+                        throw new CustomException((lockedAssetNames == "" ? "" : "These assets have got some of their fields locked: " + HttpUtility.HtmlEncode(lockedAssetNames)) + "<br/>" + (windowsAssetNames == "" ? "" : "These are Windows assets, which types' cannot be changed: " + HttpUtility.HtmlEncode(windowsAssetNames)) + "<br/>" + (noDomainAssetNames == "" ? "" : "These assets require a domain in order to become a Windows asset: " + HttpUtility.HtmlEncode(noDomainAssetNames)), "");
                     }
                 }
                 catch (Exception ex)
@@ -744,7 +744,7 @@ namespace GARTATRO.WS
                 try
                 {
                     string[] fields = c.Request["fieldselect"].Split(new char[] { ',' });
-                    string result2 = "", result3 = "";
+                    string windowsAssetNames = "", noDomainAssetNames = "";
                     Dictionary<string, string> customValues = new Dictionary<string, string>();
                     customFieldValues = DB.ExecuteDataset("SELECT Customname, Displayname, [Type] FROM tsysCustomNames");
                     var xxDomain = c.Request["xxDomain"] ?? "";
@@ -789,19 +789,19 @@ namespace GARTATRO.WS
                             {
                                 if (dt.Rows[0]["Assettype"].ToString() == "-1" && c.Request["xxAssettype"] != "Windows")
                                 {
-                                    if (result2 != "")
+                                    if (windowsAssetNames != "")
                                     {
-                                        result2 += ", ";
+                                        windowsAssetNames += ", ";
                                     }
-                                    result2 += dt.Rows[0]["AssetName"].ToString();
+                                    windowsAssetNames += dt.Rows[0]["AssetName"].ToString();
                                 }
                                 if (c.Request["xxAssettype"] == "Windows" && dt.Rows[0]["Domain"].ToString() == "" && xxDomain == "")
                                 {
-                                    if (result3 != "")
+                                    if (noDomainAssetNames != "")
                                     {
-                                        result3 += ", ";
+                                        noDomainAssetNames += ", ";
                                     }
-                                    result3 += dt.Rows[0]["AssetName"].ToString();
+                                    noDomainAssetNames += dt.Rows[0]["AssetName"].ToString();
                                 }
                             }
                         }
@@ -811,7 +811,7 @@ namespace GARTATRO.WS
                     
                     c.Response.Clear();
 
-                    if (result2 == "" && result3 == "")
+                    if (windowsAssetNames == "" && noDomainAssetNames == "")
                     {
                         if (newDomain + newAssetname != "" || (fields.Contains("AssetType") && c.Request["xxAssetType"] == "Windows"))
                         {
@@ -953,7 +953,7 @@ namespace GARTATRO.WS
                     }
                     else
                     {
-                        throw new CustomException((result2 == "" ? "" : "These are Windows assets, which types' cannot be changed: " + result2) + (result3 == "" ? "" : "These assets require a domain in order to become a Windows asset: " + result3), "");
+                        throw new CustomException((windowsAssetNames == "" ? "" : "These are Windows assets, which types' cannot be changed: " + windowsAssetNames) + (noDomainAssetNames == "" ? "" : "These assets require a domain in order to become a Windows asset: " + noDomainAssetNames), "");
                     }
                     foreach (var asset in assetsEdited)
                     {
