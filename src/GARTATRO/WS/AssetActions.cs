@@ -1227,7 +1227,7 @@ namespace GARTATRO.WS
                     else if (field == "Domain")
                     {
                         DataTable dt = DB.ExecuteDataset("SELECT Assettype, AssetName, AssetUnique FROM tblAssets WHERE AssetID = @p1", DB.NewDBParameter("@p1", assetId));
-                        if (dt.Rows[0]["Assettype"].ToString() == "-1" && DB.ExecuteDataset("SELECT AssetID FROM tblAssets WHERE AssetUnique = @p1 AND AssetID <> @p2", DB.NewDBParameter("@p1", (string)data + "\\" + dt.Rows[0]["AssetName"] + @"\1"), DB.NewDBParameter("@p2", assetId)).Rows.Count > 0)
+                        if (dt.Rows[0]["Assettype"].ToString() == "-1" && DB.ExecuteDataset("SELECT AssetID FROM tblAssets WHERE AssetUnique = @p1 AND AssetID <> @p2", DB.NewDBParameter("@p1", data + "\\" + dt.Rows[0]["AssetName"] + @"\1"), DB.NewDBParameter("@p2", assetId)).Rows.Count > 0)
                         {
                             throw new CustomException("There already is another asset with this domain and assetname.", "");
                         }
