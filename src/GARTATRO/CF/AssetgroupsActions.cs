@@ -1829,9 +1829,9 @@ namespace GARTATRO.CF
 
             try
             {
-                Dictionary<string, string> dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(curContext.Request["tempSelectedOptions"]);
+                Dictionary<string, string> selectedLocations = JsonConvert.DeserializeObject<Dictionary<string, string>>(curContext.Request["tempSelectedOptions"]);
 
-                if (dictionary.Count == 0)
+                if (selectedLocations.Count == 0)
                 {
                     throw new CustomException("No IP locations selected!", "");
                 }
@@ -1867,14 +1867,14 @@ namespace GARTATRO.CF
                 }
 
 
-                foreach (string key in dictionary.Keys)
+                foreach (string key in selectedLocations.Keys)
                 {
                     overlap = false;
                     string[] newRow = new string[7];
 
-                    string[] ip = dictionary[key].Split(':');
+                    string[] ip = selectedLocations[key].Split(':');
                     IP = ip[0];
-                    string[] range = dictionary[key].Replace((ip[0] + ":"), "").Trim().Split('/');
+                    string[] range = selectedLocations[key].Replace((ip[0] + ":"), "").Trim().Split('/');
                     
                     IPAddress ipAddress = IPAddress.Parse(range[0]);
                     int subnetMask = int.Parse(range[1]);
