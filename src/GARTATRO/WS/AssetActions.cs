@@ -1241,8 +1241,8 @@ namespace GARTATRO.WS
                         bool isCustom = false;
                         try
                         {
-                            int i1;
-                            isCustom = field.Substring(0, 6) == "Custom" && int.TryParse(field.Substring(6, 1), out i1);
+                            int firstDigit;
+                            isCustom = field.Substring(0, 6) == "Custom" && int.TryParse(field.Substring(6, 1), out firstDigit);
                         }
                         catch { }
 
