@@ -94,9 +94,7 @@ public partial class Scanning_PerformanceScanning_PerformanceActions : PageBase
         var targetId = int.Parse(Request["TargetId"]);
         _performanceTargetController.RemovePerformanceTarget(targetId);
 
-        var result = new JsReturnObject();
-
-        return result;
+        return new JsReturnObject();
     }
 
     private JsReturnObject ChkTblPerformanceTargets()
@@ -106,8 +104,7 @@ public partial class Scanning_PerformanceScanning_PerformanceActions : PageBase
 
         _performanceTargetController.TogglePerformanceTarget(targetId, enabled);
 
-        JsReturnObject result = new JsReturnObject();
-        return result;
+        return new JsReturnObject();
     }
 
     private JsReturnObject TblPerformanceTargets()
