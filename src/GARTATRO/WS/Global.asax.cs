@@ -1404,10 +1404,10 @@ namespace GARTATRO.WS
 
                     // Only the major version is stored. For example, "11.0.2100.60" gives 11. Text
                     // that is empty or cannot be parsed leaves SQLVersion unset.
-                    var Result = DB.ExecuteScalar("SELECT SERVERPROPERTY('ProductVersion') AS [Version]") as string;
-                    if (Result != null && String.IsNullOrWhiteSpace(Result) == false)
+                    var productVersion = DB.ExecuteScalar("SELECT SERVERPROPERTY('ProductVersion') AS [Version]") as string;
+                    if (productVersion != null && String.IsNullOrWhiteSpace(productVersion) == false)
                     {
-                        var versionNumberSplit = Result.Split('.');
+                        var versionNumberSplit = productVersion.Split('.');
                         if (versionNumberSplit.Length > 0)
                         {
                             int buildVersion;
