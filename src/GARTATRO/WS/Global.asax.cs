@@ -1457,17 +1457,17 @@ namespace GARTATRO.WS
                 {
                     if (userinfo.Rows.Count != 0)
                     {
-                        string m = userinfo.Rows[0]["email"].ToString();
+                        string email = userinfo.Rows[0]["email"].ToString();
                         // Email must not repeat in htblusers. An address that another user already
                         // has is stored as an empty string.
-                        if ((int)DB.ExecuteScalar("SELECT count(1) FROM htblusers WHERE email = @email", DB.NewDBParameter("@email", m)) > 0)
+                        if ((int)DB.ExecuteScalar("SELECT count(1) FROM htblusers WHERE email = @email", DB.NewDBParameter("@email", email)) > 0)
                         {
-                            m = string.Empty;
+                            email = string.Empty;
                         }
 
                         DB.ExecuteInsert(@"INSERT INTO htblusers(email,img,name,upn,username,userdomain, description, address, telephone, mobile, 
                                             fax, company, language) VALUES(@email,@img,@name,@upn,@username,@userdomain,@p7,@p8,@p9,@p10,@p11,@p12,@p13)", out usid,
-                            DB.NewDBParameter("@email", m),
+                            DB.NewDBParameter("@email", email),
                             DB.NewDBParameter("@img", ""),
                             DB.NewDBParameter("@name", userinfo.Rows[0]["Displayname"]),
                             DB.NewDBParameter("@upn", userinfo.Rows[0]["UPN"]),
