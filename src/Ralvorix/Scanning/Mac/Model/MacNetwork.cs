@@ -204,47 +204,40 @@ namespace Ralvorix.Scanning.Mac.Model
 		/// </summary>
 		public override string ToString()
 		{
-			string a = this.Name;
+			string summary = this.Name;
 			// This null check guards the Addresses read below. Without it, a service with no IPv4
 			// section would throw.
-			bool flag = this.IPv4 != null;
-			if (flag)
+			if (this.IPv4 != null)
 			{
-				object obj = a;
-				a = string.Concat(new object[]
+				summary = string.Concat(new object[]
 				{
-					obj,
+					summary,
 					dk.azu(-1618115397),
 					string.Join(dk.azu(-1618100523), this.IPv4.Addresses)
 				});
 			}
 			// The IPv6 section is appended only after IPv4, so the summary keeps the order name,
 			// IPv4, IPv6, hardware address.
-			bool flag2 = this.IPv6 != null;
-			if (flag2)
+			if (this.IPv6 != null)
 			{
-				object obj2 = a;
-				a = string.Concat(new object[]
+				summary = string.Concat(new object[]
 				{
-					obj2,
+					summary,
 					dk.azu(-1618115414),
 					string.Join(dk.azu(-1618100523), this.IPv6.Addresses)
 				});
 			}
 			// Only the Ethernet hardware address is added here, and it is added last.
-			bool flag3 = this.Ethernet != null;
-			if (flag3)
+			if (this.Ethernet != null)
 			{
-				object obj3 = a;
-				a = string.Concat(new object[]
+				summary = string.Concat(new object[]
 				{
-					obj3,
+					summary,
 					dk.azu(-1618115431),
 					this.Ethernet.MacAddress
 				});
 			}
-			string result = a;
-			return result;
+			return summary;
 		}
 	}
 }
