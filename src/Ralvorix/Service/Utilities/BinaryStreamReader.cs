@@ -32,19 +32,16 @@ namespace Ralvorix.Service.Utilities
         /// </summary>
         public bool IsNested()
         {
-            bool isNested = this.readerStack.Any();
-            return isNested;
+            return this.readerStack.Any();
         }
         public BinaryReader Current()
         {
             // Peek throws if nothing is nested, so check IsNested first.
-            BinaryReader current = this.readerStack.Peek();
-            return current;
+            return this.readerStack.Peek();
         }
         public BinaryReader Pop()
         {
-            BinaryReader reader = this.readerStack.Pop();
-            return reader;
+            return this.readerStack.Pop();
         }
         public void NestWithArray(byte[] array)
         {
@@ -65,13 +62,11 @@ namespace Ralvorix.Service.Utilities
                 // TextEncoding spreads a character over several bytes.
                 while ((input = reader.BaseStream.ReadByte()) != -1)
                 {
-                    int result = input;
-                    return result;
+                    return input;
                 }
                 reader.Dispose();
                 this.readerStack.Pop();
-                bool isEmpty = !this.readerStack.Any();
-                if (isEmpty)
+                if (!this.readerStack.Any())
                 {
                     return -1;
                 }
@@ -84,11 +79,10 @@ namespace Ralvorix.Service.Utilities
         /// </summary>
         public int Read(byte[] buffer, int index, int count)
         {
-            bool isEmpty = !this.IsNested();
-            int offset;
-            if (isEmpty)
+            int readCount;
+            if (!this.IsNested())
             {
-                offset = 0;
+                readCount = 0;
             }
             else
             {
@@ -97,8 +91,7 @@ namespace Ralvorix.Service.Utilities
                 while (total < count && this.readerStack.Any())
                 {
                     int bytesRead = current.Read(buffer, index + total, count - total);
-                    bool isFinished = bytesRead == 0;
-                    if (isFinished)
+                    if (bytesRead == 0)
                     {
                         // UnNest disposes the empty reader and moves to the one below; null means
                         // the stack is now empty.
@@ -113,20 +106,19 @@ namespace Ralvorix.Service.Utilities
                         total += bytesRead;
                     }
                 }
-                offset = total;
+                readCount = total;
             }
-            return offset;
+            return readCount;
         }
         /// <summary>
         /// Same as the byte overload, but decodes characters with TextEncoding and counts chars.
         /// </summary>
         public int Read(char[] buffer, int index, int count)
         {
-            bool isEmpty = !this.IsNested();
-            int offset;
-            if (isEmpty)
+            int readCount;
+            if (!this.IsNested())
             {
-                offset = 0;
+                readCount = 0;
             }
             else
             {
@@ -135,8 +127,7 @@ namespace Ralvorix.Service.Utilities
                 while (total < count && this.readerStack.Any())
                 {
                     int bytesRead = current.Read(buffer, index + total, count - total);
-                    bool isFinished = bytesRead == 0;
-                    if (isFinished)
+                    if (bytesRead == 0)
                     {
                         bool hasMore = (current = this.UnNest()) != null;
                         if (!hasMore)
@@ -149,15 +140,14 @@ namespace Ralvorix.Service.Utilities
                         total += bytesRead;
                     }
                 }
-                offset = total;
+                readCount = total;
             }
-            return offset;
+            return readCount;
         }
         public byte[] ReadLine()
         {
             bool isFinished;
-            byte[] result = this.ReadLine(out isFinished);
-            return result;
+            return this.ReadLine(out isFinished);
         }
         /// <summary>
         /// Returns bytes up to the next '\n' with every single-byte '\r' dropped and the newline itself
@@ -167,8 +157,7 @@ namespace Ralvorix.Service.Utilities
         public byte[] ReadLine(out bool isFinished)
         {
             isFinished = false;
-            bool isEmpty = !this.IsNested();
-            if (isEmpty)
+            if (!this.IsNested())
             {
                 return null;
             }
@@ -187,8 +176,7 @@ namespace Ralvorix.Service.Utilities
                     // Each reader is popped here before the empty check, so reaching the end
                     // leaves the stack empty.
                     this.readerStack.Pop();
-                    bool empty = !this.readerStack.Any();
-                    if (empty)
+                    if (!this.readerStack.Any())
                     {
                         isFinished = true;
                         return buffer.ToArray();
@@ -233,8 +221,7 @@ namespace Ralvorix.Service.Utilities
         public string ReadLineAsString()
         {
             bool isFinished;
-            string result = this.ReadLineAsString(out isFinished);
-            return result;
+            return this.ReadLineAsString(out isFinished);
         }
         /// <summary>
         /// Returns null only when nothing was nested; otherwise the line is decoded with
@@ -242,12 +229,9 @@ namespace Ralvorix.Service.Utilities
         /// </summary>
         public string ReadLineAsString(out bool isFinished)
         {
-            bool isIt;
-            byte[] line = this.ReadLine(out isIt);
-            isFinished = isIt;
-            bool isLastLine = line == null;
+            byte[] line = this.ReadLine(out isFinished);
             string result;
-            if (isLastLine)
+            if (line == null)
             {
                 result = null;
             }
@@ -264,8 +248,7 @@ namespace Ralvorix.Service.Utilities
         {
             BinaryReader last = this.readerStack.Pop();
             last.Dispose();
-            BinaryReader revertTo = this.readerStack.Any() ? this.readerStack.Peek() : null;
-            return revertTo;
+            return this.readerStack.Any() ? this.readerStack.Peek() : null;
         }
     }
 }
