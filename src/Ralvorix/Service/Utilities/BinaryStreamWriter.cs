@@ -49,22 +49,19 @@ namespace Ralvorix.Service.Utilities
             // bytes.
             while (input == -1)
             {
-                bool isCurrentEmpty = !this.internalBuffer.IsNested();
                 bool streamIsEmpty;
-                if (isCurrentEmpty)
+                if (!this.internalBuffer.IsNested())
                 {
                     streamIsEmpty = this.UpdateBuffer() == 0;
                     if (streamIsEmpty)
                     {
                         this.baseStreamFinished = true;
-                        int result = -1;
-                        return result;
+                        return -1;
                     }
                 }
                 input = this.internalBuffer.ReadByte();
             }
-            int result2 = input;
-            return result2;
+            return input;
         }
         /// <summary>
         /// Keeps refilling until count bytes are copied or baseStream ends; the return value is
@@ -75,44 +72,38 @@ namespace Ralvorix.Service.Utilities
             int cursor = 0;
             while (cursor < count)
             {
-                bool isCurrentEmpty = !this.internalBuffer.IsNested();
                 bool streamIsEmpty;
-                if (isCurrentEmpty)
+                if (!this.internalBuffer.IsNested())
                 {
                     streamIsEmpty = this.UpdateBuffer() == 0;
                     if (streamIsEmpty)
                     {
                         this.baseStreamFinished = true;
-                        int result = cursor;
-                        return result;
+                        return cursor;
                     }
                 }
                 cursor += this.internalBuffer.Read(buffer, index + cursor, count - cursor);
             }
-            int result2 = cursor;
-            return result2;
+            return cursor;
         }
         public int Read(char[] buffer, int index, int count)
         {
             int cursor = 0;
             while (cursor < count)
             {
-                bool isCurrentEmpty = !this.internalBuffer.IsNested();
                 bool streamIsEmpty;
-                if (isCurrentEmpty)
+                if (!this.internalBuffer.IsNested())
                 {
                     streamIsEmpty = this.UpdateBuffer() == 0;
                     if (streamIsEmpty)
                     {
                         this.baseStreamFinished = true;
-                        int result = cursor;
-                        return result;
+                        return cursor;
                     }
                 }
                 cursor += this.internalBuffer.Read(buffer, index + cursor, count - cursor);
             }
-            int result2 = cursor;
-            return result2;
+            return cursor;
         }
 
         /// <summary>
@@ -124,16 +115,14 @@ namespace Ralvorix.Service.Utilities
             MemoryStream buffer = new MemoryStream();
             while (true)
             {
-                bool isCurrentEmpty = !this.internalBuffer.IsNested();
                 bool streamIsEmpty;
-                if (isCurrentEmpty)
+                if (!this.internalBuffer.IsNested())
                 {
                     streamIsEmpty = this.UpdateBuffer() == 0;
                     if (streamIsEmpty)
                     {
                         this.baseStreamFinished = true;
-                        byte[] result = buffer.ToArray();
-                        return result;
+                        return buffer.ToArray();
                     }
                     if (!this.internalBuffer.IsNested())
                     {
@@ -141,23 +130,20 @@ namespace Ralvorix.Service.Utilities
                     }
                 }
                 bool isFinished;
-                byte[] value = this.internalBuffer.ReadLine(out isFinished);
-                buffer.Write(value, 0, value.Length);
+                byte[] lineBytes = this.internalBuffer.ReadLine(out isFinished);
+                buffer.Write(lineBytes, 0, lineBytes.Length);
                 // Not finished means a newline was found inside the buffer, so the line is
                 // complete.
-                bool isLastLine = !isFinished;
-                if (isLastLine)
+                if (!isFinished)
                 {
-                    byte[] result2 = buffer.ToArray();
-                    return result2;
+                    return buffer.ToArray();
                 }
             }
         }
         public string ReadLineAsString()
         {
             byte[] buffer = this.ReadLine();
-            string result = this.textEncoding.GetString(buffer);
-            return result;
+            return this.textEncoding.GetString(buffer);
         }
 
         /// <summary>
@@ -167,18 +153,18 @@ namespace Ralvorix.Service.Utilities
         private int UpdateBuffer()
         {
             byte[] buffer = new byte[this.readChunkSize];
-            int value = this.baseStream.Read(buffer, 0, buffer.Length);
+            int bytesRead = this.baseStream.Read(buffer, 0, buffer.Length);
             // Preamble detection runs on every chunk, not only the first one.
             int preambleLength = this.DetectAndRemovePreamble(buffer);
-            if (value - preambleLength > 0)
+            if (bytesRead - preambleLength > 0)
             {
                 // A full chunk with no preamble is nested as it is; otherwise only the valid bytes
                 // are copied into a new array.
-                bool isPartialArray = value != buffer.Length || preambleLength > 0;
+                bool isPartialArray = bytesRead != buffer.Length || preambleLength > 0;
                 if (isPartialArray)
                 {
-                    byte[] partialBuffer = new byte[value - preambleLength];
-                    System.Buffer.BlockCopy(buffer, preambleLength, partialBuffer, 0, value - preambleLength);
+                    byte[] partialBuffer = new byte[bytesRead - preambleLength];
+                    System.Buffer.BlockCopy(buffer, preambleLength, partialBuffer, 0, bytesRead - preambleLength);
                     this.internalBuffer.NestWithArray(partialBuffer);
                 }
                 else
@@ -186,8 +172,7 @@ namespace Ralvorix.Service.Utilities
                     this.internalBuffer.NestWithArray(buffer);
                 }
             }
-            int result = value;
-            return result;
+            return bytesRead;
         }
         /// <summary>
         /// Returns the preamble length when the buffer starts with it, else 0. The encoding's
@@ -199,14 +184,12 @@ namespace Ralvorix.Service.Utilities
             bool matches = true;
             for (int i = 0; i < preambleBytes.Length; i++)
             {
-                bool matchesIndex = preambleBytes[i] == buffer[i];
-                if (!matchesIndex)
+                if (preambleBytes[i] != buffer[i])
                 {
                     matches = false;
                 }
             }
-            int bytesToSkip = matches ? preambleBytes.Length : 0;
-            return bytesToSkip;
+            return matches ? preambleBytes.Length : 0;
         }
 
         private readonly int readChunkSize;
