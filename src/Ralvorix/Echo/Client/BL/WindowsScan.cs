@@ -769,9 +769,9 @@ sealed class BufferedStreamReader: IDisposable
     }
 
     public int ReadByte() {
-        int num = -1;
+        int value = -1;
 
-        while (num == -1)
+        while (value == -1)
         {
             if (!this.collector.HasReaders() && this.MoreData() == 0)
             {
@@ -779,10 +779,10 @@ sealed class BufferedStreamReader: IDisposable
                 return -1;
             }
 
-            num = this.collector.ReadByte();
+            value = this.collector.ReadByte();
         }
 
-        return num;
+        return value;
     }
 
     public int ReadBytes(byte[] buffer, int index, int count) {
