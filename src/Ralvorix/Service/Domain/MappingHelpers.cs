@@ -16,9 +16,7 @@ namespace Ralvorix.Service.Domain
         {
             // A null list gives an empty string, not null. For example, ["a","b"] with "," gives
             // "a,b".
-            var responseString = list == null ? string.Empty : string.Join(separator, list);
-
-            return responseString;
+            return list == null ? string.Empty : string.Join(separator, list);
         }
 
         // Like: strA,strB,strC
@@ -26,11 +24,9 @@ namespace Ralvorix.Service.Domain
         {
             // Null, empty or whitespace-only input gives an empty list. Empty pieces are dropped,
             // so "a,,b" gives ["a","b"]. Pieces are not trimmed, so "a, b" gives ["a"," b"].
-            var ret = string.IsNullOrWhiteSpace(list)
+            return string.IsNullOrWhiteSpace(list)
                           ? new List<string>(0)
                           : list.Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries).ToList();
-
-            return ret;
         }
         #endregion
     }
