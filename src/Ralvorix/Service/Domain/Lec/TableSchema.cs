@@ -64,8 +64,7 @@ namespace Ralvorix.Service.Domain.Lec
         {
             // With a null, empty or whitespace schema only the table name is returned. Otherwise
             // the result is "schema.table", for example "dbo.Users".
-            var result = string.IsNullOrWhiteSpace(TableSchemaName) ? TableName : $"{TableSchemaName}.{TableName}";
-            return result;
+            return string.IsNullOrWhiteSpace(TableSchemaName) ? TableName : $"{TableSchemaName}.{TableName}";
         }
 
         /// <summary>
@@ -76,8 +75,7 @@ namespace Ralvorix.Service.Domain.Lec
         {
             // Each part is wrapped in brackets separately, for example "[dbo].[Users]". Brackets
             // inside the names are not escaped.
-            var result = string.IsNullOrWhiteSpace(TableSchemaName) ? $"[{TableName}]" : $"[{TableSchemaName}].[{TableName}]";
-            return result;
+            return string.IsNullOrWhiteSpace(TableSchemaName) ? $"[{TableName}]" : $"[{TableSchemaName}].[{TableName}]";
         }
     }
 }
