@@ -44,8 +44,7 @@ namespace Ralvorix.Scanning.Linux
             {
                 _logging.LogToFile(e, LogSection.LogLinux.ToString());
             }
-            var linuxScanResult = ScanLinux(asset);
-            return linuxScanResult;
+            return ScanLinux(asset);
         }
 
         public LinuxScanResult ScanLinux(ILinux asset)
