@@ -178,13 +178,12 @@ namespace Ralvorix.Service.Utilities.Logging
         public static bool ShouldBeLogged(LogSection section, LogLevel level)
         {
             var result = false;
-            int result2;
-            var value = SectionLevels.TryGetValue((int)section, out result2);
-            if (value)
+            int configuredLevel;
+            if (SectionLevels.TryGetValue((int)section, out configuredLevel))
             {
                 // A level passes when its numeric value is at most the configured one, the
                 // opposite direction from MaximumLogLevelFilter.
-                result = result2 >= 0 && ((int)level <= result2);
+                result = configuredLevel >= 0 && ((int)level <= configuredLevel);
             }
             return result;
         }
@@ -197,11 +196,11 @@ namespace Ralvorix.Service.Utilities.Logging
             // "LogData" must parse to a defined LogLevel value to become the default for sections
             // without their own setting.
             var logLevelAppSetting = ConfigurationManager.AppSettings["LogData"];
-            var temp = 0;
-            if (!string.IsNullOrEmpty(logLevelAppSetting) && Int32.TryParse(logLevelAppSetting, out temp)
-                && Enum.IsDefined(typeof(LogLevel), temp))
+            var defaultLevel = 0;
+            if (!string.IsNullOrEmpty(logLevelAppSetting) && Int32.TryParse(logLevelAppSetting, out defaultLevel)
+                && Enum.IsDefined(typeof(LogLevel), defaultLevel))
             {
-                parsedLogLevel = temp;
+                parsedLogLevel = defaultLevel;
                 Logging.Info(string.Format("Log level set to: {0}", ((LogLevel)parsedLogLevel)));
             }
 
@@ -238,8 +237,7 @@ namespace Ralvorix.Service.Utilities.Logging
         {
             // Removes every double quote, including those inside the string, not only the
             // surrounding ones.
-            var res = data.Replace("\"", "");
-            return res;
+            return data.Replace("\"", "");
         }
     }
 }
