@@ -615,11 +615,11 @@ namespace Ralvorix.Echo.Client.BL
                     {
                         foreach (ManagementObject queryObj in searcher.Get())
                         {
-                            var result2 = new String[2];
+                            var identityArgs = new String[2];
 
-                            queryObj.InvokeMethod("GetIdentity", result2);
+                            queryObj.InvokeMethod("GetIdentity", identityArgs);
 
-                            result = result2[0] ?? string.Empty;
+                            result = identityArgs[0] ?? string.Empty;
 
                         }
                     }
