@@ -66,8 +66,7 @@ namespace Ralvorix.Scanning.Linux.Model
         {
             // Reads through the virtual Value property, so a subclass override decides what gets
             // printed. This returns null while no value has been assigned.
-            string value = Value;
-            return value;
+            return Value;
         }
     }
 }
