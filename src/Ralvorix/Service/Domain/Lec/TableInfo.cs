@@ -87,8 +87,7 @@ namespace Ralvorix.Service.Domain.Lec
         /// <returns>A string that represents the object.</returns>
         public override string ToString()
         {
-            var result = Name;
-            return result;
+            return Name;
         }
     }
 }
