@@ -92,8 +92,7 @@ namespace Ralvorix.Service.Utilities
                     }
                 }
             }
-            int[] result = lookup;
-            return result;
+            return lookup;
         }
     }
 }
