@@ -11,9 +11,7 @@ namespace Ralvorix.Service.Utilities.Converters
     {
         public static string StringFromBytes(byte[] bytes)
         {
-            string result = StringFromBytes(bytes, 0, bytes.Length);
-
-            return result;
+            return StringFromBytes(bytes, 0, bytes.Length);
         }
 
         public static string StringFromBytes(byte[] bytes, int start, int length)
