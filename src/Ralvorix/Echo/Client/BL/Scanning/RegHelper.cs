@@ -86,8 +86,7 @@ namespace Ralvorix.Echo.Client.BL.Scanning
 			{
 				// A value that is not a string, such as a DWORD, fails the cast and returns null,
 				// as does a missing value.
-				var key = (string)hkRun.GetValue(valueName);
-				return key;
+				return (string)hkRun.GetValue(valueName);
 			}
 			catch
 			{
@@ -108,8 +107,7 @@ namespace Ralvorix.Echo.Client.BL.Scanning
 			try
 			{
 				// Only a MULTI_SZ value casts to string[]. Any other kind returns null.
-				var key = (string[])hkRun.GetValue(valueName);
-				return key;
+				return (string[])hkRun.GetValue(valueName);
 			}
 			catch
 			{
@@ -135,8 +133,7 @@ namespace Ralvorix.Echo.Client.BL.Scanning
                     return null;
                 // Accepts any text that Guid parses. WriteGuid stores the Guid as its string form,
                 // so values written there read back here.
-                var key = new Guid(keyObj.ToString());
-				return key;
+                return new Guid(keyObj.ToString());
 			}
 			catch (Exception ex)
 			{
@@ -162,8 +159,7 @@ namespace Ralvorix.Echo.Client.BL.Scanning
 			try
 			{
 				// Convert.ToInt32 of null is 0, and a numeric string such as "42" also converts.
-				var key = Convert.ToInt32(hkRun.GetValue(valueName));
-				return key;
+				return Convert.ToInt32(hkRun.GetValue(valueName));
 			}
 			catch
 			{
