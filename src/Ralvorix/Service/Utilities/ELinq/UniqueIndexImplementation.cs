@@ -52,16 +52,14 @@ namespace Ralvorix.Service.Utilities.ELinq
         {
             get
             {
-                TValue item = Find(key);
-                return item;
+                return Find(key);
             }
         }
 
         public bool Contains(TKey key)
         {
             bool keyNull = key == null;
-            bool contains = keyNull ? _itemWithNullKey.Count > 0 : _dict.ContainsKey(key);
-            return contains;
+            return keyNull ? _itemWithNullKey.Count > 0 : _dict.ContainsKey(key);
         }
 
         public bool TryGetValue(TKey key, out TValue item)
@@ -72,8 +70,7 @@ namespace Ralvorix.Service.Utilities.ELinq
                 return _itemWithNullKey.Count > 0;
             }
 
-            bool ret = _dict.TryGetValue(key, out item);
-            return ret;
+            return _dict.TryGetValue(key, out item);
         }
     }
 }
