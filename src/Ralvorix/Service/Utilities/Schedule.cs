@@ -22,14 +22,12 @@ namespace Ralvorix.Service.Utilities
 
         public DateTime getNextSchedule(DateTime lastExecute)
         {
-            DateTime dt = new DateTime(getNextSchedule(lastExecute.Ticks));
-            return dt;
+            return new DateTime(getNextSchedule(lastExecute.Ticks));
         }
 
         public DateTime getNextSchedule(DateTime lastExecute, DateTime now)
         {
-            DateTime dt = new DateTime(getNextSchedule(lastExecute.Ticks, now.Ticks));
-            return dt;
+            return new DateTime(getNextSchedule(lastExecute.Ticks, now.Ticks));
         }
 
         public abstract long getNextSchedule(long lastExecute);
