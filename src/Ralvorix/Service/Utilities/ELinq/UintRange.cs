@@ -12,14 +12,12 @@ namespace Ralvorix.Service.Utilities.ELinq
 
         protected override uint Next(uint current)
         {
-            var next = current + 1;
-            return next;
+            return current + 1;
         }
 
         public override bool Contains(uint item)
         {
-            var contains = Start <= item && item <= End;
-            return contains;
+            return Start <= item && item <= End;
         }
     }
 }
