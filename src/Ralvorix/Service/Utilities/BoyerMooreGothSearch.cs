@@ -20,8 +20,7 @@ namespace Ralvorix.Service.Utilities
             {
                 for (int i = 0; i < sourceBytes.Length; i++)
                 {
-                    bool isMatch = sourceBytes[i] == searchBytes[0];
-                    if (isMatch)
+                    if (sourceBytes[i] == searchBytes[0])
                     {
                         return i;
                     }
@@ -35,8 +34,7 @@ namespace Ralvorix.Service.Utilities
             int[] lookup = CreateLookupTable(searchBytes);
             while (matchBaseIndex + offsetIndex < sourceBytes.Length)
             {
-                bool isMatch = searchBytes[offsetIndex] == sourceBytes[matchBaseIndex + offsetIndex];
-                if (isMatch)
+                if (searchBytes[offsetIndex] == sourceBytes[matchBaseIndex + offsetIndex])
                 {
                     bool hasBeenFound = offsetIndex == searchBytes.Length - 1;
                     if (hasBeenFound)
@@ -64,31 +62,30 @@ namespace Ralvorix.Service.Utilities
         private static int[] CreateLookupTable(byte[] searchBytes)
         {
             int[] lookup = new int[searchBytes.Length];
-            int uCursor = 2;
+            int position = 2;
             int cnd = 0;
             lookup[0] = -1;
             lookup[1] = 0;
-            while (uCursor < searchBytes.Length)
+            while (position < searchBytes.Length)
             {
-                bool isComparableMatch = searchBytes[uCursor - 1] == searchBytes[cnd];
-                if (isComparableMatch)
+                if (searchBytes[position - 1] == searchBytes[cnd])
                 {
                     cnd++;
-                    lookup[uCursor] = cnd;
-                    uCursor++;
+                    lookup[position] = cnd;
+                    position++;
                 }
                 else
                 {
                     bool canReset = cnd > 0;
                     if (canReset)
                     {
-                        // Falls back to a shorter border and tries again without moving uCursor.
+                        // Falls back to a shorter border and tries again without moving position.
                         cnd = lookup[cnd];
                     }
                     else
                     {
-                        lookup[uCursor] = 0;
-                        uCursor++;
+                        lookup[position] = 0;
+                        position++;
                     }
                 }
             }
