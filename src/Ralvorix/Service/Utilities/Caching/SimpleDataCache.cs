@@ -34,8 +34,7 @@ namespace Ralvorix.Service.Utilities.Caching
                         try
                         {
                             T data = CreateData(row);
-                            bool valid = IsValid(data);
-                            if (valid)
+                            if (IsValid(data))
                             {
                                 // Indexer assignment means a duplicate ID keeps the last row
                                 // instead of throwing.
@@ -44,15 +43,15 @@ namespace Ralvorix.Service.Utilities.Caching
                         }
                         catch (System.Exception ex)
                         {
-                            string text = "Failed to import component";
+                            string message = "Failed to import component";
                             // Column 1 is taken as the row's display name only when the row has
                             // more than one column.
                             bool hasName = row.ItemArray.Length > 1;
                             if (hasName)
                             {
-                                text = text + " '" + row[1] + "'";
+                                message = message + " '" + row[1] + "'";
                             }
-                            Logging.Logging.DBG(ex, text);
+                            Logging.Logging.DBG(ex, message);
                         }
                     }
                 }
