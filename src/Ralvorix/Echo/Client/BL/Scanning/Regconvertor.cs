@@ -1,4 +1,5 @@
 using System;
+using Ralvorix.Service.Utilities;
 
 namespace Ralvorix.Echo.Client.BL.Scanning
 {
@@ -17,19 +18,19 @@ namespace Ralvorix.Echo.Client.BL.Scanning
             switch (rootvalue)
             {
                 case "HKCU":
-                    return (uint)0x80000001;
+                    return (uint)RegHive.HKEY_CURRENT_USER;
                 case "HKCR":
-                    return (uint)0x80000000;
+                    return (uint)RegHive.HKEY_CLASSES_ROOT;
                 case "HKLM":
-                    return (uint)0x80000002;
+                    return (uint)RegHive.HKEY_LOCAL_MACHINE;
 
                 case "HKU":
-                    return (uint)0x80000003;
+                    return (uint)RegHive.HKEY_USERS;
 
                 case "HKCC":
-                    return (uint)0x80000005;
+                    return (uint)RegHive.HKEY_CURRENT_CONFIG;
                 default:
-                    return (uint)0x0;
+                    return 0;
             }
         }
     }
