@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.Common;
 using Ralvorix.Service.Utilities.BaseClasses;
 using Ralvorix.Service.Utilities.Data;
 using Ralvorix.Service.Utilities.Logging;
@@ -95,10 +94,10 @@ namespace Ralvorix.Scanning.Extensions
                     db.OpenConn(sqlcon);
                     using (var cmd = db.NewDbCommand(sql, sqlcon))
                     {
-                        db.AddParameterWithValue((DbCommand)cmd, "@date", DateTime.Now);
-                        db.AddParameterWithValue((DbCommand)cmd, "@assetid", myAsset.AssetIdNumeric);
-                        db.AddParameterWithValue((DbCommand)cmd, "@sectionid", tableId);
-                        db.AddParameterWithValue((DbCommand)cmd, "@scantime", myAsset.SectionLastScannedTimes[tableId].scanTime);
+                        db.AddParameterWithValue(cmd, "@date", DateTime.Now);
+                        db.AddParameterWithValue(cmd, "@assetid", myAsset.AssetIdNumeric);
+                        db.AddParameterWithValue(cmd, "@sectionid", tableId);
+                        db.AddParameterWithValue(cmd, "@scantime", myAsset.SectionLastScannedTimes[tableId].scanTime);
                         cmd.ExecuteNonQuery();
                     }
                 }
