@@ -802,7 +802,7 @@ namespace Ralvorix.Service.DL.Infrastructure
             {
                 using (IDbCommand dbCommand = NewDbCommand(commandText, sqlConn))
                 {
-                    using (IDbCommand dbCommand2 = NewDbCommand("SELECT @@IDENTITY", sqlConn))
+                    using (IDbCommand identityCommand = NewDbCommand("SELECT @@IDENTITY", sqlConn))
                     {
                         dbCommand.CommandTimeout = IsSqlServer ? DEFAULT_SQL_TIME_OUT : 0;
                         foreach (DbParameter param in parameterValues)
@@ -816,7 +816,7 @@ namespace Ralvorix.Service.DL.Infrastructure
                                 // The identity query must run on the same open connection right
                                 // after the insert, so the insert's identity is still the
                                 // connection's last one.
-                                id = int.Parse(dbCommand2.ExecuteScalar().ToString());
+                                id = int.Parse(identityCommand.ExecuteScalar().ToString());
                                 _journal.AddToJournal(dbCommand);
                             }
                             catch (Exception ex)
@@ -836,7 +836,7 @@ namespace Ralvorix.Service.DL.Infrastructure
                             try
                             {
                                 dbCommand.ExecuteNonQuery();
-                                id = int.Parse(dbCommand2.ExecuteScalar().ToString());
+                                id = int.Parse(identityCommand.ExecuteScalar().ToString());
                                 _journal.AddToJournal(dbCommand);
                             }
                             catch (Exception ex)
@@ -857,7 +857,7 @@ namespace Ralvorix.Service.DL.Infrastructure
             id = 0;
             using (IDbCommand dbCommand = NewDbCommand(commandText, sqlConn))
             {
-                using (IDbCommand dbCommand2 = NewDbCommand("SELECT @@IDENTITY", sqlConn))
+                using (IDbCommand identityCommand = NewDbCommand("SELECT @@IDENTITY", sqlConn))
                 {
                     dbCommand.CommandTimeout = IsSqlServer ? DEFAULT_SQL_TIME_OUT : 0;
                     foreach (IDbDataParameter param in parameterValues)
@@ -868,7 +868,7 @@ namespace Ralvorix.Service.DL.Infrastructure
                         if (connectionIsClosed)
                             OpenConn(sqlConn);
                         dbCommand.ExecuteNonQuery();
-                        id = int.Parse(dbCommand2.ExecuteScalar().ToString());
+                        id = int.Parse(identityCommand.ExecuteScalar().ToString());
                         _journal.AddToJournal(dbCommand);
                     }
                     catch (Exception ex)
