@@ -44,8 +44,7 @@ namespace Ralvorix.Service.Utilities.BaseClasses
                 spos = str.IndexOf("unique", spos, StringComparison.OrdinalIgnoreCase);
                 spos = str.IndexOf("\"", spos, StringComparison.Ordinal) + 1;
                 var endpos = str.IndexOf("\"", spos, StringComparison.Ordinal);
-                var n = str.Substring(spos, endpos - spos);
-                return n;
+                return str.Substring(spos, endpos - spos);
             }
             catch (Exception ex)
             {
@@ -53,7 +52,7 @@ namespace Ralvorix.Service.Utilities.BaseClasses
             }
 
             var lines = str.Split('\n');
-            var n2 = String.Empty;
+            var computerUnique = String.Empty;
 
             try
             {
@@ -61,8 +60,8 @@ namespace Ralvorix.Service.Utilities.BaseClasses
                 // 23. Otherwise the result stays empty.
                 if (lines.Length > 5)
                 {
-                    n2 = MyStrings.Mid(lines[3], 23);
-                    n2 = MyStrings.Mid(n2, n2.IndexOf("\""));
+                    computerUnique = MyStrings.Mid(lines[3], 23);
+                    computerUnique = MyStrings.Mid(computerUnique, computerUnique.IndexOf("\""));
                 }
             }
             catch (Exception ex)
@@ -70,7 +69,7 @@ namespace Ralvorix.Service.Utilities.BaseClasses
                 Logging.Logging.DBG(ex, "Error parsing db expression text");
             }
 
-            return n2;
+            return computerUnique;
         }
     }
 }
