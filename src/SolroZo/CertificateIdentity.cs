@@ -52,7 +52,7 @@ internal sealed class CertificateIdentity : IEquatable<CertificateIdentity>
   {
     if (other == null)
       return false;
-    if ((object) this == other)
+    if (this == other)
       return true;
     // Issuer and subject stay case-sensitive; only serial number and thumbprint were normalised.
     return string.Equals(this.Issuer(), other.Issuer()) && string.Equals(this.Subject(), other.Subject()) && (string.Equals(this.SerialNumber(), other.SerialNumber()) && string.Equals(this.Thumbprint(), other.Thumbprint()));
