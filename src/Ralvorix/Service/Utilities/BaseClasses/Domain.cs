@@ -23,28 +23,28 @@ public class Domain
 	/// </summary>
 	public override string ToString()
 	{
-		string text = string.Empty;
+		string description = string.Empty;
 		if (!string.IsNullOrWhiteSpace(this.ADSIName))
 		{
-			text = text + StringDecryptor.Decrypt(-1798136735) + this.ADSIName;
+			description = description + StringDecryptor.Decrypt(-1798136735) + this.ADSIName;
 		}
 		if (!string.IsNullOrWhiteSpace(this.DnsName))
 		{
-			text = text + StringDecryptor.Decrypt(-1798136713) + this.DnsName;
+			description = description + StringDecryptor.Decrypt(-1798136713) + this.DnsName;
 		}
 		if (!string.IsNullOrWhiteSpace(this.NetbiosName))
 		{
-			text = text + StringDecryptor.Decrypt(-1798136710) + this.NetbiosName;
+			description = description + StringDecryptor.Decrypt(-1798136710) + this.NetbiosName;
 		}
 		// Strips commas at either end and then whitespace, so one part or none carries no stray
 		// separator.
-		text = text.Trim(',').Trim();
+		description = description.Trim(',').Trim();
 		// When all three names are blank, a fixed fallback text is returned instead of an empty
 		// string.
-		if (string.IsNullOrWhiteSpace(text))
+		if (string.IsNullOrWhiteSpace(description))
 		{
-			text = StringDecryptor.Decrypt(-1798136747);
+			description = StringDecryptor.Decrypt(-1798136747);
 		}
-		return text;
+		return description;
 	}
 }
