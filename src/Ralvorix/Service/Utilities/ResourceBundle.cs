@@ -23,32 +23,32 @@ namespace Ralvorix.Service.Utilities
             this._table = table;
         }
 
-        public string this[string s]
+        public string this[string key]
         {
             get
             {
-                if (string.IsNullOrWhiteSpace(s))
+                if (string.IsNullOrWhiteSpace(key))
                 {
                     return string.Empty;
                 }
                 // A key with no entry returns the key itself. A blank key returns an empty string.
-                if (!this._table.ContainsKey(s))
+                if (!this._table.ContainsKey(key))
                 {
-                    return s;
+                    return key;
                 }
                 // An entry that is blank, or that equals this marker in any letter case, means the
                 // text is deliberately shown as empty.
-                if (string.IsNullOrWhiteSpace(this._table[s]) || this._table[s].ToLowerInvariant() == ek.bqw(-1798139243))
+                if (string.IsNullOrWhiteSpace(this._table[key]) || this._table[key].ToLowerInvariant() == ek.bqw(-1798139243))
                 {
                     return string.Empty;
                 }
-                return this._table[s];
+                return this._table[key];
             }
             set
             {
                 // Adds the entry or overwrites an existing one; a null key throws as in any
                 // Dictionary.
-                this._table[s] = value;
+                this._table[key] = value;
             }
         }
     }
