@@ -378,7 +378,8 @@ namespace Tests.Web
         [Fact]
         public void TheAssetLimitAndUsersWithoutTheAssetRightAreRefused()
         {
-            AddAsset("LIMITPC");
+            int limitpc = AddAsset("LIMITPC");
+            site.Scalar("INSERT INTO tblSNMPAssetMac (AssetID, AssetMacAddress, online) VALUES (@p0, '00:11:22:33:44:66', 0)", limitpc);
             // No licence key can be read here, so the unlicensed limit of no assets applies.
             Assert.True((bool)JObject.Parse(Get(Actions + "?action=aboveassetlimit"))["Error"]);
 
@@ -391,6 +392,8 @@ namespace Tests.Web
                 int before = Count("SELECT COUNT(*) FROM tsysscanqueue");
                 user.GetAsync(site.BaseUrl + Actions + "?action=rescans&AssetIDS=" + WebUtility.UrlEncode("{\"1\":\"SCANNER\"}")).Wait();
                 Assert.Equal(before, Count("SELECT COUNT(*) FROM tsysscanqueue"));
+                Assert.Equal(HttpStatusCode.Found, user.GetAsync(site.BaseUrl + Actions + "?action=removeDisconnected&assetid=" + limitpc).Result.StatusCode);
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM tblSNMPAssetMac WHERE AssetID = @p0", limitpc));
             }
         }
     }

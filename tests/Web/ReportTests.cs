@@ -151,6 +151,8 @@ namespace Tests.Web
                 object before = site.Scalar("SELECT COUNT(*) FROM tsysreports");
                 Assert.Equal("Title not filled in.", (string)Save(client, site, "", "Select AssetName From tblAssets")["Emsg"]);
                 Assert.True((bool)Save(client, site, "Broken", "Select NoSuchColumn From tblAssets")["Error"]);
+                Assert.Equal("This report contains a statement that changes the database. Reports may only select data.",
+                    (string)Save(client, site, "Two", "Select AssetName From tblAssets; DELETE FROM tsysreports")["Emsg"]);
 
                 site.Scalar("UPDATE tsysconfig SET WebsiteAccess = 'LAB\\ReportAdmins'");
                 try
@@ -173,7 +175,10 @@ namespace Tests.Web
                 var editor = client.GetAsync(site.BaseUrl + "configuration/Report/EditReport.aspx").Result;
                 Assert.Equal(HttpStatusCode.Found, editor.StatusCode);
                 Assert.EndsWith("/default.aspx", editor.Headers.Location.ToString());
+                var form = new Dictionary<string, string> { { "action", "savereport" }, { "title", "Reader's" }, { "query", "Select AssetName From tblAssets" } };
+                Assert.Equal(HttpStatusCode.Found, client.PostAsync(site.BaseUrl + "configuration/Report/EditReportActions.aspx", new FormUrlEncodedContent(form)).Result.StatusCode);
             }
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM tsysreports WHERE Reporttitle = 'Reader''s'")));
         }
     }
 }

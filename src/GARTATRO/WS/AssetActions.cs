@@ -53,6 +53,7 @@ namespace GARTATRO.WS
 
             if (c.Request["action"] == "removeDisconnected")
             {
+                User.Current().CheckRoleRedirect(Permission.EditData);
                 var assetid = int.Parse(c.Request["assetid"]);
                 DB.ExecuteNonQuery("DELETE FROM tblSNMPAssetMac WHERE assetid = @assetid AND online = 0", DB.NewDBParameter("@assetid", assetid));
                 return;

@@ -15,6 +15,7 @@ namespace GARTATRO.WS
         public static void Load(object sender, EventArgs e)
         {
             General.CheckWebsiteAccess();
+            User.Current().CheckRoleRedirect(Permission.EditReports);
             var page = (System.Web.UI.Page)HttpContext.Current.Handler;
             var context = HttpContext.Current;
             JsReturnObject r = new JsReturnObject();
@@ -49,6 +50,7 @@ namespace GARTATRO.WS
                 if (title == "")
                     throw new Exception("Report title is required...");
 
+                DB.CheckIfReportIsAllowed(text);
                 DB.ExecuteDataset(text, new IDbDataParameter[] { });
 
 
