@@ -35,15 +35,17 @@ public partial class EditTab : NoViewStatePage, IReadOnlySessionState
         {
             tabid = Convert.ToInt32(Request["tabID"]);
 
-            DataTable dt = GARTATRO.DB.ExecuteDataset("SELECT GlobalTabs, Helpdesk FROM tsysWebTabs WHERE TabID = @p1", GARTATRO.DB.NewDBParameter("@p1", tabid));
+            DataTable dt = GARTATRO.DB.ExecuteDataset("SELECT GlobalTabs, Helpdesk, PageID FROM tsysWebTabs WHERE TabID = @p1", GARTATRO.DB.NewDBParameter("@p1", tabid));
 
-            // A shared tab stays locked for users without the tab admin right; a missing TabID row
-            // throws here.
-            if (GARTATRO.User.Current().IsInRole(GARTATRO.Enums.Permission.AdminTab) || !(bool)dt.Rows[0]["GlobalTabs"])
+            // A shared tab stays locked for users without the tab admin right, and a tab that is not
+            // shared belongs to the user's own page; a missing TabID row throws here.
+            if ((bool)dt.Rows[0]["GlobalTabs"] ? GARTATRO.User.Current().IsInRole(GARTATRO.Enums.Permission.AdminTab) : Convert.ToInt32(dt.Rows[0]["PageID"]) == GARTATRO.User.Current().PageID)
             {
                 UpdateTab(Request.Form["txtTabs"]);
-                // Helpdesk tabs are always saved as not shared, whatever the box says.
-                makeTabGlobal(Utils.FixDbNull<bool>(dt.Rows[0]["Helpdesk"]) ? false : isGlobal.Checked);
+                // Helpdesk tabs are always saved as not shared, whatever the box says; only the tab
+                // admin right sets the sharing.
+                if (GARTATRO.User.Current().IsInRole(GARTATRO.Enums.Permission.AdminTab))
+                    makeTabGlobal(Utils.FixDbNull<bool>(dt.Rows[0]["Helpdesk"]) ? false : isGlobal.Checked);
             }
         }
 

@@ -290,6 +290,26 @@ namespace Tests.Web
                 Assert.Equal("Overview <1>", Scalar("SELECT TabName FROM tsysWebTabs WHERE TabID = @p0", tab));
                 Assert.Equal("False", Scalar("SELECT GlobalTabs FROM tsysWebTabs WHERE TabID = @p0", tab));
             }
+
+            // A user with the tab right alone renames his own tab, and not another user's.
+            site.AddAccount("LAB\\tabby", "tabby-pw");
+            using (var first = site.NewClient())
+                site.SignIn(first, "LAB", "tabby", "tabby-pw");
+            site.Scalar("INSERT INTO tsysRoles (Roleid, Rolename) VALUES (77, 'Tabs')");
+            site.Scalar("INSERT INTO tsysRolePermissions (RoleID, PermissionID) SELECT 77, PermissionID FROM tsysPermissions WHERE Name = 'Tab'");
+            site.Scalar("UPDATE htblusers SET roleid = 77 WHERE username = 'tabby'");
+            using (var user = site.NewClient())
+            {
+                site.SignIn(user, "LAB", "tabby", "tabby-pw");
+                string own = Convert.ToString(site.Scalar("SELECT TabID FROM tsysWebTabs t JOIN tsysWebUsers u ON u.PageID = t.PageID WHERE u.Username = @p0", "LAB\\tabby"));
+                string form = Get(user, "EditTab.aspx?tabID=" + own);
+                string validation = Regex.Match(form, "name=\"__EVENTVALIDATION\" id=\"__EVENTVALIDATION\" value=\"([^\"]*)\"").Groups[1].Value;
+                Assert.StartsWith("Mine", Post(user, "EditTab.aspx?tabID=" + own, "__EVENTVALIDATION", validation, "txtTabID", own, "txtTabs", "Mine"));
+                Assert.Equal("Mine", Scalar("SELECT TabName FROM tsysWebTabs WHERE TabID = @p0", own));
+                string other = Scalar("SELECT TabID FROM tsysWebTabs t JOIN tsysWebUsers u ON u.PageID = t.PageID WHERE u.Username = @p0", "..\\Unauthenticated");
+                Post(user, "EditTab.aspx?tabID=" + other, "__EVENTVALIDATION", validation, "txtTabID", other, "txtTabs", "Taken");
+                Assert.Equal("Overview <1>", Scalar("SELECT TabName FROM tsysWebTabs WHERE TabID = @p0", other));
+            }
         }
 
         [Fact]
