@@ -276,7 +276,8 @@ namespace Tests.Web
         [Fact]
         public void AnIpAndAnAssetTypeAreExcluded()
         {
-            Post("ipexcludeadd", new Dictionary<string, string> { { "servername", "SCAN1" }, { "IPaddress", "192.168.001.010" }, { "chksm", Forms.Checksum("192.168.001.010") } });
+            var ip = JObject.Parse(Post("ipexcludeadd", new Dictionary<string, string> { { "servername", "SCAN1" }, { "IPaddress", "192.168.001.010" }, { "chksm", Forms.Checksum("192.168.001.010") } }));
+            Assert.Equal("192.168.1.10", (string)ip["AddedRows"][0][0]);
             Assert.Equal(1, Count("SELECT COUNT(*) FROM tsysIPExclude WHERE Servername = 'SCAN1' AND IPaddress = '192.168.1.10'"));
 
             site.Scalar("INSERT INTO tsysAssetTypes (AssetType, AssetTypename) SELECT 97, 'Scanner' WHERE NOT EXISTS (SELECT 1 FROM tsysAssetTypes WHERE AssetType = 97)");

@@ -764,10 +764,6 @@ Values(@servername,@scantarget,@scantype,@netbiosdomain,@enabled,@day1,@day2,@da
             // Retourneren van data naar de client
 
             currentPage.Response.Write(ret.GetJson());
-            // The false argument keeps the request running instead of throwing
-            // ThreadAbortException, so the JSON already written is not cut short by an aborted
-            // thread.
-            currentPage.Response.Redirect(currentPage.Request.Url.ToString(), false);
         }
 
         private static void EditIpExclude()
