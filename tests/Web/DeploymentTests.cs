@@ -263,6 +263,14 @@ namespace Tests.Web
             Assert.Equal("Schedule name must be filled in", (string)PostBack(Schedules, "action", "addschedule", "name", "",
                 "startTime", "12/15/2026 02:00", "executionMode", "Once")["Emsg"]);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM tsysPackages WHERE PackageName IN ('', 'Zero')") + Count("SELECT COUNT(*) FROM tsysPackageSteps WHERE PackageID = @p0", package));
+            // A step that is not there, and a condition of no known type, are errors.
+            var missing = new Dictionary<string, string> { { "__VIEWSTATE", "" }, { "stepID", "99999" }, { "stepName", "s" }, { "type", "2" },
+                { "success", "-1" }, { "fail", "-1" }, { "command", "x" }, { "succesCodes", "0" } };
+            var edited = JObject.Parse(admin.PostAsync(site.BaseUrl + Packages + "?action=editStep&id=" + package, new FormUrlEncodedContent(missing)).Result.Content.ReadAsStringAsync().Result);
+            Assert.True((bool)edited["Error"]);
+            Assert.Empty(edited["AddedRows"]);
+            Assert.True((bool)PostBack(Packages + "?action=addStep&id=" + package, "stepName", "Check", "type", "5", "success", "-1", "fail", "-1",
+                "conditions", "{\"a\":[\"x\",\"new_1\",null,null,null,null]}")["Error"]);
 
             site.AddAccount("LAB\\carol", "carol-pw");
             using (var user = site.NewClient())

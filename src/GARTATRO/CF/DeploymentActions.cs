@@ -474,8 +474,10 @@ namespace GARTATRO.CF
                     returnObject.Error = true;
                     returnObject.Emsg = ex.Message;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    returnObject.Error = true;
+                    returnObject.Emsg = ex.Message;
                 }
 
 
@@ -778,8 +780,7 @@ namespace GARTATRO.CF
         /// Inserts or updates the step row, depending on the request's action. The comparison here
         /// is case-sensitive ("addStep"/"editStep"), while Load lowercases the action before
         /// dispatching. Any other casing reaches neither branch, and stepID and stepNr stay 0.
-        /// Exceptions are only logged to file. The local returnObject is never written to the
-        /// response, so callers return their row as if the save worked.
+        /// Exceptions are logged to file and passed on to the caller, which reports the error.
         /// </summary>
         private static void SaveStep(ref int stepID, int packageID, ref int stepNr, string stepName, int stepType, int failure, int success
                                      , string exitcodes, string commandline, string path, string parameters, string msiParameters, string msiName, string msiVersion, bool editMode)
@@ -848,13 +849,13 @@ namespace GARTATRO.CF
                     ErrorLogging.LogToFile(ex);
                 returnObject.Error = true;
                 returnObject.Emsg = ex.Message;
+                throw new CustomException(ex.Message, "");
             }
         }
 
         /// <summary>
-        /// Inserts a step row and logs it. Any failure in the insert or the log returns 0 instead
-        /// of throwing. Callers therefore get stepID 0, not an exception, when a step could not be
-        /// stored.
+        /// Inserts a step row and logs it. A failure in the insert or the log is passed on to the
+        /// caller.
         /// </summary>
         private static int InsertStep(int packageID, int stepNr, string stepName, int stepType, int failure, int success
                                      , string exitcodes, string commandline, string path, string parameters, string msiParameters, string msiName, string msiVersion, bool editMode)
@@ -886,6 +887,7 @@ namespace GARTATRO.CF
             catch (Exception)
             {
                 stepID = 0;
+                throw;
             }
             return stepID;
         }
