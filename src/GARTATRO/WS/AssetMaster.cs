@@ -594,6 +594,15 @@ namespace GARTATRO.WS {
                                                         DB.NewDBParameter("@IPAddress",
                                                                           dsAsset.Rows[0]["IPAddress"].ToString()),
                                                         DB.NewDBParameter("@sn", dsAsset.Rows[0]["Scanserver"].ToString()));
+                        // Only the exclusions that hold the asset's IP address stay: a single
+                        // address, or a range "from-to" with both ends included.
+                        var ipComparer = new IPAddressComparer();
+                        foreach(DataRow exclusion in dsIPExclude.Select()) {
+                            string[] ends = (exclusion["IPaddress"] + "-" + exclusion["IPaddress"]).Split('-');
+                            if(ipComparer.Compare(dsAsset.Rows[0]["IPAddress"], ends[0]) < 0 || ipComparer.Compare(dsAsset.Rows[0]["IPAddress"], ends[1]) > 0)
+                                exclusion.Delete();
+                        }
+                        dsIPExclude.AcceptChanges();
                     }
                     // dsIPExclude is only assigned when do-not-scan found nothing. When
                     // do-not-scan did match, the short-circuit keeps this test from reading
@@ -650,7 +659,7 @@ namespace GARTATRO.WS {
                         // Find other relations for the user
                         d["relations"] = DB.ExecuteDataset(@"SELECT DISTINCT tblAssetUserRelations.Userdomain, tblAssetUserRelations.Username, CASE WHEN tblAdusers.Displayname IS NULL OR tblAdusers.Displayname = '' THEN tblAdusers.Userdomain + '\\' + tblAdusers.Username ELSE tblAdusers.Displayname END AS Displayname
                                                                 FROM tblAssetUserRelations INNER JOIN tblADusers ON tblAssetUserRelations.Userdomain = tblAdusers.Userdomain AND tblAssetUserRelations.Username = tblADusers.Username
-                                                                WHERE tblAssetUserRelations.AssetID = @p1 AND tblAssetUserRelations.Type = 12 AND tblAdusers.Userdomain + tblAdusers.Username <> @userdomname", true, DB.NewDBParameter("@p1", id), DB.NewDBParameter("@userdomname", d["Userdomain"].ToString() + d["Username"].ToString()));
+                                                                WHERE tblAssetUserRelations.AssetID = @p1 AND tblAssetUserRelations.Type = 12 AND tblAdusers.Userdomain + tblAdusers.Username <> @userdomname", true, DB.NewDBParameter("@p1", d["AssetID"]), DB.NewDBParameter("@userdomname", d["Userdomain"].ToString() + d["Username"].ToString()));
                     }
                 }
 
