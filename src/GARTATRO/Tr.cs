@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -50,7 +51,7 @@ namespace GARTATRO
 
         private static int CurrentLanguage()
         {
-            var users = (Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
+            var users = (ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
             var session = HttpContext.Current?.Session;
             WebUser user;
             if (users != null && session != null && users.TryGetValue(session.SessionID, out user))

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Web;
 using GARTATRO.Controllers;
@@ -13,7 +14,7 @@ namespace GARTATRO
         /// <summary>The session's WebUser, as Global.ContinueSessionStart stores it; none means the session has ended.</summary>
         public static WebUser Current()
         {
-            var users = (Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
+            var users = (ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
             var session = HttpContext.Current?.Session;
             WebUser user;
             if (users == null || session == null || !users.TryGetValue(session.SessionID, out user))
@@ -27,7 +28,7 @@ namespace GARTATRO
         /// </summary>
         public static WebUser Create()
         {
-            var users = (Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
+            var users = (ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
             var context = HttpContext.Current;
             if ((users == null || context?.Session == null || !users.ContainsKey(context.Session.SessionID)) && context?.User?.Identity?.IsAuthenticated == true)
             {

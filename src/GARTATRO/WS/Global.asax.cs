@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
@@ -62,7 +64,7 @@ namespace GARTATRO.WS
 
                 // The containers and lock objects are created before any FillCache call or thread
                 // start. Everything below reads them, and casts or locks on null would throw.
-                CacheController.SetCacheItem(CacheItem.WebUsers, new Dictionary<string, WebUser>());
+                CacheController.SetCacheItem(CacheItem.WebUsers, new ConcurrentDictionary<string, WebUser>());
                 CacheController.SetCacheItem(CacheItem.AgentTeams, new Dictionary<string, DataTable>());
                 CacheController.SetCacheItem(CacheItem.TeamMembers, new Dictionary<string, DataTable>());
                 CacheController.SetCacheItem(CacheItem.LoginReturn, new Dictionary<string, string>());
@@ -421,14 +423,15 @@ namespace GARTATRO.WS
                 {
                     if (System.Configuration.ConfigurationManager.AppSettings["RequiresCertificate"] == "1")
                     {
-                        // A request with no client certificate, or settings that are missing,
-                        // throws here. The catch below then sends the user to the main
-                        // invalid-certificate page.
+                        // A request with no client certificate, a certificate whose chain does not
+                        // build as valid, or settings that are missing, throws here. The catch below
+                        // then sends the user to the main invalid-certificate page.
                         var certificate = new X509Certificate2(context.Request.ClientCertificate.Certificate);
 
                         var chain = new X509Chain(true);
                         chain.ChainPolicy.RevocationMode = X509RevocationMode.Offline;
-                        chain.Build(certificate);
+                        if (!chain.Build(certificate))
+                            throw new CryptographicException("The client certificate's chain is not valid.");
 
                         // Both lists are split on ',' or ';' with all spaces removed and compared
                         // without regard to case. For example, "AB 12, cd34" gives AB12 and cd34.
@@ -500,7 +503,7 @@ namespace GARTATRO.WS
                 {
                     try
                     {
-                        ((Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers))[sessionID].Cache.RefreshCache(sessionID, false);
+                        ((ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers))[sessionID].Cache.RefreshCache(sessionID, false);
                     }
                     catch (Exception ex)
                     {
@@ -564,7 +567,7 @@ namespace GARTATRO.WS
                     try
                     {
                         context.Session["Webuser"] = user;
-                        ((Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers))[context.Session.SessionID] = user;
+                        ((ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers))[context.Session.SessionID] = user;
 
                         var cookie = new HttpCookie("UserSettings");
                         cookie["language"] = ((int)user.Lang).ToString();
@@ -833,7 +836,7 @@ namespace GARTATRO.WS
                         var user = new WebUser("API");
 
                         context.Session["Webuser"] = user;
-                        ((Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers))[context.Session.SessionID] = user;
+                        ((ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers))[context.Session.SessionID] = user;
 
                         // get user of the session
                         object lockds = context.Application["lock_runningSessions"];
@@ -1267,9 +1270,9 @@ namespace GARTATRO.WS
                                                                         thrds.Remove(session.SessionID);
                                                                     }
 
-                                                                    if (((Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers)).ContainsKey(session.SessionID))
+                                                                    if (((ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers)).ContainsKey(session.SessionID))
                                                                     {
-                                                                        ((Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers)).Remove(session.SessionID);
+                                                                        ((ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers)).TryRemove(session.SessionID, out _);
                                                                     }
 
                                                                     if (((Dictionary<string, DataTable>)CacheController.GetFromCache(CacheItem.AgentTeams)).ContainsKey(session.SessionID))

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
@@ -816,7 +817,7 @@ namespace GARTATRO.WS
 
                 
                 context.Session["Webuser"] = usr;
-                var allusers = (Dictionary<string, WebUser>)Controllers.CacheController.GetFromCache(Enums.CacheItem.WebUsers);
+                var allusers = (ConcurrentDictionary<string, WebUser>)Controllers.CacheController.GetFromCache(Enums.CacheItem.WebUsers);
                 // The cached web user for this session is replaced so the new date format applies
                 // without logging in again.
                 allusers[context.Session.SessionID] = usr;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
@@ -220,7 +221,7 @@ namespace GARTATRO.WS
                     var subj = DB.ExecuteScalar("SELECT subject FROM htblticket WHERE ticketid = @ticketid", DB.NewDBParameter("@ticketid", ticketid)).ToString();
                     DB.ExecuteNonQuery("DELETE FROM htblticket WHERE ticketid = @p1", DB.NewDBParameter("@p1", ticketid));
                     LoggingController.InsertLogItem(LogType.ItemDelete, "Deleted ticket #" + ticketid + ": " + subj + ".", ticketid);
-                    var users = (Dictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
+                    var users = (ConcurrentDictionary<string, WebUser>)CacheController.GetFromCache(CacheItem.WebUsers);
                     User.Current().Cache.RemoveNotificationByTicketid(ticketid);
                     foreach (var webUser in users.Values)
                     {
