@@ -75,10 +75,11 @@ namespace Tests.Agent
             var ini = Path.Combine(_dir, "agent/DalteLor.ini");
             RunAgent("Enabled", _port, "Scan sent.", pid =>
             {
-                // The ini is saved after the pass.
-                for (int i = 0; i < 100 && !File.ReadAllText(ini).Contains(line); i++) Thread.Sleep(200);
-            }, $"[default]\nserver=localhost\nport={_port}\nenabled=yes\n{line}\n");
+                // The ini is saved after the pass, with the status that the given file lacks.
+                for (int i = 0; i < 100 && !File.ReadAllText(ini).Contains("status="); i++) Thread.Sleep(200);
+            }, $"[default]\nserver=localhost\nport={_port}\nenabled=yes\n{line}\nsudo=root\nsudopass=\n");
             Assert.Contains(line, File.ReadAllText(ini));
+            Assert.Contains("sudo=root", File.ReadAllText(ini));
         }
 
         [Fact]

@@ -187,10 +187,12 @@ namespace Ralvorix.Echo.Client.BL
         public void SaveEchoSettings(EchoIniInfo settings)
         {
             LoadConfig();
-            // Server and port are copied from the file as read, so settings.Server and Port are
-            // never persisted from the passed object.
+            // Server, port and the sudo keys are copied from the file as read, so settings.Server,
+            // Port, Sudo and SudoPass are never persisted from the passed object.
             Update("server",_currentSection.Get("server"));
             Update("port", _currentSection.Get("port"));
+            Update("sudo", _currentSection.Get("sudo"));
+            Update("sudopass", _currentSection.Get("sudopass"));
             Update("agentkey", (settings.AgentKey!=Guid.Empty)? settings.AgentKey.ToString(): string.Empty);
             Update("enabled", (settings.Enabled)? "yes":"no" );
             Update("assetid", settings.AssetId.ToString());
