@@ -19,7 +19,7 @@ namespace Ralvorix.Echo.Client.SA.Wcf
     /// </summary>
     public class ChannelFactoryManager : IDisposable
     {
-        private static readonly Dictionary<int, ChannelFactory> channels = new Dictionary<int, ChannelFactory>();
+        private static readonly Dictionary<string, ChannelFactory> channels = new Dictionary<string, ChannelFactory>();
         private static readonly object locker = new object();
         private static readonly ILog Log = LogManager.GetLogger(typeof(ChannelFactoryManager));
         private static readonly string AuthorizedCertSubject = "CN=agent-updates.example";
@@ -109,9 +109,8 @@ namespace Ralvorix.Echo.Client.SA.Wcf
 
         protected virtual ChannelFactory<T> GetFactory<T>(string endpointConfigurationName, string endpointAddress) where T : class
         {
-            // Keyed only by type, so the first endpoint name and address used for T are reused for
-            // every later call.
-            var key = typeof(T).GetHashCode();
+            // Keyed by type, endpoint name and address, so each endpoint of T has its own factory.
+            var key = typeof(T).AssemblyQualifiedName + "|" + endpointConfigurationName + "|" + endpointAddress;
             lock (locker)
             {
                 ChannelFactory factory;
@@ -191,7 +190,7 @@ namespace Ralvorix.Echo.Client.SA.Wcf
             var types = factory.GetType().GetGenericArguments();
             if (types != null && types.Length == 1)
             {
-                var key = types[0].GetHashCode();
+                var key = channels.FirstOrDefault(c => c.Value == factory).Key ?? string.Empty;
                 // Removal runs without the lock, unlike GetFactory.
                 if (channels.ContainsKey(key))
                 {
