@@ -1,6 +1,7 @@
 using System;
 using System.Management;
 using System.Runtime.InteropServices;
+using System.Security.Principal;
 using Ralvorix.Echo.Client.BL.Enumerators;
 using Ralvorix.Echo.Client.BL.Managers;
 using Ralvorix.Echo.Client.BL.Scanning;
@@ -459,9 +460,9 @@ namespace Ralvorix.Echo.Client.BL
 
 
         /// <summary>
-        /// Splits the user string on backslashes. A profile path such as "C:\Users\bob" gives
-        /// domain "Users" and user "bob"; "DOM\bob" gives "DOM" and "bob". An empty string has no
-        /// second part, so the exception is swallowed and both fields stay unset.
+        /// Splits the user string on backslashes: "DOM\bob" gives "DOM" and "bob", and a string of
+        /// three parts gives its last two. An empty string has no second part, so the exception is
+        /// swallowed and both fields stay unset.
         /// </summary>
         private static void GetLoggedOnUser(WindowsScan ws)
         {
@@ -595,7 +596,9 @@ namespace Ralvorix.Echo.Client.BL
                         if (queryObj == null || queryObj["LocalPath"] == null || queryObj["LocalPath"].ToString().ToLowerInvariant().Contains("windows"))
                             continue;
 
-                        result = queryObj["LocalPath"].ToString();
+                        // The profile's account, "DOMAIN\user", is named by its SID; the profile path
+                        // names only the user's folder.
+                        result = new SecurityIdentifier(queryObj["SID"].ToString()).Translate(typeof(NTAccount)).Value;
                         break;
                     }
                 }
