@@ -40,7 +40,7 @@ namespace Ralvorix.Scanning.PowerShell
             Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Verbose, "Started Hyper-V log scanning");
             Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Notice, "Please wait while logs are scanned...");
             Logging.InfoToScreen(LogSection.LogHyperVLogScanning, LogLevel.Notice, string.Format("Current Date: {0}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
-            string[] hyperVLogNames = new string[1] { "PowerShell/Operational" };
+            string[] hyperVLogNames = new string[1] { "Microsoft-Windows-Hyper-V-VMMS-Admin" };
             List<HyperVLog> hyperVLogList = new List<HyperVLog>();
             DateTime? startDate = lastHyperVLogScanDate;
             DateTime endDate = startCurrentHyperVLogScan;
