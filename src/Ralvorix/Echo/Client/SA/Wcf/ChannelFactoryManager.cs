@@ -14,8 +14,8 @@ using System.ServiceModel.Security;
 namespace Ralvorix.Echo.Client.SA.Wcf
 {
     /// <summary>
-    /// Caches one opened ChannelFactory per service interface type in a process-wide dictionary
-    /// shared by all instances.
+    /// Caches one opened ChannelFactory per service interface type, endpoint name and address in a
+    /// process-wide dictionary shared by all instances.
     /// </summary>
     public class ChannelFactoryManager : IDisposable
     {
