@@ -378,7 +378,7 @@ namespace GARTATRO.CF
 
                     // On add, the new step has no stored conditions yet. On edit, the current
                     // condition ids are read before saving, so ones dropped in the form can be
-                    // deleted afterwards. A stepID of 0 (failed insert) skips this.
+                    // deleted afterwards. A stepID of 0 (no step saved) skips this.
                     if (stepID != 0)
                     {
                         oldConditions = DB.ExecuteDataset("SELECT ConditionID FROM tsysPackageStepConditions WHERE PackageStepID = @stepID",
