@@ -861,34 +861,26 @@ namespace GARTATRO.CF
                                      , string exitcodes, string commandline, string path, string parameters, string msiParameters, string msiName, string msiVersion, bool editMode)
         {
             int stepID;
-            try
-            {
-                DB.ExecuteInsert(@"INSERT INTO tsysPackageSteps(PackageID, StepNr, StepName, StepType, Path, Commandline, Parameters, MSIParameters, Exitcodes, OnFailure, OnSuccess, MSIName, MSIVersion, EditMode) 
-                        VALUES(@PackageID, @StepNr, @StepName, @StepType, @Path, @Commandline,@Parameters, @MSIParameters, @Exitcodes, @Failure, @Succes, @MSIName, @MSIVersion, @EditMode)",
-                            out stepID,
-                            DB.NewDBParameter("@StepName", stepName),
-                            DB.NewDBParameter("@StepType", stepType),
-                            DB.NewDBParameter("@Path", General.TransformQuotes(path)),
-                            DB.NewDBParameter("@Commandline", General.TransformQuotes(commandline)),
-                            DB.NewDBParameter("@MSIParameters", General.TransformQuotes(msiParameters)),
-                            DB.NewDBParameter("@Parameters", General.TransformQuotes(parameters)),
-                            DB.NewDBParameter("@Exitcodes", exitcodes),
-                            DB.NewDBParameter("@Failure", failure),
-                            DB.NewDBParameter("@Succes", success),
-                            DB.NewDBParameter("@PackageID", packageID),
-                            DB.NewDBParameter("@StepNr", stepNr),
-                            DB.NewDBParameter("@MSIName", msiName),
-                            DB.NewDBParameter("@MSIVersion", msiVersion),
-                            DB.NewDBParameter("@EditMode", editMode));
+            DB.ExecuteInsert(@"INSERT INTO tsysPackageSteps(PackageID, StepNr, StepName, StepType, Path, Commandline, Parameters, MSIParameters, Exitcodes, OnFailure, OnSuccess, MSIName, MSIVersion, EditMode) 
+                    VALUES(@PackageID, @StepNr, @StepName, @StepType, @Path, @Commandline,@Parameters, @MSIParameters, @Exitcodes, @Failure, @Succes, @MSIName, @MSIVersion, @EditMode)",
+                        out stepID,
+                        DB.NewDBParameter("@StepName", stepName),
+                        DB.NewDBParameter("@StepType", stepType),
+                        DB.NewDBParameter("@Path", General.TransformQuotes(path)),
+                        DB.NewDBParameter("@Commandline", General.TransformQuotes(commandline)),
+                        DB.NewDBParameter("@MSIParameters", General.TransformQuotes(msiParameters)),
+                        DB.NewDBParameter("@Parameters", General.TransformQuotes(parameters)),
+                        DB.NewDBParameter("@Exitcodes", exitcodes),
+                        DB.NewDBParameter("@Failure", failure),
+                        DB.NewDBParameter("@Succes", success),
+                        DB.NewDBParameter("@PackageID", packageID),
+                        DB.NewDBParameter("@StepNr", stepNr),
+                        DB.NewDBParameter("@MSIName", msiName),
+                        DB.NewDBParameter("@MSIVersion", msiVersion),
+                        DB.NewDBParameter("@EditMode", editMode));
 
-                var packagename = (string)DB.ExecuteScalar("Select packagename from tsyspackages WHERE PackageID=@id", DB.NewDBParameter("@id", packageID));
-                LoggingController.InsertLogItem(LogItemType.Add, "Added step '" + stepName + "' to package '" + packagename + "' (Packages).", User.Current());
-            }
-            catch (Exception)
-            {
-                stepID = 0;
-                throw;
-            }
+            var packagename = (string)DB.ExecuteScalar("Select packagename from tsyspackages WHERE PackageID=@id", DB.NewDBParameter("@id", packageID));
+            LoggingController.InsertLogItem(LogItemType.Add, "Added step '" + stepName + "' to package '" + packagename + "' (Packages).", User.Current());
             return stepID;
         }
 
