@@ -187,12 +187,11 @@ namespace Ralvorix.Echo.Client.SA.Wcf
             {
                 factory.Abort();
             }
-            var types = factory.GetType().GetGenericArguments();
-            if (types != null && types.Length == 1)
+            // The factory's entry is looked up and removed under the lock that GetFactory takes.
+            lock (locker)
             {
-                var key = channels.FirstOrDefault(c => c.Value == factory).Key ?? string.Empty;
-                // Removal runs without the lock, unlike GetFactory.
-                if (channels.ContainsKey(key))
+                var key = channels.FirstOrDefault(c => c.Value == factory).Key;
+                if (key != null)
                 {
                     channels.Remove(key);
                 }
