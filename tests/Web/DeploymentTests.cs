@@ -255,6 +255,8 @@ namespace Tests.Web
                 "timeOutMins", "30", "runMode", "-1")["Emsg"]);
             Assert.Equal("Maximum duration must be at least 1 minute!", (string)PostBack(Packages, "action", "addpackage", "packageName", "Zero",
                 "timeOutHours", "0", "timeOutMins", "0", "runMode", "-1")["Emsg"]);
+            // A package that is not inserted is an error, not a row with id 0.
+            Assert.True((bool)PostBack(Packages, "action", "addpackage", "timeOutHours", "1", "timeOutMins", "0", "runMode", "-1")["Error"]);
             int package = AddPackage("Named");
             Assert.Equal("Step name must be filled in!", (string)PostBack(Packages + "?action=addStep&id=" + package, "stepName", "", "type", "2",
                 "success", "-1", "fail", "-1", "command", "x", "succesCodes", "0")["Emsg"]);

@@ -1305,8 +1305,7 @@ namespace GARTATRO.CF
                 int packageID = InsertPackage(packageName, desc, shutdownOption, maxDuration, shutdownTime, rescan, runMode);
 
 
-                // This grid row reports the package as enabled. The id is 0 if InsertPackage
-                // failed.
+                // This grid row reports the package as enabled.
                 returnObject.AddedRows.Add(new string[] { bool.TrueString,
                                                 "",
                                                 HttpUtility.HtmlEncode(packageName),
@@ -1329,8 +1328,8 @@ namespace GARTATRO.CF
         }
 
         /// <summary>
-        /// Inserts a package, using the current user as creator. Any failure returns 0 instead of
-        /// throwing.
+        /// Inserts a package, using the current user as creator. A failure is thrown to the caller,
+        /// which reports it.
         /// </summary>
         private static int InsertPackage(string name, string description, int shutdownOption, int maxDuration, int shutdownTime, bool rescan, int runMode)
         {
@@ -1350,7 +1349,7 @@ namespace GARTATRO.CF
             }
             catch (Exception)
             {
-                packageID = 0;
+                throw;
             }
             return packageID;
         }
