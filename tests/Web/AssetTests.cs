@@ -140,11 +140,15 @@ namespace Tests.Web
                 form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
             form["description"] = "edited";
             form["chksm"] = Forms.Checksum("LAB\\KEEPPC\\1");
+            // A user relation's start-date field left empty keeps its date.
+            site.Scalar("INSERT INTO tblAssetUserRelations (Username, Userdomain, AssetID, Type, StartDate) VALUES ('ann', 'lab', @p0, 1, '2026-02-01 00:00:00')", asset);
+            form["startdate" + Count("SELECT MAX(RelationID) FROM tblAssetUserRelations")] = "";
             Assert.Equal("/" + url, PostBack(url, form.SelectMany(f => new[] { f.Key, f.Value }).ToArray()).Headers.Location.ToString());
             Assert.Equal("edited|keeppc.lab|1|SCANNER", site.Scalar("SELECT Description || '|' || FQDN || '|' || AssetNameLock || '|' || Scanserver FROM tblAssets WHERE AssetID = @p0", asset));
             Assert.Equal("2|B1|IT|A|North|O1|2026-03-04|keeppc|c1|c20|1|SKU1|1", site.Scalar("SELECT State || '|' || BarCode || '|' || Department || '|' || Building || '|' || " +
                 "Branchoffice || '|' || OrderNumber || '|' || date(PurchaseDate) || '|' || DNSName || '|' || Custom1 || '|' || Custom20 || '|' || PreventCleanup || '|' || " +
                 "SystemSKU || '|' || LocationLock FROM tblAssetCustom WHERE AssetID = @p0", asset));
+            Assert.Equal("2026-02-01", site.Scalar("SELECT date(StartDate) FROM tblAssetUserRelations WHERE AssetID = @p0", asset));
         }
 
         [Fact]

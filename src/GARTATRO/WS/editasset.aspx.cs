@@ -612,9 +612,9 @@ namespace GARTATRO.WS
                 }
                 foreach (DataRow relationRow in dsRelationOfUsers.Rows)
                 {
-                    // Unlike the asset loop, an empty string is not skipped here. It fails to
-                    // parse and sets the start date to DateTime.MinValue.
-                    if (c.Request["startdate" + relationRow["RelationID"]] != null)
+                    // As in the asset loop, an empty start-date field leaves the stored date
+                    // unchanged.
+                    if (!string.IsNullOrEmpty(c.Request["startdate" + relationRow["RelationID"]]))
                     {
                         DateTime.TryParseExact(c.Request["startdate" + relationRow["RelationID"]], User.Current().DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime relationStartDate);
                         DB.ExecuteNonQuery(
