@@ -186,6 +186,7 @@ namespace Ralvorix.Echo.Client.BL.Scanning
                 {
                     hyperVLogs = ScanHyperVLogs(ref scanningErrors);
                 }
+                if (hyperVLogs != null) scanResult.HyperVLogs = hyperVLogs;
 
                 WmiWindowsClusterNodeManager clusterScanner = new WmiWindowsClusterNodeManager();
                 WindowsCluster clusterInfo = null;
@@ -195,7 +196,9 @@ namespace Ralvorix.Echo.Client.BL.Scanning
                 clusterInfo = clusterScanner.ScanWindowsCluster(scope, opts);
                 if (clusterInfo != null)
                 {
+                    scanResult.WindowsClusters.Add(clusterInfo);
                     clusterLogs = ScanWindowsClusterLogs(ref scanningErrors);
+                    if (clusterLogs != null) scanResult.WindowsClusterLogs = clusterLogs;
                 }
 
                 // At most four sections are queried at once, which bounds the load of concurrent
