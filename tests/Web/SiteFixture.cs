@@ -20,8 +20,8 @@ namespace Tests.Web
     {
         static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
         readonly string root = Path.Combine(Path.GetTempPath(), "site-" + Guid.NewGuid().ToString("N"));
-        readonly int port = FreePort();
-        readonly int fcgiPort = FreePort();
+        int port = FreePort();
+        int fcgiPort = FreePort();
 
         public string Site => Path.Combine(root, "web");
         public string BaseUrl => "http://127.0.0.1:" + port + "/";
@@ -30,7 +30,27 @@ namespace Tests.Web
         {
             Copy(Path.Combine(Repo, "web"), Site);
             File.Delete(Path.Combine(Site, "App_Data", "ralvorix.sdf"));
-            Start();
+            // Another process may take a free port before the site binds it, and then another server answers:
+            // the site is started again on other ports until its own marker file comes back.
+            File.WriteAllText(Path.Combine(Site, "fixture.txt"), root);
+            for (int tries = 1; ; tries++)
+            {
+                Start();
+                if (Answer("fixture.txt") == root || tries == 5)
+                    break;
+                Stop();
+                port = FreePort();
+                fcgiPort = FreePort();
+            }
+        }
+
+        string Answer(string path)
+        {
+            using (var client = NewClient())
+            {
+                try { return client.GetStringAsync(BaseUrl + path).Result; }
+                catch (AggregateException) { return null; }
+            }
         }
 
         /// <summary>Adds DOMAIN\user with this password (and its Windows groups, comma between) to the sign-in stand-in's accounts file.</summary>
